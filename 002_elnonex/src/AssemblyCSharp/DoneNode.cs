@@ -1,0 +1,9 @@
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// Has no members and no behaviour.
+    /// </summary>
+    public class DoneNode
+    {
+    }
+}

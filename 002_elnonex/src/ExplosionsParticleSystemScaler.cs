@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update also run in the editor, not only in play mode.
+/// </summary>
+[ExecuteInEditMode]
+public class ExplosionsParticleSystemScaler : MonoBehaviour {
+    public float particlesScale = 1f;
+
+    private float oldScale;
+
+    void Start() {
+        oldScale = particlesScale;
+    }
+
+    void Update() {
+    }
+}

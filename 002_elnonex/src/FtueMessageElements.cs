@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ELNONEX.Event;
+using BralaNia;
+using ELNONEX.GameLogic;
+using ELNONEX.Time;
+using ELNONEX.Utils;
+using ELNONEX.Workflows;
+using ELNONEX.UI;
+using TMPro;
+
+/// <summary>
+/// Tutorial message box made of a parent, text and OK button.
+/// </summary>
+public class FtueMessageElements : MonoBehaviour
+{
+	public GameObject MessageParent;
+	public TextMeshProUGUI MessageText;
+	public GameObject OkButton;
+}

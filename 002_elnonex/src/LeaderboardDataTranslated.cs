@@ -1,0 +1,12 @@
+/// <summary>
+/// Localized leaderboard title text.
+/// </summary>
+[System.Serializable]
+public class LeaderboardDataTranslated
+{
+    public string title;
+
+    public LeaderboardDataTranslated()
+    {
+    }
+}

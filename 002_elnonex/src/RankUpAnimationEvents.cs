@@ -1,0 +1,20 @@
+using UnityEngine;
+using ELNONEX.Event;
+using ELNONEX.Utils;
+
+/// <summary>
+/// Relays rank-up Animator events for trans-in and tier-up completion.
+/// </summary>
+public class RankUpAnimationEvents : MonoBehaviour
+{
+	// Animation Events:
+	public void OnTransInFinished()
+	{
+		Services.Get<EventManager>().SendEvent(EventId.AnimationTransInFinished, null);
+	}
+
+	public void OnTierUpFinished()
+	{
+		Services.Get<EventManager>().SendEvent(EventId.AnimationTierUpFinished, null);
+	}
+}

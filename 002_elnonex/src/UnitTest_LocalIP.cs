@@ -1,0 +1,18 @@
+using ELNONEX;
+using SimpleUnitTesting;
+using UnityEngine;
+
+public class UnitTest_LocalIP : BaseUnitTesting
+{
+	public UnitTest_LocalIP()
+    {
+    }
+    
+	[TestInputField]
+	public void ChangeLocalIP(string value)
+	{
+	    // The value is stored as typed, with no format check, and an empty string is stored as
+	    // well.
+	    Utils.Services.Get<ScDebugDataManager>().LocalIp = value;
+	}
+}

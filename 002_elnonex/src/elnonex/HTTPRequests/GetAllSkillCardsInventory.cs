@@ -1,0 +1,49 @@
+using System;
+using EventManager = ELNONEX.Event.EventManager;
+
+namespace ELNONEX.HTTPRequests
+{
+    /// <summary>
+    /// Fetches one page of skill cards starting at offset, with page size
+    /// SkillCardService.MAX_REQUEST_ITEMS.
+    /// </summary>
+    public class GetAllSkillCardsInventory
+    {
+        [Serializable]
+        public class ResponseData
+        {
+            public int code;
+            public GarageData data;
+        }
+
+        public static int Send(int offset = 0)
+        {
+            return ELNONEX.Utils.Services.Get<HttpRequestManager>().SendGet(HttpRequestManager.ServerBackend.General, string.Format("inventory/all?offset={0}&max={1}&tags=Category:SkillCard&includeOwnerData=1", offset, SkillCardService.MAX_REQUEST_ITEMS), Callback, null, true);            
+        }
+
+        private static void Callback(int id, string data, object userData)
+        {
+            ResponseData responseData;
+            if (HttpRequestError.HandleError<ResponseData>(id, data, out responseData, OnErrorHandled)) { return; }
+            // An empty page raises the None event instead, which callers can use to stop paging.
+            if(responseData.data != null && responseData.data.items != null && responseData.data.items.Length > 0)
+            {
+                //Send the data only if not null and contains at least 1 valid item
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetAllSkillCardsInventoryCompleted, responseData.data);
+            }
+            else
+            {
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetAllSkillCardsInventoryNone, null);
+            }
+            
+        }
+
+        /// <summary>
+        /// Errors send only the generic error event, never Completed or None.
+        /// </summary>
+        private static void OnErrorHandled(object userData)
+        {
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.HttpRequestErrorHandled, null);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using Pathfinding.Serialization.JsonFx;
+using ELNONEX.Countly;
+using ELNONEX.Event;
+using ELNONEX.Utils;
+
+namespace ELNONEX.HTTPRequests
+{
+    public class InviteJoinChallenge
+    {
+        [Serializable]
+        public class Response
+        {
+            public int                      code;
+        }
+
+        [Serializable]
+        public class RequestParams
+        {
+            public long[] userIds;
+        }
+
+        /// <summary>
+        /// Shows the sent message for any response; server errors are not checked here.
+        /// </summary>
+        static private void Callback(int id, string data, object userData)
+        {
+            PopupManager.Instance.ShowStatusMessagePopup(LocalizationManager.Localize((int)TextId.MSG_INVITE_SENT));
+            RiDebug.Log("@@@@@@ InviteJoinChallenge.Callback data=" + data);
+        }
+
+        /// <summary>
+        /// Never passed to SendPost, so it does not run on failure.
+        /// </summary>
+        static private void OnHandledError(object userData)
+        {
+            Services.Get<EventManager>().SendEvent((int)EventId.ChallengeCreateGameResult, null);
+        }
+
+        static public int Send(string key, RequestParams data)
+        {
+            RiDebug.Log(string.Format("@@@@@@ InviteJoinChallenge.Send. key={0}. json={1}.", key, Tools.Json.ToJson(data)));
+            // The key is inserted into the path without escaping and goes to the Game backend.
+            return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game, string.Format("challenges/invites/{0}", key), data, Callback);
+        }
+    }
+}
