@@ -1,5 +1,5 @@
 // The start: does Unity's part and no more. Each scene the game loads is a short list of the game's own
-// components that the launcher puts into the scene, one scene object each; then the host steps frames.
+// components that the launcher puts on the scene's objects; then the host steps frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,31 +8,38 @@ namespace Launcher
 {
     public static class Scenes
     {
-        // scene name -> the game's components the scene holds (by the class name Unity's scene file names)
+        // scene name -> its objects: "name[#tag]: the game's components on it" (class names, as Unity's scene file names
+        // them). ManagerComponent<T>.Instance finds the managers on the object tagged "Manager".
         public static readonly Dictionary<string, string[]> Content = new Dictionary<string, string[]>
         {
-            { "InitScene", new[] { "InitScene" } },
-            { "MainGame", new[] { "ELNONEX.RiEngine", "MainUiManager", "PopupManager", "BuildScenes" } },
-            { "ServerPortBench", new[] { "ServerPortBench" } },
-            { "DedicatedServer", new[] { "ELNONEX.ServerStartup" } },
+            { "InitScene", new[] { "InitScene: InitScene" } },
+            { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes" } },
+            { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
+            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup" } },
         };
 
         public static void Register()
         {
             foreach (var scene in Content)
             {
-                string[] components = scene.Value;
+                string[] objects = scene.Value;
                 Host.RegisterScene(scene.Key, () =>
                 {
-                    foreach (string name in components)
+                    foreach (string line in objects)
                     {
-                        Type type = typeof(Scenes).Assembly.GetType(name) ?? FindGameType(name);
-                        if (type == null)
+                        string[] nameAndComponents = line.Split(':');
+                        string[] nameAndTag = nameAndComponents[0].Split('#');
+                        var sceneObject = new GameObject(nameAndTag[0]);
+                        if (nameAndTag.Length > 1)
+                            sceneObject.tag = nameAndTag[1];
+                        foreach (string name in nameAndComponents[1].Split(' ', StringSplitOptions.RemoveEmptyEntries))
                         {
-                            Console.WriteLine("launcher: " + name + " is not in the build yet");
-                            continue;
+                            Type type = FindGameType(name);
+                            if (type == null)
+                                Console.WriteLine("launcher: " + name + " is not in the build yet");
+                            else
+                                sceneObject.AddComponent(type);
                         }
-                        new GameObject(type.Name).AddComponent(type);
                     }
                 });
             }
@@ -40,11 +47,6 @@ namespace Launcher
 
         static Type FindGameType(string name)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (assembly.GetName().Name == "Game")
-                    return assembly.GetType(name);
-            }
             return System.Reflection.Assembly.Load("Game").GetType(name);
         }
 

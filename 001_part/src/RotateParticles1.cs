@@ -4,6 +4,9 @@ using UnityEngine;
 [Serializable]
 public partial class RotateParticles1 : MonoBehaviour
 {
+    public float magicParticlesRotation;
+    public float mprSpeed;
+
     public RotateParticles1()
     {
         magicParticlesRotation = 10f;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameEvents;
+using static GameEvents;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 using ELNONEX.AI;

@@ -200,7 +200,7 @@ public class AccoladeManager
 			if (_sameCarHitsCount >= 3)
 			{
 				Services.Get<EventManager>().SendEvent(
-					(int)EventId.ACHIEVEMNT_HAPPEN,
+					(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 					new AchievementStatsData(
 						_lastCollisionCar,
 						AchievementSettings.AchievementType.JUGGLE),
@@ -246,7 +246,7 @@ public class AccoladeManager
 			if (isEpicSave)
 			{
 				Services.Get<EventManager>().SendEvent(
-					(int)EventId.ACHIEVEMNT_HAPPEN,
+					(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 					new AchievementStatsData(
 						_lastCollisionCar,
 						AchievementSettings.AchievementType.EPIC_SAVE),
@@ -255,7 +255,7 @@ public class AccoladeManager
 			else
 			{
 				Services.Get<EventManager>().SendEvent(
-					(int)EventId.ACHIEVEMNT_HAPPEN,
+					(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 					new AchievementStatsData(
 						_lastCollisionCar,
 						AchievementSettings.AchievementType.SAVE),
@@ -277,7 +277,7 @@ public class AccoladeManager
 		if (isOrange && _lastCollisionCar.TeamType == TeamType.Blue)
 		{
 			Services.Get<EventManager>().SendEvent(
-				(int)EventId.ACHIEVEMNT_HAPPEN,
+				(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 				new AchievementStatsData(
 					_lastCollisionCar,
 					AchievementSettings.AchievementType.CENTER),
@@ -286,7 +286,7 @@ public class AccoladeManager
 		else if (!isOrange && _lastCollisionCar.TeamType == TeamType.Orange)
 		{
 			Services.Get<EventManager>().SendEvent(
-				(int)EventId.ACHIEVEMNT_HAPPEN,
+				(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 				new AchievementStatsData(
 					_lastCollisionCar,
 					AchievementSettings.AchievementType.CENTER),
@@ -307,7 +307,7 @@ public class AccoladeManager
 		if (isOrange && _hitInCenter && _lastCollisionCar.TeamType == TeamType.Orange)
 		{
 			Services.Get<EventManager>().SendEvent(
-				(int)EventId.ACHIEVEMNT_HAPPEN,
+				(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 				new AchievementStatsData(
 					_lastCollisionCar,
 					AchievementSettings.AchievementType.CLEAR),
@@ -316,7 +316,7 @@ public class AccoladeManager
 		else if (!isOrange && _hitInCenter && _lastCollisionCar.TeamType == TeamType.Blue)
 		{
 			Services.Get<EventManager>().SendEvent(
-				(int)EventId.ACHIEVEMNT_HAPPEN,
+				(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 				new AchievementStatsData(
 					_lastCollisionCar,
 					AchievementSettings.AchievementType.CLEAR),
@@ -367,7 +367,7 @@ public class AccoladeManager
 				if (car != null && pData.playerId == car.playerId)
 				{
 					Services.Get<EventManager>().SendEvent(
-						(int)EventId.ACHIEVEMNT_HAPPEN,
+						(int)EGameEvents.ACHIEVEMNT_HAPPEN,
 						new AchievementStatsData(
 							Services.Get<GameVehicleManager>().GetBulletVehicleByIdx(j),
 							AchievementSettings.AchievementType.MVP),

@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using BralaNia.Share;
 using UnityEngine.UI;
 using ELNONEX.Utils;
-using ItemUnlock;
-using ItemInfo;
-using ELNONEX.Managers;
 using TMPro;
 
 /// <summary>

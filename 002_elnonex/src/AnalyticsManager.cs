@@ -2,7 +2,6 @@ using ri.Joystick;
 using DeltaDNA;
 using ELNONEX;
 using ELNONEX.Networking.Messages;
-using RI.ServIns;
 using ELNONEX.Utils;
 using System.Collections.Generic;
 using System.Text;
@@ -405,17 +404,17 @@ public class AnalyticsManager
             .AddParam("controller_type_dpad", BooltoInt(hardwareDPad == JoyStickType.DPad))
             .AddParam("controller_type_dpad2", BooltoInt(hardwareDPad == JoyStickType.DPad2))
             .AddParam("controller_type_joystick", BooltoInt(hardwareDPad == JoyStickType.JoyStick))
-            .AddParam("assist_drive", BooltoInt(GameSettingsService.Data.CarAssistDrive))
-            .AddParam("shoot_assist", BooltoInt(GameSettingsService.Data.CarShootAssist))
-            .AddParam("vibration", BooltoInt(GameSettingsService.Data.VibrationOnScore))
-            .AddParam("left_handed", BooltoInt(GameSettingsService.Data.PlayLeftHanded))
-            .AddParam("sensitivity", GameSettingsService.Data.JoystickSensitity)
-            .AddParam("sfx", BooltoInt(GameSettingsService.Data.PlaySfx))
-            .AddParam("music", BooltoInt(GameSettingsService.Data.PlayMusic))
+            .AddParam("assist_drive", BooltoInt(ServIns.GameSettingsService.Data.CarAssistDrive))
+            .AddParam("shoot_assist", BooltoInt(ServIns.GameSettingsService.Data.CarShootAssist))
+            .AddParam("vibration", BooltoInt(ServIns.GameSettingsService.Data.Vibration))
+            .AddParam("left_handed", BooltoInt(ServIns.GameSettingsService.Data.PlayLeftHanded))
+            .AddParam("sensitivity", ServIns.GameSettingsService.Data.JoystickSensitity)
+            .AddParam("sfx", BooltoInt(ServIns.GameSettingsService.Data.PlaySfx))
+            .AddParam("music", BooltoInt(ServIns.GameSettingsService.Data.PlayMusic))
             .AddParam("version", CurrentBundleVersion.versionShort)
         //Console Match Start
             .AddParam("event_match_start", 1)
-            .AddParam("ms_match_server", GameSettingsService.Data.PvpServer)
+            .AddParam("ms_match_server", ServIns.GameSettingsService.Data.PvpServer)
             .AddParam("ms_challenge_1v1", BooltoInt(m_isChallenge))
             .AddParam("ms_friend_2v2", BooltoInt(m_isFriendMatch && m_friendMatchMember == 4))
             .AddParam("ms_friend_3v3", BooltoInt(m_isFriendMatch && m_friendMatchMember == 6))
@@ -601,7 +600,7 @@ public class AnalyticsManager
                     .AddParam("match_finished_disconnected", BooltoInt(m_finishedPlay == 2))
                     .AddParam("event_match_finished", 1)
             //Console Match Finished
-                    .AddParam("match_server", GameSettingsService.Data.PvpServer)
+                    .AddParam("match_server", ServIns.GameSettingsService.Data.PvpServer)
                     .AddParam("text2talk_good", m_talkGoog)
                     .AddParam("text2talk_bad", m_talkBad)
                     .AddParam("challenge_1v1", BooltoInt(m_isChallenge))

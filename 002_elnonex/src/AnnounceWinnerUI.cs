@@ -3,7 +3,7 @@ using ri.MainGame;
 using ELNONEX;
 using ELNONEX.Chest;
 using ELNONEX.Event;
-using ELNONEX.RB.Consts;
+using static ELNONEX.RB.Consts;
 using ELNONEX.Service;
 using ELNONEX.UI;
 using ELNONEX.Utils;

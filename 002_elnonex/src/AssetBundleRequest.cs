@@ -4,14 +4,10 @@ using System.Linq;
 using UnityEngine;
 using Pathfinding.Serialization.JsonFx;
 using ELNONEX;
-using ri.assets;
-using ri.WWWHelper;
+using elnonex.assets;
 using System.Collections;
 using ELNONEX.Collections;
 using ELNONEX.Event;
-using ELNONEX.Event.Structure;
-using ELNONEX.Event.Structure.ParamTypes;
-using RacingSpirit;
 
 /// <summary>
 /// Manages Information associated with an individual Asset Bundle.
@@ -363,15 +359,15 @@ public class AssetBundleRequest
                         tempProgress = ((float)allLoadedBundles.Count / (float)(BuildScenes.allAssetBundles.Count - BuildScenes.individuallyBundleCount));
                     }
 
-                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventId.TemporaryLoadingScreen, tempProgress);
+                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.TemporaryLoadingScreen, tempProgress);
 
                     if(!isLoadingLocally)
                     {
-                        ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventId.LoadingScreenText, LocalizationManager.Localize("DOWNLOADING_YOUR_ASSETS"));
+                        ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.LoadingScreenText, LocalizationManager.Localize("DOWNLOADING_YOUR_ASSETS"));
                     }
                     else
                     {
-                        ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventId.LoadingScreenText, LocalizationManager.Localize("DECOMPRESSING_YOUR_ASSETS"));
+                        ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.LoadingScreenText, LocalizationManager.Localize("DECOMPRESSING_YOUR_ASSETS"));
                     }
 
                     yield return 0;
@@ -395,7 +391,7 @@ public class AssetBundleRequest
 
                 RiDebug.LogError("AssetBundle Error : " + Connection.error + " url='" + Connection.url + "'");
 
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventId.DownloadFailed, BundleName);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.DownloadFailed, BundleName);
 
                 yield break;
             }
@@ -434,7 +430,7 @@ public class AssetBundleRequest
 
             if (Bundle == null)
             {
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventId.DownloadFailed, BundleName);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.DownloadFailed, BundleName);
 
                 return false;
             }

@@ -4,18 +4,15 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-using AssetBundles;
 using ELNONEX;
 using ELNONEX.Event;
-using RI.Class;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using ELNONEX.Res;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.RB.Data;
-using RI.VehicleCtrl;
+using eFlipType = ELNONEX.VehicleCtrl.eFlipType;
 using ri.MainGame;
-using RI.MatchControl;
 
 
 /// <summary>
@@ -376,7 +373,7 @@ public class Ball : BulletGameObject
         }
 
         if (Services.Get<MainGameDataManager>().CanPlaySfx() && myCar != null) {
-            IEventResult reponse = Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_IsBoosting);
+            EventResult reponse = Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_IsBoosting);
             bool isBoosting = (bool)reponse.Response;
             // While boosting the method returns here. That skips the hit sound and also every step
             // below, so no force, assist or hit event is applied.
@@ -933,7 +930,7 @@ public class Ball : BulletGameObject
         // Calculate middle point of left and right distance.
         Vector3 doorPosition = doorTrans.position;
         Vector3 ballPosition = this.transform.position;
-        Vector3 ballVelocity = m_rigBody.velocity;
+        Vector3 ballVelocity = m_rigidBody.velocity;
 
         float leftRightDoorRange = m_shootAssistScale;
 
@@ -1016,7 +1013,7 @@ public class Ball : BulletGameObject
             {
                 // In the shooting and hit-ball practice modes, a near-still ball (speed ≤ 0.3)
                 // resets the player, and this fires every frame while that stays true.
-                if(m_rigBody.velocity.magnitude <= 0.3)
+                if(m_rigidBody.velocity.magnitude <= 0.3)
                 {
                     Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_SelfPlayerReset);
                 }

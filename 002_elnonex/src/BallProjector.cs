@@ -45,9 +45,9 @@ public class BallProjector : IUpdatable, IDestroyable
 		m_projectorShadow = GameObjectUtils.GetChildComponentByPath<Projector>(m_root, "Shadow");
 
 		m_eventListener = new GameEventListener();
-		m_eventListener.ListenForEvent( GameEvents.EGameEvents.MainGame_Goal, (object data) => { m_root.SetActive(false); return null; } );
-		m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_GameReset, (object data) => { m_root.SetActive(true); return null; });
-		m_eventListener.ListenForEvent(GameEvents.EGameEvents.Replay_Start, (object data) => { m_root.SetActive(true); return null; } );
+		m_eventListener.ListenForEvent( EGameEvents.MainGame_Goal, (object data) => { m_root.SetActive(false); return null; } );
+		m_eventListener.ListenForEvent(EGameEvents.MainGame_GameReset, (object data) => { m_root.SetActive(true); return null; });
+		m_eventListener.ListenForEvent(EGameEvents.Replay_Start, (object data) => { m_root.SetActive(true); return null; } );
 	}
 
 	public void Update(float deltaTime)

@@ -1,6 +1,6 @@
 using ELNONEX;
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using UnityEngine;
 
@@ -22,8 +22,8 @@ public class BaseClientFlowManager : IGameFlowManager
         m_networkMgr = Services.Get<NetworkDataManager>();
         m_eventListener = new GameEventListener();
         // The server drives step changes; the client applies them through this event.
-        m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_ServerGameStepChanged, OnServerGameStepChanged );
-        m_eventListener.ListenForEvent(GameEvents.EGameEvents.NetworkClient_SyncTime, OnSynGameTime);
+        m_eventListener.ListenForEvent(EGameEvents.MainGame_ServerGameStepChanged, OnServerGameStepChanged );
+        m_eventListener.ListenForEvent(EGameEvents.NetworkClient_SyncTime, OnSynGameTime);
         SetCurStep(GameStep.Init);
     }
 
@@ -108,7 +108,7 @@ public class BaseClientFlowManager : IGameFlowManager
                     MainUiManager.Instance.ShowMainBg(false);
                     var param = new GameEventTypes.ResetScoreBoard();
                     param.gameTime = Services.Get<MainGameDataManager>().RoundTimeInSec;
-                    evtMan.SendEvent(GameEvents.EGameEvents.MainGame_ResetScoreBoard, param);
+                    evtMan.SendEvent(EGameEvents.MainGame_ResetScoreBoard, param);
 
                     if(Services.Has<ELNONEX.Networking.Client.DedicatedClient>())
                     {
@@ -120,19 +120,19 @@ public class BaseClientFlowManager : IGameFlowManager
 
             case GameStep.Preparing:
                 {
-                    evtMan.SendEvent( GameEvents.EGameEvents.MainGame_GameReset);
-                    evtMan.SendEvent( GameEvents.EGameEvents.MainGame_ClearScoreIndicators);
+                    evtMan.SendEvent( EGameEvents.MainGame_GameReset);
+                    evtMan.SendEvent( EGameEvents.MainGame_ClearScoreIndicators);
                     break;
                 }
             case GameStep.Replay:
                 {
-                    evtMan.SendEvent(GameEvents.EGameEvents.MainGame_ReplayStart);
+                    evtMan.SendEvent(EGameEvents.MainGame_ReplayStart);
                     break;
                 }
         }
         // The step-changed event is sent after the step-specific events, so listeners see the
         // reset first.
-        evtMan.SendEvent(GameEvents.EGameEvents.MainGame_GameStepChagned, m_curStep);
+        evtMan.SendEvent(EGameEvents.MainGame_GameStepChagned, m_curStep);
     }
 
 }

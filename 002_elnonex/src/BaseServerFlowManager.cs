@@ -1,6 +1,6 @@
 using ELNONEX;
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using UnityEngine;
 
@@ -24,8 +24,8 @@ public class BaseServerFlowManager : IGameFlowManager
         m_roundTimeMeter = new RoundTimeMeter(gameTime);
         m_networkMgr = Services.Get<NetworkDataManager>();
         m_eventListener = new GameEventListener();
-        m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_CountDownOver, OnCountDownOver);
-        m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_RemainTimeChanged, OnRemainTimeChanged );
+        m_eventListener.ListenForEvent(EGameEvents.MainGame_CountDownOver, OnCountDownOver);
+        m_eventListener.ListenForEvent(EGameEvents.MainGame_RemainTimeChanged, OnRemainTimeChanged );
         SetCurStep(GameStep.Init);
     }
     public void Update(float deltaTime)
@@ -108,8 +108,8 @@ public class BaseServerFlowManager : IGameFlowManager
                 {
                     var param = new GameEventTypes.ResetScoreBoard();
                     param.gameTime = Services.Get<MainGameDataManager>().RoundTimeInSec;
-                    evtMan.SendEvent(GameEvents.EGameEvents.MainGame_ResetScoreBoard, param);
-                    evtMan.SendEvent(GameEvents.EGameEvents.MainGame_SyncScoreBoard);
+                    evtMan.SendEvent(EGameEvents.MainGame_ResetScoreBoard, param);
+                    evtMan.SendEvent(EGameEvents.MainGame_SyncScoreBoard);
                     break;
                 }
 
@@ -138,14 +138,14 @@ public class BaseServerFlowManager : IGameFlowManager
                 }
             case GameStep.PreGameOver:
                 {
-                    Services.Get<EventManager>().SendEvent(GameEvents.EGameEvents.ClientReadyGameOver);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.ClientReadyGameOver);
                     break;
                 }
         }
         // Only a real server broadcasts the step; other roles run this logic without sending.
-        if (m_networkMgr.roleType == GameNetworkRole.Server)
+        if (m_networkMgr.roleType == NetworkDataManager.RoleType.Server)
         {
-            evtMan.SendEvent(GameEvents.EGameEvents.MainGame_GameStepChagned, m_curStep);
+            evtMan.SendEvent(EGameEvents.MainGame_GameStepChagned, m_curStep);
         }
     }
 }

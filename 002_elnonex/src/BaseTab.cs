@@ -1,4 +1,5 @@
 using UnityEngine;
+using ELNONEX.UI;
 
 public class BaseTab : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.Service;
 using ELNONEX.Res;
-using Assets.Utility;
 using ELNONEX.Event;
 
 /// <summary>
@@ -139,10 +138,9 @@ public class BoostEffectInstaller : MonoBehaviour
 
     private void DisableEffectByQuality()
     {
-        // Low and very low quality turn off car lights and pipe flames for good.
+        // Low quality turns off car lights and pipe flames for good.
         QualityService.QualityType tmpQT = Services.Get<QualityService>().GameQualityType;
-        if (QualityService.QualityType.LOW == tmpQT 
-            || QualityService.QualityType.VERYLOW == tmpQT)
+        if (QualityService.QualityType.Low == tmpQT)
         {
             GameObject lightRoot = GameObjectUtils.FindChild(this.gameObject, CarStructureName.LIGHT_ROOT);
             if (lightRoot != null)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using RI.Data;
+using ri.Data;
 
 /// <summary>
 /// Service that handles for boost trail assets.

@@ -1,4 +1,3 @@
-using ChatSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,14 +7,12 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using ELNONEX;
-using RI.Common;
-using ELNONEX.HTTPRequests.ClaimGift;
+using ELNONEX.Common;
+using static ELNONEX.HTTPRequests.ClaimGift;
 using ELNONEX.UI;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
 using ELNONEX.Event;
-using ELNONEX.Event.Args;
-using Stats;
 using TMPro;
 /// <summary>
 /// This class is a control script for the GUI rectangle that
@@ -353,12 +350,12 @@ public class BottomTabBar : CommonUiBase
             OnCloseSettingScreen();
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Provision_Click);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         // The lobby music fade is skipped while gifts are pending (m_isGift is set by OnGotGifts).
         if(!m_isGift)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, (int)SndEffects.BGM_Lobby_MainMenu, 0f, 0.5f, true, 5.0f);
+            ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_CROWD, 0f, 0.5f, true, 5.0f);
         }
 
         m_lobbyManager.OnGarageUI();
@@ -415,10 +412,10 @@ public class BottomTabBar : CommonUiBase
             }
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Provision_Click);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
         if (!m_isGift)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, (int)SndEffects.BGM_Lobby_MainMenu, 0f, 0.5f, true, 5.0f);
+            ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_CROWD, 0f, 0.5f, true, 5.0f);
         }
         // Training is only opened through MatchSelectionUi; on any other base page the toggle just
         // plays sounds.
@@ -439,7 +436,7 @@ public class BottomTabBar : CommonUiBase
         {
             OnCloseSettingScreen();
         }
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Provision_Click);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
         m_lobbyManager.OnMatchesUI();
     }
 
@@ -474,7 +471,7 @@ public class BottomTabBar : CommonUiBase
         {
             OnCloseSettingScreen();
         }
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Provision_Click);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         m_lobbyManager.OnLeaderBoardUI();
     }
@@ -487,7 +484,7 @@ public class BottomTabBar : CommonUiBase
         {
             ManagerComponent<PopupManager>.Instance.CloseCurrentPopup();
             ManagerComponent<PopupManager>.Instance.DisableCurrentBasePage();
-            ManagerComponent<PopupManager>.Instance.LoadFromResThenShowBasePage<RankingsUi>("Assets/Bundles/UIPrefabs/Popup/RankingsUi.prefab", "RankingsUi", delegate (RankingsUi p_popup)
+            ManagerComponent<PopupManager>.Instance.LoadFromResThenShowBasePage<RankingUIElements>("Assets/Bundles/UIPrefabs/Popup/RankingsUi.prefab", "RankingsUi", delegate (RankingUIElements p_popup)
             {
             });
             transform.SetAsLastSibling();
@@ -506,7 +503,7 @@ public class BottomTabBar : CommonUiBase
             OnCloseSettingScreen();
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Provision_Click);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         m_lobbyManager.OnSocialUI();
     }
@@ -582,7 +579,7 @@ public class BottomTabBar : CommonUiBase
 
     public void OnSettingsClick()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Click_Small_Button);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
         ManagerComponent<PopupManager>.Instance.LoadFromResThenShowPopup<PlayerInfoUi>("Assets/Bundles/UIPrefabs/Popup/SettingsUi.prefab", delegate (PlayerInfoUi p_popup)
         {
         });
@@ -590,7 +587,7 @@ public class BottomTabBar : CommonUiBase
 
     public void OnUserProfileClick()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SndEffects.UI_Fun_Button);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
         // Set before OnSocialToggle so ShowSocialUi can read the Profile request, and cleared at
         // the end so it does not leak into a later open.
         SocialUITab = (int)SocialTabType.Profile;
@@ -627,7 +624,7 @@ public class BottomTabBar : CommonUiBase
         {
             p_popup.Initial(Services.Get<PlayerManager>().GetLocalPlayer(false).GetProfile());
             p_popup.m_bottomTabPlayerName = m_userName;
-            p_popup.SetFirstPage(UserProfileUI.PageContent.About);
+            p_popup.SetFirstPage(UserProfileUI.pageAbout);
         });
     }    
     private ELNONEX.RB.Data.CarResSettings.Setting m_curCarResSettings;
@@ -940,7 +937,7 @@ public class BottomTabBar : CommonUiBase
             tmpPopupManager.CloseCurrentPopup();
         }
 
-        tmpPopupManager.LoadFromResThenShowPopup<SettingScreen>("Assets/Bundles/UIPrefabs/Popup/SettingScreen.prefab");
+        tmpPopupManager.LoadFromResThenShowPopup<SettingScreenElements>("Assets/Bundles/UIPrefabs/Popup/SettingScreen.prefab", null);
         transform.SetAsLastSibling();
     }
 

@@ -1,13 +1,10 @@
 using UnityEngine;
 
-using RI.DataManagement;
 using ELNONEX.StateManagement;
-using RI.Scene;
 using ELNONEX;
 
-using KART.Scene;
-using KART;
 using PUtils = ELNONEX.Utils;
+using Utils = ELNONEX.Utils;
 
 
 public class BrarevelTestCtrl : MonoBehaviour {
@@ -28,10 +25,10 @@ public class BrarevelTestCtrl : MonoBehaviour {
 
 	void TestOthers(){
         // GameObject.Find returns null when no active object has this name.
-        UIEventListener.Get(GameObject.Find("ButtonTestPointerEnter")).onEnter = delegate (UnityEngine.GameObject go) {
+        UIEventListener.Get(GameObject.Find("ButtonTestPointerEnter")).onEnterGameObject = delegate (UnityEngine.GameObject go) {
             RiDebug.Log("@@@@@@ Test Enter");
         };
-        UIEventListener.Get(GameObject.Find("ButtonTestPointerEnter")).onExit = delegate (UnityEngine.GameObject go) {
+        UIEventListener.Get(GameObject.Find("ButtonTestPointerEnter")).onExitGameObject = delegate (UnityEngine.GameObject go) {
             RiDebug.Log("@@@@@@ Test Exit");
         };
 	}
@@ -48,7 +45,7 @@ public class BrarevelTestCtrl : MonoBehaviour {
     /// </summary>
     void OnGUI () {
         if (GUI.Button(new Rect(10.0f, 10.0f, 200.0f, 120.0f), "TimeRemaining")) {
-            PUtils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(KART.Event.EventType.TimeRemaining, 60, false);
+            PUtils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.TimeRemaining, 60, false);
         }
 
         if (GUI.Button(new Rect(10.0f, 140.0f, 200.0f, 120.0f), "Final Count Down")) {

@@ -498,7 +498,7 @@ public class BuildScenes : MonoBehaviour
                 }
 
                 RiDebug.LogError("Catalog returned error: " + www.error + " url'" + url + "'");
-                Services.Get<EventManager>().SendEvent(EventId.Catalog, "Catalog" , false);
+                Services.Get<EventManager>().SendEvent(EGameEvents.Catalog, "Catalog" , false);
                 ELNONEX.Countly.CountlyNative.SendException(string.Format("[DownloadCatalogRoutine] Catalog Returned Error, \nUrl:{0}, \nError:{1}, \n\nStackTrace:{2}", url, www.error, Environment.StackTrace));
 
                 www.Dispose();

@@ -2,7 +2,7 @@ using System;
 using BulletUnity;
 using UnityEngine;
 using ELNONEX;
-using RI.VehicleCtrl;
+using eFlipType = ELNONEX.VehicleCtrl.eFlipType;
 
 /// <summary>
 /// Position and rotation are read from the Bullet collision object's world transform, not the Unity

@@ -18,96 +18,96 @@ public class BulletJoystickCtrl : MonoBehaviour
     {
         // Each direction gets its own enter and exit pair; a receiver must treat left and right as
         // independent flags, since both can be true at once.
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_left")).onEnter =
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_left")).onEnterGameObject =
             delegate (GameObject go)
             {
-                Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveLeft,true);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveLeft,true);
             };
 
         // Without the matching exit event the receiver would keep the direction held after the
         // finger leaves.
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_left")).onExit =
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_left")).onExitGameObject =
             delegate (GameObject go)
             {
-                Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveLeft, false);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveLeft, false);
             };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_right")).onEnter =
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_right")).onEnterGameObject =
             delegate (GameObject go)
             {
-                Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveRight, true);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveRight, true);
             };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_right")).onExit =
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_right")).onExitGameObject =
             delegate (GameObject go)
             {
-                Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveRight, false);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveRight, false);
             };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_up")).onEnter =
-            delegate (GameObject go) { Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveUp, true); };
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_up")).onEnterGameObject =
+            delegate (GameObject go) { Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveUp, true); };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_up")).onExit =
-            delegate (GameObject go) { Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveUp, false); };
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_up")).onExitGameObject =
+            delegate (GameObject go) { Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveUp, false); };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_bottom")).onEnter = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_bottom")).onEnterGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveBottom, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveBottom, true);
         };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_bottom")).onExit = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Left/JoyStick2/JoyStick_Arrow_bottom")).onExitGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_MoveBottom, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_MoveBottom, false);
         };
 
 
 
         // Buttons
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/GasBtn")).onEnter = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/GasBtn")).onEnterGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Gas, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Gas, true);
         };
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/GasBtn")).onExit = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/GasBtn")).onExitGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Gas, false);
-        };
-
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/ReverseBtn")).onEnter = delegate (GameObject go)
-        {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Reverse, true);
-        };
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/ReverseBtn")).onExit = delegate (GameObject go)
-        {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Reverse, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Gas, false);
         };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/JumpBtn")).onEnter = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/ReverseBtn")).onEnterGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Jump, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Reverse, true);
         };
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/JumpBtn")).onExit = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/ReverseBtn")).onExitGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Jump, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Reverse, false);
         };
 
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/BoostBtn")).onEnter = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/JumpBtn")).onEnterGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Boost, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Jump, true);
         };
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/BoostBtn")).onExit = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/JumpBtn")).onExitGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Boost, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Jump, false);
+        };
+
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/BoostBtn")).onEnterGameObject = delegate (GameObject go)
+        {
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Boost, true);
+        };
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/BoostBtn")).onExitGameObject = delegate (GameObject go)
+        {
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Boost, false);
         };
 
         // The child is named EbreakBtn but it drives the Brake event.
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/EbreakBtn")).onEnter = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/EbreakBtn")).onEnterGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Brake, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Brake, true);
         };
-        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/EbreakBtn")).onExit = delegate (GameObject go)
+        UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "Btns/EbreakBtn")).onExitGameObject = delegate (GameObject go)
         {
-            Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.VirtualStick_Brake, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.VirtualStick_Brake, false);
         };
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 using ELNONEX;
@@ -406,7 +408,7 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
                 continue;
             if (networkDataManager.GameMode == GameMode.Online_LadderMatch)
             {
-                if (allVehicle[i].CtrlType != VehicleController.CtrlType.UI) //l3 load car in startbattery
+                if (allVehicle[i].CtrlType != ControllerType.UI) //l3 load car in startbattery
                 {
                     allVehicle[i].gameObject.SetActive(true);
                 }
@@ -488,7 +490,7 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
     /// </summary>
     private EventResult HandleFixedUpdate(object eventData) {
         //	we need to compare fixed update execution to time so fixed time step dt can match
-        if (Services.Get<WorldSimulator>().StepSimulation() && Services.Get<NetworkDataManager>().roleType == RoleType.ROLE_SERVER)
+        if (Services.Get<WorldSimulator>().StepSimulation() && Services.Get<NetworkDataManager>().roleType == NetworkDataManager.RoleType.Server)
         {
             Services.Get<WorldSimulator>().SendTimeFrameState();
         }

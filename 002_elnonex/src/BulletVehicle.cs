@@ -2,17 +2,19 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ri.MainGame;
 using ELNONEX;
 using ELNONEX.Utils;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.RB.Data;
 using ELNONEX.Event;
 using ELNONEX.Service;
 using ELNONEX.Res;
 using ELNONEX.Networking.Messages;
 using BulletUnity;
-using GameEvents;
+using static GameEvents;
 
 public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
 {
@@ -1453,7 +1455,7 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
             data = new GameEventTypes.ServerVehicleCrashData();
             data.playerId = playerId;
             data.crashPlayerId = vehicle.playerId;
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)GameEvents.EServerEvents.MainGame_VehicleCrash, data, false);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.MainGame_VehicleCrash, data, false);
         }
 
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using BulletSharp;
 using System.Collections.Generic;
 using ELNONEX.Utils;
-using GameLiftServerSDK.Model;
 using ELNONEX.Event;
 
 /// <summary>

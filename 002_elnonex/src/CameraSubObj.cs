@@ -1,8 +1,7 @@
 using UnityEngine;
 using ELNONEX;
 using ELNONEX.Utils;
-using RI.Data;
-using RI.Game;
+using ri.Data;
 
 public class CameraSubObj : MonoBehaviour
 {

@@ -4,10 +4,10 @@ using ri.MainGame;
 using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using SimpleJSON;
 using ELNONEX.ImageEffect;
 using UnityStandardAssets.ImageEffects;
 using ELNONEX.Service;
+using Utils = ELNONEX.Utils;
 
 /// <summary>
 /// Owns the match camera rig. It builds its own root and sub-object from prefabs, follows the
@@ -261,7 +261,7 @@ public class CarCamera : IDestroyable, IUpdatable
 
 		m_startAnim.Play("StartingAnim");
 
-		Utils.Services.Get<EventManager>().SendEvent(EventId.MainGame_CameraCreated, this);
+		Utils.Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_CameraCreated, this);
 	}
 
 	public void ChangePlayer(IBulletCameraTarget chanegePlayer)
@@ -288,7 +288,7 @@ public class CarCamera : IDestroyable, IUpdatable
 	public void SetCarCamera(CameraMode _mode)
 	{
 		m_curCameraMode = _mode;
-		Utils.Services.Get<EventManager>().SendEvent(EventId.MainGame_CameraViewMode, m_curCameraMode == CameraMode.FollowCar);
+		Utils.Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_CameraViewMode, m_curCameraMode == CameraMode.FollowCar);
 
 		cameraCtrl.StopTween();
 		cameraCtrl.TweenSwitchFov(m_camera.fieldOfView, startingCameraFov);
@@ -320,7 +320,7 @@ public class CarCamera : IDestroyable, IUpdatable
 			}
 		}
 		m_speedLineObj.position = _player.GetPosition();
-		if (FlipType == VehicleCtrl.eFlipType.Normal)
+		if (FlipType == VehicleCtrl.eFlipType.None)
 		{
 			m_speedLineObj.rotation = Quaternion.Euler(_player.GetRotation().eulerAngles);
 			m_SpeedLineTempRotation = m_speedLineObj.rotation;

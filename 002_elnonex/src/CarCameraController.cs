@@ -39,7 +39,7 @@ public class CarCameraController : MonoBehaviour {
 	/// </summary>
 	private void DisableEffectByQuality () {
 		QualityService.QualityType qualityType = Services.Get<QualityService> ().GameQualityType;
-		if (qualityType != QualityService.QualityType.HIGH) {
+		if (qualityType != QualityService.QualityType.High) {
 			if (null != m_motionBlueImageEffect) {
                 Destroy(m_motionBlueImageEffect);
 				m_motionBlueImageEffect = null;

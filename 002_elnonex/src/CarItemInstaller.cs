@@ -4,7 +4,6 @@ using ELNONEX.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using ELNONEX.RB.Data;
-using RI.VehicleFactory;
 using ELNONEX.Event;
 using ELNONEX.Res;
 using UnityEngine;
@@ -132,7 +131,7 @@ public class CarItemInstaller  : MonoBehaviour
 		// here directly.
 		if (m_currentWheelSku == data.sku)
 		{
-			Services.Get<EventManager>().SendEvent(EventId.LOCKED_GARAGE, false);
+			Services.Get<EventManager>().SendEvent(EGameEvents.LOCKED_GARAGE, false);
 			return;
 		}
 
@@ -193,7 +192,7 @@ public class CarItemInstaller  : MonoBehaviour
 		string topperResPath    = TOPPER_RES_PATH + data.sku + TOPPER_RES_PATH_PREFAB;
 		string topperResName    = TOPPER_BUNDLE_NAME + data.sku;
         
-		Services.Get<EventManager>().SendEvent(EventId.LOCKED_GARAGE, true);
+		Services.Get<EventManager>().SendEvent(EGameEvents.LOCKED_GARAGE, true);
 		Services.Get<ResourceManager>().LoadBundleAssetAsync(topperResPath, topperResName.ToLower(), OnTopperLoaded, data);
 	}
 
@@ -201,7 +200,7 @@ public class CarItemInstaller  : MonoBehaviour
 	{
 		// The lock is released even when the asset is missing. In that case the callback never
 		// runs.
-		Services.Get<EventManager>().SendEvent(EventId.LOCKED_GARAGE, false);
+		Services.Get<EventManager>().SendEvent(EGameEvents.LOCKED_GARAGE, false);
         GameObject go   = res.asset as GameObject;
 		if (null != go)
 		{
@@ -251,7 +250,7 @@ public class CarItemInstaller  : MonoBehaviour
             m_installedTopperGo = null;
         }
 
-        Services.Get<EventManager>().SendEvent(EventId.LOCKED_GARAGE, false);
+        Services.Get<EventManager>().SendEvent(EGameEvents.LOCKED_GARAGE, false);
     }
 
     /// <summary>
@@ -302,7 +301,7 @@ public class CarItemInstaller  : MonoBehaviour
 			{
 				// Each load gets its own array sized to the full list, and fills only its own slot
 				// when it arrives.
-				MaterialAssetBundleData data = new MaterialAssetBundleData();
+				VehicleFactory.MaterialAssetBundleData data = new VehicleFactory.MaterialAssetBundleData();
 				data.materials      = new Material[materialPaths.Length];
 				data.meshRenderers  = meshRenders;
 				data.index          = i;
@@ -318,7 +317,7 @@ public class CarItemInstaller  : MonoBehaviour
 			return;
 
 		Material m = UnityEngine.Object.Instantiate(resObj) as Material;
-		MaterialAssetBundleData data = (MaterialAssetBundleData)specificData;
+		VehicleFactory.MaterialAssetBundleData data = (VehicleFactory.MaterialAssetBundleData)specificData;
 		// The other slots are copied from the first renderer's current materials. Materials that
 		// arrive out of order therefore each overwrite only their own index.
 		for (int i = 0; i < data.materials.Length; i++)
@@ -370,7 +369,7 @@ public class CarItemInstaller  : MonoBehaviour
 			return false;
 		}
 
-		CarChildAssetBundleData data = new CarChildAssetBundleData();
+		VehicleFactory.CarChildAssetBundleData data = new VehicleFactory.CarChildAssetBundleData();
 		data.root               = bodyRootObj;
 		data.matPath            = matPath;
 		data.matAssetBundleName = matBundleName;
@@ -388,7 +387,7 @@ public class CarItemInstaller  : MonoBehaviour
 			return;
 		}
 
-		CarChildAssetBundleData specificData2 = (CarChildAssetBundleData)specificData;
+		VehicleFactory.CarChildAssetBundleData specificData2 = (VehicleFactory.CarChildAssetBundleData)specificData;
 		// Sized to all children, including skipped trail objects, so trailing entries may stay
 		// null.
 		MeshRenderer[] meshRenders = new MeshRenderer[specificData2.root.transform.childCount];
@@ -457,7 +456,7 @@ public class CarItemInstaller  : MonoBehaviour
 
 		m_bundleCount--;
 		CheckCallback();
-        Services.Get<EventManager>().SendEvent(EventId.LOCKED_GARAGE, false);
+        Services.Get<EventManager>().SendEvent(EGameEvents.LOCKED_GARAGE, false);
     }
 
 	private void CheckCallback()

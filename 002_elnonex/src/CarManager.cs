@@ -106,7 +106,7 @@ public class CarManager : MonoBehaviour
     private void SetCarTeamPos(VehicleBase carObj, GameObject teamPosObj)
     {
         carObj.SpawnPosObj = teamPosObj;
-        Services.Get<EventManager>().SendEvent((int)GameEventId.CountdownStart, carObj.gameObject, false);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.CountdownStart, carObj.gameObject, false);
     }
 
     //--------------------------------------------------------------------------------

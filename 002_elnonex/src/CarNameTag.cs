@@ -4,6 +4,7 @@ using ELNONEX.Utils;
 using ri.MainGame;
 using ELNONEX;
 using ELNONEX.HTTPRequests;
+using ELNONEX.UI;
 
 /// <summary>
 /// Floating tag showing team panel, avatar, name, level and rank tier for a player or an AI car.

@@ -4,7 +4,6 @@ using ELNONEX.Utils;
 using ELNONEX.Event;
 using ELNONEX.RB;
 using ELNONEX.Service;
-using ELNONEX.ResSetting;
 
 /// <summary>
 /// Controls a car's light, exhaust flame and boost visuals, and whether the car may be rotated.

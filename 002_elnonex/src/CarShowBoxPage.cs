@@ -1,9 +1,4 @@
-using AnimationEx;
-using MathHelperEx;
 using ELNONEX;
-using RI.IAP;
-using RI.PopupSystem;
-using RI.Text;
 using ELNONEX.UI;
 using ELNONEX.Utils;
 using System;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
+using ELNONEX.UI;
 
 /// <summary>
 /// Plays the card reward reveal: title, card art, then either currency or skill progress, with

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BralaNia.Share;
 using ELNONEX.Utils;
 using TMPro;
 

@@ -203,14 +203,14 @@ public class CareerModeUI : MonoBehaviour
 	public void Show()
 	{
 		ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(true);
-		Services.Get<EventManager>().SendEvent(EventId.EVENT_MAIN_UI_SCROLL_RECT, false);
+		Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_MAIN_UI_SCROLL_RECT, false);
 		m_gridSelect.SetActive(false);
 	}
 
 	public void Close() 
 	{
 		ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(false);
-		Services.Get<EventManager>().SendEvent(EventId.EVENT_MAIN_UI_SCROLL_RECT, true);
+		Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_MAIN_UI_SCROLL_RECT, true);
 		m_gridSelect.SetActive(true);
 		this.gameObject.SetActive(false);
 		// Both bottom bar callbacks are cleared when closing, so they do not fire for a screen
@@ -224,7 +224,7 @@ public class CareerModeUI : MonoBehaviour
 
 	public void OnStartGroupMatchClick()
 	{
-		ManagerComponent<SoundManager>.Instance.PlaySfx(SoundId.UITransition);
+		ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 		LocalPlayerCtrl localPlayerCtrl = Services.Get<PlayerManager>().GetLocalPlayer(false);
 		Services.Get<NetworkDataManager>().IsReMatch = false;
 		if (null == localPlayerCtrl)
@@ -238,7 +238,7 @@ public class CareerModeUI : MonoBehaviour
 		data.countryId = selectedCountry + 1;
 		data.careerId = 1;
 
-		Services.Get<EventManager>().SendEvent(EventId.EVENT_START_CAREER_MODE, data);
+		Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_START_CAREER_MODE, data);
 
 		this.Close();
 	}

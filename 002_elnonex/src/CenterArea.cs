@@ -1,11 +1,7 @@
 using UnityEngine;
 using BulletSharp;
 using ri.MainGame;
-using RCS;
-using RI.Managers;
-using RI.Controllers;
 using ELNONEX.Utils;
-using ri.GamePlay;
 using BulletUnity;
 
 /// <summary>

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ELNONEX;
-using ELNONEX.HTTPRequests.UserChallenge;
-using ELNONEX.HTTPRequests.CreateChallenge;
-using ELNONEX.HTTPRequests.GetProfile;
-using ELNONEX.HTTPRequests.SendMatchMakerTeamInfo;
+using static ELNONEX.HTTPRequests.CreateChallenge;
+using static ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.SendMatchMakerTeamInfo;
 using ELNONEX.Utils;
 using ri.MainGame;
 

@@ -27,7 +27,7 @@ public class ChatEmojiBox : MonoBehaviour {
 		get{ return this.gameObject.activeSelf; }
 	}
 	
-	public void Show(bool isGroupChannel)
+	public void Show(bool isGroupChannel = false)
 	{
 		// Show and Hide return early if already in the wanted state; the channel flag is not used.
 		if(this.gameObject.activeSelf)
@@ -35,7 +35,7 @@ public class ChatEmojiBox : MonoBehaviour {
 		this.gameObject.SetActive(true);
 	}
 	
-	public void Hide(bool isGroupChannel)
+	public void Hide(bool isGroupChannel = false)
 	{
 		if(!this.gameObject.activeSelf)
 			return;
@@ -65,7 +65,7 @@ public class ChatEmojiBox : MonoBehaviour {
             _name = emoji.sprite.name.Substring(0, _idx);
         }
         string _msg = string.Format("[{0}]", _name);
-        Services.Get<EventManager>().SendEvent((int)GameEventTypes.EventId.SendChatMessage, _msg);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.SendChatMessage, _msg);
     }
 	
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using ELNONEX.Utils;
+using ELNONEX.UI;
 
 /// <summary>
 /// Sizes the TextTitle child from the message view's reported height when it is enabled.

@@ -224,7 +224,7 @@ public class ChatMessageUiView : MonoBehaviour
 			chatMessageHeightChanged.messageId = m_messageId;
 			chatMessageHeightChanged.changedHeight = num;
 			GameEventTypes.ChatMessageHeightChanged eventData = chatMessageHeightChanged;
-			Services.Get<EventManager>().SendEvent(EventId.ChatMessageHeightChanged, eventData);
+			Services.Get<EventManager>().SendEvent(EGameEvents.ChatMessageHeightChanged, eventData);
 		}
 	}
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ELNONEX;
 using ELNONEX.Utils;
 
 /// <summary>

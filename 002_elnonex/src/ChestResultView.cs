@@ -23,7 +23,7 @@ public class ChestResultView : MonoBehaviour, IPopupClosed
 
 	private void Awake()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.SoundBgmPvpResult);
+		Services.Get<EventManager>().SendEvent(EGameEvents.SoundBgmPvpResult);
 	}
 
 	public bool OnPopupClosed()

@@ -1,18 +1,14 @@
 #define DEBUG_TRACE
 using System;
+using ELNONEX;
 using System.Collections.Generic;
 using ELNONEX.Tasks;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using UnityEngine;
 using ELNONEX.Event;
 using ELNONEX.Networking;
-using RI.GameVehiclePowerUps;
-using RI.GameVehiclePowerUps.Utilities;
-using RI.GameVehiclePowerUps.Actions;
-using RI.RuleEngine;
-using RI.RuleEngine.GlobalVarComps;
 
 /// <summary>
 /// Server-side flow shared by the coin-chasing modes; subclasses decide what a hit on the target
@@ -46,13 +42,13 @@ public class CoinGameBaseServerFlowMgr : BaseServerFlowManager
 		
 		m_bonusTime = m_miniGameMgr.GetBonusTime(m_gameMode);
 		
-		m_eventListener.ListenForEvent(GameEvent.BulletVehicle_HitEvent, OnBallHit);
-		m_eventListener.ListenForEvent(GameEvent.BoostNode_Change, OnEatBoostNode);
+		m_eventListener.ListenForEvent(EGameEvents.BulletVehicle_HitEvent, OnBallHit);
+		m_eventListener.ListenForEvent(EGameEvents.BoostNode_Change, OnEatBoostNode);
 		
 
 		// Boost nodes are turned off and zeroed so they only appear when RandomSetBoostNode lights
 		// one.
-		EventResult nodeResult = Services.Get<EventManager>().SendEvent(GameEvent.Network_GetBoostNodeInfo, null);
+		EventResult nodeResult = Services.Get<EventManager>().SendEvent(EGameEvents.Network_GetBoostNodeInfo, null);
 	   
 		if(nodeResult != null) 
 		{

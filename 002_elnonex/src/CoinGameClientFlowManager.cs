@@ -1,22 +1,16 @@
 using System;
 using ri.MainGame;
-using RI.MainMenu;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using ELNONEX.Networking;
-using RI.GamePCG;
 using System.Collections.Generic;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.AWS;
-using RI.GameProperties;
-using ELNONEX.Networking.ApiRoutes;
-using ELNONEX.Networking.Messages.HTTPMessages;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX;
 using ELNONEX.Event;
-using RI.MenuSystem;
 using ELNONEX.HTTPRequests;
-using ELNONEX.Event.EventTypes;
 
 /// <summary>
 /// Client side of the coin modes: mirrors score and target moves, plays pooled effects, drives the
@@ -54,10 +48,10 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		m_eventMgr = ELNONEX.Utils.Services.Get<EventManager>();
 		m_timerMgr = ELNONEX.Utils.Services.Get<TimerManager>();
 		
-		m_eventListener.ListenForEvent(GameEvent.MiniGame_ChangeBallMovingPos, OnChangeBallMovingPos);
-		m_eventListener.ListenForEvent(GameEvent.MiniGame_ChangeTeamScore, OnChangeTeamScore);
-		m_eventListener.ListenForEvent(GameEvent.MiniGame_PlayBallExplosion, OnPlayBallExplosion);
-		m_eventListener.ListenForEvent(GameEvent.MiniGame_ResetBallTime, OnResetBallTime);
+		m_eventListener.ListenForEvent(EGameEvents.MiniGame_ChangeBallMovingPos, OnChangeBallMovingPos);
+		m_eventListener.ListenForEvent(EGameEvents.MiniGame_ChangeTeamScore, OnChangeTeamScore);
+		m_eventListener.ListenForEvent(EGameEvents.MiniGame_PlayBallExplosion, OnPlayBallExplosion);
+		m_eventListener.ListenForEvent(EGameEvents.MiniGame_ResetBallTime, OnResetBallTime);
 		
 		m_explosionPool = new BallExplosionPool("Prefabs/Detonator-Bill", 5);
 		m_teleportPool = new BallExplosionPool("Prefabs/TeleportFX", 3);
@@ -84,12 +78,12 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 					data.Team = TeamType.Blue;
 					data.Visible = true;
 					
-					Services.Get<EventManager>().SendEvent(GameEvent.ArenaCollider_Visible, data);
+					Services.Get<EventManager>().SendEvent(EGameEvents.ArenaCollider_Visible, data);
 					
 					data.Team = TeamType.Red;
 					data.Visible = true;
 					
-					Services.Get<EventManager>().SendEvent(GameEvent.ArenaCollider_Visible, data);
+					Services.Get<EventManager>().SendEvent(EGameEvents.ArenaCollider_Visible, data);
 				}
 			}
 			else if(m_curStep == GameStep.PreGameOver)
@@ -136,7 +130,7 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		if(m_curStep == GameStep.GameOver)
 			return;
 		
-		m_eventMgr.SendEvent(GameEvent.HUDTimer_RemainTime, 0f);
+		m_eventMgr.SendEvent(EGameEvents.HUDTimer_RemainTime, 0f);
 		
 		if(FtueStatus.ShouldStart())
 		{
@@ -146,12 +140,12 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 			Services.Get<PlayerManager>().GetLocalPlayer(false).SendStats();
 		}
 		
-		Services.Get<EventManager>().SendEvent(GameEvent.GameOver, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.GameOver, null);
 		
 		
 		Services.Get<AccoladeManager>().OnCheckMvp();
 
-		Services.Get<EventManager>().SendEvent(GameEvent.GameOver, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.GameOver, null);
 
 		BulletVehicle[] bluePlayers = Services.Get<GameVehicleManager>().GetCarsByTeam(TeamType.Blue);
 		BulletVehicle[] redPlayers = Services.Get<GameVehicleManager>().GetCarsByTeam(TeamType.Red);
@@ -180,7 +174,7 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		data.blueStats = blueStats.ToArray();
 		data.redStats = redStats.ToArray();
 		
-		Services.Get<EventManager>().SendEvent(GameEvent.Network_ClientGameOver, data);
+		Services.Get<EventManager>().SendEvent(EGameEvents.Network_ClientGameOver, data);
 	}
 	
 	public override void UpdateIGameFlow(float deltaTime) 
@@ -205,7 +199,7 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 			if(m_networkMgr.GameMode == GameMode.CoinGame_2 || m_networkMgr.GameMode == GameMode.CoinGame_3)
 			{
 				if(m_resetBallTime != -1f)
-					m_eventMgr.SendEvent(GameEvent.HUDTimer_RemainTime, m_resetBallTime - Time.time);
+					m_eventMgr.SendEvent(EGameEvents.HUDTimer_RemainTime, m_resetBallTime - Time.time);
 			}
 		}
 	}
@@ -246,7 +240,7 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		
 		m_gameDataMgr.ChangeTeamScore(changeData.team, changeData.changeScore);
 		
-		m_eventMgr.SendEvent(GameEvent.ScoreChanged, null);
+		m_eventMgr.SendEvent(EGameEvents.ScoreChanged, null);
 		
 		return null;
 	}
@@ -314,7 +308,7 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		if(data.ResetTime <= 0f)
 		{
 			m_resetBallTime = -1f;
-			m_eventMgr.SendEvent(GameEvent.HUDTimer_RemainTime, 0f);
+			m_eventMgr.SendEvent(EGameEvents.HUDTimer_RemainTime, 0f);
 			return null;
 		}
 

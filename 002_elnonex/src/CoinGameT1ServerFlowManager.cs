@@ -1,20 +1,13 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX.Event;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Networking;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.MMO.Requests;
-using RI.EventsLogging;
-using ELNONEX.Networking.AWS;
-using RI.Debug;
-using RI.KXBluetooth;
-using RI.MainMenu;
-using ELNONEX.Networking.ApiRoutes;
-using ELNONEX.Networking.Messages.HTTPMessages;
 using ELNONEX.Utils;
-using RI.RuleEngine;
-using RI.RuleEngine.GlobalVarComps;
+using ELNONEX;
 
 /// <summary>
 /// CoinGame_1: the target stays still and jumps to a random spot on each hit.

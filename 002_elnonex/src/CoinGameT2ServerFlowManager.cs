@@ -1,21 +1,14 @@
 using ELNONEX.Tasks;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX.Event;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Networking;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.MMO.Requests;
-using RI.EventsLogging;
-using ELNONEX.Networking.AWS;
-using RI.Debug;
-using RI.KXBluetooth;
-using RI.MainMenu;
-using ELNONEX.Networking.ApiRoutes;
-using ELNONEX.Networking.Messages.HTTPMessages;
 using ELNONEX.Utils;
-using RI.RuleEngine;
-using RI.RuleEngine.GlobalVarComps;
+using ELNONEX;
 
 /// <summary>
 /// CoinGame_2: the target stays still but teleports when hit and also after a fixed time with no

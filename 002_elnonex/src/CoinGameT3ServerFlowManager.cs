@@ -1,22 +1,14 @@
 using System;
 using ELNONEX.Tasks;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using ELNONEX.Event;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Networking;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.MMO.Requests;
-using RI.EventsLogging;
-using ELNONEX.Networking.AWS;
-using RI.Debug;
-using RI.KXBluetooth;
-using RI.MainMenu;
-using ELNONEX.Networking.ApiRoutes;
-using ELNONEX.Networking.Messages.HTTPMessages;
 using ELNONEX.Utils;
-using RI.RuleEngine;
-using RI.RuleEngine.GlobalVarComps;
+using ELNONEX;
 
 /// <summary>
 /// CoinGame_3: the target is a free physics ball launched in a random direction; once it lands, it
@@ -29,7 +21,7 @@ public class CoinGameT3ServerFlowManager : CoinGameBaseServerFlowMgr
 
 	public CoinGameT3ServerFlowManager() : base(Services.Get<MiniGameService>().GetGameTime(GameMode.CoinGame_3), GameMode.CoinGame_3) 
 	{
-		m_eventListener.ListenForEvent(GameEvent.RigidBody_CollisionGround, OnBallCollisionGround);
+		m_eventListener.ListenForEvent(EGameEvents.RigidBody_CollisionGround, OnBallCollisionGround);
 	}
 
 	public override void OnCurStateChanged()
@@ -45,12 +37,12 @@ public class CoinGameT3ServerFlowManager : CoinGameBaseServerFlowMgr
 				data.Team = TeamType.Blue;
 				data.Visible = true;
 				
-				Services.Get<EventManager>().SendEvent(GameEvent.ArenaCollider_Visible, data);
+				Services.Get<EventManager>().SendEvent(EGameEvents.ArenaCollider_Visible, data);
 				
 				data.Team = TeamType.Red;
 				data.Visible = true;
 				
-				Services.Get<EventManager>().SendEvent(GameEvent.ArenaCollider_Visible, data);
+				Services.Get<EventManager>().SendEvent(EGameEvents.ArenaCollider_Visible, data);
 				break;
 			}
 			case GameStep.Playing:

@@ -239,8 +239,8 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EHttpEvents.GACHA_COMPLETE, OnGotGatcha, 0);
-        Gacha.Send(0);
+        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        Gacha.Send(0.ToString());
         // Set after the request is sent; OnGotGatcha reads it to choose the tutorial analytics
         // call. It is never cleared here.
         isFTUEBuy = true;
@@ -272,8 +272,8 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EHttpEvents.GACHA_COMPLETE, OnGotGatcha, 0);
-        Gacha.Send(m_tier);
+        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        Gacha.Send(m_tier.ToString());
     }
 
     /// <summary>
@@ -285,8 +285,8 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EHttpEvents.GACHA_COMPLETE, OnGotGatcha, 0);
-        Gacha.Send(m_tier);
+        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        Gacha.Send(m_tier.ToString());
     }
 
     private void ShowWarnNoEmptySlotUi()
@@ -332,7 +332,7 @@ public class CrateScreen : MonoBehaviour
             int nextSlotIdx = pLocalPlayer.GetProfile().data.garage_slots + 1;
             // Slot expansion is checked against bills with the currency fixed to hard_currency,
             // whatever currency the cost entry holds.
-            if (ManagerComponent<PopupManager>.Instance.NeedToShowNotEnoughCurrencyDialog(pLocalPlayer.Bill, tempData[nextSlotIdx].price, "hard_currency"))
+            if (ManagerComponent<PopupManager>.Instance.NeedToShowNotEnoughCurrencyDialog(tempData[nextSlotIdx].price, "hard_currency"))
             {
                 return;
             }
@@ -450,7 +450,7 @@ public class CrateScreen : MonoBehaviour
             int carId = 0;
             if (isCar)
             {
-                SingleCarDataRoot dataRoot = Services.Get<MainGameDataManager>().m_GarageData.GetCarInfoBySku(data.gift.changes[0].target);
+                SingleCarDataRoot dataRoot = Services.Get<MainGameDataManager>().m_GarageData.GetItemBySku(data.gift.changes[0].target);
                 if (dataRoot != null && dataRoot.data != null)
                     carId = dataRoot.data.car_id;
             }
@@ -467,7 +467,7 @@ public class CrateScreen : MonoBehaviour
         m_garageUi.ShowGachaScreen(data, m_tier, m_data);
         // The reply listener is removed after each reply, and each buy path adds it again before
         // sending.
-        eventListener.StopListeningForEvent((EGameEvents)EHttpEvents.GACHA_COMPLETE);
+        eventListener.StopListeningForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE);
 
         return null;
     }

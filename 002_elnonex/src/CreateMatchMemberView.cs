@@ -1,5 +1,5 @@
 using ELNONEX;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Utils;
 using ri.MainGame;
 using UnityEngine;

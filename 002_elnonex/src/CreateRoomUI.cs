@@ -76,24 +76,24 @@ public class CreateRoomUI : ScreenBase
 
         var eventMgr = Services.Get<ELNONEX.Event.EventManager>();
         // The room name text travels as the event payload.
-        eventMgr.SendEvent((int)UIEvent.EnterRoomName, m_roomName.text, false);
+        eventMgr.SendEvent((int)EGameEvents.EnterRoomName, m_roomName.text, false);
     }
 
     void OnEnterRoomNameCancel()
     {
         var eventMgr = Services.Get<ELNONEX.Event.EventManager>();
-        eventMgr.SendEvent((int)UIEvent.CancelEnterRoomName, null, false);
+        eventMgr.SendEvent((int)EGameEvents.CancelEnterRoomName, null, false);
     }
 
     void OnRoomStart()
     {
         var eventMgr = Services.Get<ELNONEX.Event.EventManager>();
-        eventMgr.SendEvent((int)UIEvent.CreateRoomStart, null, false);
+        eventMgr.SendEvent((int)EGameEvents.CreateRoomStart, null, false);
     }
 
     void OnRoomCancel()
     {
         var eventMgr = Services.Get<ELNONEX.Event.EventManager>();
-        eventMgr.SendEvent((int)UIEvent.CreateRoomCancel, null, false);
+        eventMgr.SendEvent((int)EGameEvents.CreateRoomCancel, null, false);
     }
 }

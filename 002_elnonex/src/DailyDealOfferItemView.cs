@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameInventoryServices;
+using static GameInventoryServices;
 
 /// <summary>
 /// Slot view for one daily-deal offer: skill card, price with a currency icon, and sold-out or

@@ -52,7 +52,7 @@ public class DebugDataManager
 
 	public void LoadData()
 	{
-		m_debugData = ELNONEX.Tools.File.LoadJsonObj<DebugData>("Data/DebugData");
+		m_debugData = Tools.File.LoadJsonObj<DebugData>("Data/DebugData");
 		// If the file fails to load, no preferences are applied and DebugData stays null.
 		if (m_debugData!=null){
 			FieldInfo[] fieldNames = m_debugData.GetType().GetFields();

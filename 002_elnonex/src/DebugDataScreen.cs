@@ -114,12 +114,12 @@ public class DebugDataScreen : ScreenBase
         }
 
         // Sent after every refresh, including the one in the constructor.
-        Services.Get<EventManager>().SendEvent((int)RhythmTouchEvent.AfterParameterChanged, null, false);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.AfterParameterChanged, null, false);
     }
 
     void OnExitClicked()
     {
-        Services.Get<EventManager>().SendEvent((int)DebugEvent.CloseDebugDataScreen, null, false);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.CloseDebugDataScreen, null, false);
     }
 
     void OnUpdateFloatValue(string value)

@@ -1,4 +1,3 @@
-using ri.FM;
 using ELNONEX.StateManagement;
 using ELNONEX.Event;
 using ELNONEX.Utils;

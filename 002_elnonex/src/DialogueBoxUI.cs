@@ -201,7 +201,7 @@ public class DialogueBoxUI : MonoBehaviour
             try
             {
                 // A failure to play the sound is swallowed so the click is still handled.
-                ManagerComponent<SoundManager>.Instance.PlaySfx((int)UISoundEnum.SFX_UI_DIALOG_BTN_CLICK, false, false, 0, 0.5f);
+                ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0, 0.5f);
             }
             catch (System.Exception)
             { }
@@ -225,7 +225,7 @@ public class DialogueBoxUI : MonoBehaviour
         {
             try
             {
-                ManagerComponent<SoundManager>.Instance.PlaySfx((int)UISoundEnum.SFX_UI_DIALOG_BTN_CLICK, false, false, 0, 0.5f);
+                ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0, 0.5f);
             }
             catch (System.Exception)
             { }

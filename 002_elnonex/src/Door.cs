@@ -1,11 +1,8 @@
 using UnityEngine;
 using BulletSharp;
-using RI.Managers;
+using BulletUnity;
 using System.Diagnostics;
 using ri.MainGame;
-using RCS;
-using RI.GamePlay;
-using RI.Controllers;
 using ELNONEX.Utils;
 using Debug = UnityEngine.Debug;
 using ELNONEX.Event;
@@ -128,7 +125,7 @@ public class Door : BGhostObject
             NetworkDataManager networkDataManager = Services.Get<NetworkDataManager>();
             // Only the server or a single-player game builds and sends goal data, so a client
             // never counts a goal twice.
-            if (networkDataManager.roleType == MultiplayerRoleType.server || networkDataManager.IsSinglePlayer())
+            if (networkDataManager.roleType == NetworkDataManager.RoleType.Server || networkDataManager.IsSinglePlayer())
             {
                 GameEvents.EventGoalData goalData = new GameEvents.EventGoalData();
                 goalData.EarnScore = 1;

@@ -19,7 +19,7 @@ public class DropHandler : MonoBehaviour, IDropHandler, IPointerEnterHandler, IP
             var eventData = new GameEventTypes.EventDropData();
             eventData.ScrData = dragObj.userData;
             eventData.DestData = userData;
-            Services.Get<EventManager>().SendEvent(EventId.UIOnDrop, eventData);
+            Services.Get<EventManager>().SendEvent(EGameEvents.DropHandler_OnDrop, eventData);
             // The drag is ended here after the event is sent, so listeners see the drop first.
             dragObj.OnEndDrag(data);
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using BralaNia;
 
 /// <summary>
 /// Logo, panel, player name and avatar shown on the end card.

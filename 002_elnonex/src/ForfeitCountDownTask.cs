@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ri;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ri.Joystick;
 using ri.MainGame;
 using ELNONEX.Event;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 using ELNONEX;
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 

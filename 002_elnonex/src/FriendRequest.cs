@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GarviVik.Snakehead;
-using ProtoBuf;
 #region Enhancement
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
@@ -29,7 +27,7 @@ public class FriendRequest : MonoBehaviour
     void Awake()
     {
         m_gameEventListener = new ELNONEX.Event.GameEventListener();
-        m_gameEventListener.ListenForEvent(GameEvents.GAME_FRIEND_REQUEST_UPDATED, OnFriendRequestUpdate);
+        m_gameEventListener.ListenForEvent(EGameEvents.GAME_FRIEND_REQUEST_UPDATED, OnFriendRequestUpdate);
     }
 
     private ELNONEX.Event.EventResult OnFriendRequestUpdate(System.Object args)

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GarviVik.SmallWorld;
-using GarviVik.Snakehead;
-using ProtoBuf;
 using HTTPReq = ELNONEX.HTTPRequests;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
@@ -34,7 +32,7 @@ public class FriendRequestUnit : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEvents.GAME_FRIEND_SHOW_TEXT_STATUS,
+        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GAME_FRIEND_SHOW_TEXT_STATUS,
                                                        new GameEventTypes.FriendShowTextStatus()
                                                        {
                                                            show = false,
@@ -55,7 +53,7 @@ public class FriendRequestUnit : MonoBehaviour
             m_eventListener.Destroy();
         }
         m_eventListener = new EventListener();
-        m_eventListener.ListenForEvent(GameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
+        m_eventListener.ListenForEvent(EGameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
 
         SetOnlineCheckMark(Services.Get<OnlineStatusChecker>().GetUserStatus(m_userId));
     }
@@ -67,7 +65,7 @@ public class FriendRequestUnit : MonoBehaviour
         if (null == m_yesBtnEffect)
         {
             ELNONEX.HTTPRequests.RespondToFriendRequest.Send(m_userId, true);
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEvents.GAME_CHAT_STROY_REOPEN, m_userId);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GAME_CHAT_STROY_REOPEN, m_userId);
             return;
         }
 
@@ -78,7 +76,7 @@ public class FriendRequestUnit : MonoBehaviour
                 () =>
                 {
                     ELNONEX.HTTPRequests.RespondToFriendRequest.Send(m_userId, true);
-                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEvents.GAME_CHAT_STROY_REOPEN, m_userId);
+                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GAME_CHAT_STROY_REOPEN, m_userId);
                 }
             );
             m_yesBtnEffect.ShowEffect();

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GarviVik.SmallWorld;
-using GarviVik.Snakehead;
-using ProtoBuf;
 using HTTPReq = ELNONEX.HTTPRequests;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
@@ -58,7 +56,7 @@ public class FriendSearchUnit : MonoBehaviour
         if (m_eventListener == null)
         {
             m_eventListener = new EventListener();
-            m_eventListener.ListenForEvent(GameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
+            m_eventListener.ListenForEvent(EGameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
         }
 
         m_userId = userId;
@@ -141,7 +139,7 @@ public class FriendSearchUnit : MonoBehaviour
 
         // Subscribes per click and unsubscribes on the first reply, so only one reply per click is
         // handled.
-        m_eventListener.ListenForEvent(GameEvents.FRIEND_UI_FRIEND_REQUEST, OnFriendRequestCallBack);
+        m_eventListener.ListenForEvent(EGameEvents.FRIEND_UI_FRIEND_REQUEST, OnFriendRequestCallBack);
 
         ELNONEX.HTTPRequests.SendFriendRequest.Send(m_userId);
         ELNONEX.Utils.Services.Get<AnalyticsManager>().OnFriendChatRequest(m_userName, true);
@@ -149,7 +147,7 @@ public class FriendSearchUnit : MonoBehaviour
 
     ELNONEX.Event.EventResult OnFriendRequestCallBack(object evtData)
     {
-        m_eventListener.StopListeningForEvent(GameEvents.FRIEND_UI_FRIEND_REQUEST);
+        m_eventListener.StopListeningForEvent(EGameEvents.FRIEND_UI_FRIEND_REQUEST);
 
         // The reply is read as a bool; a null or false reply shows no popup.
         if (null != evtData && (bool)evtData)

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GarviVik.SmallWorld;
-using GarviVik.Snakehead;
-using ProtoBuf;
 using HTTPReq = ELNONEX.HTTPRequests;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
@@ -78,7 +76,7 @@ public class FriendUnit : MonoBehaviour
             m_eventListener.Destroy();
         }
         m_eventListener = new EventListener();
-        m_eventListener.ListenForEvent(GameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
+        m_eventListener.ListenForEvent(EGameEvents.GAME_USER_STATUS_CHANGE, OnUserStatusChanged);
 
         SetOnlineCheckMark(Services.Get<OnlineStatusChecker>().GetUserStatus(srcData.user.userId));
     }
@@ -178,7 +176,7 @@ public class FriendUnit : MonoBehaviour
                 () =>
                 {
                     RiDebug.Log("Try to create group chat with ID : " + srcData.user.userId);
-                    Services.Get<EventManager>().SendEvent(GameEvents.FRIEND_UI_CLOSE, null);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_UI_CLOSE, null);
                     // Chat opens half a second after the friends screen is asked to close, so the
                     // two steps do not overlap.
                     Services.Get<ELNONEX.TimerManager>().Schedule(0.5f, delegate (ELNONEX.Timer p_timer)
@@ -199,7 +197,7 @@ public class FriendUnit : MonoBehaviour
         {
             Expand();
             // Only expanding is broadcast, so other rows can collapse and keep one row open.
-            Services.Get<EventManager>().SendEvent(GameEvents.FRIEND_UI_ITEM_EXPAND, this);
+            Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_UI_ITEM_EXPAND, this);
         }
     }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using GameEventTypes;
+using static GameEventTypes;
 using ELNONEX.HTTPRequests;
 
 /// <summary>
@@ -334,7 +334,7 @@ public class FriendsService
 
 		// Text 325 is a localized format string into which the inviter's name goes at {0}.
 		ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.Friend_ShowBadgeNoti, 
-		                                                         new FriendRequest() 
+		                                                         new GameEventTypes.FriendRequest() 
 		{
 	        show = true, 
 	        text = string.Format(LocalizationManager.Localize(325), inviteData.userName), 

@@ -6,7 +6,6 @@ using ELNONEX.Utils;
 using TMPro;
 #if UNITY_IPHONE
 #elif !UNITY_WEBGL && !UNITY_EDITOR_OSX
-using JsonFx.Json;
 #endif
 using ELNONEX.SDK;
 
@@ -45,9 +44,9 @@ public class FriendsUi : ToggleScreenBase
 
 
         m_gameEventListener = new GameEventListener();
-        m_gameEventListener.ListenForEvent(GameEvents.GAME_FRIEND_REQUEST_UPDATED, OnNotifUpdate);
-        m_gameEventListener.ListenForEvent(GameEvents.FRIEND_UI_OPEN_INVITE, SwitchToInvitePage);
-        m_gameEventListener.ListenForEvent(GameEvents.GAME_FRIEND_SHOW_TEXT_STATUS, OnShowTextStatus);
+        m_gameEventListener.ListenForEvent(EGameEvents.GAME_FRIEND_REQUEST_UPDATED, OnNotifUpdate);
+        m_gameEventListener.ListenForEvent(EGameEvents.FRIEND_UI_OPEN_INVITE, SwitchToInvitePage);
+        m_gameEventListener.ListenForEvent(EGameEvents.GAME_FRIEND_SHOW_TEXT_STATUS, OnShowTextStatus);
     }
 
     void OnEnable()
@@ -112,6 +111,6 @@ public class FriendsUi : ToggleScreenBase
 
     public void OnTabClicked()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SFX.ONOFF_2);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
     }
 }

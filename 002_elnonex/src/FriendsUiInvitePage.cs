@@ -68,7 +68,7 @@ public class FriendsUiInvitePage : MonoBehaviour
         m_gameEventListener = new GameEventListener();
         // Subscribed once in Awake, not in OnEnable, so results arriving while the page is
         // disabled still rebuild the list; OnDestroy removes it.
-        m_gameEventListener.ListenForEvent(GameEvents.FriendSearchComplete, OnSearchPlayersComplete);
+        m_gameEventListener.ListenForEvent(EGameEvents.FriendSearchComplete, OnSearchPlayersComplete);
     }
 
     private void OnDestroy()

@@ -49,9 +49,9 @@ public class FriendsUiListPage : MonoBehaviour
     {
         
         m_gameEventListener = new GameEventListener();
-        m_gameEventListener.ListenForEvent(GameEvents.FriendCreateFriendList, OnFriendUpdate);
-        m_gameEventListener.ListenForEvent(GameEvents.onExpandedFriendUnit, OnItemExpand);
-        m_gameEventListener.ListenForEvent(GameEvents.OnlineStatusChange, OnStatusChanged);
+        m_gameEventListener.ListenForEvent(EGameEvents.FriendCreateFriendList, OnFriendUpdate);
+        m_gameEventListener.ListenForEvent(EGameEvents.onExpandedFriendUnit, OnItemExpand);
+        m_gameEventListener.ListenForEvent(EGameEvents.OnlineStatusChange, OnStatusChanged);
         m_SearchFriendBtn.onClick.AddListener(SearchFriend);
     }
     private EventResult OnFriendUpdate(object args)
@@ -132,13 +132,13 @@ public class FriendsUiListPage : MonoBehaviour
             // the content 400 high.
             if (lstData.Count <= 0)
             {
-                Services.Get<EventManager>().SendEvent(GameEvents.FriendCreateFriendList_NoFriend, null);
+                Services.Get<EventManager>().SendEvent(EGameEvents.FriendCreateFriendList_NoFriend, null);
             }
             else
             {
                 if (m_isFirstTimeOpen)
                 {
-                    Services.Get<EventManager>().SendEvent(GameEvents.FriendCreateFriendList_Did_Not_Open, null);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.FriendCreateFriendList_Did_Not_Open, null);
                 }
                 else
                 {
@@ -174,7 +174,7 @@ public class FriendsUiListPage : MonoBehaviour
         {
             Vector2 sizeDelta = m_freindsListRoot.sizeDelta;
             m_freindsListRoot.sizeDelta = new Vector2(sizeDelta.x, 400f);
-            Services.Get<EventManager>().SendEvent(GameEvents.FriendCreateFriendList_NoFriend, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.FriendCreateFriendList_NoFriend, null);
 
         }
         m_isFirstTimeOpen = false;

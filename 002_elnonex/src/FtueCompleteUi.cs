@@ -151,6 +151,6 @@ public class FtueCompleteUi : MonoBehaviour
 
     private void OnCollectBillFinished(Timer timer)
     {
-        Services.Get<EventManager>().SendEvent(EventId.EVENT_ACHIEVEMENT_LIST_HANDLER, null);
+        Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_ACHIEVEMENT_LIST_HANDLER, null);
     }
 }

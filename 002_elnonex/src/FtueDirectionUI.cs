@@ -25,7 +25,7 @@ public class FtueDirectionUI : MonoBehaviour
 
     public void OnStartFtueWithDpadMoba()
     {
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.UI_FTUE_SHOW_DIREICTION_STYLE_SELECTION_FINISH, null);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_FTUE_SHOW_DIREICTION_STYLE_SELECTION_FINISH, null);
     }
 	#endregion
 }

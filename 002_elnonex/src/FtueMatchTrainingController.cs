@@ -1,6 +1,6 @@
 using ELNONEX;
 using ELNONEX.Event;
-using RI.MainGame;
+using ri.MainGame;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
@@ -206,7 +206,7 @@ public class FtueMatchTrainingController
 		ELNONEX.HTTPRequests.GetBallPhysics.Send(OnGotBallPhysics);
 	}
 
-	private static void OnGotBallPhysics(ELNONEX.HTTPRequests.GetBallPhysics.BallPhysicsSettings data)
+	private static void OnGotBallPhysics(ELNONEX.RB.Data.BallPhysicsSettings data)
 	{
 		ELNONEX.Utils.Services.Get<NetworkDataManager>().BattleInfo.SetBallPhysicsSettings(data);
 		ELNONEX.Utils.Services.Get<NetworkDataManager>().BattleInfo.SetCountdownTimeInSec(ELNONEX.Utils.Services.Get<MainGameDataManager>().CountdownTimeInSec);

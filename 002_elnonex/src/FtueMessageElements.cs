@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.Event;
-using BralaNia;
-using ELNONEX.GameLogic;
-using ELNONEX.Time;
 using ELNONEX.Utils;
-using ELNONEX.Workflows;
 using ELNONEX.UI;
 using TMPro;
 

@@ -67,4 +67,15 @@ public class FtueStatus {
         // tutorial version.
         return profile.data.ftue_progress < ri.ftue.Versioning.NumSteps[profile.data.client__ftueVersion];
     }
+
+    /// <summary>
+    /// Progress values the start-up and the lobby compare against GetProgress: S0 before the
+    /// tutorial match, Flag_Get_Freebie_Chest once every step of the current tutorial version is
+    /// done.
+    /// </summary>
+    public static class Step
+    {
+        public const int S0 = 0;
+        public static readonly int Flag_Get_Freebie_Chest = ri.ftue.Versioning.NumSteps[ri.ftue.Versioning.CurrentFtueVersion];
+    }
 }

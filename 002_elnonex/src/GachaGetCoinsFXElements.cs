@@ -1,5 +1,4 @@
 using UnityEngine;
-using BralaNia.Share;
 using ELNONEX.Utils;
 using ELNONEX.UI;
 

@@ -118,7 +118,7 @@ public class GachaSlotUI : MonoBehaviour
     {
         if (m_startBtnEffect.m_IsShowing == false)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundTable.SOUND_ID.buttonTap, false, false, 0.0f, 0.5f);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0.0f, 0.5f);
             m_startBtnEffect.RegisterCb(() =>
                 {
                     isEnd = false;
@@ -185,7 +185,7 @@ public class GachaSlotUI : MonoBehaviour
         spinningEndCount++;
         if ((spinningEndCount == 3 && !isEnd) || forceEnd)
         {
-            ManagerComponent<SoundManager>.Instance.StopSfx((int)SoundTable.SOUND_ID.gachaLoop);
+            ManagerComponent<SoundManager>.Instance.StopSfx(SoundManager.SFX_DEFINE.SFX_GACHA_SPINNING);
             isEnd = true;
             spinningEndCount = 0;
             // Only the first gift change is read. An empty changes list throws here.
@@ -415,7 +415,7 @@ public class GachaSlotUI : MonoBehaviour
     void ClaimGiftData(bool leave)
     {
         ManagerComponent<SoundManager>.Instance.PlaySfx(69, false, false, 0.0f, 0.5f);
-        Services.Get<EventManager>().SendEvent( (int) SysEvent.LOADING_SANDGLASS, true);
+        Services.Get<EventManager>().SendEvent( (int) EGameEvents.LOADING_SANDGLASS, true);
 
         if (eventListener == null)
         {
@@ -423,11 +423,11 @@ public class GachaSlotUI : MonoBehaviour
         }
         if (leave)
         {
-            eventListener.ListenForEvent((int) SysEvent.CLAIMED_GIFT, OnClaimedGiftAndLeave);
+            eventListener.ListenForEvent((int) EGameEvents.CLAIMED_GIFT, OnClaimedGiftAndLeave);
         }
         else
         {
-            eventListener.ListenForEvent((int)SysEvent.CLAIMED_GIFT, OnClaimedGift);
+            eventListener.ListenForEvent((int)EGameEvents.CLAIMED_GIFT, OnClaimedGift);
 
         }
         ClaimGift.Send(m_gacha.gift.id);
@@ -438,7 +438,7 @@ public class GachaSlotUI : MonoBehaviour
     /// </summary>
     EventResult OnClaimedGift(object evtResult)
     {
-        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Count > 0)
+        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Length > 0)
         {
             var change = m_gacha.gift.changes[0];
             var isGetNewCar = change.kind == "inventory_own";
@@ -448,8 +448,8 @@ public class GachaSlotUI : MonoBehaviour
             }
         }
 
-        Services.Get<EventManager>().SendEvent( (int) SysEvent.LOADING_SANDGLASS, false);
-        eventListener.StopListeningForEvent((int)SysEvent.CLAIMED_GIFT);
+        Services.Get<EventManager>().SendEvent( (int) EGameEvents.LOADING_SANDGLASS, false);
+        eventListener.StopListeningForEvent((int)EGameEvents.CLAIMED_GIFT);
         m_gacha = null;
 
         return null;
@@ -457,7 +457,7 @@ public class GachaSlotUI : MonoBehaviour
 
     EventResult OnClaimedGiftAndLeave(object evtResult)
     {
-        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Count > 0)
+        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Length > 0)
         {
             var change = m_gacha.gift.changes[0];
             var isGetNewCar = change.kind == "inventory_own";
@@ -467,8 +467,8 @@ public class GachaSlotUI : MonoBehaviour
             }
         }
 
-        Services.Get<EventManager>().SendEvent( (int) SysEvent.LOADING_SANDGLASS, false);
-        eventListener.StopListeningForEvent((int)SysEvent.CLAIMED_GIFT);
+        Services.Get<EventManager>().SendEvent( (int) EGameEvents.LOADING_SANDGLASS, false);
+        eventListener.StopListeningForEvent((int)EGameEvents.CLAIMED_GIFT);
         m_gacha = null;
 
         Back();
@@ -477,7 +477,7 @@ public class GachaSlotUI : MonoBehaviour
 
     void OnFailedToGetSlot()
     {
-        Services.Get<EventManager>().SendEvent( (int) SysEvent.LOADING_SANDGLASS, false);
+        Services.Get<EventManager>().SendEvent( (int) EGameEvents.LOADING_SANDGLASS, false);
         DiscardGift.Send(m_gacha.gift.id);
         m_gacha = null;
         Back();
@@ -517,7 +517,7 @@ public class GachaSlotUI : MonoBehaviour
     {
         if (m_spinAgainBtnEffect.m_IsShowing == false)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundTable.SOUND_ID.buttonTap, false, false, 0.0f, 0.5f);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0.0f, 0.5f);
             m_spinAgainBtnEffect.RegisterCb(() =>
                 {
                     ExecuteSpinAgain();
@@ -530,7 +530,7 @@ public class GachaSlotUI : MonoBehaviour
     {
         if (m_freePurchaseBtnEffect.m_IsShowing == false)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundTable.SOUND_ID.buttonTap, false, false, 0.0f, 0.5f);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0.0f, 0.5f);
             m_freePurchaseBtnEffect.RegisterCb(() =>
                 {
                     ExecuteSpinAgain();
@@ -559,8 +559,8 @@ public class GachaSlotUI : MonoBehaviour
         {
             eventListener = new GameEventListener();
         }
-        eventListener.ListenForEvent((int) SysEvent.GOT_GATCHA, OnGotGatcha);
-        Gacha.Send(m_currentTier);
+        eventListener.ListenForEvent((int) EGameEvents.GOT_GATCHA, OnGotGatcha);
+        Gacha.Send(m_currentTier.ToString());
     }
 
     /// <summary>
@@ -626,7 +626,7 @@ public class GachaSlotUI : MonoBehaviour
         // gift first in SpinAgainSlot.
         SpinAgainSlot();
 
-        eventListener.StopListeningForEvent((int) SysEvent.GOT_GATCHA);
+        eventListener.StopListeningForEvent((int) EGameEvents.GOT_GATCHA);
         return null;
     }
 
@@ -635,7 +635,7 @@ public class GachaSlotUI : MonoBehaviour
         // The gacha data is stamped with the tier before the slot controller reads it in Initial.
         m_gacha.tier = m_currentTier;
 
-        m_garageUi.gachaSlotController.Initial(m_gacha);
+        m_garageUi.gachaSlotController.Initial(m_gacha, true);
         StartSlot();
     }
 
@@ -737,7 +737,7 @@ public class GachaSlotUI : MonoBehaviour
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowTrainingButton(false);
         m_garageUi.SetCurrentCarActive(true);
         ManagerComponent<PopupManager>.Instance.ClosePopup(Root);
-        ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, (int)SoundTable.SOUND_ID.gachaBG, 0.0f, 0.5f, true, 5.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_GACHA_INTO, 0.0f, 0.5f, true, 5.0f);
         m_garageUi.ReSetupSubNameWidth();
         m_garageUi.StartBackToGarageTransition();
         m_garageUi.ShowQueuedGachaPrizes();
@@ -751,7 +751,7 @@ public class GachaSlotUI : MonoBehaviour
     {
         var emptySlot = Services.Get<MainGameDataManager>().m_GarageData.FreeSlotCount() > 0 ? true:false;
 
-        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Count > 0)
+        if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes != null && m_gacha.gift.changes.Length > 0)
         {
             ClaimGift.GiftChangeData change = m_gacha.gift.changes[0];
             var isGetNewCar = change.kind == "inventory_own";
@@ -774,7 +774,7 @@ public class GachaSlotUI : MonoBehaviour
         }
         m_garageUi.SetCurrentCarActive(true);
         ManagerComponent<PopupManager>.Instance.ClosePopup(Root);
-        ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, (int)SoundTable.SOUND_ID.gachaBG, 0.0f, 0.5f, true, 5.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_GACHA_INTO, 0.0f, 0.5f, true, 5.0f);
         m_garageUi.BakcToPodiumShow();
     }
 

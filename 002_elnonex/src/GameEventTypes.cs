@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using ri.MainGame;
 using ELNONEX;
+using Challenge = ELNONEX.Challenge;
 
 /// <summary>
 /// Payload types passed with game events.
@@ -67,6 +68,38 @@ public class GameEventTypes
         public string message = string.Empty;
         public long createdTime = 0;
         public long challengeId = 0;
+        public string playerName = string.Empty;
+
+        /// <summary>
+        /// The chat service's name for the channel, the same value as channelId.
+        /// </summary>
+        public string channelName { get { return channelId; } set { channelId = value; } }
+    }
+
+    /// <summary>
+    /// A member joined or left a group chat channel, or the local user was added to a new one.
+    /// </summary>
+    public class GroupChannelMemberJoined
+    {
+        public SendBird.GroupChannel groupChannel;
+        public SendBird.User user;
+    }
+
+    /// <summary>
+    /// Texts and button callbacks of a two-button dialog.
+    /// </summary>
+    public class ShowTwoButtonsDialogUIData
+    {
+        public class ButtonData
+        {
+            public string Text;
+            public PopupManager.OnBtnClickCallback OnClickedCallback;
+        }
+
+        public string Title;
+        public string Body;
+        public ButtonData ButtonLeft;
+        public ButtonData ButtonRight;
     }
 
     public class NetworkLog {

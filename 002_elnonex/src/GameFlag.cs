@@ -4,7 +4,6 @@ using BulletSharp;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using BulletUnity;
-using BulletUnity.Debugging;
 
 public class GameFlag : BGhostObject
 {

@@ -1,6 +1,6 @@
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using GameEventTypes;
+using static GameEventTypes;
 using ELNONEX;
 using ELNONEX.HTTPRequests;
 using UnityEngine;

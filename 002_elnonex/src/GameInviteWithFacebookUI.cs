@@ -8,7 +8,7 @@ public class GameInviteWithFacebookUI : MonoBehaviour
     {
         // Hides itself once logged in; after that Update no longer runs on the inactive object, so
         // it stays hidden even if the login ends.
-        this.gameObject.SetActive(!ELNONEX.ServiceLocator<ELNONEX.SDK.FaceBookManager>.Instance.IsLoggedIn);
+        this.gameObject.SetActive(!ELNONEX.ServiceLocator<ELNONEX.SDK.FaceBookManager>.Instance.IsLogInSuccess);
     }
 
     public void OnButtonCheckClicked()

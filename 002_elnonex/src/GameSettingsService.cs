@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using GameEventTypes;
+using static GameEventTypes;
 
 using UnityEngine;
 

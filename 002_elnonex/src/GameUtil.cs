@@ -30,6 +30,10 @@ public class GameUtil {
 		return result;
 	}
 
+	public static bool IsPointerOverUIObject() {
+		return GetPointerOverUIObject().Count > 0;
+	}
+
 	/// <summary>
 	/// Assumes constant velocity. For example, position (0,0,0), velocity (2,0,0) and time 0.5 give
 	/// (1,0,0).

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
+using ELNONEX.UI;
 
 public class GarageAddSlotBtn : MonoBehaviour 
 {	

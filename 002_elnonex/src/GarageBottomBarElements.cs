@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ELNONEX.UI;
-using ShareData = BralaNia.Share.ShareData;
-using BralaNia.Share;
 using TMPro;
 
 /// <summary>

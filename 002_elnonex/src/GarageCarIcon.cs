@@ -262,18 +262,18 @@ public class GarageCarIcon : MonoBehaviour
     {
         // The loading popup is closed either in the failure callback or by whoever handles
         // CarSlotPurchased.
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.ShowPopupLoading, true);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ShowPopupLoading, true);
         ELNONEX.HTTPRequests.PurchaseCarSlots.Send(m_currencyType, OnPurchaseCarSlotComplete, OnPurchaseCarSlotFailed);
     }
 
     void OnPurchaseCarSlotFailed()
     {
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.ShowPopupLoading, false);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ShowPopupLoading, false);
     }
 
     void OnPurchaseCarSlotComplete(ELNONEX.HTTPRequests.PurchaseCarSlotData p_data)
     {
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.CarSlotPurchased, p_data);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.CarSlotPurchased, p_data);
     }
 
     public bool IsOwned()
@@ -347,12 +347,12 @@ public class GarageCarIcon : MonoBehaviour
         // has no failure callback.
         ELNONEX.HTTPRequests.SellCarsRequest.Send(carUnitID, SellCarsCallback);
 
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.ShowPopupLoading, true);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ShowPopupLoading, true);
     }
 
     private void SellCarsCallback(ELNONEX.HTTPRequests.SellCarsRequest.SellCarsDataRoot p_data)
     {
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.ShowPopupLoading, false);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ShowPopupLoading, false);
 
         // The unit is removed from local garage data before the refund lookup. So
         // GetCarInfoByItemId only returns a setting when the car's item entry still exists after

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BralaNia;
-using BralaNia.Share;
 using TMPro;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Serialization;
 using ELNONEX.UI;
 using ELNONEX.Utils;
 using UnityEngine.UI;

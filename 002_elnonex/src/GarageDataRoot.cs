@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Json;
 using ELNONEX.RB.Data;
 using ELNONEX.Utils;
 using ELNONEX.Networking.Realtime;

@@ -1,6 +1,5 @@
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.Garage;
 using ELNONEX.Utils;
 using TMPro;
 using UnityEngine;
@@ -206,13 +205,13 @@ public class GarageGetNewCar : MonoBehaviour
 
     void AddCar()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundType.UI_ButtonMine, false, false, 0.0f, 0.5f, 1.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0.0f, 0.5f, 1.0f);
         MainUiManager.Instance.ShowLoadingWindow(true);
         if (eventListener != null)
         {
             // The listener is registered before the request is sent so the reply cannot be missed.
             // The handler removes it again, so each tap handles exactly one reply.
-            eventListener.ListenForEvent((int)EventInType.GetGiftClaim, OnClaimedGift);
+            eventListener.ListenForEvent((int)EGameEvents.GetGiftClaim, OnClaimedGift);
         }
 
         ELNONEX.HTTPRequests.ClaimGift.Send(m_gacha.gift.id);
@@ -220,20 +219,20 @@ public class GarageGetNewCar : MonoBehaviour
 
     void ExpandGarage()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundType.UI_EngineWoosh, false, false, 0.0f, 0.5f, 1.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_ACTIVATE_CAR, false, false, 0.0f, 0.5f, 1.0f);
         MainUiManager.Instance.ShowLoadingWindow(true);
         ELNONEX.HTTPRequests.PurchaseCarSlots.Send(purchaseType, OnPurchasedSlot, OnFailedToGetSlot);
     }
 
     void ScrapCar()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundType.UI_ScrapCar, false, false, 0.0f, 0.5f, 1.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_COINS, false, false, 0.0f, 0.5f, 1.0f);
         MainUiManager.Instance.ShowLoadingWindow(true);
         if (eventListener != null)
         {
             // The listener is registered before the request is sent and is removed in
             // OnGotDiscardGift, so only one reply is handled per scrap.
-            eventListener.ListenForEvent((int)EventInType.GetDiscardClaim, OnGotDiscardGift);
+            eventListener.ListenForEvent((int)EGameEvents.GetDiscardClaim, OnGotDiscardGift);
         }
         ELNONEX.HTTPRequests.DiscardGift.Send(m_gacha.gift.id);
     }
@@ -243,7 +242,7 @@ public class GarageGetNewCar : MonoBehaviour
         MainUiManager.Instance.ShowLoadingWindow(false);
         if (eventListener != null)
         {
-            eventListener.StopListeningForEvent((int)EventInType.GetDiscardClaim);
+            eventListener.StopListeningForEvent((int)EGameEvents.GetDiscardClaim);
         }
         // The scrap counts as done only when the result is a boolean true. Any other payload
         // leaves the screen as it is, though the loading window is still closed.
@@ -266,7 +265,7 @@ public class GarageGetNewCar : MonoBehaviour
         MainUiManager.Instance.ShowLoadingWindow(false);
         if (eventListener != null)
         {
-            eventListener.StopListeningForEvent((int)EventInType.GetGiftClaim);
+            eventListener.StopListeningForEvent((int)EGameEvents.GetGiftClaim);
         }
 
         MainGameDataManager dataManager = ELNONEX.Utils.Services.Get<MainGameDataManager>();
@@ -278,11 +277,11 @@ public class GarageGetNewCar : MonoBehaviour
             var giftData = (ELNONEX.HTTPRequests.ClaimGift.GiftData)evtResult;
             if(giftData != null)
             {
-                for(int i = 0; i < giftData.changes.Count; ++i)
+                for(int i = 0; i < giftData.changes.Length; ++i)
                 {
                     if(giftData.changes[i].kind == "inventory_own")
                     {
-                        dataManager.selectedCarData.SelectedCarId = dataManager.m_GarageData.GetCarInfoBySku(giftData.changes[i].target).data.car_id;
+                        dataManager.selectedCarData.SelectedCarId = dataManager.m_GarageData.GetItemBySku(giftData.changes[i].target).data.car_id;
                         break;
                     }
                 }
@@ -420,7 +419,7 @@ public class GarageGetNewCar : MonoBehaviour
         // keeps the same value as the label.
         if (m_gacha != null && m_gacha.gift != null && m_gacha.gift.changes[0] != null && null != m_scrapPriceText)
         {
-            var carSkuData = ELNONEX.Utils.Services.Get<MainGameDataManager>().m_GarageData.GetCarInfoBySku(m_gacha.gift.changes[0].target);
+            var carSkuData = ELNONEX.Utils.Services.Get<MainGameDataManager>().m_GarageData.GetItemBySku(m_gacha.gift.changes[0].target);
             if(carSkuData != null)
             {
                 m_scrapPriceText.text = carSkuData.data.selling_price.ToString();

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ELNONEX.UI;
-using BralaNia.Share;
 using TMPro;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using ELNONEX.RB.Data;
 using TMPro;
 using ELNONEX.HTTPRequests;
-using BestHTTP.JSON;
 using ELNONEX.Event;
 
 /// <summary>
@@ -49,19 +48,19 @@ public class GaragePurchaseTemplate : MonoBehaviour
     {
         // Listen before sending the purchase so the fulfilment reply is caught; the listener
         // removes itself on the first reply.
-        m_listener.ListenForEvent(EventId.IAP_Purchase_Paid_Fulfilled, OnPurchaseFulfilled);
-        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.Show_Reconnect_Message_Box, true);
-        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.IAP_Purchase_Paid, m_IAPSetting.productId);
+        m_listener.ListenForEvent(EGameEvents.IAP_Purchase_Paid_Fulfilled, OnPurchaseFulfilled);
+        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Show_Reconnect_Message_Box, true);
+        ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.IAP_Purchase_Paid, m_IAPSetting.productId);
     }
     private EventResult OnPurchaseFulfilled(object evtData)
     {
-        m_listener.StopListeningForEvent(EventId.IAP_Purchase_Paid_Fulfilled);
+        m_listener.StopListeningForEvent(EGameEvents.IAP_Purchase_Paid_Fulfilled);
         
         // Null data means the purchase failed, so only the blocking box is dismissed. On success
         // the box is left for later flows to close.
         if (evtData != null)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.Car_Purchase_Succeed, m_resSetting.id);  // send purchase success
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Car_Purchase_Succeed, m_resSetting.id);  // send purchase success
 
             GetInventory.Send();
             
@@ -77,7 +76,7 @@ public class GaragePurchaseTemplate : MonoBehaviour
         }
         else
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.Show_Reconnect_Message_Box, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Show_Reconnect_Message_Box, false);
         }
         return null;
     }

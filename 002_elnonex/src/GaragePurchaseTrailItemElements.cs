@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BralaNia;
-using ELNONEX.GameSettings;
 using ELNONEX.UI;
 using ELNONEX.Utils;
 using TMPro;

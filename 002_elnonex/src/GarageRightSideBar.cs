@@ -183,7 +183,7 @@ public class GarageRightSideBar : MonoBehaviour
             // Draws the panel above its siblings.
             this.transform.SetAsLastSibling();
 
-            Services.Get<EventManager>().SendEvent(EventId.OnGachaOpen, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnGachaOpen, null);
             if (this.m_crateScreens != null && this.m_crateScreens.Length > 0)
             {
                 for (int i = 0; i < this.m_crateScreens.Length; i++)
@@ -262,10 +262,10 @@ public class GarageRightSideBar : MonoBehaviour
         }
 
         IAPSettings.Setting setting = null;
-        for (int i = 0; i < this.m_iapSettings.DataObj.datas.Count; i++)
+        for (int i = 0; i < this.m_iapSettings.DataObj.datas.Length; i++)
         {
             setting = this.m_iapSettings.DataObj.datas[i];
-            if (setting.type == IAPSettings.EProductType.PurchaseCar)
+            if (setting.productEnumType == IAPSettings.EProductType.PurchaseCar)
             {
                 // Only car that has been released add to purchase page
                 if (!Services.Get<MainGameDataManager>().m_GarageData.IsCarReleased(setting.carId))
@@ -363,7 +363,7 @@ public class GarageRightSideBar : MonoBehaviour
 			this.SetTabIndex(this.m_tabsCrate);
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)eSfx.UiButton);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         // When closed, hides the left bar, closes the other side bar and opens this one. Analytics
         // records a crate opening only on this path.
@@ -415,7 +415,7 @@ public class GarageRightSideBar : MonoBehaviour
             this.SetTabIndex(this.m_tabsPart);
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)eSfx.UiButton);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         if (!this.m_isOpen)
         {
@@ -477,7 +477,7 @@ public class GarageRightSideBar : MonoBehaviour
             this.SetTabIndex(this.m_tabsPurchase);
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)eSfx.UiButton);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         if (!this.m_isOpen)
         {

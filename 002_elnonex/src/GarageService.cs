@@ -9,7 +9,7 @@ using ELNONEX.Service;
 using ELNONEX.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using PlayerManager = RI.PlayerManager;
+using PlayerManager = ELNONEX.PlayerManager;
 using GiftData = ELNONEX.HTTPRequests.ClaimGift.GiftData;
 using GachaData = ELNONEX.HTTPRequests.Gacha.GachaData;
 using GachaInfoData = ELNONEX.HTTPRequests.GachaInfoData;

@@ -7,6 +7,7 @@ using ri.MainGame;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Utils;
+using ELNONEX.UI;
 #pragma warning disable 162
 
 /// <summary>
@@ -410,7 +411,7 @@ public class GarageSideBar : MonoBehaviour
                         }
                     }
 
-                    t_useObj.Setup(t_sortedSetting[_si], m_garageUiRef, t_sortedSetting [_si].owner_data [i].unitId);
+                    t_useObj.Setup(t_sortedSetting[_si], t_sortedSetting [_si].owner_data [i], t_sortedSetting [_si].owner_data [i].unitId);
 
                     if (!m_carIconMap.ContainsKey(t_key))
                         m_carIconMap.Add(t_key, t_useObj);
@@ -470,7 +471,7 @@ public class GarageSideBar : MonoBehaviour
                         _inleft = !_inleft;
                         // Empty slots get null data and unit id 0. ChangeSelectedCarBG skips icons
                         // whose Setting is null, so these never show as active.
-                        t_useObj.Setup(null, m_garageUiRef, 0);
+                        t_useObj.Setup(null, null, 0);
                         ++t_count;
                     }
                 }
@@ -600,7 +601,7 @@ public class GarageSideBar : MonoBehaviour
 
     private void SetupCarShowBoxPage()
     {
-        m_collectionPage.Setup(m_setting, m_garageUiRef);
+        m_collectionPage.Setup(m_setting);
     }
 
     public void SetupTrailsPage()
@@ -633,8 +634,8 @@ public class GarageSideBar : MonoBehaviour
                     {
                         t_toggleGroup.RegisterToggle(_tog);
                         // Only newly created items get their on or off state from
-                        // SelectedBoostIndex. Reused items keep the toggle state they already had.
-                        if (ELNONEX.Utils.Services.Get<MainGameDataManager>().SelectedBoostIndex == i)
+                        // SelectedBoostItemId. Reused items keep the toggle state they already had.
+                        if (ELNONEX.Utils.Services.Get<MainGameDataManager>().SelectedBoostItemId == t_boostTrailDatas[i].boost_item_id)
                         {
                             _tog.isOn = true;
                         }
@@ -652,7 +653,9 @@ public class GarageSideBar : MonoBehaviour
                 t_boostEffectItem = m_trailsPageGrid.GetChild(i).gameObject.GetComponent<BoostEffectItem>();
             }
 
-            t_boostEffectItem.SetData(t_boostTrailDatas[i], i, m_garageUiRef);
+            // The default trail is always owned; any other is owned when the trail inventory says so.
+            SingleCarDataRoot t_trailInfo = ELNONEX.Utils.Services.Get<GarageService>().GetTrailInfoBySku(t_boostTrailDatas[i].sku);
+            t_boostEffectItem.SetData(t_boostTrailDatas[i], t_boostTrailDatas[i].sku == ELNONEX.Utils.Services.Get<BoostTrailService>().GetDefaultBoostSku() || (t_trailInfo != null && t_trailInfo.owned));
         }
 
         GridLayoutGroup t_gridLayoutGroup = m_trailsPageGrid.GetComponent<GridLayoutGroup>();
@@ -720,7 +723,7 @@ public class GarageSideBar : MonoBehaviour
             SetTabIndex(_iTabsCar);
         }
 
-        SoundManager.Instance.PlaySfx(SoundEnum.CLICK, false, false, 0, 0.5f, 1f);
+        SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0, 0.5f, 1f);
 
         // Opening this panel always closes the right panel first. When already open, the press is
         // only recorded on the garage UI.
@@ -770,7 +773,7 @@ public class GarageSideBar : MonoBehaviour
             SetTabIndex(_iTabsTrail);
         }
 
-        SoundManager.Instance.PlaySfx(SoundEnum.CLICK, false, false, 0, 0.5f, 1f);
+        SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0, 0.5f, 1f);
 
         if (!m_isOpen)
         {
@@ -817,7 +820,7 @@ public class GarageSideBar : MonoBehaviour
             SetTabIndex(_iTabsTopper);
         }
 
-        SoundManager.Instance.PlaySfx(SoundEnum.CLICK, false, false, 0, 0.5f, 1f);
+        SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0, 0.5f, 1f);
 
         if (!m_isOpen)
         {
@@ -856,7 +859,7 @@ public class GarageSideBar : MonoBehaviour
             SetTabIndex(_iTabsTopper);
         }
 
-        SoundManager.Instance.PlaySfx(SoundEnum.CLICK, false, false, 0, 0.5f, 1f);
+        SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0, 0.5f, 1f);
 
         if (!m_isOpen)
         {

@@ -61,7 +61,7 @@ public class GarageSideBarAnimation : MonoBehaviour
 		m_isOpen = !m_isOpen;
 		if( m_isOpen )
 		{
-			Services.Get<EventManager>().SendEvent(EventId.GaragePageSideSelectionOpenAnimDone, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.GaragePageSideSelectionOpenAnimDone, null);
 		}
 	}
 }

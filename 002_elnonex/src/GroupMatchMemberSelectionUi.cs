@@ -5,8 +5,8 @@ using ri.MainGame;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.GetFriends;
-using ELNONEX.HTTPRequests.GetOnlineStatus;
+using static ELNONEX.HTTPRequests.GetFriends;
+using static ELNONEX.HTTPRequests.GetOnlineStatus;
 using ELNONEX.RB.Data;
 using ELNONEX.Service;
 using ELNONEX.Utils;
@@ -71,8 +71,8 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
   {
     GetOnlineStatusData();
     m_eventListener = new ELNONEX.Event.GameEventListener();
-    m_eventListener.ListenForEvent((int)GameEventList.FriendsListUpdated, this.OnFriendUpdate);
-    m_eventListener.ListenForEvent((int)GameEventList.UserStateChanged, (ELNONEX.Event.EventListener.EventCallback)this.OnUserStatusChanged);
+    m_eventListener.ListenForEvent((int)EGameEvents.FriendsListUpdated, this.OnFriendUpdate);
+    m_eventListener.ListenForEvent((int)EGameEvents.UserStateChanged, (ELNONEX.Event.EventListener.EventCallback)this.OnUserStatusChanged);
   }
 
   private void OnEnable()
@@ -307,9 +307,9 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     
     // A query goes out only while no result is pending. The listener is removed once the result
     // arrives, so a later Show can query again.
-    if (!m_eventListener.isListeningForEvent((int) GameEventList.NearbyPlayersFound))
+    if (!m_eventListener.isListeningForEvent((int) EGameEvents.NearbyPlayersFound))
     {
-      m_eventListener.ListenForEvent((int)GameEventList.NearbyPlayersFound, OnNearbyPlayersFound);
+      m_eventListener.ListenForEvent((int)EGameEvents.NearbyPlayersFound, OnNearbyPlayersFound);
       QueryNearbyPlayers.Send(100.0f, 120);
     }
     
@@ -318,7 +318,7 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
   private EventResult OnNearbyPlayersFound(object evtData)
   {
     // The listener is removed before the null check, so a null payload also ends the wait.
-    m_eventListener.StopListeningForEvent((int)GameEventList.NearbyPlayersFound);
+    m_eventListener.StopListeningForEvent((int)EGameEvents.NearbyPlayersFound);
     if (null == evtData)
     {
       RiDebug.LogError("no evt dat");
@@ -648,7 +648,7 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     m_customText.text = "CUSTOM";
     m_customText.color = Color.white;
     m_imageDropDown.sprite = Services.Get<ResourceManager>().LoadSprite("Drop_Down_White", "UIAtlas");
-    ManagerComponent<SoundManager>.Instance.PlaySfx((int)SE_LIST.MULTI_CHANGE_MENU);
+    ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
     m_matchMemberFullNum = p_num;
     // Integer division: choosing 5 gives 2 per team while the full number stays 5.
     m_matchMemberRedNum = p_num / 2;

@@ -8,8 +8,8 @@ using ELNONEX.Challenge;
 using ri;
 using ri.MainGame;
 using ELNONEX;
+using ELNONEX.Common;
 using ELNONEX.Event;
-using RI.Common;
 using ELNONEX.Utils;
 using ELNONEX.Service;
 
@@ -94,7 +94,7 @@ public class GroupMatchRulesUi : MonoBehaviour
         }
         if( !m_btnEffect.m_IsShowing ) // debounce
         {
-            m_btnEffect.RegisterCb( (o) =>
+            m_btnEffect.RegisterCb( () =>
             {
                 m_groupMatchUi.GetComponent<ScrollRectSnapHorizontal>().OnLeftButtonClicked();
             });
@@ -108,7 +108,7 @@ public class GroupMatchRulesUi : MonoBehaviour
     /// </summary>
     public void OnStadiumToggleClick(int p_index)
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx( (int)ESoundList.button_click_popup_open );
+        ManagerComponent<SoundManager>.Instance.PlaySfx( SoundManager.SFX_DEFINE.SFX_UI_3 );
 
         Hashtable hash = new Hashtable();
         hash.Add("x", m_pivotXPoses[p_index]);
@@ -169,7 +169,7 @@ public class GroupMatchRulesUi : MonoBehaviour
     /// </summary>
     public void OnTimeToggleClick(int p_time)
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx( (int)ESoundList.button_click_popup_open );
+        ManagerComponent<SoundManager>.Instance.PlaySfx( SoundManager.SFX_DEFINE.SFX_UI_3 );
 
         m_selectedTime = p_time;
 
@@ -186,9 +186,9 @@ public class GroupMatchRulesUi : MonoBehaviour
         {
             return;
         }
-        ManagerComponent<SoundManager>.Instance.PlaySfx( (int)ESoundList.button_click_regular );
+        ManagerComponent<SoundManager>.Instance.PlaySfx( SoundManager.SFX_DEFINE.SFX_UI_3 );
 
-        m_btnCreateMatchEffect.RegisterCb( (o)=>
+        m_btnCreateMatchEffect.RegisterCb( ()=>
         {
             // 1. check player's bill.
             LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer( false );

@@ -1,17 +1,15 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System;
 using ELNONEX;
 
 using ELNONEX.UI;
 using ELNONEX.Event;
-using RI.Common;
 using ELNONEX.Utils;
-using ELNONEX.UI.AddeventListener;
 using ELNONEX.Networking.Messages;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Challenge;
 using UnityEngine.UI.Extension;
-using RI.MainGame;
 using ri.MainGame;
 using ELNONEX.Networking;
 
@@ -57,7 +55,7 @@ public class GroupMatchUi : MonoBehaviour
     {
         if( m_listener != null )
         {
-            m_listener.ListenForEvent( (int)ELNONEX.RI_UI.ScreenEvents.APPLICATION_LAUNCH_FRIEND_QUICK_MATCH, new EventListener.EventCallback(OnShowLevelUp), 0);
+            m_listener.ListenForEvent( (int)EGameEvents.APPLICATION_LAUNCH_FRIEND_QUICK_MATCH, new EventListener.EventCallback(OnShowLevelUp), 0);
         }
 
         m_scrollRectSnapHorizontal = GetComponent<ScrollRectSnapHorizontal>();

@@ -1,9 +1,7 @@
 using ELNONEX.Utils;
-using ELNONEX.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.UI;
-using ELNONEX.CSV;
 using ELNONEX.Event;
 using TMPro;
 

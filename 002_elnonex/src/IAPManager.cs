@@ -2,7 +2,6 @@ using ELNONEX;
 using ELNONEX.RB.Data;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using RI.PlayerData;
 using ELNONEX.HTTPRequests;
 using ELNONEX.RB;
 using UnityEngine;
@@ -67,7 +66,7 @@ public class IAPManager : IStoreListener
             for (int i = 0; i < m_iapSettings.DataObj.datas.Length; i++)
             {
                 setting = m_iapSettings.DataObj.datas[i];
-                if (setting.productEnumType == IAPSettings.EProductType.PurchaseBills
+                if (setting.productEnumType == IAPSettings.EProductType.Purchase
                     || setting.productEnumType == IAPSettings.EProductType.PurchaseCar ||
                     setting.productEnumType == IAPSettings.EProductType.DailyDeal)
                 {
@@ -276,4 +275,15 @@ public class IAPManager : IStoreListener
     }
 
     private CrossPlatformValidator m_validator;
+
+    /// <summary>
+    /// The loaded settings as JSON text; null before any are loaded.
+    /// </summary>
+    public string m_IapSettingJsonStr
+    {
+        get
+        {
+            return (m_iapSettings != null && m_iapSettings.DataObj != null) ? JsonUtility.ToJson(m_iapSettings.DataObj) : null;
+        }
+    }
 }

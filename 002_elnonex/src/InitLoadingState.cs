@@ -1,41 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ri.LocalizeUi;
-using ri.StadiumSelection;
-using ri.MainGame.UI;
 using ri.Joystick;
 using ri;
-using ri.RB.Data;
-using ri.Service.UiLink;
-using ri.PromotionSystem;
-using ri.Service;
-using ri.Service.ResourceConfig;
-using ri.Service.SimLag;
-using ri.Util;
-using ri.Logging;
-using Logger = ri.Logging.Logger;
-using ri.License;
-using ri.DataService;
-using ri.TheBox.StoreShop;
-using ri.WebShop;
-using ri.RankedMatchSystem;
-using ri.Notifications;
 using ri.MainGame;
-using ri.MultiLanguage;
-using ri.Task;
-using ri.UserAccount;
-using ri.Popup;
-using ri.TheBox.Popups;
-using ri.Service.NotificationPopups;
-using ri.Service.RemoteConfiguration;
-using ri.Service.ClientConfig;
-using ri.Service.UiAction;
-using ri.Service.RemoteAction;
-using ri.Networking.Realtime.AssetReward;
-using ri.AssetOffer;
-using ri.TheBox;
 using ELNONEX.Utils;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.RB.Data;
 using ELNONEX.Service;
 using ELNONEX.Networking.Realtime;
@@ -43,12 +12,7 @@ using ELNONEX;
 using ELNONEX.Tasks;
 using ELNONEX.Event;
 using GameEventResult = ELNONEX.Event.EventResult;
-using ELNONEX.Logging;
-using ELNONEX.Tools;
-using ri.Networking.Messages.StartBattle;
-using ELNONEX.Networking.Messages.StartBattle;
-using ri.Networking.Messages.Ping;
-using ri.Event;
+using static ELNONEX.Networking.Messages.StartBattle;
 using EventListener = ELNONEX.Event.EventListener;
 using ELNONEX.HTTPRequests;
 
@@ -65,7 +29,7 @@ public class InitLoadingState : ELNONEX.StateManagement.GameState {
 
         // With no network, Setup never runs, so STATE_INIT_LOADING stays at its default and
         // OnInitFinished is never registered.
-        if (ELNONEX.Tools.Network.CheckNetwork()) {
+        if (Tools.Network.CheckNetwork()) {
             Setup();
         }
     }

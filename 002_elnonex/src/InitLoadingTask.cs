@@ -50,7 +50,7 @@ public class InitLoadingTask : ELNONEX.StateManagement.Task {
 		m_startupManager.Clear();
 		// Each task takes the task it depends on: bundles, then Facebook, then auth, then app
 		// data, then profile.
-		HUD.StartupTask cdnStartupTask	= new HUD.AssetBundleStartupTask(null);
+		HUD.StartupTask cdnStartupTask	= new HUD.AssetBundleStartupTask((HUD.StartupTask)null);
 		m_startupManager.AddTask(cdnStartupTask);
 		HUD.StartupTask fbTask = new HUD.FacebookStartupTask(cdnStartupTask);
 		m_startupManager.AddTask(fbTask);

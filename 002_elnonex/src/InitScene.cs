@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ELNONEX.RB.GameFlow;
-using ELNONEX.RB.Consts;
+using static ELNONEX.RB.Consts;
 /// <summary>
 /// Gate scene: it asks for storage permission and loads MainGame once permission is granted.
 /// </summary>

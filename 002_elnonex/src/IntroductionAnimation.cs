@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using ELNONEX.UI;
 
 /// <summary>
 /// A chain of iTween stages: background fade, outer hexagon, then the line and description. Each

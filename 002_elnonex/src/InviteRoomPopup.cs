@@ -39,7 +39,7 @@ public class InviteRoomPopup : MonoBehaviour
 		Services.Get<ELNONEX.PlayerManager>().GetPlayerRankedData(inviterId, SetRankedData);
 
 		// The block time is in milliseconds and shown in whole minutes, e.g. 1800000 becomes 30.
-		int blockTime = Services.Get<CreateMatchService>().GetBlockInviterTime();
+		int blockTime = (int)Services.Get<CreateMatchService>().GetBlockInviterTime();
 
 		int displayTime = blockTime / (int)60000;
 

@@ -1,5 +1,3 @@
-using ObjectPooling;
-using RI.ServIns;
 using ELNONEX.Utils;
 using TMPro;
 using UnityEngine;
@@ -61,8 +59,8 @@ public class JoystickIntroductionUi : MonoBehaviour
     {
         // The player's control size setting is divided by 10 to get the scale, so a value of 10
         // gives scale 1 and 15 gives 1.5.
-        m_btnsRoot.localScale = Vector3.one * (GameSettingsService.Data.ControlsSize / 10.0f);
-        m_leftRoot.localScale = Vector3.one * (GameSettingsService.Data.ControlsSize / 10.0f);
+        m_btnsRoot.localScale = Vector3.one * (ELNONEX.ServiceLocator<GameSettingsService>.Instance.Data.ControlsSize / 10.0f);
+        m_leftRoot.localScale = Vector3.one * (ELNONEX.ServiceLocator<GameSettingsService>.Instance.Data.ControlsSize / 10.0f);
     }
 
     public void RegisterCallback(UIEventListener.VoidDelegate p_cb)

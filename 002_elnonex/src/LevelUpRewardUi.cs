@@ -167,7 +167,7 @@ public class LevelUpRewardUi : MonoBehaviour {
 		// once.
 		if(m_okBtnEffect.m_IsShowing == false)
 		{
-			ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+			ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 			//play vfx
 			m_okBtnEffect.RegisterCb(delegate {
 

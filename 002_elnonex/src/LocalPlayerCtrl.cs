@@ -7,12 +7,12 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 using ELNONEX;
 using ELNONEX.Event;
-using RI.Tools;
 using ELNONEX.Utils;
 
 using ELNONEX.RB.Data;
 
 using ELNONEX.HTTPRequests;
+using Tools;
 
 
 public class LocalPlayerCtrl : PlayerCtrl
@@ -479,7 +479,7 @@ public class LocalPlayerCtrl : PlayerCtrl
     /// zero is clamped to 0. Example: 30 plus -50 gives 0. The sum itself can overflow int before
     /// the check.
     /// </summary>
-    public void AddCoin(int deltaValue, string transactionType, string itemId, bool isUpdateUI = true)
+    public void AddCoin(int deltaValue, string transactionType = "", string itemId = "", bool isUpdateUI = true)
     {
         if ( Coin + deltaValue < 0 )
             Coin = 0;
@@ -490,7 +490,7 @@ public class LocalPlayerCtrl : PlayerCtrl
             Services.Get<EventManager>().SendEvent(226, Coin);
     }
 
-    public void AddGold(int deltaValue, string transactionType, string itemId, bool isUpdateUI = true)
+    public void AddGold(int deltaValue, string transactionType = "", string itemId = "", bool isUpdateUI = true)
     {
         if ( Gold + deltaValue < 0 )
             Gold = 0;
@@ -1331,7 +1331,7 @@ public class LocalPlayerCtrl : PlayerCtrl
 
         var json = PlayerPrefs.GetString("client__goalList");
         m_goalList.Clear();
-        m_goalList.AddRange(Json.FromJson<string[]>(json, false));
+        m_goalList.AddRange(Json.FromJson<string[]>(json));
         goalListLog();
     }
 
@@ -1372,5 +1372,18 @@ public class LocalPlayerCtrl : PlayerCtrl
         }
 
         RiDebug.LogError(str);
+    }
+
+    /// <summary>
+    /// Bills are the hard currency, the same balance as Gold.
+    /// </summary>
+    public int Bill
+    {
+        get { return Gold; }
+    }
+
+    public void AddBill(int deltaValue, string transactionType, string itemId = "", bool isUpdateUI = true)
+    {
+        AddGold(deltaValue, transactionType, itemId, isUpdateUI);
     }
 }

@@ -34,7 +34,7 @@ public class LocalSavedGarageData
                 }
             }
 
-            Services.Get<EventManager>().SendEvent(EventId.UPDATE_GARAGE_NEWLY_AQUIRED_COUNT, m_unreadedItems.Count, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.UPDATE_GARAGE_NEWLY_AQUIRED_COUNT, m_unreadedItems.Count, false);
         }
 
         public static List<string> GetUnreadedItems()

@@ -19,7 +19,7 @@ public class LogoLoadingUi : MonoBehaviour
 
 	private void Start()
 	{
-		Services.Get<EventManager>().SendEvent((int)ELNONEX.EGameEvents.Loading_LogoUiEnabled, null);
+		Services.Get<EventManager>().SendEvent((int)EGameEvents.Loading_LogoUiEnabled, null);
 		Services.Get<EventManager>().LockGateForButtonAction();
 	}
 
@@ -46,5 +46,17 @@ public class LogoLoadingUi : MonoBehaviour
 	{
 		if (m_hintText != null)
 			m_hintText.text = text;
+	}
+
+	/// <summary>
+	/// Shows or hides the hint text.
+	/// </summary>
+	public bool m_showTeamHint
+	{
+		set
+		{
+			if (m_hintText != null)
+				m_hintText.gameObject.SetActive(value);
+		}
 	}
 }

@@ -10,11 +10,11 @@ public class LootCrateAnimationEvents : MonoBehaviour
 	// Animation Events:
 	public void OnOpenFinished()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.LootCrateAnimOpenComplete, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.LootCrateAnimOpenComplete, null);
 	}
 
 	public void OnDropFinished()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.LootCrateAnimDropComplete, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.LootCrateAnimDropComplete, null);
 	}
 }

@@ -10,6 +10,6 @@ public class MainHudAnimationEvents : MonoBehaviour
 	// Animation Events:
 	public void OnAnimationSideInFinished()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.LobbyPageSideExpandDone, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.LobbyPageSideExpandDone, null);
 	}
 }

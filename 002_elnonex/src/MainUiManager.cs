@@ -1,38 +1,26 @@
+// Merged: other part of the partial class ELNONEX.MainUiManager (elnonex/MainUiManager.cs); the global alias keeps global-namespace callers binding it.
+global using MainUiManager = ELNONEX.MainUiManager;
 using System;
 using ELNONEX;
 using ELNONEX.Utils;
 using UnityEngine;
 using ri;
 using ELNONEX.Event;
-using MoreMountains.NiceVibrations;
-using MatchIds = GameEventTypes.MatchIds;
+namespace ELNONEX
+{
 /// <summary>
 /// Main user interface manager component.
 /// </summary>
-public class MainUiManager : ManagerComponent<MainUiManager>
+public partial class MainUiManager : ManagerComponent<MainUiManager>
 {
-	[SerializeField]
-	private UnityEngine.EventSystems.EventSystem m_eventSystem;
-	//page canvas
-	[SerializeField]
-	private Transform               m_uiCanvas;
-	[SerializeField]
-	private Transform               m_uiPopupCanvas;//put popup in higher canvas
 	[SerializeField]
 	private Camera                  m_uiCamera;
 
 	private BottomTabBar m_bottomTabBar;
-	private GameObject m_loadingWindow;
-	
-	private NewsCenterUI m_newsCenterUI;
-	
-	private SCDebugUI m_scDebugUI;
 
 	private VictoryResultsUI m_victoryResultUI;
 
 	private GroupMatchUi m_groupMatchUI;
-	
-	private InformationWidgets m_informationWidgets;
 	
 	MatchSelectionUi _m_MatchSelectionUi = null;
 	public MatchSelectionUi m_MatchSelectionUi
@@ -61,16 +49,6 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 		get { return m_bottomTabBar; }
 	}
 
-	public NewsCenterUI NewsCenterUI
-	{
-		get { return m_newsCenterUI; }
-	}
-
-	public SCDebugUI ScDebugUI
-	{
-		get { return m_scDebugUI; }
-	}
-
 	public VictoryResultsUI VictoryResultUI
 	{
 		get { return m_victoryResultUI; }
@@ -83,37 +61,11 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 
 	private const string m_bottomTabBarResPath        = "Assets/Bundles/UIPrefabs/MainUi/BottomTabBar.prefab";
 	private const string m_newsCenterResPath = "Assets/Bundles/UIPrefabs/MainUi/NewsCenterUIRoot.prefab";
-	private const string m_scDebugResPath = "Assets/Bundles/UIPrefabs/MainUi/SC_DebugUI.prefab";
 	private const string m_victoryResultUIPath = "Assets/Bundles/UIPrefabs/VictoryResultsUI.prefab";
 	private const string m_groupMatchUIPath = "Assets/Bundles/UIPrefabs/Popup/GroupMatchUi.prefab";
 	
-	private bool m_isFirstEnter = true;
-
-    public bool m_IsFirstEnter
-    {
-        get { return m_isFirstEnter; }
-        set { m_isFirstEnter = value; }
-    }
-
     ELNONEX.Event.GameEventListener m_listener;
 
-	/// <summary>
-	/// Initialize MainUiManager.
-	/// </summary>
-	public void Init()
-	{
-		m_listener = new GameEventListener();
-		m_listener.ListenForEvent(EGameEvents.Network_GotProfile,
-			OnGotProfile);
-	}
-	
-	public Vector2 GetCanvasSize() {
-		if (m_uiCanvas != null) {
-			return (m_uiCanvas as RectTransform).sizeDelta;
-		}
-		return Vector2.zero;
-	}
-	
 	/// <summary>
 	/// Preload group match UI.
 	/// </summary>
@@ -190,25 +142,6 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 		}
 	}
 
-	public bool GetScDebugUIVisible()
-	{
-		if (null == m_scDebugUI)
-		{
-			return false;
-		}
-		return m_scDebugUI.gameObject.activeSelf;
-
-	}
-	
-	public void ShowScDebugUI()
-	{
-	}
-	
-	public void HideScDebugUI()
-	{
-		m_scDebugUI.SetVisible(false);
-	}
-	
 	/// <summary>
 	/// Show/Hide the loading window.
 	/// </summary>
@@ -234,22 +167,6 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 			PopupManager.Instance.CloseWindow(m_loadingWindow);
 			m_loadingWindow = null;
 		}
-	}
-
-	public void ShowNewsCenterUI()
-	{
-		if (null == m_newsCenterUI)
-		{
-			m_newsCenterUI = CreateUi<NewsCenterUI>(m_newsCenterResPath);
-		}
-		m_newsCenterUI.transform.SetParent(m_uiCanvas, false);
-		// First sibling draws behind the other pages on the same canvas.
-		m_newsCenterUI.transform.SetAsFirstSibling();
-	}
-
-	public void HideNewsCenterUI()
-	{
-		m_newsCenterUI.SetVisible(false);
 	}
 
 	/// <summary>
@@ -307,31 +224,6 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 		}
 	}
 
-	/// <summary>
-	/// Loads a prefab from the given bundle, clones it and returns its T component; returns null
-	/// and logs an error if loading or instantiating fails.
-	/// </summary>
-	private T CreateUi<T>(string p_path, string p_abPath = "ui_prefabs") where T : MonoBehaviour
-	{
-		UnityEngine.Object obj = Services.Get<ResourceManager>().Load(p_path, p_abPath);
-
-		if (null != obj)
-		{
-			GameObject newUi = Instantiate(obj) as GameObject;
-
-			if (null != newUi)
-			{
-                // Shaders are reassigned on every new instance before the component is handed
-                // back.
-                ApplyShader.ReassignShader(newUi);
-				return newUi.GetComponent<T>();
-			}
-		}
-
-		RiDebug.LogError(String.Format("Unable to instantiate obj : {0}", p_path));
-		return null;
-	}
-
 	public void Clear()
 	{
 		HideBottomBar();
@@ -345,19 +237,6 @@ public class MainUiManager : ManagerComponent<MainUiManager>
 		// Cleared even when it was already null, so later calls see no stale reference.
 		m_informationWidgets = null;
         GC.Collect();
-	}
-
-	public bool IsEventSystemActive()
-	{
-		return m_eventSystem.gameObject.activeInHierarchy;
-	}
-
-	public void ActiveEventSystem()
-	{
-		if (!IsEventSystemActive())
-		{
-			m_eventSystem.gameObject.SetActive(true);
-		}
 	}
 
 	public void InActiveEventSystem()
@@ -378,4 +257,5 @@ public class MainUiManager : ManagerComponent<MainUiManager>
         }
         return null;
     }
+}
 }

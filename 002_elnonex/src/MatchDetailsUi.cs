@@ -93,7 +93,7 @@ public class MatchDetailsUi : MonoBehaviour
 
         EnableMatchDetailsScrollRect(true);
 
-        Services.Get<EventManager>().SendEvent(EventId.EVENT_MAIN_UI_SCROLL_RECT, false);
+        Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_MAIN_UI_SCROLL_RECT, false);
     }
 
     public void OnCloseBtnClick()
@@ -106,7 +106,7 @@ public class MatchDetailsUi : MonoBehaviour
         m_isClosing = true;
         OnMatchConfirmCloseAnimFinished();
 
-        Services.Get<EventManager>().SendEvent(EventId.EVENT_MAIN_UI_SCROLL_RECT, true);
+        Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_MAIN_UI_SCROLL_RECT, true);
         if (ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.OnSettingScreenOpened != null)
             ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.OnSettingScreenOpened = null;
         if (ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.OnSettingScreenClosed != null)

@@ -4,6 +4,7 @@ using ELNONEX.Networking.Messages;
 using ELNONEX.Utils;
 using TMPro;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using UnityEngine.UI;
 
 /// <summary>

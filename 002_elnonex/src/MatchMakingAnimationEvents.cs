@@ -10,11 +10,11 @@ public class MatchMakingAnimationEvents : MonoBehaviour
 	// Animation Events:
 	public void OnOpenFinished ()
 	{
-		Services.Get<EventManager> ().SendEvent (EventId.MatchMakingAnimationFinishOpen, null);
+		Services.Get<EventManager> ().SendEvent (EGameEvents.MatchMakingAnimationFinishOpen, null);
 	}
 
 	public void OnCloseFinished ()
 	{
-		Services.Get<EventManager> ().SendEvent (EventId.MatchMakingAnimationFinishClose, null);
+		Services.Get<EventManager> ().SendEvent (EGameEvents.MatchMakingAnimationFinishClose, null);
 	}
 }

@@ -1,16 +1,17 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using ELNONEX;
 using ri.MainGame;
-using RI.GameData;
 using ELNONEX.Event;
 using ELNONEX.Res;
 using ELNONEX.RB;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using UnityEngine.UI;
-using ELNONEX.RB.Consts;
+using static ELNONEX.RB.Consts;
+using ELNONEX.UI;
 
 /// <summary>
 /// Loading screen flow: Init sets up, open animation finishes, bottom bar slides up, cars load and
@@ -154,9 +155,9 @@ public class MatchMakingLoadingUI : MonoBehaviour
         m_eventListener = new ELNONEX.Event.GameEventListener();
         // The open-anim and close-anim events drive the slide-in and teardown;
         // MainGame_CreateFinished starts the exit sequence.
-        m_eventListener.ListenForEvent(ELNONEX.Event.EGameEvents.UI_DisableAllEffectsFinished, OnOpenAnimFinish, 0);
-        m_eventListener.ListenForEvent(ELNONEX.Event.EGameEvents.UI_EnableAllEffectsFinished, OnCloseAnimFinish, 0);
-        m_eventListener.ListenForEvent(ELNONEX.Event.EGameEvents.MainGame_CreateFinished, OnMainGameCreateFinish, 0);
+        m_eventListener.ListenForEvent(EGameEvents.UI_DisableAllEffectsFinished, OnOpenAnimFinish, 0);
+        m_eventListener.ListenForEvent(EGameEvents.UI_EnableAllEffectsFinished, OnCloseAnimFinish, 0);
+        m_eventListener.ListenForEvent(EGameEvents.MainGame_CreateFinished, OnMainGameCreateFinish, 0);
 
         SetupVisualization();
     }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using ELNONEX;
+using ELNONEX.Utils;
 
 /// <summary>
 /// Update does nothing; all movement comes from iTween and the scheduled timers.

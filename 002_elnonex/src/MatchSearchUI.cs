@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX;
-using RI.GameMatch;
+using ri.GameMatch;
 using System;
 using ri.MainGame;
 using ELNONEX.HTTPRequests;

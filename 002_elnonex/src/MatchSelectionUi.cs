@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.Event;
-using RI.EventTypes;
 using ELNONEX.Utils;
 using TMPro;
 using ELNONEX.HTTPRequests;
@@ -87,8 +86,8 @@ public class MatchSelectionUi : MonoBehaviour
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.RefreshMiniChat();
 
         m_eventListener = new GameEventListener();
-        m_eventListener.ListenForEvent(GameEvents.Game_UpdateOwner_FriendsData, OnFriendUpdate);
-        m_eventListener.ListenForEvent(GameEvents.Game_SocialUIEnabled, OnSocialUIEnable);
+        m_eventListener.ListenForEvent(EGameEvents.Game_UpdateOwner_FriendsData, OnFriendUpdate);
+        m_eventListener.ListenForEvent(EGameEvents.Game_SocialUIEnabled, OnSocialUIEnable);
         // The leaderboard list reply triggers the top-players request. That reply then fills and
         // scrolls the rank ticker.
         m_eventListener.ListenForEvent(EGameEvents.Leaderboard_SendLeaderboardsList, OnGetRankersData, 0);
@@ -517,7 +516,7 @@ public class MatchSelectionUi : MonoBehaviour
 		ShowGroupMatchUi();
 		ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(true);
 		
-		ManagerComponent<SoundManager>.Instance.PlaySfx (RentaDor.Social.RI_AudioClip.ButtonSelect);
+		ManagerComponent<SoundManager>.Instance.PlaySfx (SoundManager.SFX_DEFINE.SFX_UI_3);
 	}
 
 	/// <summary>
@@ -530,7 +529,7 @@ public class MatchSelectionUi : MonoBehaviour
             RiDebug.Log("Block entering gacha");
             return;
 		}
-		ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+		ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 		
 		ELNONEX.Utils.Services.Get<AnalyticsManager>().RecordGachaFromGarage(false);
 
@@ -568,7 +567,7 @@ public class MatchSelectionUi : MonoBehaviour
         m_careerModelUI.Show();
         transform.SetAsLastSibling();
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         // The setting screen hooks are reassigned for each submenu, so closing the settings screen
         // reopens whichever submenu was entered last.
@@ -603,7 +602,7 @@ public class MatchSelectionUi : MonoBehaviour
         m_detailsUi.gameObject.SetActive(true);
         m_detailsUi.Show(ELNONEX.Utils.Services.Get<ri.StadiumDataService>().stadiumData);
         transform.SetAsLastSibling();
-        ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.transform.SetAsLastSibling();
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(true);
@@ -648,7 +647,7 @@ public class MatchSelectionUi : MonoBehaviour
 
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(true);
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 		EnterTrainingMenu();
     }
 
@@ -663,7 +662,7 @@ public class MatchSelectionUi : MonoBehaviour
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.OnLeaderboardToggle();
         ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.ShowBackButton(true);
             
-		ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+		ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
     }
 
     /// <summary>
@@ -677,7 +676,7 @@ public class MatchSelectionUi : MonoBehaviour
             return;
 		}
 
-		ManagerComponent<SoundManager>.Instance.PlaySfx(RentaDor.Social.RI_AudioClip.ButtonSelect);
+		ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
         m_replayListUi.gameObject.SetActive(true);
         m_replayListUi.Show();
         transform.SetAsLastSibling();

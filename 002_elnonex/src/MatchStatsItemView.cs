@@ -1,6 +1,7 @@
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using UnityEngine;
+using ELNONEX.UI;
 
 /// <summary>
 /// One row in the recent matches list; its play button asks to join the match stored by
@@ -85,10 +86,10 @@ public class MatchStatsItemView : MonoBehaviour
         SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         // When the player-in-match popup check returns true, no join request is sent.
-        if (Services.Get<ELNONEX.CreateMatchService>().IsPopupPlayerInMatch())
+        if (Services.Get<CreateMatchService>().IsPopupPlayerInMatch())
             return;
 
         // The key is sent as it is; if SetMatchKey was never called it is null.
-        Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.Events.CreateMatch.REQ_JOIN_MATCH, m_matchKey);
+        Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.REQ_JOIN_MATCH, m_matchKey);
     }
 }

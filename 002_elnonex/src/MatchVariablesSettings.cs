@@ -30,7 +30,7 @@ public class MatchVariablesSettings {
 	}
 
 	public void LoadDataTxt(string dataTxtPath){
-		m_dataObj = ELNONEX.Tools.File.LoadJsonObj<DataObject> (dataTxtPath);
+		m_dataObj = Tools.File.LoadJsonObj<DataObject> (dataTxtPath);
 	}
 
 	/// <summary>
@@ -77,7 +77,7 @@ public class MatchVariablesSettings {
 	public static void GenerateScript(string dataTxtPath){
 		string classNameCS = "MatchVariablesDataObject";
 		string savePath = Application.dataPath + string.Format("/Scripts/Data/{0}.cs", classNameCS);
-		DataObject configs = ELNONEX.Tools.File.LoadJsonObj<DataObject> (dataTxtPath);
+		DataObject configs = Tools.File.LoadJsonObj<DataObject> (dataTxtPath);
 
 		string script = string.Empty;
 		script += "// ********************************" + System.Environment.NewLine;

@@ -47,7 +47,7 @@ public class NetworkRoomSettingUI : ScreenBase
         // Always starts unchecked, whatever role was chosen before this screen was built.
         m_isHost.isOn = false;
 
-        UIEventListener.Get(Root.FindChild("CloseBtn")).onClick = delegate (GameObject go)
+        UIEventListener.Get(Root.FindChild("CloseBtn")).onClickGameObject = delegate (GameObject go)
         {
             // Toggles rather than hides, so the same button would reopen a hidden screen.
             Visible = !Visible;

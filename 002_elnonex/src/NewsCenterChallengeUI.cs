@@ -1,16 +1,14 @@
-using ri_UI.CreateCharacterNamespace;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Translate;
 using ELNONEX;
 using ri.MainGame;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.CreateChallenge;
+using static ELNONEX.HTTPRequests.CreateChallenge;
 using ELNONEX.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using RI.Common;
+using ELNONEX.Common;
 
 /// <summary>
 /// Panel for a match-room challenge or invitation: lists both teams, fills empty seats with bots or

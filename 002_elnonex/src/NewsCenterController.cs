@@ -8,6 +8,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using ri;
+using HTTPRequests = ELNONEX.HTTPRequests;
 public class NewsCenterController : MonoBehaviour
 {
 	public enum RequestType
@@ -129,7 +130,7 @@ public class NewsCenterController : MonoBehaviour
 		m_newsCenterUI.GetRequestNotificatedImgBright().gameObject.SetActive(false);
 		m_newsCenterUI.SetVisible(true);
 
-		if (m_currentRequest.type == RequestType.CHANLLENGE)
+		if (m_currentRequest.type == NewsCenterServices.RequestType.CHANLLENGE)
 		{
 			m_newsCenterUI.GetRequestBG().color = new Color32(0, 7, 51, 215);
 		}
@@ -213,7 +214,7 @@ public class NewsCenterController : MonoBehaviour
 		
 		switch (requestData.type)
 		{
-		case RequestType.CHANLLENGE:
+		case NewsCenterServices.RequestType.CHANLLENGE:
 			RiDebug.Log("made challenge news item");
 			
 			//set the request time, if time out, auto reject request
@@ -222,7 +223,7 @@ public class NewsCenterController : MonoBehaviour
 			var challengeRequestData = requestData as GameEventTypes.ChallengeSetupInvitationUI;
 
 			break;
-		case RequestType.FRIEND:
+		case NewsCenterServices.RequestType.FRIEND:
 			RiDebug.Log("made friend news item");
 		    var friendRequestData = requestData as GameEventTypes.FriendRequest;
             
@@ -384,7 +385,7 @@ public class NewsCenterController : MonoBehaviour
 		
 		switch (data.type)
 		{
-		case RequestType.CHANLLENGE:
+		case NewsCenterServices.RequestType.CHANLLENGE:
 			GameEventTypes.ChallengeSetupInvitationUI challengeData = (GameEventTypes.ChallengeSetupInvitationUI)data;
 			Services.Get<EventManager>().SendEvent(EGameEvents.Challenge_AcceptChallenge, challengeData.challengeId);			
 
@@ -398,7 +399,7 @@ public class NewsCenterController : MonoBehaviour
 			}
 
 			break;
-		case RequestType.FRIEND:
+		case NewsCenterServices.RequestType.FRIEND:
 			GameEventTypes.FriendRequest friendData = (GameEventTypes.FriendRequest)data;
 			HTTPRequests.RespondToFriendRequest.Send(friendData.userID, true);
             //Notice friend panel to show that we are friends
@@ -421,11 +422,11 @@ public class NewsCenterController : MonoBehaviour
 		{
 			switch (data.type)
 			{
-				case RequestType.CHANLLENGE:
+				case NewsCenterServices.RequestType.CHANLLENGE:
 					GameEventTypes.ChallengeSetupInvitationUI challengeData = (GameEventTypes.ChallengeSetupInvitationUI)data;
 					Services.Get<EventManager>().SendEvent(EGameEvents.Challenge_RejectChallenge, challengeData.challengeId);
 					break;
-				case RequestType.FRIEND:
+				case NewsCenterServices.RequestType.FRIEND:
 					GameEventTypes.FriendRequest friendData = (GameEventTypes.FriendRequest)data;
 					HTTPRequests.RespondToFriendRequest.Send(friendData.userID, false);
 					break;

@@ -1,11 +1,9 @@
-using Translate;
 using ELNONEX;
 using ELNONEX.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.Utils;
-using ELNONEX.HTTPRequests.GetProfile;
-using RI.Common;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.RB.Data;
 
 /// <summary>

@@ -92,4 +92,29 @@ public class NewsCenterUI : MonoBehaviour
         }
     }
     #endregion
+
+    [SerializeField] private NewsCenterRequestUI m_requestUI = null;
+    [SerializeField] private UnityEngine.UI.Image m_requestBG = null;
+    [SerializeField] private UnityEngine.UI.Image m_requestNotificatedImg = null;
+    [SerializeField] private UnityEngine.UI.Image m_requestNotificatedImgBright = null;
+
+    /// <summary>
+    /// The request banner that NewsCenterController slides in.
+    /// </summary>
+    public NewsCenterRequestUI m_RequestUI { get { return m_requestUI; } }
+
+    public UnityEngine.UI.Image GetRequestBG()
+    {
+        return m_requestBG;
+    }
+
+    public UnityEngine.UI.Image GetRequestNotificatedImg()
+    {
+        return m_requestNotificatedImg;
+    }
+
+    public UnityEngine.UI.Image GetRequestNotificatedImgBright()
+    {
+        return m_requestNotificatedImgBright;
+    }
 }

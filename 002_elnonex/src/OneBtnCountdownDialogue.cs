@@ -101,7 +101,7 @@ public class OneBtnCountdownDialogue : MonoBehaviour
     /// </summary>
     public void OnBtnClick()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(PresetSfxName.ButtonClick, false, false, 0.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0.0f);
 
         if (null != m_cb)
         {
@@ -117,7 +117,7 @@ public class OneBtnCountdownDialogue : MonoBehaviour
 
     public void OnCloseWindowClicked()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(PresetSfxName.ButtonClick, false, false, 0.0f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0.0f);
         if (null != m_closeWindowOnClicked)
         {
             m_closeWindowOnClicked();

@@ -102,7 +102,7 @@ public class OneBtnDialoguePopup : MonoBehaviour
     {
         if (null == m_btnEffect)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(PresetSfxName.ButtonClick, false, false, 0.0f);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0.0f);
             if (null != m_cb)
             {
                 m_cb();
@@ -113,7 +113,7 @@ public class OneBtnDialoguePopup : MonoBehaviour
 
         if (!m_btnEffect.m_IsShowing)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(PresetSfxName.ButtonClick, false, false, 0.0f);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4, false, false, 0.0f);
             m_btnEffect.RegisterCb(
                 () => {
                     if (null != m_cb)

@@ -64,7 +64,7 @@ public class OpenChestAnimationView : MonoBehaviour
     public void AnimationEvent_ChestOpenFinish()
     {
         // Tells listeners that the simulated chest play has finished.
-        Services.Get<EventManager>().SendEvent((int)GameEventTypes.GetCardRequestStage.FakePlayFinish);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.FakePlayFinish);
     }
 
     public void EnableDoFEffect(bool enable)

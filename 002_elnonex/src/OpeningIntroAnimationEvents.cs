@@ -9,16 +9,16 @@ public class OpeningIntroAnimationEvents : MonoBehaviour {
 
 	public void OnSecondAnimationPlay()
     {
-        Services.Get<EventManager>().SendEvent(EventId.InstantQueueEntered, null);
+        Services.Get<EventManager>().SendEvent(EGameEvents.InstantQueueEntered, null);
     }
 
     public void OnThirdAnimationPlay()
     {
-        Services.Get<EventManager>().SendEvent(EventId.TransitionedToMatchmaking, null);
+        Services.Get<EventManager>().SendEvent(EGameEvents.TransitionedToMatchmaking, null);
     }
 
     public void OnAnimationFinish()
     {
-        Services.Get<EventManager>().SendEvent(EventId.OpeningIntroFinished, null);
+        Services.Get<EventManager>().SendEvent(EGameEvents.OpeningIntroFinished, null);
     }
 }

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ri.Utils;
 using ri;
-using ri.Model;
 using RiExtensions;
-using JsonFx.Json;
 
 public class PlayerInfoUi : MonoBehaviour, Snapable 
 {

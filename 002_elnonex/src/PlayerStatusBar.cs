@@ -5,7 +5,6 @@ using ri;
 using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
-using Stores;
 
 public class PlayerStatusBar : CommonUiBase 
 {

@@ -7,7 +7,7 @@ using ELNONEX.UI;
 using ELNONEX.StateManagement;
 using ELNONEX;
 using ELNONEX.Res;
-using RI.TournamentService;
+using static ELNONEX.TournamentService;
 
 public class PopupManager : MonoBehaviour
 {
@@ -39,6 +39,7 @@ public class PopupManager : MonoBehaviour
 
     private GameObject m_currentPopup = null;
     public GameObject m_currentWindow;
+    public GameObject m_currentMatchConfirmUi;
     private GameObject _currentBasePage = null;
 
     public bool OnLobby = false;
@@ -357,15 +358,15 @@ public class PopupManager : MonoBehaviour
                         p_popup.SetRightButtonText(isHardCurrency ? LocalizationManager.Localize((int)TextID.BtnBuy) : LocalizationManager.Localize((int)TextID.BtnAuction));
                         p_popup.SetRightButtonCallback(delegate()
                             {
-                                if (ELNONEX.Tools.Network.CheckNetwork())
+                                if (Tools.Network.CheckNetwork())
                                 {
                                     if (isHardCurrency)
                                     {
-                                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.SHOW_SHOP_HARD_CURRENCY, null);
+                                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.SHOW_SHOP_HARD_CURRENCY, null);
                                     }
                                     else
                                     {
-                                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.SHOW_SHOP_SOFT_CURRENCY, null);
+                                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.SHOW_SHOP_SOFT_CURRENCY, null);
                                     }
                                 }
                                 else
@@ -675,6 +676,21 @@ public class PopupManager : MonoBehaviour
             }, "ui_prefabs", true, isFore);
     }
 
+    /// <summary>
+    /// Shows one hard-currency reward of billAmount in the RewardUI; the RewardUI has no icon,
+    /// medal, title or body fields, so those are not shown. onCloseCallback gets the window as it
+    /// closes.
+    /// </summary>
+    public void ShowRewardUI(string iconName, AchievementListRequest.TrainingMedal medal, int billAmount, bool showMedal, string title, string body, System.Action<GameObject> onCloseCallback)
+    {
+        GameInventoryServices.InventoryDataRoot data = new GameInventoryServices.InventoryDataRoot();
+        data.InventoryType = GameInventoryServices.InventoryTypeEnum.CURRENCY;
+        data.CurrencyData = new GameInventoryServices.CurrencyData();
+        data.CurrencyData.CurrencyType = "hard_currency";
+        data.CurrencyData.Amount = billAmount;
+        ShowRewardUI(new List<GameInventoryServices.InventoryDataRoot>() { data }, onCloseCallback);
+    }
+
     public void ShowTournemanetCarReward(string carSkuName)
     {
         GarageService gs = ELNONEX.Utils.Services.Get<GarageService>();
@@ -707,7 +723,7 @@ public class PopupManager : MonoBehaviour
                     {
                         // The window is closed before the unlock event is sent.
                         CloseWindow(popup.gameObject);
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.TOURNEMANT_UP_RANK_UNLOCK_NEW_CAR, carSetting.id);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.TOURNEMANT_UP_RANK_UNLOCK_NEW_CAR, carSetting.id);
                     }
                 );
 
@@ -753,7 +769,7 @@ public class PopupManager : MonoBehaviour
                         CloseWindow(popup.gameObject);
                         ELNONEX.Utils.Services.Get<ELNONEX.TimerManager>().Schedule(0.2f, (a) =>
                         {
-                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.CLAIM_FAME_REWARD_COMPLETE);
+                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.CLAIM_FAME_REWARD_COMPLETE);
                         });//延迟发送event,需要让前面的玩家经验先更新后之后，才能发的event
                     }
                 );
@@ -782,10 +798,10 @@ public class PopupManager : MonoBehaviour
                         CloseWindow(popup.gameObject);
                         // The events timer is flagged true on close and false 0.2 seconds later,
                         // right before the car reward window opens.
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.SET_EVENTS_TIMER_ACT, true);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.SET_EVENTS_TIMER_ACT, true);
                         ELNONEX.Utils.Services.Get<ELNONEX.TimerManager>().Schedule(0.2f, (a) =>
                         {
-                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)ELNONEX.Event.EventId.SET_EVENTS_TIMER_ACT, false);
+                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.SET_EVENTS_TIMER_ACT, false);
 
                             // This requires at least one car reward. An empty CarRewards throws
                             // inside the timer callback.
@@ -1221,5 +1237,176 @@ public class PopupManager : MonoBehaviour
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// The synchronous variant of LoadFromResThenShowWindowAsync: the window is managed, on the fore
+    /// canvas, and returned (or null after logging) once the callback has run. The load does not
+    /// wait, so the spinner, show-now and full-screen flags change nothing here.
+    /// </summary>
+    public GameObject LoadFromResThenShowWindow<T>(string p_name, LoadPopupComplete<T> p_cb = null, bool p_showFx = false, string p_assetBundleName = "ui_prefabs", bool IsShowSpinner = true, bool showWindowNow = true, bool IsFullScreenWindow = false)
+    {
+        UnityEngine.Object unityObject = ELNONEX.Utils.Services.Get<ResourceManager>().Load(p_name, p_assetBundleName);
+
+        if (null != unityObject)
+        {
+            GameObject prefab = Instantiate(unityObject) as GameObject;
+            if (null != prefab)
+            {
+                ApplyShader.ReassignShader(prefab);
+
+                m_windows.Add(prefab);
+                m_currentWindow = prefab;
+
+                prefab.transform.SetParent(MainUiManager.Instance.UiPopupCanvas, false);
+                prefab.transform.SetAsLastSibling();
+
+                if (p_cb != null)
+                {
+                    p_cb(prefab.GetComponent<T>());
+                }
+
+                return prefab;
+            }
+            else
+            {
+                RiDebug.LogError(string.Format("Unable to instantiate object : {0}", p_name));
+            }
+        }
+        else
+        {
+            RiDebug.LogError(string.Format("Unable to load {0}", p_name));
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The synchronous variant of LoadFromResThenShowBasePageAsync, reusing a loaded page the same
+    /// way. Returns the page, or null when it could not be loaded.
+    /// </summary>
+    public GameObject LoadFromResThenShowBasePage<T>(string path, string p_name, LoadPopupComplete<T> p_cb = null, bool p_defaultEnable = true, bool p_defaultActive = false)
+    {
+        string[] nameSplit = p_name.Split('/');
+        for (int i = 0; i < m_basePages.Count; ++i)
+        {
+            if (m_basePages[i].name.Contains(nameSplit[nameSplit.Length - 1]))
+            {
+                // A loaded page is reused at once, before this returns.
+                LoadFromResThenShowBasePageAsync<T>(path, p_name, p_cb, p_defaultEnable, p_defaultActive);
+                return m_currentBasePage;
+            }
+        }
+
+        GameObject page = null;
+        LoadPopupData data = new LoadPopupData();
+        data.defaultActive = p_defaultActive;
+        data.defaultEnable = p_defaultEnable;
+        data.callback = (go) =>
+        {
+            page = go;
+            if (p_cb != null)
+            {
+                p_cb(go != null ? go.GetComponent<T>() : default(T));
+            }
+        };
+
+        AssetbundleAssets ab = new AssetbundleAssets();
+        ab.asset = ELNONEX.Utils.Services.Get<ResourceManager>().Load(path, "ui_prefabs");
+        onAsyncResourceLoaded(ab.asset != null ? ab : null, path, data);
+        return page;
+    }
+
+    /// <summary>
+    /// A dialogue box of the same prefab already on top is kept and a request that is not forced is
+    /// dropped (null is returned); otherwise the box opens as a window over it.
+    /// </summary>
+    public GameObject LoadDialogBox(LoadPopupComplete<DialogueBoxUI> p_cb, bool forceToLoad = false)
+    {
+        return LoadDialogWindow("Assets/Bundles/UIPrefabs/Popup/DialogueBoxUI.prefab", p_cb, forceToLoad);
+    }
+
+    public GameObject LoadDialogTwoButtonBox(LoadPopupComplete<TwoBtnDialoguePopup> p_cb, bool forceToLoad = false)
+    {
+        return LoadDialogWindow("Assets/Bundles/UIPrefabs/Popup/TwoBtnDialoguePopup.prefab", p_cb, forceToLoad);
+    }
+
+    GameObject LoadDialogWindow<T>(string p_name, LoadPopupComplete<T> p_cb, bool forceToLoad)
+    {
+        MainUiManager.Instance.ActiveEventSystem();
+        if (!forceToLoad && GetCurrentWindowName().Contains(System.IO.Path.GetFileNameWithoutExtension(p_name)))
+        {
+            return null;
+        }
+        return LoadFromResThenShowWindow<T>(p_name, p_cb);
+    }
+
+    public void LoadNoEmptyGarageSlotWarnUi(LoadPopupComplete<TwoBtnDialoguePopup> p_cb)
+    {
+        LoadDialogWindow("Assets/Bundles/UIPrefabs/Popup/NoEmptyGarageSlotWarnUi.prefab", p_cb, true);
+    }
+
+    /// <summary>
+    /// Returns false when the local player holds at least p_cost bills. Otherwise onShow runs, a
+    /// two-button dialogue tells the shortfall (its buy button opens the hard-currency shop),
+    /// onClose runs when either button closes it, and true is returned.
+    /// </summary>
+    public bool ShowNotEnoughBillsDialogBox(int p_cost, System.Action onShow = null, System.Action<GameObject> onClose = null)
+    {
+        int curBills = ELNONEX.Utils.Services.Get<PlayerManager>().GetLocalPlayer().Bill;
+        if (curBills >= p_cost)
+        {
+            return false;
+        }
+
+        if (onShow != null)
+        {
+            onShow();
+        }
+
+        LoadDialogTwoButtonBox(delegate(TwoBtnDialoguePopup p_popup)
+            {
+                string currencyText = LocalizationManager.Localize((int)TextID.Amount_HardCurrency);
+                p_popup.SetTitleText(string.Format(LocalizationManager.Localize((int)TextID.Window_notenoughCurrency_title), currencyText));
+                p_popup.SetBodyText(string.Format(LocalizationManager.Localize((int)TextID.Window_notenoughCurrency_body), currencyText, (p_cost - curBills).ToString("N0")));
+                p_popup.SetLeftBtnText(LocalizationManager.Localize((int)TextID.BtnCancel));
+                p_popup.SetRightBtnText(LocalizationManager.Localize((int)TextID.BtnBuy));
+                p_popup.SetLeftBtnCb(delegate()
+                    {
+                        if (onClose != null)
+                        {
+                            onClose(p_popup.gameObject);
+                        }
+                    });
+                p_popup.SetRightBtnCb(delegate()
+                    {
+                        if (onClose != null)
+                        {
+                            onClose(p_popup.gameObject);
+                        }
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.SHOW_SHOP_HARD_CURRENCY, null);
+                    });
+            }, true);
+        return true;
+    }
+
+    /// <summary>
+    /// The canvas camera's motion blur runs while a dialogue's showing effect plays, p_duration
+    /// seconds.
+    /// </summary>
+    public void EnableShowingEffect(float p_duration)
+    {
+        EnableMotionBlur(true);
+        ELNONEX.Utils.Services.Get<ELNONEX.TimerManager>().Schedule(p_duration, (a) =>
+        {
+            EnableMotionBlur(false);
+        });
+    }
+
+    /// <summary>
+    /// A car won from the gacha flashes the garage screen.
+    /// </summary>
+    public void ShowGachaEffect()
+    {
+        ShowScreenFlash();
     }
 }

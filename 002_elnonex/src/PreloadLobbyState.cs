@@ -119,7 +119,7 @@ public class PreloadLobbyState : ELNONEX.StateManagement.GameState
     /// </summary>
     private void Restart()
     {
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventManager.EventId.ClearDataForEngineRestart, null);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ClearDataForEngineRestart, null);
 
         PopupManager.Instance.DestroyAllBasePage();
         PopupManager.Instance.DestroyAllPopups();

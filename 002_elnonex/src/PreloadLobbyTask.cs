@@ -45,13 +45,13 @@ public class PreloadLobbyTask : ELNONEX.StateManagement.Task {
         HUD.StartupTask preloadStartupTask		= new HUD.PreloadLobbyStartupTask(preloadStartup);
 		m_startupManager.AddTask(preloadStartupTask);
         // Sent outside the task manager, so it does not count toward progress.
-        HTTPRequests.AnnouncementRequest.Send();
+        ELNONEX.HTTPRequests.AnnouncementRequest.Send(false);
 
 		System.Collections.Generic.List<long> friendIds = Services.Get<FriendsService>().GetFriendIds();
 		// Skipped when there are no friends so an empty id list is never requested.
 		if (friendIds != null && friendIds.Count > 0 )
 		{
-			HTTPRequests.GetUserProfile.Send(friendIds);
+			ELNONEX.HTTPRequests.GetUserProfile.Send(friendIds);
 		}
 
 		m_startupManager.Start();

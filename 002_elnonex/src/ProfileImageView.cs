@@ -9,6 +9,19 @@ public class ProfileImageView : MonoBehaviour
     [SerializeField]
     private RawImage m_profileImage;
 
+    public ProfileImageView()
+    {
+    }
+
+    /// <summary>
+    /// A view over the picture of a ProfileImageElements holder, for rows that carry no view of
+    /// their own.
+    /// </summary>
+    public ProfileImageView(ProfileImageElements elements)
+    {
+        m_profileImage = elements.ProfileImage;
+    }
+
     public void SetProfileImage(Texture texture)
     {
         if (null != m_profileImage)

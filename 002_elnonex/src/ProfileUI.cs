@@ -71,7 +71,7 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
         void Awake()
         {
             m_gameEventListener = new GameEventListener();
-            m_gameEventListener.ListenForEvent(EVT.FAVECAR_FOUND, OnGotFaveCar);
+            m_gameEventListener.ListenForEvent(EGameEvents.FAVECAR_FOUND, OnGotFaveCar);
         }
 
 
@@ -136,9 +136,9 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
             {
                 // Guarded so that calling Init again on the same screen does not register a second
                 // status handler.
-                if (m_gameEventListener != null && !m_gameEventListener.isListeningForEvent(EVT.USER_STATUS_CHANGED))
+                if (m_gameEventListener != null && !m_gameEventListener.isListeningForEvent(EGameEvents.USER_STATUS_CHANGED))
                 {
-                    m_gameEventListener.ListenForEvent(EVT.USER_STATUS_CHANGED, OnUserStatusChanged);
+                    m_gameEventListener.ListenForEvent(EGameEvents.USER_STATUS_CHANGED, OnUserStatusChanged);
                 }
 
                 SetOnlineText(Services.Get<OnlineStatusChecker>().GetUserStatus(m_profileUserID));
@@ -403,7 +403,7 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
             {
                 foreach (AchievementSettings.AchievementType achiType in Enum.GetValues(typeof(AchievementSettings.AchievementType)))
                 {
-                    if (achiType == AchievementSettings.AchievementType.IGNORE)
+                    if (achiType == AchievementSettings.AchievementType.NONE)
                     {
                         // We don't show all the achievements in this list.
                         continue;
@@ -479,7 +479,7 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
                 return;
             }
             // 监听返回的事件
-            m_gameEventListener.ListenForEvent(EVT.ON_NAME_CHANGE, OnUserNameChanged);
+            m_gameEventListener.ListenForEvent(EGameEvents.ON_NAME_CHANGE, OnUserNameChanged);
 
             // 发送http请求，修改昵称
             ChangeUserName.Send(playerName);
@@ -487,7 +487,7 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
         // 发送修改昵称，名称后收到的返回数据
         private EventResult OnUserNameChanged(object evtData)
         {
-            m_gameEventListener.StopListeningForEvent(EVT.ON_NAME_CHANGE);
+            m_gameEventListener.StopListeningForEvent(EGameEvents.ON_NAME_CHANGE);
 
 
             // A null or false reply leaves the entered text in the field without reloading the

@@ -7,7 +7,6 @@ using ELNONEX.Utils;
 using ELNONEX.Service;
 using ELNONEX.RB.Data;
 using ELNONEX.HTTPRequests;
-using RI.DeepLink;
 
 public class QRCodeUI : MonoBehaviour, IPopupClosed
 {
@@ -49,8 +48,8 @@ public class QRCodeUI : MonoBehaviour, IPopupClosed
 #if UNITY_ANDROID
         m_listener = new EventListener();
 
-        m_listener.ListenForEvent(EVT.CLOSE_POPUP, OnBackClicked);
-        m_listener.ListenForEvent(EVT.OPEN_CREATE_MATCH_POPUP, OnCreateMatchUiShowed);
+        m_listener.ListenForEvent(EGameEvents.CLOSE_POPUP, OnBackClicked);
+        m_listener.ListenForEvent(EGameEvents.OPEN_CREATE_MATCH_POPUP, OnCreateMatchUiShowed);
 #endif
     }
 

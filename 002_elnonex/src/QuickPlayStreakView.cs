@@ -3,10 +3,8 @@ using ELNONEX.UI.Views;
 using ELNONEX;
 using ELNONEX.Utils;
 using UnityEngine.UI;
-using RI.MegaRoad;
 using ELNONEX.Service;
 using UnityEngine.SocialPlatforms.Impl;
-using RI.Cloud;
 using ELNONEX.Event;
 
 /// <summary>
@@ -30,7 +28,7 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
 		GameObject.Destroy(this.gameObject);
 	}
 
-	public void TransitionIn(IViewDelegates.TransitionDone callback) {
+	public void TransitionIn(IViewDelegates.TransitionDone callback = null) {
 		MainUiManager.Instance.ShowMainBg(true);
 		MainUiManager.Instance.ShowUI(this.transform);
 
@@ -43,7 +41,7 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
 		if (callback != null) callback();
 	}
 
-	public void TransitionOut(IViewDelegates.TransitionDone callback) {
+	public void TransitionOut(IViewDelegates.TransitionDone callback = null) {
 		MainUiManager.Instance.HideUI(this.transform);
 
 		// Gives the car camera back its normal output; if it kept rendering into the preview

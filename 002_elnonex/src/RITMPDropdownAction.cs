@@ -1,5 +1,4 @@
 using ELNONEX.Event;
-using RI.Music;
 using ELNONEX.UI;
 using ELNONEX.Utils;
 

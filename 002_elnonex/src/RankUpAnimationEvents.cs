@@ -10,11 +10,11 @@ public class RankUpAnimationEvents : MonoBehaviour
 	// Animation Events:
 	public void OnTransInFinished()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.AnimationTransInFinished, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.AnimationTransInFinished, null);
 	}
 
 	public void OnTierUpFinished()
 	{
-		Services.Get<EventManager>().SendEvent(EventId.AnimationTierUpFinished, null);
+		Services.Get<EventManager>().SendEvent(EGameEvents.AnimationTierUpFinished, null);
 	}
 }

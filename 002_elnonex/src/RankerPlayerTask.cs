@@ -70,9 +70,9 @@ public class RankerPlayerTask {
     {
         if (m_userID != Services.Get<PlayerManager>().GetLocalPlayerUserID())
         {
-            // "Online" and "in match" are exclusive: NOT_STARTED shows neither, InMatch shows only
+            // "Online" and "in match" are exclusive: Offline shows neither, InMatch shows only
             // the in-match label.
-            m_view.SetOnlineTextActive(status != OnlineStatusChecker.UserStatus.NOT_STARTED &&
+            m_view.SetOnlineTextActive(status != OnlineStatusChecker.UserStatus.Offline &&
                                             status != OnlineStatusChecker.UserStatus.InMatch);
         }
         else

@@ -2,9 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX;
-using RI.RequestHandle.App;
 using ELNONEX.RB.Data;
 using ELNONEX.Service;
+using ELNONEX.Utils;
 
 public class RateMeUI : MonoBehaviour
 {

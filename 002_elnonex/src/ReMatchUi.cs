@@ -4,7 +4,7 @@ using TMPro;
 using ELNONEX.Event;
 using ELNONEX.Networking.Messages;
 using ELNONEX.RB.Data;
-using GameEventTypes;
+using static GameEventTypes;
 
 public class ReMatchUi : MonoBehaviour
 {
@@ -44,8 +44,8 @@ public class ReMatchUi : MonoBehaviour
 	void Awake()
 	{
 		m_eventListener = new GameEventListener();
-		m_eventListener.ListenForEvent( ELNONEX.Event.EGameEvents.Challenge_ReadyToReMatch, OnGetOtherReadyToRematch );
-        m_eventListener.ListenForEvent( ELNONEX.Event.EGameEvents.Challenge_RejectReMatch, OnRecvRejctRematch );
+		m_eventListener.ListenForEvent( EGameEvents.Challenge_ReadyToReMatch, OnGetOtherReadyToRematch );
+        m_eventListener.ListenForEvent( EGameEvents.Challenge_RejectReMatch, OnRecvRejctRematch );
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ public class ReMatchUi : MonoBehaviour
 
     public void OnLeaveReMatchBtnClick()
     {
-        ELNONEX.Utils.Services.Get<EventManager>().SendEvent( ELNONEX.Event.EGameEvents.MainMenu_LeaveRematch );
+        ELNONEX.Utils.Services.Get<EventManager>().SendEvent( EGameEvents.MainMenu_LeaveRematch );
     }
 
     /// <summary>
@@ -128,7 +128,7 @@ public class ReMatchUi : MonoBehaviour
 
         RiDebug.Log( "Try to re-match, must go back to lobby firstly" );
 
-        ELNONEX.Utils.Services.Get<EventManager>().SendEvent( ELNONEX.Event.EGameEvents.MainMenu_LeaveRematch, tempGroupData );
+        ELNONEX.Utils.Services.Get<EventManager>().SendEvent( EGameEvents.MainMenu_LeaveRematch, tempGroupData );
         ELNONEX.Utils.Services.Get<NetworkDataManager>().IsCustomMatch = true;
         ELNONEX.Utils.Services.Get<NetworkDataManager>().IsGroupMatch  = true;
         ELNONEX.Utils.Services.Get<NetworkDataManager>().IsReMatch     = true;
@@ -284,7 +284,7 @@ public class ReMatchUi : MonoBehaviour
         }
 
         ELNONEX.Utils.Services.Get<ELNONEX.TimerManager>().Schedule( 1.0f, delegate(ELNONEX.Timer timer){
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent( ELNONEX.Event.EGameEvents.MainMenu_LeaveRematch );
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent( EGameEvents.MainMenu_LeaveRematch );
             if( null != tempMsgPopup )
             {
                 // Moved to the top after leaving so the popup stays above the UI opened by that
@@ -302,8 +302,8 @@ public class ReMatchUi : MonoBehaviour
     {
         if(m_eventListener!=null)
         {
-            m_eventListener.StopListeningForEvent( ELNONEX.Event.EGameEvents.Challenge_ReadyToReMatch );
-            m_eventListener.StopListeningForEvent( ELNONEX.Event.EGameEvents.Challenge_RejectReMatch );
+            m_eventListener.StopListeningForEvent( EGameEvents.Challenge_ReadyToReMatch );
+            m_eventListener.StopListeningForEvent( EGameEvents.Challenge_RejectReMatch );
             m_eventListener.Destroy();
             m_eventListener = null;
         }

@@ -4,7 +4,7 @@ using ELNONEX.UI.Views;
 using ELNONEX.Utils;
 using ELNONEX;
 using ELNONEX.Event;
-using RI.MegaRoad;
+using ELNONEX.UI;
 
 /// <summary>
 /// Holds the references for one highlight clip entry; it has no logic of its own, and other code

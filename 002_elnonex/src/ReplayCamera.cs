@@ -4,6 +4,8 @@ using ri;
 using System;
 using ELNONEX.RB.Data;
 using ELNONEX;
+using ELNONEX.Utils;
+using ELNONEX.Event;
 using TeamType = ri.MainGame.TeamType;
 
 /// <summary>

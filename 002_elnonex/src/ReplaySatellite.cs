@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Puts a replay satellite back at its starting pose. It expects at least one child.

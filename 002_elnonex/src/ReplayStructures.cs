@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
 using ELNONEX.RB.Data;
-using GameEvents;
+using static GameEvents;
 
-using ELNONEX.Networking.Messages.StartBattle;
+using static ELNONEX.Networking.Messages.StartBattle;
 using ri.MainGame;
 
 [System.Serializable]

@@ -1,24 +1,14 @@
 using UnityEngine;
-using JsonFx.Json;
 using ELNONEX.Event;
 using ELNONEX.Networking;
 using ELNONEX.Utils;
 using ELNONEX.Init;
 using ELNONEX.Networking.Server;
-using ELNONEX.Networking.Messages.StartBattle;
+using static ELNONEX.Networking.Messages.StartBattle;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.HTTPRequests;
-using RI.INetworkControl.Messages;
-using ELNONEX.Networking.GameLift.Messages.Entities;
-using RI.Loading;
-using RI.Analytics;
-using RI.TCP;
 using ELNONEX.Replay;
-using ReStart.Tcp.Messages.Server;
-using JsonFx.Serialization;
-using ReStart.Networking;
-using ReStart.Tcp;
 
 /// <summary>
 /// Replay task.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ELNONEX.UI;
 
 /// <summary>
 /// Card shown after a match. It holds a base card and the reward amount text.

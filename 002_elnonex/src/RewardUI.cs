@@ -5,10 +5,8 @@ using ELNONEX.Utils;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using GameInventoryServices;
-using RI.ChallengeSystem;
+using static GameInventoryServices;
 using ELNONEX.HTTPRequests;
-using RI.Supply;
 
 /// <summary>
 /// Full-screen reward reveal. Rewards are queued with SetReward and shown one at a time, oldest
@@ -148,13 +146,13 @@ public class RewardUI : MonoBehaviour , IPopupClosed
             switch (m_currentInventory.CurrencyData.CurrencyType)
             {
                 case "soft_currency":
-                    Services.Get<EventManager>().SendEvent(SoftCurrencyEvent.SoftCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.SoftCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
                     break;
                 case "parts_currency":
-                    Services.Get<EventManager>().SendEvent(PartsCurrencyEvent.PartsCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Part);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.PartsCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Part);
                     break;
                 case "hard_currency":
-                    Services.Get<EventManager>().SendEvent(HardCurrencyEvent.HardCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.HardCurrencyUpdated, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
                     break;
             }
         }
@@ -184,7 +182,7 @@ public class RewardUI : MonoBehaviour , IPopupClosed
     EventResult OnClaimGift(object eventData)
     {
         m_eventListener.StopListeningForEvent(EGameEvents.WEB_REQUEST_COMPLETE_CLAIM_GIFT);
-        Services.Get<EventManager>().SendEvent(EGPGSCustomEvent.bvr_android_receive_gift);
+        Services.Get<EventManager>().SendEvent(EGameEvents.bvr_android_receive_gift);
         OnButtonOkClick();
         m_giftId = 0;
         EndRewardUI();

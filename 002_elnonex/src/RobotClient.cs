@@ -13,10 +13,8 @@ using UnityEngine;
 using ri;
 using ri.Data;
 using ri.MainGame;
-using ri.GameModeResults;
-using ri.GameModeResults.Definitions;
 using LiteNetLib.Utils;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 
 /// <summary>
 /// One automated player that steps through login, clearing stale matchmaking, queueing, and

@@ -49,10 +49,10 @@ public class RobotClientControlPanelUI : MonoBehaviour
 		UIEventListener.Get(GameObjectUtils.FindChildByPath(gameObject, "ButtonDump"))
 			.onClick = ()=>{
 			// Writes the number of matches, then the client count for each match, to the log.
-			Services.Get<EventManager>().SendEvent(EventId.RobotClient_LogEvent, string.Format("Total Num Matches:{0}", m_numClientPerMatch.Count));
+			Services.Get<EventManager>().SendEvent(EGameEvents.RobotClient_LogEvent, string.Format("Total Num Matches:{0}", m_numClientPerMatch.Count));
 			foreach (KeyValuePair<int, int> pair in m_numClientPerMatch)
 			{
-				Services.Get<EventManager>().SendEvent(EventId.RobotClient_LogEvent, string.Format("Match id:{0} numClients:{1}", pair.Key, pair.Value));
+				Services.Get<EventManager>().SendEvent(EGameEvents.RobotClient_LogEvent, string.Format("Match id:{0} numClients:{1}", pair.Key, pair.Value));
 			}
 		};
 
@@ -82,7 +82,7 @@ public class RobotClientControlPanelUI : MonoBehaviour
 		}
 		data.serverAddr = m_serverName;
 
-		Services.Get<EventManager>().SendEvent(EventId.RobotClient_Start, data);
+		Services.Get<EventManager>().SendEvent(EGameEvents.RobotClient_Start, data);
 
 		// Start is disabled after one click, so bots are launched once per panel lifetime.
 		GameObjectUtils.GetChildComponentByPath<Button>(gameObject, "ButtonStart").interactable = false;

@@ -7,10 +7,11 @@ using ELNONEX.Networking.Messages;
 using ELNONEX.Networking.Realtime;
 using ELNONEX.Networking.Sockets;
 using ELNONEX.RB;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using UnityEngine;
 using ELNONEX.Event;
 using ELNONEX.Networking.Realtime.Messages;
+using ELNONEX.Utils;
 
 /// <summary>
 /// Game-server connection for one RobotClient, turning incoming packets into calls on that robot.

@@ -1,15 +1,13 @@
 using LiteNetLib;
 using LiteNetLib.Utils;
 using ELNONEX;
-using ELNONEX.GameMode.Domain.Models;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Networking;
 using ELNONEX.Networking.Client;
 using ELNONEX.Networking.Messages;
 using ELNONEX.Networking.Realtime;
-using ELNONEX.Networking.Utils;
 using ELNONEX.RB;
-using ELNONEX.Timer;
+using static ELNONEX.Timer;
 using ELNONEX.Utils;
 using ri.Data;
 using System.Collections.Generic;
@@ -96,6 +94,7 @@ public class RobotMatchClient : MonoBehaviour
             m_rtaService = new RobotRTAService(sessionData.sessionToken);
             m_rtaService.OnMatchMakerTeamInvitationCb = OnGetHostInvite;
             m_rtaService.OnMatchmakingMatchReadyCb = OnMatchReady;
+            m_rtaService.OnMatchmakingMatchPendingCb = OnMatchMakingPendingFinish;
             // The controller counts this callback, so a robot whose login fails keeps the whole
             // group from continuing.
             if (m_initFinishCallback != null)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using ELNONEX.UI;
 
 /// <summary>
 /// Tab visual state driven by its Toggle: dot, text and icon colours, an overlay image, and a text

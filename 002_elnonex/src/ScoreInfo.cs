@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonFx.Serialization;
 using ri.MainGame;
 
 public class ScoreInfo {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ELNONEX.UI;
-using RI.Sequence;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 using UnityEngine.UI;

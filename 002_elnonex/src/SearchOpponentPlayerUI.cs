@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using TMPro;
 using ELNONEX.Networking.Messages;
 using ELNONEX.Utils;

@@ -138,7 +138,7 @@ public class SelectedCarDestroyedPopup : MonoBehaviour, IPopupClosed
     {
         Color cacheColor = Color.clear;
 
-        (new ELNONEX.Utils.RiLinearTweener( 0.0f, 225.0f / 255.0f, 0.2f, 0.0f, ( float p_val ) =>
+        new ELNONEX.Utils.RiLinearTweener( 0.0f, 225.0f / 255.0f, 0.2f, 0.0f, ( float p_val ) =>
         {
             // Null checks guard against the popup being destroyed while a tween is still running.
             if( null != m_blackBackgroundImage )
@@ -147,9 +147,9 @@ public class SelectedCarDestroyedPopup : MonoBehaviour, IPopupClosed
                 cacheColor.a = p_val;
                 m_blackBackgroundImage.color = cacheColor;
             }
-        }, 0.03f ));
+        }, 0.03f );
 
-        (new ELNONEX.Utils.RiLinearTweener( 0.0f, 1.0f, 0.2f, 0.0f, (float p_val) =>
+        new ELNONEX.Utils.RiLinearTweener( 0.0f, 1.0f, 0.2f, 0.0f, (float p_val) =>
         {
             if( null != m_backgroundImage )
             {
@@ -157,12 +157,12 @@ public class SelectedCarDestroyedPopup : MonoBehaviour, IPopupClosed
                 cacheColor.a = p_val;
                 m_backgroundImage.color = cacheColor;
             }
-        }, 0.03f ));
+        }, 0.03f );
 
-        (new ELNONEX.Utils.RiLinearTweener( 0.0f, 1.0f, 1.0f, 0.3f, (float p_val) =>
+        new ELNONEX.Utils.RiLinearTweener( 0.0f, 1.0f, 1.0f, 0.3f, (float p_val) =>
         {
             SetAllUiAlpha( p_val );
-        }, 0.03f ));
+        }, 0.03f );
     }
 
     public void SetTitleText( string text )

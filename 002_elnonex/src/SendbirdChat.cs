@@ -15,6 +15,10 @@ public class SendbirdChat : MonoBehaviour
     public const string META_KEY_DISPLAY_NAME = "displayName";
     public const string META_KEY_OWNER_ID = "ownerId";
     public const string META_KEY_KICKED_OUT_USERS = "kickedOutUsers";
+    /// <summary>
+    /// Start of every group channel url; the rest is the id a room link carries.
+    /// </summary>
+    public const string CHAT_CHANNEL_PREFIX = "sendbird_group_channel_";
 
     #region Variables
     static private OpenChannel m_publicChannel = null;

@@ -2,7 +2,6 @@ using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.RB.Data;
-using RI.Tools;
 using ELNONEX.Utils;
 using System;
 using System.Collections.Generic;
@@ -76,7 +75,7 @@ public class ShoppingUi : MonoBehaviour
             return;
         }
 
-        m_serverData = Json.FromJson<IapDataRoot>(p_payload);
+        m_serverData = JsonUtility.FromJson<IapDataRoot>(p_payload);
         if (null != m_serverData)
         {
             m_serverData.PostProcess();
@@ -204,11 +203,11 @@ public class ShoppingUi : MonoBehaviour
 
             while (iter.MoveNext())
             {
-                if (iter.Current.type != _productType)
+                if (iter.Current.productEnumType != _productType)
                     continue;
 
-                if(iter.Current.costType == IAPSettings.EItemType.Kudos && 
-                   iter.Current.type == IAPSettings.EProductType.Purchase)
+                if(iter.Current.costEnumType == IAPSettings.EItemType.Coins && 
+                   iter.Current.productEnumType == IAPSettings.EProductType.Purchase)
                 {
                     // Soft-to-hard packs are hidden once today's soft-to-hard total reaches the
                     // daily cap. If any part of the log is null, the check is skipped and the pack
@@ -303,7 +302,7 @@ public class ShoppingUi : MonoBehaviour
 
     private void OnProductClicked(GameObject sender)
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(SfxType.BtnSelect, false, false, 0f, 0.5f, 1f);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0f, 0.5f, 1f);
 
         // The product GameObject's name holds the setting id, as set in SetupProdouct. Any other
         // name makes int.Parse throw.
@@ -313,12 +312,12 @@ public class ShoppingUi : MonoBehaviour
 
         m_exchangeConfirmUi.SetIcons(setting);
 
-        switch(setting.type)
+        switch(setting.productEnumType)
         {
             case IAPSettings.EProductType.Purchase:
-                if(IAPSettings.EItemType.Kudos == setting.costType)
+                if(IAPSettings.EItemType.Coins == setting.costEnumType)
                 {
-                    // Kudos-cost packs trade soft currency for hard currency through the backend
+                    // Coin-cost packs trade soft currency for hard currency through the backend
                     // rather than the store. The result arrives through
                     // Network_CurrencyToHardExchangeDone.
                     m_exchangeConfirmUi.Setup(string.Format("+{0}", setting.amount), string.Format("-{0}", setting.price), () =>
@@ -419,7 +418,7 @@ public class ShoppingUi : MonoBehaviour
         // callback is not registered twice.
         if (!m_purchaseDoneBtnEffect.m_IsShowing)
         {
-            m_purchaseDoneBtnEffect.RegisterCb((GameObject sender) =>
+            m_purchaseDoneBtnEffect.RegisterCb(() =>
             {
                 OnCloseBtnClick();
             });
@@ -479,11 +478,11 @@ public class ShoppingUi : MonoBehaviour
 
         if(iconWithText != null){
 
-            switch (setting.type)
+            switch (setting.productEnumType)
             {
                 case IAPSettings.EProductType.Exchange:
                 case IAPSettings.EProductType.Purchase:
-                    iconWithText.SetIconSprite(setting.purchaseType);
+                    iconWithText.SetIconSprite(setting.purchaseEnumType);
                     iconWithText.SetText(setting.amount.ToString());
                     break;
             }
@@ -497,11 +496,11 @@ public class ShoppingUi : MonoBehaviour
     {
         IconWithText iconWithText = GameObjectUtils.GetChildComponentByPath<IconWithText>(gameObj, "BottomIconWithText");
 
-        iconWithText.SetIconSprite(setting.costType);
+        iconWithText.SetIconSprite(setting.costEnumType);
 
         // Only real-money packs, which have no item cost type, get a dollar sign. Currency costs
         // show the bare number.
-        if(IAPSettings.EProductType.Purchase == setting.type && IAPSettings.EItemType.None == setting.costType)
+        if(IAPSettings.EProductType.Purchase == setting.productEnumType && IAPSettings.EItemType.None == setting.costEnumType)
         {
             iconWithText.SetText(string.Format("$ {0}", setting.price));
         }

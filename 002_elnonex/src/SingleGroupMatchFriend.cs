@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
+using ELNONEX;
 using ELNONEX.Service;
 using ELNONEX.HTTPRequests;
 using ri.MainGame;
@@ -57,7 +58,7 @@ public class SingleGroupMatchFriend : MonoBehaviour
         // Listeners are registered in Awake so rows that start hidden still receive status changes
         // and show themselves again.
         m_eventListener.ListenForEvent(EGameEvents.User_StatusChanged, OnUserStatusChanged);
-        m_eventListener.ListenForEvent(CommunicationSources.Event.RI_CountryCode, OnGetUserRegion);
+        m_eventListener.ListenForEvent(EGameEvents.RI_CountryCode, OnGetUserRegion);
     }
 
     public void Show(SendBird.User p_user, string p_userId, GroupMatchMemberSelectionUi p_ui)
@@ -99,7 +100,7 @@ public class SingleGroupMatchFriend : MonoBehaviour
     //click toggle sound
     public void OnTeamToggleClick(int p_team)
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundEnum.UI_GROUPMATCH_PLAYER_COLOR_CHANGE_BTN_CLICK);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
 
         m_selectionUi.UpdateTeamNumberInfoText();
     }

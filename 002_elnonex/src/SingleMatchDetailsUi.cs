@@ -212,7 +212,7 @@ public class SingleMatchDetailsUi : MonoBehaviour
                 }
                 );
         }
-        else if (!PopupManager.Instance.NeedToShowNotEnoughCurrencyDialog(m_data.m_serverData.data.entry_fee, "soft_currency", null))
+        else if (!PopupManager.Instance.NeedToShowNotEnoughCurrencyDialog(m_data.m_serverData.data.entry_fee, "soft_currency"))
         {
             StartMatch();
         }

@@ -68,7 +68,7 @@ public class SingleMatchItem : MonoBehaviour
 
         // Offline, only arenas with an entry fee are masked; free arenas stay playable without
         // network.
-        if (ELNONEX.Tools.Network.CheckNetwork())
+        if (Tools.Network.CheckNetwork())
         {
             m_offlineMask.SetActive(false);
         }

@@ -346,7 +346,7 @@ public class SingleTrainingSelectionUi : MonoBehaviour
 
 	private string UpdateRecord()
 	{
-		LocalPlayerCtrl localPlayer = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false);
+		LocalPlayerCtrl localPlayer = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false);
 		// Players still in the first-time tutorial get an empty record line, whatever the mode.
 		if (!localPlayer.GetProfile().data.IsFinishedFTUE())
 		{
@@ -410,20 +410,20 @@ public class SingleTrainingSelectionUi : MonoBehaviour
 			// The countdown targets one day after NextPracticeTime. Example: if NextPracticeTime
 			// is 09:00 yesterday and it is now 08:30, 30 minutes remain and the text reads
 			// 00:30:00.
-			TimeSpan timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).NextPracticeTime.AddDays(1.0) - DateTime.Now;
+			TimeSpan timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).NextPracticeTime.AddDays(1.0) - DateTime.Now;
 			// Any running timer is cancelled before a new one may start, so repeated Setup calls
 			// never stack several once-a-second timers.
 			CancelInvoke("CoolDownTimer");
 			// The once-a-second timer runs whenever TimesPracticed is not exactly 10, including
 			// while entries are still left, so a refill can be noticed as soon as the deadline
 			// passes.
-			if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed != 10)
+			if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed != 10)
 			{
 				InvokeRepeating("CoolDownTimer", 0f, 1f);
 			}
-			if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed > 0)
+			if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed > 0)
 			{
-				return string.Format("Entries Left: {0}", ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed);
+				return string.Format("Entries Left: {0}", ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed);
 			}
 			// Only Hours, Minutes and Seconds are shown, so any whole days in the span do not
 			// appear. A span that has already gone negative formats with minus signs until
@@ -442,7 +442,7 @@ public class SingleTrainingSelectionUi : MonoBehaviour
 	/// </summary>
 	public bool IsLocked()
 	{
-		int ftue_progress = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).GetProfile().data.ftue_progress;
+		int ftue_progress = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).GetProfile().data.ftue_progress;
 		switch (m_gameMode)
 		{
 		case ELNONEX.GameMode.Practice_HitBall:
@@ -837,7 +837,7 @@ public class SingleTrainingSelectionUi : MonoBehaviour
 			{
 				// Entry into limited practice is checked again when the effect finishes, so a
 				// press with no entries left does nothing.
-				if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed > 0)
+				if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed > 0)
 				{
 					FtueMatchTrainingController.EnterToPracticeMode(ELNONEX.GameMode.Practice_FreePlayWithAI);
 					ELNONEX.Utils.Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = m_index;
@@ -931,22 +931,22 @@ public class SingleTrainingSelectionUi : MonoBehaviour
 	{
 		// Recomputed every tick from the clock rather than counted down, so a paused or skipped
 		// tick does not make the shown time drift.
-		TimeSpan timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).NextPracticeTime.AddDays(1.0) - DateTime.Now;
+		TimeSpan timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).NextPracticeTime.AddDays(1.0) - DateTime.Now;
 		// In debug mode the wait is ten minutes after NextPracticeTime instead of one day, which
 		// makes the refill testable.
 		if (ELNONEX.ServIns.GameSettingsService.Data.IsDebugMode)
 		{
-			timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).NextPracticeTime.AddMinutes(10.0) - DateTime.Now;
+			timeSpan = ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).NextPracticeTime.AddMinutes(10.0) - DateTime.Now;
 		}
 		// Once the deadline has passed, the entries are refilled, the count is shown and the timer
 		// stops itself. Nothing restarts it until UpdateRecord runs again.
 		if (timeSpan.TotalSeconds <= 0.0)
 		{
-			ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).ResetPracticesTimes();
-			m_recordText.text = string.Format("Entries Left: {0}", ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed);
+			ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).ResetPracticesTimes();
+			m_recordText.text = string.Format("Entries Left: {0}", ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed);
 			CancelInvoke("CoolDownTimer");
 		}
-		else if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(returnNullIfUnset: false).TimesPracticed <= 0)
+		else if (ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(ignoreNullError: false).TimesPracticed <= 0)
 		{
 			m_recordText.text = string.Format("More Entries in:\n<color=red>{0:00}:{1:00}:{2:00}</color>", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
 		}

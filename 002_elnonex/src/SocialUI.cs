@@ -162,7 +162,7 @@ public class SocialUI : MonoBehaviour
 
     public void OnTabClicked(int clickIndex)
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SfxBtnClick02, false);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false);
         OnTab(clickIndex);
     }
 
@@ -257,15 +257,15 @@ public class SocialUI : MonoBehaviour
         // the effect finishes, and repeated taps are ignored while it plays.
         if (null == m_btnEffect)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SfxBtnClick02, false);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false);
             ShowEditPlayerNameWindow();
             return;
         }
 
         if(!m_btnEffect.m_IsShowing)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SfxBtnClick02, false);
-            m_btnEffect.RegisterCb((GameObject sender) =>
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false);
+            m_btnEffect.RegisterCb(() =>
             {
                 ShowEditPlayerNameWindow();
             });

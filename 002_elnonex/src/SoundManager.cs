@@ -6,7 +6,6 @@ using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
 
-using Event = ELNONEX.Event.Event;
 using ELNONEX.Event;
 
 public class SoundManager : MonoBehaviour
@@ -20,7 +19,12 @@ public class SoundManager : MonoBehaviour
         SCC_BGM_03, 
         SCC_BGM_06 = 6, 
         
-        SFX_LAST_INDEX      
+        SFX_LAST_INDEX,
+        /// <summary>
+        /// The settings screen's music, by its number; after SFX_LAST_INDEX, so the resource loop
+        /// does not count it.
+        /// </summary>
+        BGM_UI_300 = 300
     };
 
     public enum SFX_DEFINE
@@ -155,7 +159,7 @@ public class SoundManager : MonoBehaviour
         m_timeUpdateWave -= Time.deltaTime;
         if (m_timeUpdateWave <= 0.0f)
         {
-            Services.Get<EventManager>().SendEvent(EventId.BGM_UPDATE_WAVE);
+            Services.Get<EventManager>().SendEvent(EGameEvents.BGM_UPDATE_WAVE);
             m_timeUpdateWave = TIME_UPDATE_WAVE;
         }
     }
@@ -281,7 +285,7 @@ public class SoundManager : MonoBehaviour
 
         // Listeners get BGM_STARTED before BgmData and m_currentBgmIndex are updated, so a handler
         // that reads them here still sees the previous track.
-        Services.Get<EventManager>().SendEvent(EventId.BGM_STARTED, data);
+        Services.Get<EventManager>().SendEvent(EGameEvents.BGM_STARTED, data);
 
         BgmData = data;
         m_currentBgmIndex = (BGM_DEFINE)data.Index;
@@ -698,5 +702,18 @@ public class SoundManager : MonoBehaviour
             StopCoroutine(m_checkBundle);
             m_checkBundle = null;
         }
+    }
+
+    /// <summary>
+    /// A sound given by its number is the SFX_DEFINE of that value.
+    /// </summary>
+    public void PlaySfx(int sfxIndex, bool overridePrevious = false, bool loop = false, float time = 0, float volume = m_baseVolume, float pitch = 1.0f)
+    {
+        PlaySfx((SFX_DEFINE)sfxIndex, overridePrevious, loop, time, volume, pitch);
+    }
+
+    public void PlaySfxPitch(bool pitchUp, int sfxIndex, float from, float to, bool loop = false, float time = 0.5f, float delay = 0.0f, float volume = m_baseVolume, bool forceValue = false, bool forceStopOther = true)
+    {
+        PlaySfxPitch(pitchUp, (SFX_DEFINE)sfxIndex, from, to, loop, time, delay, volume, forceValue, forceStopOther);
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ELNONEX.UI.Popups;
 using ELNONEX.Card;
 using ELNONEX;
 using ELNONEX.Event;
@@ -37,7 +36,7 @@ public class BaseCardTask
         {
             view.SetCardImageSize(viewSzie * SKILL_IMAGE_SIZE);
             // The cast assumes a Skill content type always yields a SkillCard from the factory.
-            SkillCard skillCard = (SkillCard)card;
+            ELNONEX.Card.SkillCard skillCard = (ELNONEX.Card.SkillCard)card;
             view.SetCardNameText(skillCard.GetCarTypeName());
         }
         else if (CardUtility.GetCardContentType(sku) == CardContentType.Skin ||
@@ -162,7 +161,7 @@ public class CardAnimationTask
 
     void UpdateSkillRewardData()
     {
-        SkillCard skillCard = (SkillCard)m_card;
+        ELNONEX.Card.SkillCard skillCard = (ELNONEX.Card.SkillCard)m_card;
 
         SingleCarDataRoot cardData = Services.Get<SkillCardService>().SkillCardData.GetItemBySku(m_itemData.target);
         SkillCardService.SkillCardsType cardType = Services.Get<SkillCardService>().GetSkillTypeLocal(cardData.data.upgrade_type);
@@ -253,7 +252,7 @@ public class CardAnimationTask
 
         float amount = Mathf.Lerp(endAmount - startAmount, endAmount, value);
 
-        SkillCard skillCard = (SkillCard)m_card;
+        ELNONEX.Card.SkillCard skillCard = (ELNONEX.Card.SkillCard)m_card;
 
         SingleCarDataRoot cardData = Services.Get<SkillCardService>().SkillCardData.GetItemBySku(m_itemData.target);
         SkillCardService.SkillCardsType cardType = Services.Get<SkillCardService>().GetSkillTypeLocal(cardData.data.upgrade_type);

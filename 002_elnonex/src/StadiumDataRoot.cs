@@ -75,6 +75,18 @@ public class SingleStadiumData
     public int hard_currency_fee;
     public int winning_cut_percent;
     public int humans_only;
+    public int roundTimeInMin;
+    public int roundtimeinsecs;
+    /// <summary>
+    /// The entry fee as a share of the player's coins (below 1).
+    /// </summary>
+    public float entry_percentage;
+    public int unlock_cost;
+    public Client_BattleArenas.Tier tier;
+    /// <summary>
+    /// Seconds a challenge to this arena stays open.
+    /// </summary>
+    public int match_making_time;
 }
 
 [System.Serializable]

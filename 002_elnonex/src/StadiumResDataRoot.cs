@@ -35,6 +35,11 @@ public class StadiumResData
     public int score_lose;
     public int per_goal_score;
     public int per_goal_diff;
+    public string desc;
+    public string titleLogo;
+    public string backgroundImage;
+    public string stadiumImage;
+    public string stadiumImageAtlas;
 
     public StadiumData m_serverData;
 
@@ -77,5 +82,17 @@ public class StadiumResData
 
             m_serverData.permissions[0] = "play";
         }
+    }
+
+    /// <summary>
+    /// The winner takes both entry fees less the arena's cut; 0 without server data.
+    /// </summary>
+    public int GetReward()
+    {
+        if (m_serverData == null || m_serverData.data == null)
+        {
+            return 0;
+        }
+        return m_serverData.data.entry_fee * 2 * (100 - m_serverData.data.winning_cut_percent) / 100;
     }
 }

@@ -66,7 +66,7 @@ public class StatusMessageAnimation : MonoBehaviour
         m_icon.color = color;
         // This overwrites the alpha of 1 set just above. Both team colours have alpha 0, so the
         // icon starts hidden until TweenFontSprite fades it in.
-        if (ELNONEX.Utils.Services.Get<MainGameDataManager>().MyBulletCar.TeamType == BulletCarTeamType.Red)
+        if (ELNONEX.Utils.Services.Get<MainGameDataManager>().MyBulletCar.TeamType == ri.MainGame.TeamType.Red)
         {
             m_icon.color = m_redStartColor;
         }

@@ -4,7 +4,6 @@ using System.Collections;
 using ELNONEX.Utils;
 using ELNONEX.UI;
 using ELNONEX.Event;
-using ELNONEX.Helper;
 
 /// <summary>
 /// Inspector-assigned objects for one step of the streak strip; StreakView expects every field set
@@ -280,7 +279,7 @@ public class StreakAnimation : MonoBehaviour {
 
     void OnCoinAnimationComplete()
     {
-        Services.Get<EventManager>().SendEvent(EventId.TriggerCarnivalFlyMoveUp);
+        Services.Get<EventManager>().SendEvent(EGameEvents.TriggerCarnivalFlyMoveUp);
 
         // Step 7 is the last one, so there is no next step to slide to or unlock.
         if(m_currentStreak == 7)
@@ -334,6 +333,6 @@ public class StreakAnimation : MonoBehaviour {
 
     void OnAnimationComplete()
     {
-        Services.Get<EventManager>().SendEvent(EventId.OnCarnivalFlyComplete);
+        Services.Get<EventManager>().SendEvent(EGameEvents.OnCarnivalFlyComplete);
     }
 }

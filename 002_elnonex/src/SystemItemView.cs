@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ELNONEX.UI;
 
 /// <summary>
 /// One entry in the system message list: title, text and time.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ELNONEX.Service;
 using ELNONEX.RB.Data;
-using ELNONEX.Game;
 
 /// <summary>
 /// Each frame adds a skid mark quad under every tire whose downward ray hits ground within 1 unit.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RI.ComponentModel;
 using TMPro;
 
 /// <summary>

@@ -1,17 +1,10 @@
 using UnityEngine;
-using RiExtensions;
 using ri;
-using ri.Utils;
 using TMPro;
-using ri.MainGame.GameObjModule;
 using ELNONEX;
 using ELNONEX.Utils;
-using ri.Model;
-using ri.CompilerFlags;
 using ELNONEX.Event;
-using RI.StateMachine;
 using ri.MainGame;
-using RI.MainGame;
 
 
 public class TrainingModeInstructionUi : MonoBehaviour 

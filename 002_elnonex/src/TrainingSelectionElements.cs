@@ -1,6 +1,4 @@
-using ELNONEX.UI.ModalWindow;
 using TMPro;
-using UI.Scroller;
 using UnityEngine;
 
 /// <summary>

@@ -22,7 +22,7 @@ public class TreeViewNodeCtrl : MonoBehaviour {
 		// Folding hides the child grid and announces the change with the node's name, so listeners
 		// can lay out again using GetTotalHeight.
 		m_grid.gameObject.SetActive(!fold);
-        Services.Get<EventManager>().SendEvent (EventId.OnChangedTreeViewNodeFold, new FoldChangedDataObj(){name=gameObject.name, fold=fold});
+        Services.Get<EventManager>().SendEvent (EGameEvents.OnChangedTreeViewNodeFold, new FoldChangedDataObj(){name=gameObject.name, fold=fold});
 	}
 
 	private void RefreshGridHeight()

@@ -271,4 +271,14 @@ public class TwoBtnDialoguePopup : MonoBehaviour
             }
         }
     }
+
+    /// <summary>
+    /// Adds the price to the right button's text and shows the currency's icon: bills for
+    /// "hard_currency", coins for any other.
+    /// </summary>
+    public void SetCurrencyAndPrice(string currency, int price)
+    {
+        SetRightBtnText(string.Format("{0} {1}", m_rightBtnText.text, price));
+        Services.Get<ELNONEX.ResourceManager>().LoadSprite("hard_currency" == currency ? "CZ_Currency_Bills_03" : "CZ_Currency_Coins_03", "ShoppingUIAtlas", SetIcon, "ui_shopping");
+    }
 }

@@ -106,7 +106,7 @@ public class TwoButtonsDialogUI : MonoBehaviour
     {
         if (null == m_leftBtnEffect)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.Sfx.SFX_COMMON_CLICK);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4);
 
             if (m_buttonLeftOnClicked != null) 
             {
@@ -116,7 +116,7 @@ public class TwoButtonsDialogUI : MonoBehaviour
         }
         else if (false == m_leftBtnEffect.m_IsShowing)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.Sfx.SFX_COMMON_CLICK);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4);
 
             // The callback and the close are deferred until the effect calls back. The effect must
             // be started after registering.
@@ -139,7 +139,7 @@ public class TwoButtonsDialogUI : MonoBehaviour
     {
         if (null == m_rightBtnEffect)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.Sfx.SFX_COMMON_CLICK);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4);
             if (m_buttonRightOnClicked != null)
             {
                 m_buttonRightOnClicked();
@@ -148,7 +148,7 @@ public class TwoButtonsDialogUI : MonoBehaviour
         }
         else if (false == m_rightBtnEffect.m_IsShowing)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.Sfx.SFX_COMMON_CLICK);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4);
             m_rightBtnEffect.RegisterCb(() =>
             {
                 if (m_buttonRightOnClicked != null)
@@ -166,7 +166,7 @@ public class TwoButtonsDialogUI : MonoBehaviour
     /// </summary>
     public void OnCloseBtnClick()
     {
-        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.Sfx.SFX_COMMON_CLICK);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_4);
 
         // While the connection check icon is shown, this button cannot dismiss the popup.
         if (IsConnectChecking)

@@ -10,7 +10,7 @@ public class UniqueIdTransforms
     public BRigidBody rigidBody;
     public string prefabPath;
 
-    public UniqueIdTransforms(System.Guid uid, BulletUnity.BRigidBody rigid, string prefab)
+    public UniqueIdTransforms(System.Guid uid, BulletUnity.BRigidBody rigid, string prefab = null)
     {
         uniqueId = uid; rigidBody = rigid; prefabPath = prefab;
     }

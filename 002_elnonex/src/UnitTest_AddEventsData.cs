@@ -1,5 +1,6 @@
 using UnityEngine;
 using SimpleUnitTesting;
+using Utils = ELNONEX.Utils;
 
 public class UnitTest_AddEventsData : BaseUnitTesting
 {

@@ -77,7 +77,7 @@ public class UnitTest_AddRobot : SimpleUnitTesting.BaseUnitTesting
 		m_tmpRobotIds.RemoveAt (0);
 
 		ELNONEX.MainUiManager.Instance.HideScDebugUI ();
-		Services.Get<EventManager>().SendEvent(EventId.Debug_CreateTestRobot, true, false);
+		Services.Get<EventManager>().SendEvent(EGameEvents.Debug_CreateTestRobot, true, false);
 	}
 
 
@@ -121,7 +121,7 @@ public class UnitTest_AddRobot : SimpleUnitTesting.BaseUnitTesting
 			// Each robot schedules the next one, so the chain stops once m_tmpRobotIds is empty.
 			Services.Get<TimerManager>().Schedule(0.5f, this.StartCreateRobot);
 		} else {
-			Services.Get<EventManager>().SendEvent(EventId.Debug_CreateTestRobot, false, false);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Debug_CreateTestRobot, false, false);
 		}
 	}
 	

@@ -34,7 +34,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 				UpdateFtueProgress.SendReset(delegate { 
 					MainUiManager.Instance.ActiveEventSystem ();
 					Destroy(p_popup.gameObject);
-					Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+					Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 				});
 			},
 			"ui_prefabs",
@@ -60,7 +60,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 					UpdateFtueProgress.Send(delegate { 
 						MainUiManager.Instance.ActiveEventSystem ();
 						Destroy(p_popup.gameObject);
-						Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+						Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 					});
 				});
 
@@ -93,7 +93,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 						UpdateFtueProgress.Send(delegate { 
 							MainUiManager.Instance.ActiveEventSystem ();
 							Destroy(p_popup.gameObject);
-							Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+							Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 						});
 					});
 				});
@@ -126,7 +126,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 							{
 								MainUiManager.Instance.ActiveEventSystem ();
 								Destroy(p_popup.gameObject);
-								Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+								Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 							});
 						});
 					});
@@ -159,7 +159,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 				player.SendStats(delegate(bool success) { 
 					MainUiManager.Instance.ActiveEventSystem ();
 					Destroy(p_popup.gameObject);
-					Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+					Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 				});
 				
 			},
@@ -193,7 +193,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
 									localPlayer.SetSeenAchievementFTUE(delegate(bool successed) { 
 										MainUiManager.Instance.ActiveEventSystem ();
 										Destroy(p_popup.gameObject);
-										Services.Get<EventManager>().SendEvent(EventId.FtueRestarted, null, false);
+										Services.Get<EventManager>().SendEvent(EGameEvents.FtueRestarted, null, false);
 									});
 								});
 							});
@@ -217,7 +217,7 @@ public class UnitTest_Ftue : SimpleUnitTesting.BaseUnitTesting
     [TestButton]
     public void PlayTrainingFtueMatch()
     {
-        Services.Get<EventManager>().SendEvent(EventId.Single_Play_Match_FTUE,GameMode.Practice_FreePlayWithAI);
+        Services.Get<EventManager>().SendEvent(EGameEvents.Single_Play_Match_FTUE,GameMode.Practice_FreePlayWithAI);
     }
 	
 }

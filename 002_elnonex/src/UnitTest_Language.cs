@@ -3,6 +3,7 @@ using ELNONEX.HTTPRequests;
 using SimpleUnitTesting;
 using UnityEngine;
 using UnityEngine.UI;
+using ELNONEX.UI;
 
 public class UnitTest_Language : BaseUnitTesting
 {

@@ -1,6 +1,7 @@
 using ELNONEX;
 using SimpleUnitTesting;
 using UnityEngine;
+using Utils = ELNONEX.Utils;
 
 public class UnitTest_LocalIP : BaseUnitTesting
 {

@@ -2,6 +2,7 @@ using System;
 using ELNONEX;
 using SimpleUnitTesting;
 using UnityEngine;
+using Utils = ELNONEX.Utils;
 
 public class UnitTest_LocalPort : BaseUnitTesting
 {

@@ -3,6 +3,7 @@ using ELNONEX;
 using ELNONEX.HTTPRequests;
 using SimpleUnitTesting;
 using UnityEngine;
+using Utils = ELNONEX.Utils;
 
 public class UnitTest_MatchmakingStats : BaseUnitTesting
 {

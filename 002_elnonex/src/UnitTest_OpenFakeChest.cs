@@ -8,7 +8,6 @@ using ELNONEX.Chest;
 using ELNONEX.StateManagement;
 using ELNONEX.Card;
 using ELNONEX.Event;
-using RacingInsaneProto;
 
 /// <summary>
 /// Debug panel actions that replay a canned chest-claim response through ClaimChestGift.Callback,

@@ -4,9 +4,7 @@ using SimpleUnitTesting;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using ELNONEX.Networking.Client;
-using RacingInsaneProto;
 using ri.MainGame;
-using RI.Network;
 
 /// <summary>
 /// Debug actions that end a PvP match early for either team.

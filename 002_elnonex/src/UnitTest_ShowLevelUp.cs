@@ -19,6 +19,6 @@ public class UnitTest_ShowLevelUp : BaseUnitTesting
     {
         // Sends the same TASK event the lobby gets, with LEVELUP as the payload, so the normal
         // lobby handling opens the screen.
-        Services.Get<EventManager>().SendEvent((int)EEventType.TASK, LobbyState.ETask.LEVELUP);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.TASK, LobbyState.ETask.LEVELUP);
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using ELNONEX;
 using ELNONEX.Service;
-using GameInventoryServices;
+using static GameInventoryServices;
 
 /// <summary>
 /// Debug actions that open the reward popup with currency items built here.
@@ -22,7 +22,7 @@ public class UnitTest_ShowRewardUI : BaseUnitTesting
     {
         InventoryDataRoot invData = new InventoryDataRoot();
         invData.InventoryType = InventoryTypeEnum.CURRENCY;
-        invData.CurrencyData = new CurrencyData();
+        invData.CurrencyData = new GameInventoryServices.CurrencyData();
         invData.CurrencyData.CurrencyType = type;
         invData.CurrencyData.Amount = 50;
         return invData;

@@ -18,6 +18,6 @@ public class UnitTest_UnlockAllCar : BaseUnitTesting
     {
         // Sends the toggle value with a second argument of false on the debug unlock event, so any
         // listener can apply or undo it.
-        Services.Get<EventManager>().SendEvent((int)EEventType.DEBUG_UNLOCK_ALL_CAR, value, false);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.DEBUG_UNLOCK_ALL_CAR, value, false);
     }
 }

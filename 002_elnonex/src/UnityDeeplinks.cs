@@ -23,6 +23,6 @@ public class UnityDeeplinks : MonoBehaviour
         RiDebug.Log("Deeplink recieved "   + deeplink);
         // Stored before the event is sent so that listeners can read LaunchUrl.
         LaunchUrl = deeplink;
-        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(Event.OnDeeplinkRecieved);
+        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnDeeplinkRecieved);
     }
 }

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using ELNONEX.Chest;
 using ELNONEX.Event;
 using ELNONEX.Utils;

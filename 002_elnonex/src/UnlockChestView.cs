@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ELNONEX;
-using ELNONEX.Data;
 using ELNONEX.RB;
 using ELNONEX.RB.Data;
 using ELNONEX.Utils;
+using ELNONEX.UI;
 
 /// <summary>
 /// Popup for a chest: unlock it, instantly open it, or instantly open another chest, with its

@@ -8,9 +8,6 @@ using UnityEngine;
 using ELNONEX.Service;
 using ELNONEX.RB.Data;
 using ELNONEX.Event;
-using UnityEngine.Assertions;
-using RI.ThirdParty.Json;
-using RI.Common;
 using UnityEngine.UI;
 
 public class UserProfileUI : ToggleScreenBase
@@ -100,8 +97,8 @@ public class UserProfileUI : ToggleScreenBase
     void Awake()
     {
         m_gameEventListener = new ELNONEX.Event.GameEventListener();
-        m_gameEventListener.ListenForEvent(ELNONEX.Event.EGameEvents.OnFriendUpdate, OnFriendUpdate);
-        m_gameEventListener.ListenForEvent(ELNONEX.Event.EGameEvents.OnUserNameChanged, OnUserNameChanged);
+        m_gameEventListener.ListenForEvent(EGameEvents.OnFriendUpdate, OnFriendUpdate);
+        m_gameEventListener.ListenForEvent(EGameEvents.OnUserNameChanged, OnUserNameChanged);
         m_gameEventListener.ListenForEvent(EGameEvents.ChatChannel_ShowMessageGo, OnShowMineGo);
     }
 
@@ -123,8 +120,8 @@ public class UserProfileUI : ToggleScreenBase
     {
         if (m_gameEventListener != null)
         {
-            m_gameEventListener.ListenForEvent(ELNONEX.Event.EGameEvents.UserStatusChanged, OnUserStatusChanged);
-            m_gameEventListener.ListenForEvent(ELNONEX.Event.EGameEvents.OnGotFaveCar, OnGotFaveCar);
+            m_gameEventListener.ListenForEvent(EGameEvents.UserStatusChanged, OnUserStatusChanged);
+            m_gameEventListener.ListenForEvent(EGameEvents.OnGotFaveCar, OnGotFaveCar);
         }
 
         ELNONEX.ServiceLocator<FaceBookManager>.Instance.UpdateIconCallback += UpdateLocalPlayerRawImage;
@@ -143,8 +140,8 @@ public class UserProfileUI : ToggleScreenBase
     {
         if (m_gameEventListener != null)
         {
-            m_gameEventListener.StopListeningForEvent(ELNONEX.Event.EGameEvents.UserStatusChanged);
-            m_gameEventListener.StopListeningForEvent(ELNONEX.Event.EGameEvents.OnGotFaveCar);
+            m_gameEventListener.StopListeningForEvent(EGameEvents.UserStatusChanged);
+            m_gameEventListener.StopListeningForEvent(EGameEvents.OnGotFaveCar);
         }
 
         ELNONEX.ServiceLocator<FaceBookManager>.Instance.UpdateIconCallback -= UpdateLocalPlayerRawImage;
@@ -403,7 +400,7 @@ public class UserProfileUI : ToggleScreenBase
 
         // This is a one-shot listener. It is added per click and removed as soon as the reply
         // arrives.
-        m_gameEventListener.ListenForEvent(ELNONEX.Event.EGameEvents.Network_SentFriendRequest, OnFriendRequestCallBack);
+        m_gameEventListener.ListenForEvent(EGameEvents.Network_SentFriendRequest, OnFriendRequestCallBack);
         SendFriendRequest.Send(SrcData.userId);
         ELNONEX.Utils.Services.Get<ELNONEX.AnalyticsManager>().OnFriendChatRequest(SrcData.userId.ToString(), true);
     }
@@ -411,7 +408,7 @@ public class UserProfileUI : ToggleScreenBase
     private EventResult OnFriendRequestCallBack(object evtData)
     {
         // Removed before handling, so only the first reply for this request is processed.
-        m_gameEventListener.StopListeningForEvent(ELNONEX.Event.EGameEvents.Network_SentFriendRequest);
+        m_gameEventListener.StopListeningForEvent(EGameEvents.Network_SentFriendRequest);
 
         // The success dialogue is shown only when the event data is true.
         if(evtData != null && (bool)evtData)

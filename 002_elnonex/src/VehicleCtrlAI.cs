@@ -1,11 +1,12 @@
 using UnityEngine;
+using Random = UnityEngine.Random;
 using ri;
 using ELNONEX;
 using ELNONEX.AI;
 using ELNONEX.Event;
 using ELNONEX.Collections;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 
 /// <summary>
@@ -112,13 +113,13 @@ public class VehicleCtrlAI : ELNONEX.VehicleCtrl
         else if (!m_aiData.IsPointInZone(m_previousBallZone, m_aiData.Ball.transform.position))
         {
             m_previousBallZone = m_aiData.GetBallsCurrentZone();
-            // In the coin game modes the AI always plays the ball-zone role instead of choosing
+            // In the coin game modes the AI always plays the coin-game role instead of choosing
             // one.
             if (Services.Get<NetworkDataManager>().GameMode == GameMode.CoinGame_1
                 || Services.Get<NetworkDataManager>().GameMode == GameMode.CoinGame_2
                 || Services.Get<NetworkDataManager>().GameMode == GameMode.CoinGame_3)
             {
-                m_aiData.StartRole(ZoneType.BallZone, true, false);
+                m_aiData.StartRole((int)Role.CoinGame, true, false);
             }
             else
             {
@@ -170,7 +171,7 @@ public class VehicleCtrlAI : ELNONEX.VehicleCtrl
                 || Services.Get<NetworkDataManager>().GameMode == GameMode.CoinGame_2
                 || Services.Get<NetworkDataManager>().GameMode == GameMode.CoinGame_3)
             {
-                m_aiData.StartRole(ZoneType.BallZone, false, false);
+                m_aiData.StartRole((int)Role.CoinGame, false, false);
             }
             else
             {

@@ -4,12 +4,10 @@ using ri;
 using ELNONEX;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using GameEvents;
+using static GameEvents;
 using ri.MainGame;
 using ri.Joystick;
-using ri.Achievement;
 using ELNONEX.Joystick;
-using ri.PS;
 
 public class VehiclePlayer : VehicleBase
 {

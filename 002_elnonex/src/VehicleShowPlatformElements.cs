@@ -1,5 +1,4 @@
 using ELNONEX.Utils;
-using ELNONEX.Utils.TimeProviders;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

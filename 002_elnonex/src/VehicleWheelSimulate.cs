@@ -262,7 +262,7 @@ public class VehicleWheelSimulate
     /// <summary>
     /// Updates the world transform of the wheel.
     /// </summary>
-    public void UpdateWheelTransform(int wheelIndex, bool interpolatedTransform)
+    public void UpdateWheelTransform(int wheelIndex, bool interpolatedTransform = true)
     {
         WheelInfo wheel = GetWheelInfo(wheelIndex);
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using BestHTTP;
-using ELNONEX.Service.Api;
 
 using TMPro;
 using ELNONEX;

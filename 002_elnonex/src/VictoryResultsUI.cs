@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using UnityEngine.UI;
 
 /// <summary>
@@ -60,7 +61,7 @@ public class VictoryResultsUI : MonoBehaviour
         m_tweeners = new List<RiLinearTweener>();
 
         // This is paired with UnblockInput in OnDestroy.
-        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.BlockInput, null);
+        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.BlockInput, null);
 
         // Outside matchmaking the rematch button keeps the state it has in the prefab.
         if (Services.Get<NetworkDataManager>().GameMode == GameMode.MATCHMAKING)
@@ -73,7 +74,7 @@ public class VictoryResultsUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.UnblockInput, null);
+        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UnblockInput, null);
 
         // Force clear the match info so that nothing is cached
         //
@@ -151,10 +152,10 @@ public class VictoryResultsUI : MonoBehaviour
                 {
                     channelName = "Live",
                     playerName = Services.Get<PlayerManager>().GetLocalPlayer().Name,
-                    message = ELNONEX.Tools.Json.ToJson(msgInfo),
+                    message = Tools.Json.ToJson(msgInfo),
                     createdTime = ELNONEX.Timer.EpocTime()
                 };
-                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.SendChatMessage, msg);
+                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SendChatMessage, msg);
             }
         }
     }
@@ -246,7 +247,7 @@ public class VictoryResultsUI : MonoBehaviour
             ManagerComponent<SoundManager>.Instance.PlaySfx(46, false);
             m_continueBtnEffect.RegisterCb(() => {
 
-                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.RequestUiSocialByLocalDb, true);
+                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.RequestUiSocialByLocalDb, true);
                 ManagerComponent<PopupManager>.Instance.CleanCurBasePage();
                 ManagerComponent<PopupManager>.Instance.LoadFromResThenShowBasePageAsync<SocialUI>("Assets/Bundles/UIPrefabs/Popup/SocialUI.prefab", "SocialUI", OnSocialLoaded);
                 // OnSocialLoaded and OnGarageLoaded may run after this object is gone, so they are
@@ -269,10 +270,10 @@ public class VictoryResultsUI : MonoBehaviour
             // The match list opens only once the first-time flow is finished.
             ManagerComponent<MainUiManager>.Instance.m_BottomTabBar.m_LobbyController.OnMatchesUI();
         }
-        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.RequestUiSocialByLocalDb, false);
+        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.RequestUiSocialByLocalDb, false);
         // This pairs with the BlockInput sent in Awake, since this screen no longer exists to
         // unblock on its own.
-        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.UnblockInput, null);
+        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UnblockInput, null);
     }
 
     public void OnRematchButtonClicked()
@@ -289,7 +290,7 @@ public class VictoryResultsUI : MonoBehaviour
 
                     GameEventTypes.GroupMatchPlayerData groupMatchData = new GameEventTypes.GroupMatchPlayerData();
                     groupMatchData.isRematchCareerMode = true;
-                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.UnblockInput, groupMatchData);
+                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UnblockInput, groupMatchData);
                 }
                 else
                 {
@@ -298,7 +299,7 @@ public class VictoryResultsUI : MonoBehaviour
 
                     GameEventTypes.GroupMatchPlayerData groupMatchData = new GameEventTypes.GroupMatchPlayerData();
                     groupMatchData.isRematchCareerMode = false;
-                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.UnblockInput, groupMatchData);
+                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UnblockInput, groupMatchData);
 
                     Services.Get<NetworkDataManager>().IsReMatch = true;
                     // Any loading window that is already open is closed first so that only one

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using TMPro;
-using BestHTTP;
-using ELNONEX.Service.Api;
 
 /// <summary>
 /// A compact per-player line showing goals and own goals, with a friend-request button.

@@ -7,10 +7,6 @@ using ELNONEX.StateManagement;
 using ri.Joystick;
 using ri.MainGame;
 using ELNONEX;
-using RI.ObjectPool;
-using RI.MiscRx;
-using RI.Yaml;
-using JsonFx.Json;
 using UnityEngine.EventSystems;
 
 public class VirtualJoystickTask : Task
@@ -54,11 +50,11 @@ public class VirtualJoystickTask : Task
         }
         else
         {
-            for (int i = 0; i < mainGameDataManager.BattleInfo.players.Length; i++)
+            for (int i = 0; i < Services.Get<NetworkDataManager>().BattleInfo.players.Length; i++)
             {
-                if (mainGameDataManager.BattleInfo.players[i].id == Services.Get<NetworkDataManager>().PlayerId)
+                if (Services.Get<NetworkDataManager>().BattleInfo.players[i].id == Services.Get<NetworkDataManager>().PlayerId)
                 {
-                    teamType = mainGameDataManager.BattleInfo.players[i].teamType;
+                    teamType = Services.Get<NetworkDataManager>().BattleInfo.players[i].teamType;
                     break;
                 }
             }

@@ -1,7 +1,8 @@
 using ELNONEX;
 using UnityEngine;
 using UnityEngine.UI;
-using ELNONEX.RB.Consts;
+using static ELNONEX.RB.Consts;
+using ELNONEX.UI;
 
 /// <summary>
 /// Shows a wager match's entry fee, its prize and the matching currency icon.

@@ -3,7 +3,6 @@ using System.Collections;
 using ELNONEX.Event;
 using ELNONEX.UI;
 using ELNONEX.Utils;
-using ELNONEX.Utils.Serialization;
 
 /// <summary>
 /// Full-screen wait overlay driven by network events: it shows or hides on Network_WaitingUIVisible

@@ -1,4 +1,3 @@
-using ELNONEX.Data;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
 using ELNONEX.Event;

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using Amazon;
 using Amazon.CloudWatchLogs;
 using Amazon.CloudWatchLogs.Model;
-using ServerPortBench;
+using static ServerPortBench;
 using UnityEngine;
 
 namespace GameLiftLogger {
@@ -24,12 +24,12 @@ public class Log{
     /// <param name="_logGroupName">Name of the log group to push logs to</param>
     public Log(String _logGroupName) {
         logGroupName = _logGroupName;
-        acwlc = new AmazonCloudWatchLogsClient (RegionEndpoint.GetBySystemName(GameLiftSetting.CONF_GAMELIFT_LOGREGION));
+        acwlc = new AmazonCloudWatchLogsClient (RegionEndpoint.GetBySystemName(ServerPortBench.GameLiftSetting.CONF_GAMELIFT_LOGREGION));
         logEvents  = new List<InputLogEvent> ();
         // Instance, process id, UTC start time and port together keep streams from clashing when
         // several server processes share one machine or restart on it.
         logStreamName = GetInstanceID() + "_" + Process.GetCurrentProcess().Id + "_" + DateTime.UtcNow.ToString ("yyyy-MM-ddTHH.mm.ssZ");
-        logStreamName += "_"+GameLiftSetting.CONF_PVP_PORT;
+        logStreamName += "_"+ServerPortBench.GameLiftSetting.CONF_PVP_PORT;
         Console.WriteLine(":) LogStreamName: "+logStreamName);
         CreateLogStream();
     }

@@ -1050,7 +1050,7 @@ namespace ELNONEX
         }
 
         public void CheckFriends() {
-            List<HTTPRequests.GetFriends.SingleFriendDataRoot> data = Utils.Services.Get<FriendsService>().GetFriendsList();
+            List<HTTPRequests.GetFriends.FriendListData> data = Utils.Services.Get<FriendsService>().GetFriendsList();
             if (data == null) {
                 return;
             }

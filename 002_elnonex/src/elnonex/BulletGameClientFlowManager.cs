@@ -2,8 +2,7 @@ using UnityEngine;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 using ELNONEX.Networking.Client;
-using ELNONEX.RB.Enums;
-using RI.VehicleCtrl;
+using static ELNONEX.RB.Enums;
 
 namespace ELNONEX
 {
@@ -14,9 +13,9 @@ namespace ELNONEX
     {
         public BulletGameClientFlowManager() : base()
         {
-            m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_ReplayTouchScreen, OnReplyTouchScreen );
+            m_eventListener.ListenForEvent(EGameEvents.MainGame_ReplayTouchScreen, OnReplyTouchScreen );
             // Priority 99 is passed when listening for the goal event.
-            m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_Goal, OnGoal, 99 );
+            m_eventListener.ListenForEvent(EGameEvents.MainGame_Goal, OnGoal, 99 );
         }
 
         /// <summary>
@@ -30,12 +29,12 @@ namespace ELNONEX
             {
                 case GameStep.Preparing:
                     {
-                        evtMan.SendEvent(GameEvents.EGameEvents.MainGame_GameReset);
+                        evtMan.SendEvent(EGameEvents.MainGame_GameReset);
                         break;
                     }
                 case GameStep.Replay:
                     {
-                        evtMan.SendEvent(GameEvents.EGameEvents.MainGame_ReplayStart);
+                        evtMan.SendEvent(EGameEvents.MainGame_ReplayStart);
                         break;
                     }
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Networking.Server;
 using ELNONEX.Networking.Messages;
 
@@ -23,9 +23,9 @@ namespace ELNONEX
         float m_startRoundTime;
         public BulletGameServerFlowManager() : base( Services.Get<ELNONEX.Networking.Server.DedicatedServer>().StartBattleData.roundTimeInSec )
         {
-            m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_Goal, OnGoal, 99 );
-            m_eventListener.ListenForEvent(GameEvents.EGameEvents.NetworkServer_ClientSkipReplay, OnClientSkipReplay );
-            m_eventListener.ListenForEvent(GameEvents.EGameEvents.MainGame_BallCollisonGround, OnBallCollisonGround);
+            m_eventListener.ListenForEvent(EGameEvents.MainGame_Goal, OnGoal, 99 );
+            m_eventListener.ListenForEvent(EGameEvents.NetworkServer_ClientSkipReplay, OnClientSkipReplay );
+            m_eventListener.ListenForEvent(EGameEvents.MainGame_BallCollisonGround, OnBallCollisonGround);
         }
         ~BulletGameServerFlowManager()
         {
@@ -115,7 +115,7 @@ namespace ELNONEX
             if (m_curStep != GameStep.Replay) return;
 
             Time.timeScale = 1.0f;
-            Services.Get<EventManager>().SendEvent(GameEvents.EGameEvents.MainGame_GameReset);
+            Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_GameReset);
             Services.Get<MainGameDataManager>().IsReplay = false;
             SetCurStep(GameStep.Preparing);
         }
@@ -153,7 +153,7 @@ namespace ELNONEX
             if (m_curStep == GameStep.Scored)
             {
                 SetCurStep(GameStep.Replay);
-                Services.Get<EventManager>().SendEvent(GameEvents.EGameEvents.MainGame_ReplayStart);
+                Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ReplayStart);
                 Services.Get<MainGameDataManager>().IsReplay = true;
 
                 // 重播时间

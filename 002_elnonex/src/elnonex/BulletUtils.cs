@@ -3,7 +3,7 @@ using Vector3 = BulletSharp.Math.Vector3;
 using UnityEngine;
 using BulletUnity;
 using ELNONEX.Utils;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using BulletSharp;
 
 namespace ELNONEX

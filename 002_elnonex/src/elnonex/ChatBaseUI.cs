@@ -1,6 +1,5 @@
 using UnityEngine;
 using ELNONEX.Event;
-using ELNONEX.Task;
 using ELNONEX.Utils;
 using ELNONEX.Pool;
 

@@ -24,16 +24,16 @@ public class DailyBonusController : UnityEngine.MonoBehaviour
         // one request is sent at a time.
         if (!m_claimable || m_isClaiming)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx((int)ELNONEX.SoundId.TRAP_USE_FAIL);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_DAILY_BONUS_TIME_NOT_OVER);
             return;
         }
 
-        ManagerComponent<SoundManager>.Instance.PlaySfx((int)ELNONEX.SoundId.TRAP_USE_SUCCESS);
+        ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_DAILY_BONUS);
         // The listener is created on the first claim and reused after that; OnDestroy releases it.
         if (null == m_listener)
         {
             m_listener = new ELNONEX.Event.EventListener();
-            m_listener.ListenForEvent((int)ELNONEX.Event.EventID.SERVER_CLAIM_DAILY_BONUS,
+            m_listener.ListenForEvent((int)EGameEvents.SERVER_CLAIM_DAILY_BONUS,
                                         new ELNONEX.Event.EventListener.EventCallback(OnClaimedBonus));
         }
 

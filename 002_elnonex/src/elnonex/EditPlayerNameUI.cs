@@ -49,12 +49,12 @@ namespace ELNONEX
 		private void OnEnable()
 		{
 			// Disables other UI interaction while the popup is active; OnDisable turns it back on.
-			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)RhythmTouchEvent.UIInteractiveChanged, false);
+			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.UIInteractiveChanged, false);
 		}
 
 		private void OnDisable()
 		{
-			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)RhythmTouchEvent.UIInteractiveChanged, true);
+			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.UIInteractiveChanged, true);
 		}
 
 		public void OnInputFieldSelected()
@@ -132,7 +132,7 @@ namespace ELNONEX
 				return;
 			}
 
-			m_listener.ListenForEvent((int)ServerEvents.ChangeUserName, OnUserNameChanged);
+			m_listener.ListenForEvent((int)EGameEvents.ChangeUserName, OnUserNameChanged);
 
 			// Disabled until the server reply, which prevents duplicate requests;
 			// OnUserNameChanged re-enables it on both success and failure.
@@ -149,24 +149,24 @@ namespace ELNONEX
 		public void OnCancelClicked()
 		{
 			SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3);
-			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)RhythmTouchEvent.CloseEditPlayerName, null, false);
+			Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.CloseEditPlayerName, null, false);
 		}
 
 		private ELNONEX.Event.EventResult OnUserNameChanged(object evtData)
 		{
-			m_listener.StopListeningForEvent((int)ServerEvents.ChangeUserName);
+			m_listener.StopListeningForEvent((int)EGameEvents.ChangeUserName);
 
 			// Null or false means the rename failed: the popup stays open and only the button is
 			// re-enabled.
 			if (evtData != null && (bool)evtData)
 			{
-				if (ELNONEX.Utils.Services.Get<Ri.Social.IChatService>().getState() == Stores.SimpleJSON.XMPP.XMPPClient.State.NOT_CONNECTED)
+				if (ELNONEX.Utils.Services.Get<Ri.Social.IChatService>().getState() == Ri.Social.ChatServiceState.NotConnected)
 				{
 					ELNONEX.Utils.Services.Get<Ri.Social.IChatService>().Connect(ELNONEX.Utils.Services.Get<PlayerManager>().GetLocalPlayer().UserId) ;
 				}
 
 				GetProfile.Send();
-				Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)RhythmTouchEvent.UpdatePlayerNameCoin, true, false);
+				Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.UpdatePlayerNameCoin, true, false);
 				if (OnChangedNameCallback != null)
 				{
 					OnChangedNameCallback();

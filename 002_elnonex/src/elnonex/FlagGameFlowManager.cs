@@ -1,10 +1,11 @@
 using ELNONEX.Event;
 using ri.MainGame;
 using ELNONEX.Networking.Client;
-using ELNONEX.Networking.Messages.CaptureFlagMessage;
-using ELNONEX.Networking.Messages.GamePlayerStats;
+using static ELNONEX.Networking.Messages.CaptureFlagMessage;
+using ELNONEX.Networking.Messages;
+using static ELNONEX.Networking.Messages.GamePlayerStats;
 using ELNONEX.Networking.Server;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using System.Collections.Generic;
 using System.Linq;

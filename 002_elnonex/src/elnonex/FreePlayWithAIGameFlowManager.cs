@@ -1,13 +1,13 @@
 using System.Collections.Generic;
-using ri.Core.GameFlow.Gadget.CMD;
 using ELNONEX.Event;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.RB.Data;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using UnityEngine;
-using ELNONEX.Networking.Messages.GamePlayerStats;
+using ELNONEX.Networking.Messages;
+using static ELNONEX.Networking.Messages.GamePlayerStats;
 
 namespace ELNONEX
 {

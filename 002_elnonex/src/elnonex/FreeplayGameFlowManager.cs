@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 
 namespace ELNONEX

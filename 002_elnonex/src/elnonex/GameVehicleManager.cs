@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX.Utils;
 using ELNONEX.Res;
 using ELNONEX.RB.Data;
@@ -42,8 +44,8 @@ namespace ELNONEX
         public GameVehicleManager()
         {
             m_eventListener = new GameEventListener();
-            m_eventListener.ListenForEvent(eGameEvents.runResPreloadFinish, OnCarResFinish);
-            m_eventListener.ListenForEvent(eGameEvents.camera_create_finish, OnCarCameraCreateFinish);
+            m_eventListener.ListenForEvent(EGameEvents.runResPreloadFinish, OnCarResFinish);
+            m_eventListener.ListenForEvent(EGameEvents.camera_create_finish, OnCarCameraCreateFinish);
         }
 
         /// <summary>
@@ -52,7 +54,7 @@ namespace ELNONEX
         /// </summary>
         EventResult OnCarResFinish(object data)
         {
-            m_eventListener.StopListeningForEvent(eGameEvents.runResPreloadFinish);
+            m_eventListener.StopListeningForEvent(EGameEvents.runResPreloadFinish);
 
             int myCarId = 0;
             if (Services.Get<PlayerManager>().GetLocalPlayer() != null)
@@ -446,8 +448,8 @@ namespace ELNONEX
             {
                 if (isRegister)
                 {
-                    Services.Get<EventManager>().SendEvent(eGameEvents.replay_register_item_bullet, new UniqueIdTransforms(vehicle.GetUniqueID(), vehicle.GetRigidBody()));
-                    Services.Get<EventManager>().SendEvent(eGameEvents.replay_register_item_particle, new Hashtable
+                    Services.Get<EventManager>().SendEvent(EGameEvents.replay_register_item_bullet, new UniqueIdTransforms(vehicle.GetUniqueID(), vehicle.GetRigidBody()));
+                    Services.Get<EventManager>().SendEvent(EGameEvents.replay_register_item_particle, new Hashtable
                         {
                             {"collisionObj", vehicle.gameObject},
                             {"achievementType", AchievementSettings.AchievementType.NONE}
@@ -455,7 +457,7 @@ namespace ELNONEX
                 }
                 else
                 {
-                    Services.Get<EventManager>().SendEvent(eGameEvents.replay_delete_item_bullet, new UniqueIdTransforms(vehicle.GetUniqueID(), vehicle.GetRigidBody()));
+                    Services.Get<EventManager>().SendEvent(EGameEvents.replay_delete_item_bullet, new UniqueIdTransforms(vehicle.GetUniqueID(), vehicle.GetRigidBody()));
                 }
             }
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ELNONEX;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using ri.MainGame;
 

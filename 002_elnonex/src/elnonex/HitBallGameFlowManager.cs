@@ -7,11 +7,9 @@ using ELNONEX.Event;
 using ELNONEX.Utils;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Service;
-using ELNONEX.Utils.Localization;
 
 using ri.Joystick;
 using ri.MainGame;
-using RI.Const;
 
 namespace ELNONEX
 {

@@ -1,3 +1,4 @@
+// Merged: one partial class ELNONEX.MainUiManager (base ManagerComponent<MainUiManager>) in this file and ../MainUiManager.cs, which also aliases it for global-namespace callers.
 using System;
 using System.Collections.Generic;
 using ELNONEX;
@@ -12,7 +13,7 @@ namespace ELNONEX
     /// Scene-level singleton that caches preloaded screens by path, parents them under the main or
     /// popup canvas, and hides them by moving them off-screen instead of deactivating them.
     /// </summary>
-    public class MainUiManager : MonoBehaviour
+    public partial class MainUiManager
     {
         public delegate void PreloadUiCb(GameObject obj, string path);
 
@@ -24,7 +25,7 @@ namespace ELNONEX
         /// Set in Awake, so it is null until this component has awoken; the last instance to awake
         /// wins.
         /// </summary>
-        public static MainUiManager Instance
+        public new static MainUiManager Instance
         {
             get { return m_instance; }
         }
@@ -167,6 +168,9 @@ namespace ELNONEX
                 m_isInit = true;
 
                 m_rootCanvas = UiCanvas;
+
+                m_listener = new Event.GameEventListener();
+                m_listener.ListenForEvent(EGameEvents.Network_GotProfile, OnGotProfile);
             }
         }
 
@@ -305,6 +309,12 @@ namespace ELNONEX
 
         public void ShowScDebugUI()
         {
+            if (null == m_scDebugUI)
+            {
+                m_scDebugUI = CreateUi<SCDebugUI>(m_scDebugResPath);
+                m_scDebugUI.transform.SetParent(m_uiPopupCanvas, false);
+            }
+            m_scDebugUI.SetVisible(true);
         }
 
         public void HideScDebugUI()

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using ELNONEX.Service;
-using RI.Console;
-using RI.Console.Carriers;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.UI;
 using ELNONEX.Event;
 using ELNONEX.Utils;
@@ -265,10 +263,10 @@ namespace ELNONEX
                     ScrollUpMessage();
                 }
 
-                MiniChatMessageView msg = FindBlankMessageUI();
-                if (msg != null)
+                MiniChatMessageView messageView = FindBlankMessageUI();
+                if (messageView != null)
                 {
-                    msg.SetValues(name + ": ", chat, data.messegeID, data.userId);
+                    messageView.SetValues(name + ": ", chat, data.messegeID, data.userId);
                 }
 
                 // This has to run after SetValues, because the height check depends on the text

@@ -7,7 +7,6 @@ using ELNONEX.Challenge;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
-using ELNONEX.Events;
 
 namespace ELNONEX
 {
@@ -92,7 +91,7 @@ namespace ELNONEX
 
         private void TestRequest()
         {
-            if(Input.GetKeyDown(KeyCode.Z))
+            if(UnityEngine.Input.GetKeyDown(KeyCode.Z))
             {
                 GameEventTypes.FriendRequest newMsg = new GameEventTypes.FriendRequest()
                 {

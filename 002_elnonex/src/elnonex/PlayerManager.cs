@@ -211,6 +211,15 @@ namespace ELNONEX
         }
 
         /// <summary>
+        /// The display name from a loaded profile; empty when the profile is not loaded.
+        /// </summary>
+        public string GetUserName(long userId)
+        {
+            ProfileDataRoot profile = GetProfile(userId);
+            return profile != null ? profile.appDisplayName : String.Empty;
+        }
+
+        /// <summary>
         /// A null callback or a negative id is dropped without a call. A cached profile is
         /// delivered synchronously. Otherwise the callback waits for the batched request, and
         /// several callers for one id share it.

@@ -37,7 +37,7 @@ public class ResourceManager
         m_listener = new EventListener();
         // Async callbacks fire only from OnUpdate, so they stall while AppEvents.Update is not
         // raised.
-        m_listener.ListenForEvent(AppEvents.Update, OnUpdate);
+        m_listener.ListenForEvent(EGameEvents.Update, OnUpdate);
     }
 
     /// <summary>
@@ -252,6 +252,26 @@ public class ResourceManager
                 }
             }
         });
+    }
+
+    /// <summary>
+    /// The synchronous variant: the sprite of that name among the sub-assets of
+    /// "Assets/Bundles/UIAtlas/&lt;atlasName&gt;.png", taken from the cache of an earlier load or from
+    /// Resources; null when there is none.
+    /// </summary>
+    public Sprite LoadSprite(string spriteName, string atlasName)
+    {
+        string path = "Assets/Bundles/UIAtlas/" + atlasName + ".png";
+        UnityEngine.Object[] assets = (m_cache.ContainsKey(path) && m_cache[path].allAssets != null) ? m_cache[path].allAssets : Resources.LoadAll(path);
+        for (int j = 0; j < assets.Length; j++)
+        {
+            if (spriteName == assets[j].name && assets[j] is Sprite)
+            {
+                return assets[j] as Sprite;
+            }
+        }
+        RiDebug.LogErrorFormat("Failed to load sprite {0} from {1}", spriteName, atlasName);
+        return null;
     }
 
     public delegate void CubemapLoadedCallback(Cubemap cubemap);

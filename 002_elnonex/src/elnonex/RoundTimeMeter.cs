@@ -76,7 +76,7 @@ namespace ELNONEX
             EventManager eventManager = ELNONEX.Utils.Services.Get<EventManager>();
 
             m_remainTime = remainTime;
-            eventManager.SendEvent(EUIEvents.Invidiual_RemainTimeOnTimer, remainTime);
+            eventManager.SendEvent(EGameEvents.Invidiual_RemainTimeOnTimer, remainTime);
             // Sudden death triggers once, on the first push at or below zero with level scores.
             // m_isOverTime is never cleared here, so a new meter is needed to trigger it again.
             if (m_remainTime <= 0)
@@ -121,7 +121,7 @@ namespace ELNONEX
             EventManager eventManager = ELNONEX.Utils.Services.Get<EventManager>();
             // Sends the TimePassed property, not the passedTime argument. Both are equal when
             // called from Update.
-            eventManager.SendEvent(EUIEvents.Invidiual_RemainTimeOnTimer, TimePassed);
+            eventManager.SendEvent(EGameEvents.Invidiual_RemainTimeOnTimer, TimePassed);
         }
     }
 }

@@ -1,13 +1,14 @@
 using UnityEngine;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Utils;
-using RI.Data;
+using ri.Data;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
 using System.Collections.Generic;
 using ELNONEX.Networking.Server;
 using ri.Networking.Server;
 using ri.MainGame;
+using ri;
 using System;
 using Aws.GameLift;
 using Aws.GameLift.Server;
@@ -112,17 +113,17 @@ namespace ELNONEX
 			{
 				m_stateMgr.Update(m_deltaTime);
 			}            
-            m_eventMgr.SendEvent(EventId.SERVER_UPDATE, Time.deltaTime, false);
+            m_eventMgr.SendEvent(EGameEvents.SERVER_UPDATE, Time.deltaTime, false);
         }
 
 		void FixedUpdate()
 		{            
-            m_eventMgr.SendEvent(EventId.SERVER_FIXED_UPDATE, Time.deltaTime, false);
+            m_eventMgr.SendEvent(EGameEvents.SERVER_FIXED_UPDATE, Time.deltaTime, false);
         }
 
 		void LateUpdate()
 		{            
-            m_eventMgr.SendEvent(EventId.SERVER_LATE_UPDATE, Time.deltaTime, false);
+            m_eventMgr.SendEvent(EGameEvents.SERVER_LATE_UPDATE, Time.deltaTime, false);
         }
 
         #region Handling GameLift Event
@@ -301,7 +302,7 @@ namespace ELNONEX
         {
             if (m_eventMgr != null)
             {                
-                m_eventMgr.SendEvent(EventId.SERVER_CHECK_ACTIVED);
+                m_eventMgr.SendEvent(EGameEvents.SERVER_CHECK_ACTIVED);
             }
         }
 	}

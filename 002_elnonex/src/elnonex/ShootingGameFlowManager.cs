@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ri.MainGame;
 using ELNONEX.Event;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -428,7 +428,7 @@ public class ShootingGameFlowManager : IGameFlowManager
 
                 p_popup.SetRightButtonCallback(() =>
                 {
-                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EUIEvents.GiveUp_Button_Pressed);
+                    Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GiveUp_Button_Pressed);
                 });
             });
 
@@ -466,7 +466,7 @@ public class ShootingGameFlowManager : IGameFlowManager
 
                     p_popup.SetRightButtonCallback(() =>
                     {
-                        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EUIEvents.GiveUp_Button_Pressed);
+                        Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GiveUp_Button_Pressed);
                     });
                 });
 
@@ -518,7 +518,7 @@ public class ShootingGameFlowManager : IGameFlowManager
         PopupManager.Instance.ShowRewardUI(new List<GameInventoryServices.InventoryDataRoot>() {invenRoot},
             gameObj =>
             {
-                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EUIEvents.GiveUp_Button_Pressed);
+                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GiveUp_Button_Pressed);
                 PopupManager.Instance.CloseWindow(gameObj);
             });
     }

@@ -66,7 +66,7 @@ namespace ELNONEX
                             string msg = new String(msgBuffer, 0, read);
                             Debug.LogFormat("Got msg from socket: {0}", msg);
 
-                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_READ, msg);
+                            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_READ, msg);
                         }
                     }
                     catch (Exception)
@@ -103,11 +103,11 @@ namespace ELNONEX
                         m_reader = new StreamReader(m_netStream);
 
                         m_state = State.Connected;
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_CONNECTED, true);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_CONNECTED, true);
                     }
                     catch (Exception e)
                     {
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_CONNECTED, false);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_CONNECTED, false);
                         Disconnect();
                         Debug.LogError("Socket error on connecting: " + e);
                         return false;
@@ -120,7 +120,7 @@ namespace ELNONEX
                     m_state = State.NotConnected;
                     // A null read message tells listeners the connection has gone, and it is sent
                     // on every Disconnect call.
-                    ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_READ, null);
+                    ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_READ, null);
                     try
                     {
                         // The stream is closed through the reader and writer, so it is only
@@ -159,12 +159,12 @@ namespace ELNONEX
                         m_writer.Write(msg);
                         m_writer.Flush();
                         Debug.LogFormat("Socket Sent: {0}", msg);
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_WRITE, true);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_WRITE, true);
                     }
                     catch (Exception e)
                     {
                         Debug.LogFormat("Socket failed to send: {0}", msg);
-                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.APP_ON_SOCKET_WRITE, false);
+                        ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.APP_ON_SOCKET_WRITE, false);
                         Disconnect();
                         Debug.LogException(e);
                         return false;

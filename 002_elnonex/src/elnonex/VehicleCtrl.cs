@@ -1,10 +1,12 @@
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Networking.Messages;
 using ELNONEX.RB.Data;
 using ELNONEX.Utils;
 using ri;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 
 namespace ELNONEX
 {

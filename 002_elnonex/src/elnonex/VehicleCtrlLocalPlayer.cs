@@ -1,9 +1,8 @@
-using Dreamteck.Splines;
-using RB.Manager;
-using RB.UserInput;
 using ELNONEX.Networking.Messages;
 using UnityEngine;
-using ELNONEX.RB.Enums;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ELNONEX.Networking.Client;
 using ELNONEX.Utils;
@@ -135,7 +134,7 @@ namespace ELNONEX
                 if (isCollision)
                 {
                     // The first replayed step reports false and every later one reports true.
-                    em.SendEvent(EventId.SYNC_GET_COLLISION, i == 0 ? false : true);
+                    em.SendEvent(EGameEvents.SYNC_GET_COLLISION, i == 0 ? false : true);
                 }
                 //stimulate physic
                 BulletUtils.SimulatePhysics();
@@ -143,7 +142,7 @@ namespace ELNONEX
             BulletUtils.IsLocalCarSync = false;
             if (isCollision)
             {
-                em.SendEvent(EventId.SYNC_GET_COLLISION, true);
+                em.SendEvent(EGameEvents.SYNC_GET_COLLISION, true);
             }
 
             float lerpValue = m_normalLerpRate;
@@ -270,7 +269,7 @@ namespace ELNONEX
 
             // The HUD receives m_boostValue after the base call has updated it.
             EventManager em = ELNONEX.Utils.Services.Get<EventManager>();
-            em.SendEvent(EventId.SHOW_VALUE_BOOST_HUD, m_boostValue);
+            em.SendEvent(EGameEvents.SHOW_VALUE_BOOST_HUD, m_boostValue);
         }
     }
 }

@@ -1,26 +1,14 @@
 using System;
 using Beebyte.Obfuscator;
-using JetBrains.Annotations;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.Networking.Messages;
-using ELNONEX.RB.Database.ScriptObject.MainGame;
-using ELNONEX.RB.DataManager;
-using ELNONEX.RB.Define;
-using ELNONEX.RB.Enums;
-using ELNONEX.RB.Param;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
-using RI.Debug;
-using ELNONEX.RB.Util;
 using UnityEngine;
-using Network;
-using ELNONEX.RB.Database.Json;
-using ELNONEX.RB.Define.GameModeDefine;
-using ELNONEX.RB.Millisecond.Data;
-using ELNONEX.RB.Millisecond.DataContainer;
-using ELNONEX.RB.UI.Common;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using ELNONEX.Service;
-using SamizdatHelper;
 
 /// <summary>
 /// 車コンポーネント

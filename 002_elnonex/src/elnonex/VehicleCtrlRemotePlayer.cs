@@ -1,10 +1,10 @@
 using UnityEngine;
-using UnityEngine.Assertions;
-using ELNONEX.RB.Enums;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
-using RI.Common.Log;
 using ELNONEX.Networking.Messages;
 
 namespace ELNONEX

@@ -1,8 +1,7 @@
 using UnityEngine;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using RI.Common.Log;
 using ELNONEX.Networking.Messages;
 
 namespace ELNONEX

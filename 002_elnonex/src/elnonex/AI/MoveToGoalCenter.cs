@@ -63,7 +63,7 @@ namespace ELNONEX.AI
             // forward.
             if(distanceToFacingBall < 0.5f)
             {
-                vad.MoveForward(true);
+                vad.MoveForward(true, 1f);
             }
             else
             {

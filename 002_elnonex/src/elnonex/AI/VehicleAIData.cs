@@ -5,11 +5,9 @@ using UnityEngine;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
 using ELNONEX.AI.Parser;
-using SimpleJson;
 using ELNONEX.AI.Utility.Data;
-using ELNONEX.MainGame;
 using ri.MainGame;
-using Assembly_CSharp;
+using AssemblyCSharp;
 
 namespace ELNONEX.AI
 {
@@ -139,7 +137,7 @@ namespace ELNONEX.AI
                     continue;
                 }
 
-                if (teammate.CtrlType != CtrlType.AI)
+                if (teammate.CtrlType != ControllerType.Ai)
                 {
                     return false;
                 }

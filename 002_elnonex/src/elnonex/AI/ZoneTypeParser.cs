@@ -1,4 +1,4 @@
-using Assembly_CSharp;
+using AssemblyCSharp;
 using System.Collections.Generic;
 namespace ELNONEX.AI
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.Consts;
+using static ELNONEX.RB.Consts;
 
 namespace ELNONEX.Card {
     public static class CardUtility {

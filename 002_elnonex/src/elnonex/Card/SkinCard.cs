@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using ELNONEX.Service;
 using ELNONEX.Utils;
-using ELNONEX.RB.Consts;
+using TextColor = ELNONEX.RB.Consts.TextColor;
 using ELNONEX.RB.Data;
 
 namespace ELNONEX.Card {

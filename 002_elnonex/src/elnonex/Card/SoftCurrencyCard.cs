@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using ELNONEX.Utils;
-using ELNONEX.RB.Consts;
+using TextColor = ELNONEX.RB.Consts.TextColor;
 
 namespace ELNONEX.Card {
     /// <summary>

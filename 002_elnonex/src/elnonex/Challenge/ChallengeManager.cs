@@ -224,7 +224,7 @@ namespace ELNONEX.Challenge
 			var userStatus = (GameEventTypes.UserStatusChanged)evtData;
 
 			// Only disconnects matter; other status changes leave challenges untouched.
-			if (userStatus.status != OnlineStatusChecker.Status.Disconnected)
+			if (userStatus.status != OnlineStatusChecker.UserStatus.Offline)
 			{
 				return null;
 			}
@@ -915,7 +915,7 @@ namespace ELNONEX.Challenge
 					p_popup.transform.SetAsLastSibling();
 					p_popup.SetTitleText(LocalizationManager.Localize((int)STR.UNABLE_TO_CONNECT_TO_MATCH_TITLE));
 					p_popup.SetBodyText(LocalizationManager.Localize((int)STR.UNABLE_TO_CONNECT_TO_MATCH_BODY));
-					p_popup.SetRightButtonCallback(delegate(GameObject g)
+					p_popup.SetRightButtonCallback(delegate
 					{
 						// Confirming the popup returns to the lobby preload state.
 						RiEngine.Instance.StateMgr.ChangeState(new PreloadLobbyState(RiEngine.Instance.StateMgr));

@@ -1,15 +1,10 @@
 using System;
-using ELNONEX.Data;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using ELNONEX.HTTPRequests;
-using RB.HTTP;
-using RB.HTTP.HTTPRequests;
 using System.Collections.Generic;
 using UnityEngine;
-using RB.HTTP.Data;
 using ELNONEX.RB.Data;
-using RB.Services;
 
 namespace ELNONEX.Chest
 {
@@ -35,9 +30,9 @@ namespace ELNONEX.Chest
 
             m_eventListener = new GameEventListener();
 
-            m_eventListener.ListenForEvent((int)EEventKey.GetChestInventory_Response,
+            m_eventListener.ListenForEvent((int)EGameEvents.GetChestInventory_Response,
                 new EventListener.EventCallback(OnGetChestInventory), (int)EEventListenerPriority.Normal);
-            m_eventListener.ListenForEvent((int)EEventKey.GetProfile_Response,
+            m_eventListener.ListenForEvent((int)EGameEvents.GetProfile_Response,
                 new EventListener.EventCallback(OnGetProfileData), (int)EEventListenerPriority.Normal);
         }
 
@@ -50,7 +45,7 @@ namespace ELNONEX.Chest
             // the profile response rebuilds the slots.
             if (m_currentAction != "open")
             {
-                Services.Get<EventManager>().SendEvent((int)EEventKey.Loading, false);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.Loading, false);
             }
 
             // Every path below leaves Chests non-null with exactly max(size, server length)
@@ -111,7 +106,7 @@ namespace ELNONEX.Chest
 
             // Listeners get the same root object this service holds, so edits made by a listener
             // are seen here too.
-            Services.Get<EventManager>().SendEvent((int)EEventKey.UpdateChestState, m_countdownChestDataRoot);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.UpdateChestState, m_countdownChestDataRoot);
         }
 
         /// <summary>
@@ -585,7 +580,7 @@ namespace ELNONEX.Chest
             data.curWin = 0;
             data.maxWin = 10;
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EEventKey.UpdateWinningChestState, data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.UpdateWinningChestState, data);
         }
 
         /// <summary>
@@ -595,7 +590,7 @@ namespace ELNONEX.Chest
         /// </summary>
         public void OpenChest(int position)
         {
-            Services.Get<EventManager>().SendEvent((int)EEventKey.Loading, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Loading, true);
 
             // Holds a reference to the slot object, not a copy; a later profile response replaces
             // the slot array, but this object stays the same.
@@ -609,7 +604,7 @@ namespace ELNONEX.Chest
 
         public void UnlockChest(int position)
         {
-            Services.Get<EventManager>().SendEvent((int)EEventKey.Loading, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Loading, true);
 
             m_currentAction = "unlock";
             ChestRequest.Send(position, m_currentAction);
@@ -617,7 +612,7 @@ namespace ELNONEX.Chest
 
         public void InstantUnlockChest(int position)
         {
-            Services.Get<EventManager>().SendEvent((int)EEventKey.Loading, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Loading, true);
 
             m_currentAction = "instant";
             ChestRequest.Send(position, m_currentAction);

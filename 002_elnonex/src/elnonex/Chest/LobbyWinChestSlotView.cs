@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.ProceduralImage;
 using ELNONEX.UI;
 using ELNONEX.Event;
 using ELNONEX.Chest;

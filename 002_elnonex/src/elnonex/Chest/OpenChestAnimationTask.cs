@@ -1,6 +1,5 @@
 using UnityEngine;
 using ELNONEX.Utils;
-using ELNONEX.Loader;
 using ELNONEX.UI.Views;
 
 namespace ELNONEX.Chest

@@ -1,4 +1,3 @@
-using DataMessage.CreateMatch.BACKEND;
 using ri.MainGame;
 using System;
 using UnityEngine;

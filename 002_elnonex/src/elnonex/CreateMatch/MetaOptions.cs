@@ -1,4 +1,3 @@
-using DataMessage.CreateMatch.BACKEND;
 using System;
 using UnityEngine;
 

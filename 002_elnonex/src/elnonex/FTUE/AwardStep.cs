@@ -17,7 +17,7 @@ namespace ELNONEX.FTUE {
         private const string FTUE_AWARD = "hidden_ftue_award_1";
 
         public override void SetupStep() {
-            Services.Get<EventManager>().SendEvent(FTUEEvent.DISABLE_CONTROL, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.DISABLE_CONTROL, false);
 
             m_eventListener = new GameEventListener();
             m_eventListener.ListenForEvent(EGameEvents.Network_UpdateFtueProgressFinished, OnUpdateFtueProgressFinished);
@@ -33,7 +33,7 @@ namespace ELNONEX.FTUE {
 
         void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue((int)FTUEDefine.FTUE_AWARD);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.COMPLETE);
         }
 
         private EventResult OnUpdateFtueProgressFinished(object eventData)

@@ -1,19 +1,12 @@
 using UnityEngine;
-using FFee.GUI;
-using FFee.MVC;
-using FFee.Utils;
 
 using UnityEngine.UI;
-using RI.ScenePrefabs;
 using ELNONEX.HTTPRequests;
-using RI.PlayerManagement;
 using ELNONEX.UI;
-using ELNONEX.RB.Interfaces;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using ELNONEX.Service;
-using RI.Analytics;
 using ELNONEX.Joystick;
 using ri.ftue;
 
@@ -37,7 +30,7 @@ namespace ELNONEX.FTUE {
 
         private void InitController()
         {
-            Services.Get<EventManager>().SendEvent(FTUEEvent.CURSOR_JOYSTICK_REFRESH, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.CURSOR_JOYSTICK_REFRESH, null);
         }
 
         private void InitBall()
@@ -54,7 +47,7 @@ namespace ELNONEX.FTUE {
             Transform ftueTeleport = Services.Get<MainGameDataManager>().GetFTUETeleport();
             // Set after SetPosition, so the effect uses the new ball position.
             ftueTeleport.position = ball.transform.position;
-            Services.Get<EventManager>().SendEvent(FTUEEvent.INIT_BALL_TELEPORT, ball.transform);
+            Services.Get<EventManager>().SendEvent(EGameEvents.INIT_BALL_TELEPORT, ball.transform);
         }
 
         private void InitCamera()

@@ -23,7 +23,7 @@ namespace ELNONEX.FTUE {
         public GameObject LoadFTUEBillObj()
         {
             GameObject res = Object.Instantiate(Services.Get<ResourceManager>().Load("FTUE/BillAward")) as GameObject;
-            Services.Get<EventManager>().SendEvent(FTUEEvent.FINISH_DOWNLOAD_ASSET_BUNDLE, res);
+            Services.Get<EventManager>().SendEvent(EGameEvents.FINISH_DOWNLOAD_ASSET_BUNDLE, res);
             return res;
         }
 

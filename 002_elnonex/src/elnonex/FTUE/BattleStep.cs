@@ -1,5 +1,5 @@
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -205,10 +205,10 @@ namespace ELNONEX.FTUE
         ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_PauseCarAndBall);
 
         //if hit ball vehicle is my car
-        var hitVehicle = ELNONEX.Utils.Services.Get<ELNONEX.Service.GameVehicleManager>().GetBulletVehicle(evData.hitCarPlayerId);
+        var hitVehicle = ELNONEX.Utils.Services.Get<ELNONEX.GameVehicleManager>().GetBulletVehicle(evData.hitCarPlayerId);
         // The local car is matched by display name, so only goals it touched last are recorded,
         // split by whether its team got the point.
-        if (null != hitVehicle && hitVehicle.m_StatsData.name == ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false).GetProfile().appDisplayName)
+        if (null != hitVehicle && hitVehicle.m_StatsData.name == ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false).GetProfile().appDisplayName)
         {
           if (hitVehicle.TeamType == evData.GoalTeam)
           {

@@ -1,8 +1,8 @@
 using UnityEngine;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using ELNONEX.RB.Enums;
-using ELNONEX.Utils.ExtendUnityObject;
+using ri.MainGame;
+using static ELNONEX.RB.Enums;
 
 namespace ELNONEX.FTUE
 {

@@ -1,9 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using ELNONEX.Event;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
-using RI.PlayerManagement;
 using ELNONEX.Service;
 using ELNONEX.Joystick;
 using ELNONEX.UI;

@@ -107,7 +107,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Boost_VeryFirstGas);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.TAP_GAS);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Other_HitBallFirst);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.HIT_BALL);
         }
 
         public override void RegisterCompleteTrigger()

@@ -1,13 +1,8 @@
 using UnityEngine;
-using FFee.MVC;
-using FFee.GUI;
-using AI.CarAiBase;
 using ELNONEX.Event;
-using ELNONEX.RB.Interfaces;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using ELNONEX.Res;
-using RI.PlayerManagement;
 using ELNONEX.UI;
 using ri.ftue;
 
@@ -23,8 +18,8 @@ namespace ELNONEX.FTUE {
         private BulletVehicle m_bulletVehicle;
 
         public override void SetupStep() {
-            Services.Get<EventManager>().SendEvent(FTUEEvent.OPENING_ANIMATION_COMPLETE, false);
-            Services.Get<EventManager>().SendEvent(FTUEEvent.SET_FTUE_OPENING, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OPENING_ANIMATION_COMPLETE, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.SET_FTUE_OPENING, true);
 
 
             // The UI, ball and projector stay hidden during the opening. OnAnimationFinish
@@ -46,8 +41,8 @@ namespace ELNONEX.FTUE {
                 Services.Get<EventManager>().SendEvent(EGameEvents.ADD_JOY_SCORE, i);
             }
 
-            SoundManager.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_CROWD, 0.0f, 0.5f, doTimeScale:true, dutration:5.0f);
-            SoundManager.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SCC_CROWD_INTENSIFYING, 0.0f, 0.5f, doTimeScale:true, dutration:5.0f);
+            SoundManager.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SFX_CROWD, 0.0f, 0.5f, true, 5.0f);
+            SoundManager.Instance.PlaySfxVolumeFade(true, SoundManager.SFX_DEFINE.SCC_CROWD_INTENSIFYING, 0.0f, 0.5f, true, 5.0f);
 
             // The animation loads asynchronously, so m_animator stays null until the callback
             // runs. Destroy checks for that.

@@ -47,7 +47,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Other_Explanation_Attack);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.TEAM_RED);
         }
 
         public override void Update(float deltaTime)

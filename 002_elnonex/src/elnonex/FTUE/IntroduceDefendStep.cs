@@ -45,7 +45,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Other_Explanation_Defend);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.TEAM_BLUE);
         }
 
         public override void Update(float deltaTime)

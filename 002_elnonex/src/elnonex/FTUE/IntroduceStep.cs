@@ -1,11 +1,7 @@
 using UnityEngine;
-using FFee.GUI;
-using FFee.MVC;
 using ELNONEX.Event;
-using RI.PlayerManagement;
 using ELNONEX.Utils;
 using ELNONEX.Service;
-using RI.Analytics;
 using ri.ftue;
 
 namespace ELNONEX.FTUE {
@@ -26,7 +22,7 @@ namespace ELNONEX.FTUE {
                 m_screen.transform.SetAsLastSibling();
 
                 MainUiManager.Instance.ActiveEventSystem();
-                Services.Get<CountlyService>().SendFtue((int)FTUEDefine.FTUE_INTRODUCE_WITH_REWARD_ROOM1);
+                Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.START);
             }, "ui_ftuedirectionui");
         }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using BulletSharp;
 
-using RI.MainGame;
+using ri.MainGame;
 using ELNONEX.Event;
 using ELNONEX.Service;
 using ELNONEX.Utils;
@@ -63,17 +63,17 @@ namespace ELNONEX.FTUE
             if (3 == m_roundLeft)
             {
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_28));
-                Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_NormalAttack_FirstAttack);
+                Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.JUMP_HIT_BALL_1);
             }
             else if (2 == m_roundLeft)
             {
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_29));
-                Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_NormalAttack_SecondAttack);
+                Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.JUMP_HIT_BALL_2);
             }
             else if (1 == m_roundLeft)
             {
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_30));
-                Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_NormalAttack_FinalAttack);
+                Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.JUMP_HIT_BALL_3);
             }
         }
 

@@ -53,7 +53,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_NormalAttack_OtherTips);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.AIR_BALL);
         }
 
         public override void Update(float deltaTime)

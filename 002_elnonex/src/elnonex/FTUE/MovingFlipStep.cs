@@ -1,7 +1,7 @@
 using UnityEngine;
 using BulletSharp;
 
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ELNONEX.Service;
 using ELNONEX.Utils;
@@ -65,7 +65,7 @@ namespace ELNONEX.FTUE
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_35));
                 if (m_sentAnalytics != m_roundLeft)
                 {
-                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Fill_FillingFirstGas);
+                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.MOVE_BALL_1);
                 }
             }
             else if (2 == m_roundLeft)
@@ -73,7 +73,7 @@ namespace ELNONEX.FTUE
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_29));
                 if (m_sentAnalytics != m_roundLeft)
                 {
-                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Fill_FillingSecondGas);
+                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.MOVE_BALL_2);
                 }
             }
             else if (1 == m_roundLeft)
@@ -81,7 +81,7 @@ namespace ELNONEX.FTUE
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_FTUE_MESSAGE_UPDATE, LocalizationManager.Localize(ETextContent.FTUE_TEXT_30));
                 if (m_sentAnalytics != m_roundLeft)
                 {
-                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Fill_FillingFinalGas);
+                    Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.MOVE_BALL_3);
                 }
             }
             m_sentAnalytics = m_roundLeft;

@@ -59,7 +59,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(CountlyService.FTUE_StepsID.NormalMatchIntro_Move_Try_1000002);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.TAP_LEFT_RIGHT);
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace ELNONEX.FTUE
 
         private void SendAnalytics()
         {
-            Services.Get<CountlyService>().SendFtue(FtueStep.STEP_SHOW_BALL);
+            Services.Get<CountlyService>().SendFtue(CountlyService.FTUEType.GET_BOOST);
         }
         
         public override void RegisterCompleteTrigger()

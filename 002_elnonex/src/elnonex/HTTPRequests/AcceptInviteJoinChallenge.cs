@@ -86,7 +86,7 @@ namespace ELNONEX.HTTPRequests
             ErrorCodeJson jsonError = null;
             try
             {
-                jsonError = Tools.Json.FromJson<ErrorCodeJson>(data, false);
+                jsonError = Tools.Json.FromJson<ErrorCodeJson>(data);
                 if (null != jsonError)
                     return jsonError.code;
             }

@@ -52,10 +52,10 @@ namespace ELNONEX.HTTPRequests
             {
                 // If the body parses with an excluded code, only the option event fires and the
                 // list is not refreshed; parse failures fall through to the normal success path.
-                var dataBack = ELNONEX.Tools.Json.FromJson<ErrorCodeJson>(data);
+                var dataBack = Tools.Json.FromJson<ErrorCodeJson>(data);
                 if (dataBack != null && excludeList.Contains(dataBack.code))
                 {
-                    Utils.Services.Get<EventManager>().SendEvent(EventId.AchievementUnlockSuccessOption);
+                    Utils.Services.Get<EventManager>().SendEvent(EGameEvents.AchievementUnlockSuccessOption);
                     return;
                 }
             }
@@ -64,7 +64,7 @@ namespace ELNONEX.HTTPRequests
                 // Ignored
             }
 
-            Utils.Services.Get<EventManager>().SendEvent(EventId.AchievementUnlockSuccess, data);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.AchievementUnlockSuccess, data);
             RiDebug.Log("AchievementUnlockRequest = " + data);
             // Refreshes the achievement list so unlocked state matches the server after a normal
             // success.

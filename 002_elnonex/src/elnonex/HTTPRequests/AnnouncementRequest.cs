@@ -198,7 +198,7 @@ namespace ELNONEX.HTTPRequests
         private static void Callback(int id, string data, object userData)
         {
             // The loading indicator is cleared before error handling so it closes on both paths.
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, false);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, false);
             ResponseData serverData;
             if (HttpRequestError.HandleError(id, data, out serverData, OnErrorHandled))
             {
@@ -208,7 +208,7 @@ namespace ELNONEX.HTTPRequests
             announcementData.ParserAnnouncementServerData(serverData);
             // The parsed data is stored on PopupManager even when it ends up empty.
             PopupManager.Instance.AnnouncementData = announcementData;
-            Utils.Services.Get<EventManager>().SendEvent(EventId.AnnouncementStart, announcementData.IsEmptyAnnouncementData());
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.AnnouncementStart, announcementData.IsEmptyAnnouncementData());
             // The popup needs userData to be exactly true and at least one item still under its
             // view limit.
             if (userData is bool && (bool)userData && announcementData.NeedToPopup())
@@ -219,7 +219,7 @@ namespace ELNONEX.HTTPRequests
 
         private static void OnErrorHandled(object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, false);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, false);
         }
 
     }

@@ -47,7 +47,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void Callback(int id, string data, object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, false);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, false);
             ResponseData serverData;
             if (HttpRequestError.HandleError(id, data, out serverData, OnErrorHandled))
             {
@@ -57,7 +57,7 @@ namespace ELNONEX.HTTPRequests
         
         private static void OnErrorHandled(object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, false);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, false);
         }
     }
 }

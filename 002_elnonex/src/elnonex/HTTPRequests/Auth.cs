@@ -66,12 +66,12 @@ namespace ELNONEX.HTTPRequests
             // so listeners of that event run after both.
             Utils.Services.Get<CountlyService>().OnAuthed(serverData.data.userId);
             Utils.Services.Get<CountlyService>().SendEratingLogin();
-            Utils.Services.Get<EventManager>().SendEvent(EventId.AuthSuccess, serverData.data);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.AuthSuccess, serverData.data);
         }
 
         private static void RestartInit(object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.SetAntlPopUp);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.SetAntlPopUp);
         }
     }
 }

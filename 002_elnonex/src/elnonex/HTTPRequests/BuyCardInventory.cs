@@ -9,20 +9,20 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         public static int Send(string sku, string currency, int amount)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, true);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, true);
             return Utils.Services.Get<HttpRequestManager>().SendPost(
                 HttpRequestManager.ServerBackend.Game, string.Format("economy/inventory/{0}?currency={1}&amount={2}&increment=true", sku, currency, amount), Callback);
         }
 
         private static void Callback(int id, string data, object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.UI_OpenApiLoading, false);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_OpenApiLoading, false);
             BuyCardInventoryDataRoot serverData;
             if (HttpRequestError.HandleError(id, data, out serverData, OnErrorHandled))
             {
                 return;
             }
-            Utils.Services.Get<EventManager>().SendEvent(EventId.BuyCardInventorySuccess, serverData.data);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.BuyCardInventorySuccess, serverData.data);
         }
         
         /// <summary>
@@ -30,7 +30,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void OnErrorHandled(object userData)
         {
-            Utils.Services.Get<EventManager>().SendEvent(EventId.BuyCardInventorySuccess, null);
+            Utils.Services.Get<EventManager>().SendEvent(EGameEvents.BuyCardInventorySuccess, null);
         }
     }
 

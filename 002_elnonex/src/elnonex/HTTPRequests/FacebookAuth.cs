@@ -42,7 +42,7 @@ namespace ELNONEX.HTTPRequests
 			}
 			RiDebug.Log ("Get session successfully");
 
-            Services.Get<EventManager>().SendEvent((int)RIEvent.FacebookSignInCompleted, getSessionData.data);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FacebookSignInCompleted, getSessionData.data);
         }
 	}
 }

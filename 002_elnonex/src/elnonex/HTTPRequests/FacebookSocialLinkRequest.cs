@@ -61,13 +61,13 @@ namespace ELNONEX.HTTPRequests
 
 			RiDebug.Log ("Social linked success.");
 			// Listeners get the snapshot event before the link event, with the migrate flag.
-			Services.Get<ELNONEX.Event.EventManager> ().SendEvent ((int)RIEvent.MenuTakeSnapShot, false);
-			Services.Get<ELNONEX.Event.EventManager> ().SendEvent ((int)RIEvent.SocialLinked, m_isForceMigrate);
+			Services.Get<ELNONEX.Event.EventManager> ().SendEvent ((int)EGameEvents.MenuTakeSnapShot, false);
+			Services.Get<ELNONEX.Event.EventManager> ().SendEvent ((int)EGameEvents.SocialLinked, m_isForceMigrate);
 		}
 
 		private static void OnErrorHandled (object data)
 		{
-			Services.Get<EventManager> ().SendEvent ((int)RIEvent.FacebookLinkFailed);
+			Services.Get<EventManager> ().SendEvent ((int)EGameEvents.FacebookLinkFailed);
 		}
 	}
 }

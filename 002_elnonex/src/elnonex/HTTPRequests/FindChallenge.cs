@@ -24,7 +24,7 @@ namespace ELNONEX.HTTPRequests
 			{
 				result.data.invitees = new CreateChallenge.ResponsePlayerData[0];
 			}
-			Services.Get<EventManager>().SendEvent((int)RIEvent.ChallengeFindComplete, result.data);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.ChallengeFindComplete, result.data);
 		}
 
 		/// <summary>

@@ -20,10 +20,15 @@ namespace ELNONEX.HTTPRequests
 			public string claimed;
 			public ClaimGift.GiftChangeData[] discardChanges;
 			public string won;
+			/// <summary>
+			/// The crate tier the draw was made from; set by the client, not sent by the server.
+			/// </summary>
+			public int tier;
 		}
 		[System.Serializable]
 		public class GiftData
 		{
+			public int id;
 			public string category;
 			public ClaimGift.GiftChangeData[] changes;
 		}
@@ -61,7 +66,7 @@ namespace ELNONEX.HTTPRequests
 
 		private static void OnErrorHandled (object userData)
 		{
-			Services.Get<EventManager> ().SendEvent ((int)RIEvent.OpenGachaFailed, null);
+			Services.Get<EventManager> ().SendEvent ((int)EGameEvents.OpenGachaFailed, null);
 		}
 	}
 }

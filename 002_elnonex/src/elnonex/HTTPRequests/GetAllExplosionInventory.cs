@@ -3,7 +3,6 @@ using ELNONEX.Event;
 using ELNONEX.Chest;
 using ELNONEX.Utils;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -35,17 +34,17 @@ namespace ELNONEX.HTTPRequests
             // An empty page is reported as FAIL, which also marks the end of paging.
             if (response.data != null && response.data.items != null && response.data.items.Length > 0)
             {
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_EXPLOSION_INVENTORY_INVENTORY_COMPLETE, response.data);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_EXPLOSION_INVENTORY_INVENTORY_COMPLETE, response.data);
             }
             else
             {
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_EXPLOSION_INVENTORY_INVENTORY_FAIL, null);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_EXPLOSION_INVENTORY_INVENTORY_FAIL, null);
             }
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using Tools;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -31,17 +30,17 @@ namespace ELNONEX.HTTPRequests
             // An empty page counts as FAIL, which callers can treat as the end of paging.
             if (response.data != null && response.data.items != null && response.data.items.Length > 0)
             {
-                Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_COMPLETE, response.data);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_COMPLETE, response.data);
             }
             else
             {
-                Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_FAIL, null);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_FAIL, null);
             }
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
         }
     }
 }

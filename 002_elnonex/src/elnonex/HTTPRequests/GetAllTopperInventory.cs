@@ -30,11 +30,11 @@ namespace ELNONEX.HTTPRequests
             if (responseData.data != null && responseData.data.items != null && responseData.data.items.Length > 0)
             {
                 //Send the data only if not null and contains at least 1 valid item
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetAllTopperInventoryCompleted, responseData.data);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetAllTopperInventoryCompleted, responseData.data);
             }
             else
             {
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetAllTopperInventoryNone, null);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetAllTopperInventoryNone, null);
             }
         }
 
@@ -44,7 +44,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.HttpRequestErrorHandled, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.HttpRequestErrorHandled, null);
         }
     }
 }

@@ -24,11 +24,11 @@ namespace ELNONEX.HTTPRequests
             // AllWheelsLoadedFailed.
             if (resultData.data != null && resultData.data.items != null && resultData.data.items.Length > 0)
             {
-                Services.Get<EventManager>().SendEvent((int)EventId.AllWheelsLoaded, resultData.data);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.AllWheelsLoaded, resultData.data);
             }
             else
             {
-                Services.Get<EventManager>().SendEvent((int)EventId.AllWheelsLoadedFailed, null);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.AllWheelsLoadedFailed, null);
             }
         }
 
@@ -38,7 +38,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         static private void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)EventId.BackToLoadingScene, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BackToLoadingScene, null);
         }
 
         static public int Send(int offset = 0)

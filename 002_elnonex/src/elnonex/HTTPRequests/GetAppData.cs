@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ELNONEX.SDK;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.HUD;
 using ELNONEX.Utils;
 using ELNONEX.Countly;
 namespace ELNONEX.HTTPRequests
@@ -229,13 +228,13 @@ namespace ELNONEX.HTTPRequests
                 List<XpLevelDataBase> xpLevels = new List<XpLevelDataBase>(response.parsedData.xp_levels.levels);
                 // The update event is raised before PlayerManager is initialised. Listeners that
                 // read back from PlayerManager at this point see the state from before the update.
-                Services.Get<Event.EventManager>().SendEvent(EventId.XPLevelDataUpdated, xpLevels);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.XPLevelDataUpdated, xpLevels);
                 Services.Get<PlayerManager>().InitXpLevelData(xpLevels);
             }
             else
             {
                 RiDebug.LogError("Missing xp levels data.");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.xp_levels_reward != null)
@@ -243,13 +242,13 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing XpLevelReward data.");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.achievement_settings == null)
             {
                 RiDebug.LogError("Deserialize achievement settings data failed.");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
 		    // Reached only when the settings are not null. The null case has already returned
@@ -266,17 +265,17 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing group_match_data from server");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.daily_reward_settings != null)
             {
-                Services.Get<Event.EventManager>().SendEvent(EventId.DailyBonusSettingsUpdated, response.parsedData.daily_reward_settings);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.DailyBonusSettingsUpdated, response.parsedData.daily_reward_settings);
             }
             else
             {
                 RiDebug.LogError("Missing daily_reward_settings from server");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.analytics_event_whitelist != null)
@@ -284,7 +283,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing analytics_event_whitelist from server");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.stadium_res_settings != null)
@@ -292,7 +291,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing stadium res settings data from server");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.stadium_goal_celebrate != null)
@@ -300,7 +299,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing stadium goal celebrate data from server");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // A missing IAPManager service counts as a failure, just like a missing section, so
@@ -310,7 +309,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing iap_settings appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.car_res_boostTrail != null)
@@ -318,7 +317,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing car_res_boostTrail appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.car_flip_effect != null)
@@ -326,7 +325,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing car_flip_effect appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // A missing SoundManager instance fails the whole load, not only the music settings.
@@ -335,7 +334,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing bgm_setting appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // Same rule as for music: both the section and the SoundManager instance are needed.
@@ -344,7 +343,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing sfx_setting appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // All eight car resource sections must be present, because they are passed together in
@@ -357,7 +356,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing car_res_settings appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.CareerModeSettings != null)
@@ -365,7 +364,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing CareerModeSettings appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.rate_me != null)
@@ -373,7 +372,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing rate_me appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.Tiers != null)
@@ -381,7 +380,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing Tiers appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.achievements != null)
@@ -389,7 +388,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError ("Missing achievements appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.share_replay_reward != null)
@@ -398,7 +397,7 @@ namespace ELNONEX.HTTPRequests
             {
                 // The log text is only the section name.
                 RiDebug.LogError("share_replay_reward");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
 
@@ -407,7 +406,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("invite_reward");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
 
@@ -416,7 +415,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("referral_rewards");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.stadium_physic_datas != null)
@@ -424,7 +423,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("stadium_physic_datas");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.all_match_times_datas != null)
@@ -433,7 +432,7 @@ namespace ELNONEX.HTTPRequests
             {
                 // This failure returns without logging an error, unlike most of the other
                 // sections.
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.ball_physics_data != null)
@@ -441,7 +440,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 // This failure also returns without logging.
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.events_config != null)
@@ -449,7 +448,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("events_config data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.incent_data != null)
@@ -464,7 +463,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("incent data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.slot_coins != null)
@@ -483,13 +482,13 @@ namespace ELNONEX.HTTPRequests
                 slots.SetSlots("coins_200k", response.parsedData.slot_coins.coins_200000);
                 // SlotSettingsUpdated is raised on both outcomes. Here it carries true, and when
                 // the section is missing it carries false, before the overall failure event.
-                Services.Get<Event.EventManager>().SendEvent(EventId.SlotSettingsUpdated, true);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.SlotSettingsUpdated, true);
             }
             else
             {
                 RiDebug.LogError("slot_coins data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.SlotSettingsUpdated, false);
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.SlotSettingsUpdated, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.announcement_check_frequency != null)
@@ -508,7 +507,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("announcement_check_frequency data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // Wheel and topper items are applied separately from the combined car resource call
@@ -518,7 +517,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing car_wheel_items appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.cards_all_data != null)
@@ -526,7 +525,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing cards_all_data appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.card_deck_settings != null)
@@ -534,7 +533,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing card_deck_settings appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.shop_item_offer != null)
@@ -542,7 +541,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing shop_item_offer appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.shop_item_promotion != null)
@@ -550,7 +549,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing shop_item_promotion appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.shop_refresh_setting != null)
@@ -558,7 +557,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing shop_refresh_setting appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.car_topper_items != null)
@@ -566,7 +565,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("Missing car_topper_items appdata");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.MiniGameSettings != null)
@@ -574,7 +573,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("MiniGameSettings data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.locked_chests_settings != null)
@@ -582,7 +581,7 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("locked_chests_settings data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             if (response.parsedData.vehicleModelPhysics != null)
@@ -595,20 +594,20 @@ namespace ELNONEX.HTTPRequests
             else
             {
                 RiDebug.LogError("vehicleModelPhysics data missing");
-                Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
             // This runs only after every earlier section has been accepted, just before success is
             // reported.
             Services.Get<NetworkDataManager>().RetryConnectCount = response.parsedData.pvp_server_setting.RetryCount;
-            Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, true);
+            Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, true);
         }
         /// <summary>
         /// Called by HandleError on request or parse failure, and reports the load as failed.
         /// </summary>
         static void OnErrorHandled (object userData)
 	    {
-            Services.Get<Event.EventManager>().SendEvent(EventId.GetAppDataComplete, false);
+            Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
 	    }   
     }
 }

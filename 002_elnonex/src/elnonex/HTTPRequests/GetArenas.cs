@@ -23,13 +23,13 @@ namespace ELNONEX.HTTPRequests
 				return;
             // PostProcess runs before the event, so listeners receive the data already processed.
             tResult.PostProcess();
-            Services.Get<Event.EventManager>().SendEvent(EventId.StadiumDataUpdated, tResult);
+            Services.Get<Event.EventManager>().SendEvent(EGameEvents.StadiumDataUpdated, tResult);
 		}
 		static void OnErrorHandled (object userData)
 		{
 			// On failure the same event carries null, so every listener must handle a null
 			// payload.
-			Services.Get<Event.EventManager>().SendEvent(EventId.StadiumDataUpdated, null);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.StadiumDataUpdated, null);
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace ELNONEX.HTTPRequests
 			}
 		}
 
-		public delegate void GetBallPysicCallBack(BallPhysicsSettings result);
+		public delegate void GetBallPysicCallBack(RB.Data.BallPhysicsSettings result);
 
 		/// <summary>
 		/// Only one callback is held; a second Send before the reply replaces the first.
@@ -51,7 +51,7 @@ namespace ELNONEX.HTTPRequests
 		{
 			Dictionary<string, object> jsonData;
 			// When the error handler takes the response, OnErrorHandled has already reported null.
-			if (HttpRequestError.HandleError<Dictionary<string, object>>(getData, out jsonData, OnErrorHandled))
+			if (HttpRequestError.HandleError<Dictionary<string, object>>(id, getData, out jsonData, OnErrorHandled))
 			{
 				return;
 			}
@@ -72,7 +72,7 @@ namespace ELNONEX.HTTPRequests
 			}
 
 			// to BallPhysicsSettings
-			BallPhysicsSettings result = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<BallPhysicsSettings>(data["BallPhysics"].ToString());
+			RB.Data.BallPhysicsSettings result = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<RB.Data.BallPhysicsSettings>(data["BallPhysics"].ToString());
 			if (result == null)
 			{
 				ManagerComponent<PopupManager>.Instance.LoadDialogBox((p_popup) =>
@@ -88,7 +88,7 @@ namespace ELNONEX.HTTPRequests
 						}
 					}, true);
 				// After an error dialog, defaults are still reported so callers can go on.
-				FireEvent(new BallPhysicsSettings());
+				FireEvent(new RB.Data.BallPhysicsSettings());
 				return;
 			}
 
@@ -100,7 +100,7 @@ namespace ELNONEX.HTTPRequests
 			FireEvent(null);
 		}
 
-		private static void FireEvent(BallPhysicsSettings result)
+		private static void FireEvent(RB.Data.BallPhysicsSettings result)
 		{
 			// The event always fires; the callback fires once, then is cleared.
 			Services.Get<EventManager>().SendEvent((int)EGameEvents.GET_BALL_PHYSICS, result);

@@ -4,7 +4,6 @@ using Pathfinding.Serialization.JsonFx;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {

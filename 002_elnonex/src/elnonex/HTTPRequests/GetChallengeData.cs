@@ -1,7 +1,6 @@
 using System;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using JsonFx.Json;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -72,7 +71,7 @@ namespace ELNONEX.HTTPRequests
             // Must run before the event is sent so listeners see isOnBlue already set.
             DetermineTeams(responseData.data);
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_CHALLENGE, responseData.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_CHALLENGE, responseData.data);
         }
 
         internal static void DetermineTeams(Data data)
@@ -96,7 +95,7 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
             // Listeners get GOT_CHALLENGE with null on failure, so they must check for null.
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_CHALLENGE, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_CHALLENGE, null);
         }
     }
 }

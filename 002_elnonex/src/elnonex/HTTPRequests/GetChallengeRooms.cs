@@ -27,13 +27,13 @@ namespace ELNONEX.HTTPRequests
             }
 
             // The whole response, code included, is sent rather than only the data array.
-            Services.Get<EventManager>().SendEvent((int)EventType.GOT_CHALLENGE_ROOMS, response);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_CHALLENGE_ROOMS, response);
         }
 
         private static void OnErrorHandled(object userData)
         {
             // Failure goes out as the generic ERROR_RESPONSE, not a rooms-specific event.
-            Services.Get<EventManager>().SendEvent((int)EventType.ERROR_RESPONSE, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.ERROR_RESPONSE, false);
         }
     }
 }

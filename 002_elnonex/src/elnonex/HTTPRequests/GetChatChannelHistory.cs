@@ -1,5 +1,4 @@
 using System;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -45,12 +44,12 @@ namespace ELNONEX.HTTPRequests
             }
 
             // Only the inner data is sent; listeners get channel and history, not the root.
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.GOT_CHAT_HISTORY, rootData.data);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.GOT_CHAT_HISTORY, rootData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.GOT_CHAT_HISTORY_ERROR, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.GOT_CHAT_HISTORY_ERROR, null);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -30,13 +29,13 @@ namespace ELNONEX.HTTPRequests
             }
 
             // Assumes response.data is non-null; a response without data throws here.
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_CHEST_INVENTORY, response.data.items);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_CHEST_INVENTORY, response.data.items);
         }
 
         private static void OnErrorHandled(object userData)
         {
             // Shares its error event with the vehicle and explosion inventory requests.
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
         }
     }
 }

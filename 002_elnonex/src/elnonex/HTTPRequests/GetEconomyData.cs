@@ -1,6 +1,5 @@
 using System;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -55,7 +54,7 @@ namespace ELNONEX.HTTPRequests
                 result.rules = Json.FromJson<EconomyConversionRulesDataRoot>(response.data.economy_conversion_rules);
             }
 
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.GOT_ECONOMY_DATA, result);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.GOT_ECONOMY_DATA, result);
         }
 
         private static void OnErrorHandled(object userData)
@@ -63,7 +62,7 @@ namespace ELNONEX.HTTPRequests
             RiDebug.LogError("Failed to get economy data");
             // The same event carries false on failure and a Result on success, so listeners must
             // check the payload type.
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.GOT_ECONOMY_DATA, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.GOT_ECONOMY_DATA, false);
         }
     }
 }

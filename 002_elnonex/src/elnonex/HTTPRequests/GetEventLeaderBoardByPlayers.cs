@@ -1,4 +1,3 @@
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -35,12 +34,12 @@ namespace ELNONEX.HTTPRequests
                 return;
             }
 
-            Utils.Services.Get<Event.EventManager>().SendEvent((int)EventType.GOT_PLAYER_BOARD, leaderboardData.data);
+            Utils.Services.Get<Event.EventManager>().SendEvent((int)EGameEvents.GOT_PLAYER_BOARD, leaderboardData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            Utils.Services.Get<Event.EventManager>().SendEvent((int)EventType.GOT_PLAYER_BOARD, null);
+            Utils.Services.Get<Event.EventManager>().SendEvent((int)EGameEvents.GOT_PLAYER_BOARD, null);
         }
 
         /// <summary>

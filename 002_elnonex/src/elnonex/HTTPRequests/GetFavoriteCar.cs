@@ -69,13 +69,13 @@ namespace ELNONEX.HTTPRequests
                 }
             }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_FAVORITE_CAR, favoriteCarId);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_FAVORITE_CAR, favoriteCarId);
         }
 
         private static void OnErrorHandled(object userData)
         {
             // -1 stands for failure and for no car found alike.
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_FAVORITE_CAR, -1);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_FAVORITE_CAR, -1);
         }
     }
 }

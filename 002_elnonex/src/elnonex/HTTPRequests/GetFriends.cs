@@ -2,7 +2,6 @@ using System;
 using Tools;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -45,7 +44,7 @@ namespace ELNONEX.HTTPRequests
 
             GotFriendsEvent receivedFriendsEvent = new GotFriendsEvent();
             receivedFriendsEvent.friends = response.data;
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.UPDATE_FRIENDS, receivedFriendsEvent);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.UPDATE_FRIENDS, receivedFriendsEvent);
             // Hides the loading window only on success; the error path leaves it shown.
             MainUiManager.Instance.HideLoadingWindow();
         }
@@ -54,7 +53,7 @@ namespace ELNONEX.HTTPRequests
         {
             RiDebug.LogError("Failed to get friends");
             // Do not remove, needed as responsecode might be empty
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.UPDATE_FRIENDS, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.UPDATE_FRIENDS, null);
         }
     }
 }

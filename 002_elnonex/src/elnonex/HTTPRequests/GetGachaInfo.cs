@@ -2,7 +2,6 @@ using System;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {

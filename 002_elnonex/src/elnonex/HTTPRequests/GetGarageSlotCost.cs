@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ELNONEX.Utils;
 using Tools;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -86,7 +85,7 @@ namespace ELNONEX.HTTPRequests
         {
             RiDebug.LogError("Purchase car slot error");
             // Do not remove, needed as responsecode might be empty
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.ERROR_RESPONSE, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.ERROR_RESPONSE, false);
         }
     }
 }

@@ -1,4 +1,3 @@
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -20,12 +19,12 @@ namespace ELNONEX.HTTPRequests
 
             // The raw JSON string is sent, not the parsed IapDataRoot, which is only used for
             // error checking.
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.IAP_DATA_GET_COMPLETED, data);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.IAP_DATA_GET_COMPLETED, data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.IAP_DATA_GET_COMPLETED_FAIL, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.IAP_DATA_GET_COMPLETED_FAIL, null);
         }
     }
 }

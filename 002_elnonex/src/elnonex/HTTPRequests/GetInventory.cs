@@ -2,7 +2,6 @@ using System;
 using Tools;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -30,7 +29,7 @@ namespace ELNONEX.HTTPRequests
 
             // Assumes response.data is non-null.
             response.data.PostProcess();
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_INVENTORY_COMPLETE, response.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_INVENTORY_COMPLETE, response.data);
             if (userData != null)
             {
                 ((Action)userData).Invoke();
@@ -40,8 +39,8 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
             //NOTE for start up request
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventType.ERROR_RESPONSE, false);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.GOT_ALL_INVENTORY_INVENTORY_ERROR, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.ERROR_RESPONSE, false);
         }
     }
 }

@@ -2,7 +2,6 @@ using ELNONEX.Networking;
 using ELNONEX.Utils;
 using System.Collections.Generic;
 using System.Text;
-using ELNONEX.Networking.Account;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -91,12 +90,12 @@ namespace ELNONEX.HTTPRequests
         private static void Callback(int id, string data, object userData)
         {
             ResultData result;
-            if (HttpRequestError.HandleError<ResultData>(data, out result, OnErrorHandled))
+            if (HttpRequestError.HandleError<ResultData>(id, data, out result, OnErrorHandled))
                 return;
 
             // Listeners get result.data, which may be null if the response carried no "data"
             // field.
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetItemSkuInfoCompleted, result.data);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetItemSkuInfoCompleted, result.data);
         }
 
         /// <summary>
@@ -104,7 +103,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetItemSkuInfoCompleted, null);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetItemSkuInfoCompleted, null);
         }
     }
 }

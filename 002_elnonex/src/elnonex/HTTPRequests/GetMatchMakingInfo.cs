@@ -1,6 +1,5 @@
 using Tools;
 using ELNONEX.Utils;
-using EventType = ELNONEX.Event.EventType;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -20,7 +19,7 @@ namespace ELNONEX.HTTPRequests
         void Callback(int id, string data, object userData)
         {
             // ERROR_RESPONSE with false is sent on every response, before the result is checked.
-            Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.ERROR_RESPONSE, false);
+            Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.ERROR_RESPONSE, false);
 
             PvpServerData serverData;
             if (HttpRequestError.HandleError(id, data, out serverData, OnErrorHandled))
@@ -33,7 +32,7 @@ namespace ELNONEX.HTTPRequests
                 OnComplete(serverData);
             }
 
-            Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EventType.GOT_MATCHMAKE_INFO, serverData);
+            Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.GOT_MATCHMAKE_INFO, serverData);
         }
 
         private void OnErrorHandled(object userData)

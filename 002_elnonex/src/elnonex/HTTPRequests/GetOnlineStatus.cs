@@ -105,7 +105,7 @@ namespace ELNONEX.HTTPRequests
             if (playerIDs == null || playerIDs.Count == 0)
             {
                 RiDebug.LogError("Trying to get online status of 0 players, aborting");
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetOnlineStatusCompleted, null);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetOnlineStatusCompleted, null);
                 return -1;
             }
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
@@ -152,7 +152,7 @@ namespace ELNONEX.HTTPRequests
                 statusChangeData.matchmakingRegion = accessTimeData.data.matchmaking_region;
                 // Friends can always be challenged; for anyone else the disable_challenges text
                 // decides, compared case-insensitively against "true".
-                if (ELNONEX.Utils.Services.Get<ELNONEX.RB.Service.FriendsService>().IsFriend(accessTimeData.userId))
+                if (ELNONEX.Utils.Services.Get<FriendsService>().IsFriend(accessTimeData.userId))
                 {
                     statusChangeData.canBeChallenged = true;
                 }
@@ -160,16 +160,16 @@ namespace ELNONEX.HTTPRequests
                 {
                     statusChangeData.canBeChallenged = accessTimeData.data.disable_challenges.ToLower() != "true";
                 }
-                eventMgr.SendEvent(EventId.UserStatusChanged, statusChangeData);
+                eventMgr.SendEvent(EGameEvents.UserStatusChanged, statusChangeData);
             }
 
             // Sent after all per-user events, so listeners can treat it as the end of the batch.
-            eventMgr.SendEvent(EventId.GetOnlineStatusCompleted, true);
+            eventMgr.SendEvent(EGameEvents.GetOnlineStatusCompleted, true);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetOnlineStatusCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetOnlineStatusCompleted, null);
         }
     }
 }

@@ -67,13 +67,13 @@ namespace ELNONEX.HTTPRequests
             GotPendingFriendRequestEvent eventData = new GotPendingFriendRequestEvent();
             eventData.requests = responseData.data;
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetPendingFriendsCompleted, eventData);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetPendingFriendsCompleted, eventData);
         }
 
         private static void OnErrorHandled(object userData)
         {
             RiDebug.LogError("Load friend request error");
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetPendingFriendsCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetPendingFriendsCompleted, null);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace ELNONEX.HTTPRequests
             ELNONEX.Countly.CountlyNative.SetUsername(responseData.data.appDisplayName);
 
             // Local garage data is loaded only after listeners have the profile.
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetProfileDataCompleted, responseData.data);            
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetProfileDataCompleted, responseData.data);            
             LocalSavedGarageData.LoadAllLocalData();
         }
 
@@ -100,7 +100,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.HttpRequestErrorHandled, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.HttpRequestErrorHandled, null);
         }
     }
 }

@@ -49,13 +49,13 @@ namespace ELNONEX.HTTPRequests
             if (eventid <= 0)
             {
                 RiDebug.LogError("[GetRankedDataRequest] Illegal Event id = " + eventid);
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRankedDataCompleted, null);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRankedDataCompleted, null);
                 return 0;
             }
 
             if (userIds == null || userIds.Count <= 0)
             {
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRankedDataCompleted, null);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRankedDataCompleted, null);
                 return 0;
             }
 
@@ -67,7 +67,7 @@ namespace ELNONEX.HTTPRequests
             {
                 if (userIds.Count <= 1)
                 {
-                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRankedDataCompleted, null);
+                    ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRankedDataCompleted, null);
                     return 0;
                 }
                 else
@@ -99,12 +99,12 @@ namespace ELNONEX.HTTPRequests
             RankedResult responseData;
             if (HttpRequestError.HandleError<RankedResult>(id, data, out responseData, OnErrorHandled)) { return; }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRankedDataCompleted, responseData.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRankedDataCompleted, responseData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRankedDataCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRankedDataCompleted, null);
         }
     }
 }

@@ -19,13 +19,13 @@ namespace ELNONEX.HTTPRequests
             GetPendingFriendRequests.ResponseData responseData;
             if (HttpRequestError.HandleError<GetPendingFriendRequests.ResponseData>(id, data, out responseData, OnErrorHandled)) { return; }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRecievedFriendsCompleted, responseData.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRecievedFriendsCompleted, responseData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
             RiDebug.LogError("Load friend request error");
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetRecievedFriendsCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetRecievedFriendsCompleted, null);
         }
     }
 }

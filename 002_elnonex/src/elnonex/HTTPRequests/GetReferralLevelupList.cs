@@ -18,12 +18,12 @@ namespace ELNONEX.HTTPRequests
             ClaimGift.GiftReferralResult responseData;
             if (HttpRequestError.HandleError<ClaimGift.GiftReferralResult>(id, data, out responseData, OnErrorHandled)) { return; }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetReferralLevelupListCompleted, responseData.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetReferralLevelupListCompleted, responseData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetReferralLevelupListCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetReferralLevelupListCompleted, null);
         }
     }
 }

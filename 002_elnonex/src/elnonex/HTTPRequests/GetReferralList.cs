@@ -19,12 +19,12 @@ namespace ELNONEX.HTTPRequests
             ClaimGift.GiftReferralResult responseData;
             if (HttpRequestError.HandleError<ClaimGift.GiftReferralResult>(id, data, out responseData, OnErrorHandled)) { return; }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetReferralListCompleted, responseData.data);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetReferralListCompleted, responseData.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetReferralListCompleted, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetReferralListCompleted, null);
         }
     }
 }

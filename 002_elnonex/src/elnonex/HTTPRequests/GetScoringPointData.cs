@@ -195,12 +195,12 @@ namespace ELNONEX.HTTPRequests
 				return;
             }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetScoringPointDataComplete, settings);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetScoringPointDataComplete, settings);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EventId.GetScoringPointDataComplete, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.GetScoringPointDataComplete, null);
         }
     }
 }

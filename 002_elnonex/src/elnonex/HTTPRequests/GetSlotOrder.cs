@@ -3,7 +3,6 @@ using ELNONEX.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ELNONEX.Networking.Account;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -44,7 +43,7 @@ namespace ELNONEX.HTTPRequests
         static void OnGetAppDataCompleted(int id, string data, object userData)
         {
             Response result;
-            if (HttpRequestError.HandleError<Response>(data, out result, OnErrorHandled))
+            if (HttpRequestError.HandleError<Response>(id, data, out result, OnErrorHandled))
                 return;
 
             for (int i = 0; i < slotsName.Length; i++)
@@ -63,7 +62,7 @@ namespace ELNONEX.HTTPRequests
                     }
                 }
             }
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetSlotOrderCompleted, true);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetSlotOrderCompleted, true);
         }
 
         /// <summary>
@@ -87,7 +86,7 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
             RiDebug.LogError("Failed to get slot data");
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetSlotOrderCompleted, false);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetSlotOrderCompleted, false);
         }
     }
 }

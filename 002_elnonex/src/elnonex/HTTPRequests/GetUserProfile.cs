@@ -40,14 +40,14 @@ namespace ELNONEX.HTTPRequests
                 characterItem.data.PostProcess();
                 // One GetProfileReady event per valid profile, then a single batch-complete event
                 // after the loop.
-                Services.Get<EventManager>().SendEvent((int)EventId.GetProfileReady, characterItem);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.GetProfileReady, characterItem);
             }
-            Services.Get<EventManager>().SendEvent((int)EventId.GetMultipleProfileReady, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.GetMultipleProfileReady, null);
         }
 
         static private void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)EventId.GetMultipleProfileReady, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.GetMultipleProfileReady, null);
         }
         
         static public int Send(List<long> userIds)
@@ -56,7 +56,7 @@ namespace ELNONEX.HTTPRequests
             // request was queued.
             if (userIds == null || userIds.Count <= 0)
             {
-                Services.Get<EventManager>().SendEvent((int)EventId.GetMultipleProfileReady, null);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.GetMultipleProfileReady, null);
                 return 0;
             }
 
@@ -66,7 +66,7 @@ namespace ELNONEX.HTTPRequests
                 if (userIds[i] < 0)
                 {
                     RiDebug.LogError("[GetUserProfile] The id is negative.");
-                    Services.Get<EventManager>().SendEvent((int)EventId.GetMultipleProfileReady, null);
+                    Services.Get<EventManager>().SendEvent((int)EGameEvents.GetMultipleProfileReady, null);
                     return 0;
                 }
             }

@@ -1,11 +1,9 @@
-using ELNONEX.Net;
 using ELNONEX.Networking;
 using ELNONEX.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using ELNONEX.Networking.Account;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -96,7 +94,7 @@ namespace ELNONEX.HTTPRequests
         static void OnGetVehiclePhysicsDataComplete(int id, string strData, object userData)
         {
             Dictionary<string, object> dictionData;
-            if (HttpRequestError.HandleError<Dictionary<string, object>>(strData, out dictionData, OnErrorHandled))
+            if (HttpRequestError.HandleError<Dictionary<string, object>>(id, strData, out dictionData, OnErrorHandled))
                 return;
 
             // The reply must hold an object under "data"; otherwise it counts as an error.
@@ -139,7 +137,7 @@ namespace ELNONEX.HTTPRequests
             }
 
             // The event fires before the callback, and both receive the same dictionary.
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetVehiclePhysics, vehiclePhysics);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetVehiclePhysics, vehiclePhysics);
 
             if (null != m_getVehiclePhsicsCb)
             {
@@ -153,7 +151,7 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
             RiDebug.LogError("bad vehicle physics data");
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetVehiclePhysics, null);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetVehiclePhysics, null);
 
             if (null != m_getVehiclePhsicsCb)
             {

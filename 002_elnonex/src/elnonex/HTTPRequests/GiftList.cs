@@ -13,13 +13,13 @@ namespace ELNONEX.HTTPRequests
                 return;
             }
 
-            Services.Get<EventManager>().SendEvent((int)EventId.GiftAdReady, resultData.data);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.GiftAdReady, resultData.data);
         }
 
         static private void OnErrorHandled(object userData)
         {
             // Listeners get GiftAdReady with null on error, so they must handle a null payload.
-            Services.Get<EventManager>().SendEvent((int)EventId.GiftAdReady, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.GiftAdReady, null);
         }
 
         static public int Send(string category = "")

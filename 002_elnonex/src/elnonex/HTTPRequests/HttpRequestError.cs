@@ -1,7 +1,6 @@
 using UnityEngine;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using ELNONEX.Pattern;
 using ELNONEX.Countly;
 using ELNONEX.Service;
 using System.Collections.Generic;
@@ -137,7 +136,7 @@ namespace ELNONEX.HTTPRequests
                         break;
                     case "already_unlocked":
                         {
-                            Services.Get<EventManager>().SendEvent((int)EventId.AdBuyKartShowMessage, true);
+                            Services.Get<EventManager>().SendEvent((int)EGameEvents.AdBuyKartShowMessage, true);
                             // Returns false without a popup, so the caller still parses the
                             // response as success.
                             return false;
@@ -171,7 +170,7 @@ namespace ELNONEX.HTTPRequests
 
         static private void RestartInit()
         {
-            Services.Get<EventManager>().SendEvent((int)EventId.BackToLoadingScene);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BackToLoadingScene);
         }
     }
 }

@@ -60,19 +60,19 @@ namespace ELNONEX.HTTPRequests
 
         public HttpRequestManager()
 		{
-            GEN_API_Server = "https://api.live.game.example";
-            SC_API_Server = "https://sc-api.live.game.example";
+            GEN_API_Server = System.Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://api.live.game.example";
+            SC_API_Server = System.Environment.GetEnvironmentVariable("GAME_SC_API_URL") ?? "https://sc-api.live.game.example";
             FIXED_HEADER_APP_ID     = "HMACC <APP_ID>";
 
             m_listener = new EventListener();
-			m_listener.ListenForEvent((int)EventId.PostRenderFix,  OnUpdate, 0);
+			m_listener.ListenForEvent((int)EGameEvents.PostRenderFix,  OnUpdate, 0);
             // Priority 99 on the auth event, against 0 for updates.
-            m_listener.ListenForEvent((int)EventId.AuthSession, OnAuth, 99);
+            m_listener.ListenForEvent((int)EGameEvents.AuthSession, OnAuth, 99);
 		}
 
 		static public string GetBucketUrl()
 		{
-            return "https://cdn.game.example";
+            return System.Environment.GetEnvironmentVariable("GAME_BUCKET_URL") ?? "https://cdn.game.example";
         }
         
         public string Session { get { return m_session; } }
@@ -205,7 +205,10 @@ namespace ELNONEX.HTTPRequests
             return wr.RequestId;
         }
 
-        public int SendGet(ServerBackend backend, string endPoint, WebRequest.OnComplete callback, object userData = null, bool needResend = false)
+        /// <summary>
+        /// No response cache is kept, so a get with useCache goes to the server like any other.
+        /// </summary>
+        public int SendGet(ServerBackend backend, string endPoint, WebRequest.OnComplete callback, object userData = null, bool needResend = false, bool useCache = false)
         {
             WebRequest wr = WebRequest.MakeGet(backend == ServerBackend.Game ? SC_API_Server : GEN_API_Server, API_VERSION, endPoint,
                 BuildHeaders(false, false),
@@ -369,7 +372,7 @@ namespace ELNONEX.HTTPRequests
                             {
                                 // Raises RestartInit, a different event from the
                                 // BackToLoadingScene used for server errors.
-                                Services.Get<EventManager>().SendEvent((int)EventId.RestartInit);
+                                Services.Get<EventManager>().SendEvent((int)EGameEvents.RestartInit);
                             };
                             MainUiManager.Instance.UiCanvas.gameObject.SetActive(true);
                             PopupManager.Instance.CloseLoadingUI();
@@ -423,7 +426,7 @@ namespace ELNONEX.HTTPRequests
 
         public void StopListenAuth()
         {
-            m_listener.StopListeningForEvent((int)EventId.AuthSession);
+            m_listener.StopListeningForEvent((int)EGameEvents.AuthSession);
         }
 
         public void SetUserId(string userId)

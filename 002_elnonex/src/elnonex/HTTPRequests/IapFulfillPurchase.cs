@@ -172,7 +172,7 @@ namespace ELNONEX.HTTPRequests
                 // The chest sku is fixed for every daily deal.
                 Services.Get<ChestService>().OpeningChestData.sku = "chest_gold_2";
 
-                Services.Get<EventManager>().SendEvent((int)EventId.EventUnboxChestOpenBegin, cut_changes);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.EventUnboxChestOpenBegin, cut_changes);
             }
             else
             {
@@ -192,7 +192,7 @@ namespace ELNONEX.HTTPRequests
                     }
                 }
 
-                Services.Get<EventManager>().SendEvent((int)EventId.IapCurrencyVerified, iapPurchaseInfo);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.IapCurrencyVerified, iapPurchaseInfo);
             }
 
         }
@@ -200,7 +200,7 @@ namespace ELNONEX.HTTPRequests
         static private void OnErrorHandled(object userData)
         {
             // A null payload tells IapCurrencyVerified listeners that fulfilment failed.
-            Services.Get<EventManager>().SendEvent((int)EventId.IapCurrencyVerified, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.IapCurrencyVerified, null);
         }
 
         static public int Send(string productId, string receipt, string currency, float price)

@@ -34,7 +34,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         static private void OnHandledError(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)EventId.ChallengeCreateGameResult, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.ChallengeCreateGameResult, null);
         }
 
         static public int Send(string key, RequestParams data)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ELNONEX.Networking;
 using ELNONEX.Utils;
-using ELNONEX.Networking.Account;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -24,12 +23,12 @@ namespace ELNONEX.HTTPRequests
         private static void Callback(int id, string data, object userData)
         {
             JackPotPrizeDataRoot result;
-			if (HttpRequestError.HandleError<JackPotPrizeDataRoot>(data, out result, OnErrorHandled))
+			if (HttpRequestError.HandleError<JackPotPrizeDataRoot>(id, data, out result, OnErrorHandled))
                 return;
 
 			// The result is post-processed before listeners see it.
 			result.PostProcess();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetJackPotPrize, result);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetJackPotPrize, result);
         }
 
         /// <summary>
@@ -38,7 +37,7 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
 			//data error
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.OnGetJackPotPrizeError, null);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.OnGetJackPotPrizeError, null);
         }
 	}
 }

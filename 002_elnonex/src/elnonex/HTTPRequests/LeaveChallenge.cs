@@ -17,7 +17,7 @@ namespace ELNONEX.HTTPRequests
 		public static void Send(string key)
 		{
 			var eventManager = Services.Get<EventManager>();
-            eventManager.SendEvent(EventId.ShowLoadingCover, true);
+            eventManager.SendEvent(EGameEvents.ShowLoadingCover, true);
 
             var httpRequestManager = Services.Get<HttpRequestManager>();
             httpRequestManager.SendDeleteRequest(string.Format("/challenges/joined/{0}", key), mOnComplete, false);
@@ -29,7 +29,7 @@ namespace ELNONEX.HTTPRequests
 		private static void Callback(string data)
 		{
             var eventManager = Services.Get<EventManager>();
-            eventManager.SendEvent(EventId.ShowLoadingCover, false);
+            eventManager.SendEvent(EGameEvents.ShowLoadingCover, false);
 		}
 	}
 }

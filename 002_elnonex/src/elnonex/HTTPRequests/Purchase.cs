@@ -83,15 +83,15 @@ namespace ELNONEX.HTTPRequests
 
 			// OnPlayerPurchase fires for both directions, before the event for that direction.
 			var eventManager = Services.Get<EventManager>();
-			eventManager.SendEvent(EventId.OnPlayerPurchase, null);
+			eventManager.SendEvent(EGameEvents.OnPlayerPurchase, null);
 
             if (type == Type.HardToSoft)
             {
-                eventManager.SendEvent(EventId.OnPurchaseCoinsSucceed, jsonReponse);
+                eventManager.SendEvent(EGameEvents.OnPurchaseCoinsSucceed, jsonReponse);
             }
             else
             {
-                eventManager.SendEvent(EventId.OnPurchaseGoldsSucceed, data);
+                eventManager.SendEvent(EGameEvents.OnPurchaseGoldsSucceed, data);
             }
 		}
 
@@ -101,11 +101,11 @@ namespace ELNONEX.HTTPRequests
 			EventManager eventManager = Services.Get<EventManager>();
             if (type == Type.HardToSoft)
             {
-                eventManager.SendEvent(EventId.OnPurchaseCoinsSucceed, null);
+                eventManager.SendEvent(EGameEvents.OnPurchaseCoinsSucceed, null);
             }
             else
             {
-                eventManager.SendEvent(EventId.OnPurchaseGoldsSucceed, null);
+                eventManager.SendEvent(EGameEvents.OnPurchaseGoldsSucceed, null);
             }
 		}
 	}

@@ -90,7 +90,7 @@ namespace ELNONEX.HTTPRequests
 
         private static void RestartInit()
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnRestartInit);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnRestartInit);
         }
     }
 }

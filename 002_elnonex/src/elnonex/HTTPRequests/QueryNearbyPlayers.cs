@@ -66,13 +66,13 @@ namespace ELNONEX.HTTPRequests
             }
 
             // When the server returns no list, an empty list is sent. Null is only sent on error.
-            Services.Get<EventManager>().SendEvent(EventId.OnNearbyUserList, challengeTargetList);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnNearbyUserList, challengeTargetList);
             
 		}
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnNearbyUserList, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnNearbyUserList, null);
         }
 	}
 }

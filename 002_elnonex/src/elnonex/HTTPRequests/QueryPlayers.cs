@@ -36,7 +36,7 @@ namespace ELNONEX.HTTPRequests
             }
             
             // No error happened.
-            Services.Get<EventManager>().SendEvent(EventId.OnPlayerListSearched, jsonReponse.data);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnPlayerListSearched, jsonReponse.data);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace ELNONEX.HTTPRequests
         /// </summary>
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnPlayerListSearched, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnPlayerListSearched, null);
         }
     }
 }

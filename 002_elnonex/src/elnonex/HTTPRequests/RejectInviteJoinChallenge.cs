@@ -26,7 +26,7 @@ namespace ELNONEX.HTTPRequests
         private void Callback(string data)
         {
             // Hides the loading cover before error handling, so it is also hidden on failure.
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.ShowLoadingCover, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ShowLoadingCover, false);
 
             CreateChallenge.Response response;
 

@@ -51,7 +51,7 @@ namespace ELNONEX.HTTPRequests
             jsonData.code = code;
             // The loading cover is hidden in the completion handler, which runs for both success
             // and error.
-            Services.Get<EventManager>().SendEvent(EventId.ShowLoadingCover, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.ShowLoadingCover, true);
             return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.General, 
                                                                "coupons/me", 
                                                                jsonData, 
@@ -60,7 +60,7 @@ namespace ELNONEX.HTTPRequests
 
         private void OnGetCompleted(int id, string data, object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.ShowLoadingCover, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.ShowLoadingCover, false);
             RequestCouponsResponse response;
             if( HttpRequestError.HandleError(id, data, out response, OnErrorHandled))
             {

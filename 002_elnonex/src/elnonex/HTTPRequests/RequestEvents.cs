@@ -35,12 +35,12 @@ namespace ELNONEX.HTTPRequests
             // Parses again with JsonFx to read the event list passed on below.
             jsonReponse = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<ri.Data.TournamentResponseData.EventsResponse_Server>(data);
 
-            Services.Get<EventManager>().SendEvent(EventId.OnEventListResponsed, jsonReponse.data);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnEventListResponsed, jsonReponse.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnEventListResponsed, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnEventListResponsed, null);
         }
     }
 }

@@ -42,12 +42,12 @@ namespace ELNONEX.HTTPRequests
                 return;
             }
 
-            Services.Get<EventManager>().SendEvent(EventId.OnHighScoreFriendsRankLoaded, jsonReponse.data);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnHighScoreFriendsRankLoaded, jsonReponse.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnHighScoreFriendsRankLoaded, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnHighScoreFriendsRankLoaded, null);
         }
     }
 }

@@ -29,12 +29,12 @@ namespace ELNONEX.HTTPRequests
 				return;
 			}
 
-			Services.Get<EventManager>().SendEvent(EventId.OnEventTicketResponsed, jsonReponse.data);
+			Services.Get<EventManager>().SendEvent(EGameEvents.OnEventTicketResponsed, jsonReponse.data);
 		}
 
 		private static void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent(EventId.OnEventTicketResponsed, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.OnEventTicketResponsed, null);
 		}
 
     }

@@ -41,12 +41,12 @@ namespace ELNONEX.HTTPRequests
 				return;
 			}
 
-			Services.Get<EventManager>().SendEvent(EventId.OnTierLeaderboardLoaded, jsonReponse.data);
+			Services.Get<EventManager>().SendEvent(EGameEvents.OnTierLeaderboardLoaded, jsonReponse.data);
 		}
 
 		private static void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent(EventId.OnTierLeaderboardLoaded, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.OnTierLeaderboardLoaded, null);
 		}
     }
 }

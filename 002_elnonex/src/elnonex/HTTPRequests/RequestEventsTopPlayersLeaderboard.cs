@@ -38,12 +38,12 @@ namespace ELNONEX.HTTPRequests
                 return;
             }
 
-            Services.Get<EventManager>().SendEvent(EventId.OnTopPlayersLeaderboardLoaded, jsonReponse.data);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnTopPlayersLeaderboardLoaded, jsonReponse.data);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnTopPlayersLeaderboardLoaded, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnTopPlayersLeaderboardLoaded, null);
         }
     }
 }

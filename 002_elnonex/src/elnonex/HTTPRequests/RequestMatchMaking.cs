@@ -1,5 +1,4 @@
 using ELNONEX.Event;
-using ELNONEX.Data;
 using ELNONEX.HTTPRequests;
 
 namespace ELNONEX.HTTPRequests

@@ -23,14 +23,14 @@ namespace ELNONEX.HTTPRequests
         {
             if (HttpRequestError.HandleError(id, data, ud =>
             {
-                Services.Get<EventManager>().SendEvent(EventId.MockAccountResetChallengeFinished);
+                Services.Get<EventManager>().SendEvent(EGameEvents.MockAccountResetChallengeFinished);
             }))
             {
                 return; // Error handled.
             }
 
             // No error happened.
-            Services.Get<EventManager>().SendEvent(EventId.MockAccountResetChallengeFinished);
+            Services.Get<EventManager>().SendEvent(EGameEvents.MockAccountResetChallengeFinished);
         }
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ELNONEX.Utils;
 using ELNONEX.Event;
-using ELNONEX.Persistence;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -31,7 +30,7 @@ namespace ELNONEX.HTTPRequests
         {
             // On the error path the callback hides the loading window. On success it does not, so
             // the refreshed friend list has to close it.
-            MainUiManager.Instance.ShowLoadingWindow();
+            MainUiManager.Instance.ShowLoadingWindow(null);
             RequestParams jsonParams = new RequestParams();
             jsonParams.operation = accept ? "accept" : "reject";
 
@@ -53,7 +52,7 @@ namespace ELNONEX.HTTPRequests
 
             // The event is raised before the friend list reload, so listeners see the result first
             // and the refreshed list afterwards.
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_RESPOND_FRIEND_REQUEST, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_RESPOND_FRIEND_REQUEST, true);
             GetFriends.Send();
         }
 
@@ -61,7 +60,7 @@ namespace ELNONEX.HTTPRequests
         private static void OnErrorHandled(object userData)
         {
             RiDebug.LogError("Failed to respond to friend request");
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_RESPOND_FRIEND_REQUEST, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_RESPOND_FRIEND_REQUEST, false);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using ELNONEX.Persistence;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 

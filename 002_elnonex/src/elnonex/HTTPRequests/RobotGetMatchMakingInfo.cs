@@ -11,7 +11,7 @@ namespace ELNONEX.HTTPRequests
         public int Send(HttpRequestManager httpsMgr, System.Action<PvpServerData> finishCb)
         {
             m_finishCb = finishCb;
-            return httpsMgr.SendGet((int)HttpRequestManager.ServerBackend.Game, "mm/info", this.Callback, null);
+            return httpsMgr.SendGet(HttpRequestManager.ServerBackend.Game, "mm/info", this.Callback, null);
         }
 
         private void Callback(int id, string data, object userData)

@@ -29,7 +29,7 @@ namespace ELNONEX.HTTPRequests
             jsonParams.matchDomain = matchDomain;
 
             // The finish callback runs whatever the response is, because the body is only logged.
-            return httpsMgr.SendPost((int)HttpRequestManager.ServerBackend.Game, "mm/cancel", jsonParams, this.Callback);
+            return httpsMgr.SendPost(HttpRequestManager.ServerBackend.Game, "mm/cancel", jsonParams, this.Callback);
         }
 
         private void Callback(int id, string data, object userData)

@@ -41,7 +41,7 @@ namespace ELNONEX.HTTPRequests
             RiDebug.LogError("1111111111 send = " + JsonWriter.Serialize(jsonParams));
 
 
-            return requestMgr.SendPost((int)HttpRequestManager.ServerBackend.Game,
+            return requestMgr.SendPost(HttpRequestManager.ServerBackend.Game,
                     "mm/team/respond",
                     jsonParams, this.Callback, false);
         }

@@ -56,7 +56,7 @@ namespace ELNONEX.HTTPRequests
                 jsonParams.wager = wager;
                 jsonParams.playerData = playerData;            
 
-                return requestMgr.SendPost((int)HttpRequestManager.ServerBackend.Game,
+                return requestMgr.SendPost(HttpRequestManager.ServerBackend.Game,
                         "mm/team/invite", jsonParams, this.Callback);
             }
             else if(type == NetworkDataManager.MatchMakingType.EVENT )
@@ -69,7 +69,7 @@ namespace ELNONEX.HTTPRequests
                 jsonParams.teammates = teammates;
                 jsonParams.playerData = playerData;
 
-                return requestMgr.SendPost((int)HttpRequestManager.ServerBackend.Game,
+                return requestMgr.SendPost(HttpRequestManager.ServerBackend.Game,
                         "mm/team/invite", jsonParams, this.Callback);
             }
 

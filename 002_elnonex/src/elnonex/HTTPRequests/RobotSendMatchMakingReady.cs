@@ -1,5 +1,4 @@
 using System;
-using ELNONEX.Persistence;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 
@@ -34,7 +33,7 @@ namespace ELNONEX.HTTPRequests
             RequestParams jsonParams = new RequestParams();
             jsonParams.matchId = matchId;
 
-            return httsMgr.SendPost((int)HttpRequestManager.ServerBackend.Game, 
+            return httsMgr.SendPost(HttpRequestManager.ServerBackend.Game, 
                 "mm/ready", jsonParams, this.Callback, false);
             
         }

@@ -58,7 +58,7 @@ namespace ELNONEX.HTTPRequests
                 jsonParams.wager = wager;
                 jsonParams.hostData = hostData;
 
-                return httpsMgr.SendPost((int)HttpRequestManager.ServerBackend.Game,
+                return httpsMgr.SendPost(HttpRequestManager.ServerBackend.Game,
                         "mm/quick", jsonParams, this.Callback);
             }
             else if(type == NetworkDataManager.MatchMakingType.EVENT )
@@ -70,7 +70,7 @@ namespace ELNONEX.HTTPRequests
                 jsonParams.teammates = teammates;
                 jsonParams.hostData = hostData;
 
-                return httpsMgr.SendPost((int)HttpRequestManager.ServerBackend.Game,
+                return httpsMgr.SendPost(HttpRequestManager.ServerBackend.Game,
                         "mm/ranked", jsonParams, this.Callback);
             }
 

@@ -10,7 +10,7 @@ namespace ELNONEX.HTTPRequests
     {
         public static int Send()
         {
-            return Services.Get<HttpRequestManager>().SendPost((int)HttpRequestManager.ServerBackend.Game, "/matches/streak/save", OnSaveStreakFinished);
+            return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game, "/matches/streak/save", OnSaveStreakFinished);
         }
 
         private static void OnSaveStreakFinished(int id, string data, object userData)
@@ -20,12 +20,12 @@ namespace ELNONEX.HTTPRequests
             {
                 return;
             }
-            Services.Get<EventManager>().SendEvent((int)StreakEvent.BANK_STREAK, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BANK_STREAK, true);
         }
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)StreakEvent.BANK_STREAK, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BANK_STREAK, false);
         }
     }
 }

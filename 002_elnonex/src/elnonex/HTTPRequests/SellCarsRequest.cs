@@ -28,7 +28,7 @@ namespace ELNONEX.HTTPRequests
             RequestParams jsonParams = new RequestParams();
             jsonParams.currency = currencyType;
             return Services.Get<HttpRequestManager>().SendPost(
-                (int)HttpRequestManager.ServerBackend.Game,
+                HttpRequestManager.ServerBackend.Game,
                 string.Format("economy/cars/sell/{0}", p_itemId),
                 jsonParams, Callback, false, cb);
         }
@@ -40,7 +40,7 @@ namespace ELNONEX.HTTPRequests
             {
                 // The error path raises two events: OFFER_COMPLETE from the handler and
                 // BUY_ITEM_STATUS false here.
-                Services.Get<EventManager>().SendEvent((int)WindowEvent.BUY_ITEM_STATUS, false);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.BUY_ITEM_STATUS, false);
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace ELNONEX.HTTPRequests
 
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.OFFER_COMPLETE, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.OFFER_COMPLETE, null);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace ELNONEX.HTTPRequests
 
         private static void Callback(string data)
         {
-            FriendRemoveData backData = ELNONEX.Utils.Tools.Json.FromJson<FriendRemoveData>(data);
+            FriendRemoveData backData = Tools.Json.FromJson<FriendRemoveData>(data);
 
             // An unparseable or empty body shows the generic failure popup.
             if (backData == null)

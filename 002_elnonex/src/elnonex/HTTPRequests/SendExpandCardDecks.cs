@@ -17,7 +17,7 @@ namespace ELNONEX.HTTPRequests
         public static int Send()
         {
             return Services.Get<HttpRequestManager>().SendPost(
-                (int)HttpRequestManager.ServerBackend.Game,
+                HttpRequestManager.ServerBackend.Game,
                 "cards/decks", Callback);
         }
 
@@ -28,14 +28,14 @@ namespace ELNONEX.HTTPRequests
             {
                 // On error, EXPAND_CARD_DECK_STATUS false comes from the handler and
                 // BUY_ITEM_STATUS false is also raised here.
-                Services.Get<EventManager>().SendEvent((int)WindowEvent.BUY_ITEM_STATUS, false);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.BUY_ITEM_STATUS, false);
                 return;
             }
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.EXPAND_CARD_DECK_STATUS, true);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.EXPAND_CARD_DECK_STATUS, true);
         }
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.EXPAND_CARD_DECK_STATUS, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.EXPAND_CARD_DECK_STATUS, false);
         }
     }
 }

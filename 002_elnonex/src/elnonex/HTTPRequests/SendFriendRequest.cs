@@ -40,13 +40,13 @@ namespace ELNONEX.HTTPRequests
             }
 
             PopupManager.Instance.ShowStatusMessagePopup(LocalizationManager.Localize("FRIENDLIST_TEXT_FRIEND_SENT"));
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_REQUEST_FRIEND, true);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_REQUEST_FRIEND, true);
             GetPendingFriendRequests.Send();
         }
 
         private static void OnErrorHandled(object userData)
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_REQUEST_FRIEND, false);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_REQUEST_FRIEND, false);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace ELNONEX.HTTPRequests
         {
             RequestParams jsonParams = new RequestParams();
             jsonParams.code = code;
-            return Services.Get<HttpRequestManager>().SendPost((int)HttpRequestManager.ServerBackend.Game,
+            return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game,
                     "players/referral_code",
                     jsonParams, Callback, false);
         }
@@ -42,7 +42,7 @@ namespace ELNONEX.HTTPRequests
         private static void Callback(int id, string data, object userData)
         {
             // Raised first on every response, before any parsing.
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.BUY_ITEM_STATUS, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BUY_ITEM_STATUS, false);
 
             // Invalid-request responses are let through so their error name can be inspected
             // below.
@@ -65,12 +65,12 @@ namespace ELNONEX.HTTPRequests
                 {
                     if (errorData.data.name == "bad_referral_code")
                     {
-                        Services.Get<EventManager>().SendEvent((int)WindowEvent.SET_INVITE_CODE, -2);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.SET_INVITE_CODE, -2);
                         return;
                     }
                     else if (errorData.data.name == "already_referred")
                     {
-                        Services.Get<EventManager>().SendEvent((int)WindowEvent.SET_INVITE_CODE, -3);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.SET_INVITE_CODE, -3);
                         return;
                     }
                 }
@@ -80,12 +80,12 @@ namespace ELNONEX.HTTPRequests
                 
             }
 
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.SET_INVITE_CODE, backData);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.SET_INVITE_CODE, backData);
         }
 
         private static void OnHandledError(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.SET_INVITE_CODE, -2);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.SET_INVITE_CODE, -2);
         }
 
     }

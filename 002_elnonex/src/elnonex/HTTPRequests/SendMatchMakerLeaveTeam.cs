@@ -21,7 +21,7 @@ namespace ELNONEX.HTTPRequests
             RequestParams jsonParams = new RequestParams();
             jsonParams.invitedBy = invitedBy;
             return Services.Get<HttpRequestManager>().SendPost(
-                (int)HttpRequestManager.ServerBackend.Game, "mm/team/leave", jsonParams, Callback);
+                HttpRequestManager.ServerBackend.Game, "mm/team/leave", jsonParams, Callback);
         }
         private static void Callback(int id, string data, object userData)
         {
@@ -32,11 +32,11 @@ namespace ELNONEX.HTTPRequests
             {
                 return;
             }
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_LEAVE_MATCH_MAKER, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_LEAVE_MATCH_MAKER, null);
         }
         private static void OnErrorHandled(object userData)
 		{
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_LEAVE_MATCH_MAKER, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_LEAVE_MATCH_MAKER, null);
         }
     }
 }

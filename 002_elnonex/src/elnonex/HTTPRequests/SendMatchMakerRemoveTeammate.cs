@@ -19,7 +19,7 @@ namespace ELNONEX.HTTPRequests
         {
             RequestParams jsonParams = new RequestParams();
             jsonParams.userId = userId;
-            return Services.Get<HttpRequestManager>().SendPost((int)HttpRequestManager.ServerBackend.Game, "mm/team/remove", jsonParams, Callback);
+            return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game, "mm/team/remove", jsonParams, Callback);
         }
         private static void Callback(int id, string data, object userData)
         {
@@ -30,11 +30,11 @@ namespace ELNONEX.HTTPRequests
             {
                 return;
             }
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_REMOVE_TEAMMATE, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_REMOVE_TEAMMATE, null);
         }
         private static void OnErrorHandled(object userData)
         {
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_REMOVE_TEAMMATE, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_REMOVE_TEAMMATE, null);
         }
     }
 }

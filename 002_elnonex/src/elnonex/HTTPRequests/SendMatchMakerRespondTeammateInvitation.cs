@@ -51,7 +51,7 @@ namespace ELNONEX.HTTPRequests
             jsonParams.invitedBy = invitedBy;
             jsonParams.playerData = playerData;
 
-            return Services.Get<HttpRequestManager>().SendPost((int)HttpRequestManager.ServerBackend.Game, 
+            return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game, 
                 "mm/team/respond", 
                 jsonParams, this.Callback);
         }
@@ -59,7 +59,7 @@ namespace ELNONEX.HTTPRequests
         private void Callback(int id, string data, object userData)
         {
             // Raised on every response, before the error check.
-            Services.Get<EventManager>().SendEvent((int)WindowEvent.BUY_ITEM_STATUS, false);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.BUY_ITEM_STATUS, false);
 
 
             List<int> ignoreErrorCode = new List<int>();
@@ -87,11 +87,11 @@ namespace ELNONEX.HTTPRequests
                         // invalid-request reason raises no event and calls no callback.
                         if (data.IndexOf("bad_invitation") >= 0)
                         {
-                            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_RESPOND_MATCH_MAKER_TEAMMATE, "bad_invitation");
+                            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_RESPOND_MATCH_MAKER_TEAMMATE, "bad_invitation");
                         }
                         else if (data.IndexOf("team_full") >= 0)
                         {
-                            Services.Get<EventManager>().SendEvent((int)WindowEvent.FINISH_RESPOND_MATCH_MAKER_TEAMMATE, "team_full");
+                            Services.Get<EventManager>().SendEvent((int)EGameEvents.FINISH_RESPOND_MATCH_MAKER_TEAMMATE, "team_full");
                         }
                     }
                     break;
@@ -116,7 +116,7 @@ namespace ELNONEX.HTTPRequests
             ErrorCodeJson errorCode = null;
             try
             {
-                errorCode = ELNONEX.Utils.Tools.Json.FromJson<ErrorCodeJson>(data);
+                errorCode = Tools.Json.FromJson<ErrorCodeJson>(data);
                 if (errorCode != null)
                 {
                     return (int)errorCode.code;

@@ -1,5 +1,4 @@
 using System;
-using HttpRequests.Networking;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -34,7 +33,7 @@ namespace ELNONEX.HTTPRequests
 		{
 			// Hides the loading indicator before error handling, so it is cleared on both success
 			// and failure.
-			Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, false);
 			MatchMakerTeamInfo outData;
 			if (HttpRequestError.HandleError(id, data, out outData, new HttpRequestError.ErrorCallback(OnErrorHandled), null, null))
 			{
@@ -43,12 +42,12 @@ namespace ELNONEX.HTTPRequests
 			
 			// Success path; listeners get the parsed response, while the error path sends null for
 			// the same event, so they must null-check.
-			Services.Get<EventManager>().SendEvent((int)EventId.MATCHMAKERTEAMINFO_COMPLETE, outData ,false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.MATCHMAKERTEAMINFO_COMPLETE, outData ,false);
 		}
 
 		private static void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.MATCHMAKERTEAMINFO_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.MATCHMAKERTEAMINFO_COMPLETE, null, false);
 		}
 
 		/// <summary>

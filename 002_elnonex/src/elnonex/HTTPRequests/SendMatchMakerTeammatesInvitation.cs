@@ -2,10 +2,8 @@ using ri.Data;
 using ELNONEX.HTTPRequests;
 using ELNONEX.UI;
 using ELNONEX.Utils;
-using UnityEngine.Analytics;
 using UnityEngine;
 using ELNONEX.Event;
-using HttpRequests.Networking;
 using System;
 
 namespace ELNONEX.HTTPRequests
@@ -90,7 +88,7 @@ namespace ELNONEX.HTTPRequests
 			{
 				m_finishCb(true);
 			}
-			Services.Get<EventManager>().SendEvent((int)EventId.SENDMATCHKERINVITATION_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SENDMATCHKERINVITATION_COMPLETE, null, false);
 		}
 
 		private void OnErrorHandled(object userData)
@@ -101,7 +99,7 @@ namespace ELNONEX.HTTPRequests
 			}
 			// Error path still raises the completion event, so listeners cannot tell failure from
 			// success by the event alone.
-			Services.Get<EventManager>().SendEvent((int)EventId.SENDMATCHKERINVITATION_COMPLETE,null);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SENDMATCHKERINVITATION_COMPLETE,null);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HttpRequests.Networking;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using Tools;
@@ -26,7 +25,7 @@ namespace ELNONEX.HTTPRequests
 			// immediately and -1 is returned.
 			if (string.IsNullOrEmpty(matchDomain))
 			{
-				Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_CANCEL_COMPLETE, null, false);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_CANCEL_COMPLETE, null, false);
 				return -1;
 			}
 
@@ -40,7 +39,7 @@ namespace ELNONEX.HTTPRequests
 
 		private void Callback(int id, string data, object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, false);
 
 			HttpRequestError.ErrorCallback errorCallback = new HttpRequestError.ErrorCallback(OnErrorHandled);
 			// Code 4000 is passed to the error handler as a special case, so such a response is
@@ -56,12 +55,12 @@ namespace ELNONEX.HTTPRequests
 				OnComplete();
 			}
 
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_CANCEL_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_CANCEL_COMPLETE, null, false);
 		}
 
 		private void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_CANCEL_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_CANCEL_COMPLETE, null, false);
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using HttpRequests.Networking;
-using Messages;
 using ELNONEX.Utils;
 using UnityEngine;
 using ELNONEX.Event;
@@ -31,13 +29,13 @@ namespace ELNONEX.HTTPRequests
 				matchId = matchId
 			};
 			// Shows loading until the callback hides it again.
-			Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, true);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, true);
 			return Services.Get<HttpRequestManager>().SendPost(HttpRequestManager.ServerBackend.Game, "mm/ready", sendData, Callback, false);
 		}
 
 		private void Callback(int id, string data, object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, false);
 			ResponseRoot matchResult;
 			// The parsed body is not inspected; any non-error response counts as success even if
 			// valid is false.

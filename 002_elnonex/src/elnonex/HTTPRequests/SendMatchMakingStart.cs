@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HttpRequests.Networking;
 using ri.Data;
 using ELNONEX.Event;
 using ELNONEX.UI;
@@ -85,7 +84,7 @@ namespace ELNONEX.HTTPRequests
 			switch (errorCode) {
 			case 0: 
 				{
-					Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_START_COMPLETE, null, false);
+					Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_START_COMPLETE, null, false);
 					break;
 				}
 			case 4000:
@@ -94,7 +93,7 @@ namespace ELNONEX.HTTPRequests
 					// is dropped without notifying anyone.
 					if (data.IndexOf("already_matchmaking") >= 0)
 					{
-						Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_START_FAILED, "already_matchmaking");
+						Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_START_FAILED, "already_matchmaking");
 					}
 					break;
 				}
@@ -105,7 +104,7 @@ namespace ELNONEX.HTTPRequests
 		{
 			// Error path raises the completion event, not the failure one, so listeners see it
 			// like success.
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_START_COMPLETE, null);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_START_COMPLETE, null);
 		}
 
 		private static int GetErrorCode(string data)

@@ -1,5 +1,3 @@
-using HttpRequests.Networking;
-using Messages;
 using System;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -60,12 +58,12 @@ namespace ELNONEX.HTTPRequests
 			// Callback gets data only on success; errors raise the event alone, so OnComplete is
 			// never told of failure.
 			if (OnComplete != null) OnComplete(outData);
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_STATS_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_STATS_COMPLETE, null, false);
 		}
 
 		private void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_MM_STATS_COMPLETE, null, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_MM_STATS_COMPLETE, null, false);
 		}
 	}
 }

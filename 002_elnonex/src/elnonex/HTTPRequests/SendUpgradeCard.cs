@@ -1,5 +1,4 @@
 using System;
-using HttpRequests.Networking;
 using ELNONEX.Event;
 using ELNONEX.UI;
 using ELNONEX.Utils;
@@ -22,15 +21,15 @@ namespace ELNONEX.HTTPRequests
 			{
 				// Loading is hidden only on error here; on success the completion listener must
 				// hide it.
-				Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, false);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, false);
 				return;
 			}
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_UPGRADE_SKILL_CARD_COMPLETE, true);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_UPGRADE_SKILL_CARD_COMPLETE, true);
 		}
 
 		private static void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_UPGRADE_SKILL_CARD_COMPLETE, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_UPGRADE_SKILL_CARD_COMPLETE, false);
 		}
 
 		public static int Send(string sku)

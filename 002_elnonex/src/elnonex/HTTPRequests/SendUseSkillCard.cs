@@ -1,5 +1,4 @@
 using System;
-using HttpRequests.Networking;
 using ELNONEX.Event;
 using ELNONEX.UI;
 using ELNONEX.Utils;
@@ -26,22 +25,22 @@ namespace ELNONEX.HTTPRequests
 			UpgradeCardsDataRoot outData;
 			if (HttpRequestError.HandleError(id, data, out outData, new HttpRequestError.ErrorCallback(OnErrorHandled), null))
 			{
-				Services.Get<EventManager>().SendEvent((int)EventId.UI_HIDE_LOADING, false);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_HIDE_LOADING, false);
 				return;
 			}
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_USE_SKILL_CARD_COMPLETE, true);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_USE_SKILL_CARD_COMPLETE, true);
 		}
 
 		private static void DeleteCallback(string data)
 		{
 			RiDebug.Log("@@@@@@ ChallengeUnsubscribe.Callback data=" + data);
 			// Reports success without checking the response.
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_UNREQUIP_SKILL_CARD_COMPLETE, true); 
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_UNREQUIP_SKILL_CARD_COMPLETE, true); 
 		}
 
 		private static void OnErrorHandled(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.SEND_USE_SKILL_CARD_COMPLETE, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SEND_USE_SKILL_CARD_COMPLETE, false);
 		}
 
 		public static int Send(string sku, int position, bool equip)

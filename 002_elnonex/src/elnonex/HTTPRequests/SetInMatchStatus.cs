@@ -1,5 +1,4 @@
 using System;
-using HttpRequests.Networking;
 using ELNONEX.Utils;
 using UnityEngine;
 

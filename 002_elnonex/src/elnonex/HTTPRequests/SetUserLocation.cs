@@ -1,5 +1,3 @@
-using HttpRequests.Networking;
-using Messages;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -20,12 +18,12 @@ namespace ELNONEX.HTTPRequests
 			if (HttpRequestError.HandleError(id, data, OnError, null))
 				return;
 			
-			Services.Get<EventManager>().SendEvent((int)EventId.SENDLOCATION_COMPLETE, true);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SENDLOCATION_COMPLETE, true);
 		}
 
 		private static void OnError(object userData)
 		{
-			Services.Get<EventManager>().SendEvent((int)EventId.SENDLOCATION_COMPLETE, false);
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.SENDLOCATION_COMPLETE, false);
 		}
 
 		public static int Send(float latitude, float longitude)

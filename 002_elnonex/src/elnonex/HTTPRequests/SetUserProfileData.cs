@@ -1,7 +1,5 @@
 using System;
-using HttpRequests.Networking;
 using ELNONEX.Utils;
-using UnityEngine.Analytics;
 using UnityEngine;
 
 namespace ELNONEX.HTTPRequests

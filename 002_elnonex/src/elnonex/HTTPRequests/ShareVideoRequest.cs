@@ -63,7 +63,7 @@ namespace ELNONEX.HTTPRequests
             }
 
             EventManager em = Services.Get<EventManager>();
-            em.SendEvent((int)EngineEvent.EVENT_HTTP_CHECK_SHARE, root.data);
+            em.SendEvent((int)EGameEvents.EVENT_HTTP_CHECK_SHARE, root.data);
         }
 
         private static void RewardsCallback(int id, string data, object userData)
@@ -76,7 +76,7 @@ namespace ELNONEX.HTTPRequests
             }
 
             EventManager em = Services.Get<EventManager>();
-            em.SendEvent((int)EngineEvent.EVENT_HTTP_SHARE_REWARDS, root.data);
+            em.SendEvent((int)EGameEvents.EVENT_HTTP_SHARE_REWARDS, root.data);
         }
 
         /// <summary>

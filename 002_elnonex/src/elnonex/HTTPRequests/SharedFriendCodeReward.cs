@@ -53,12 +53,12 @@ namespace ELNONEX.HTTPRequests {
 			// listeners cannot tell the two apart.
 			if (result.data.total_invites > result.data.daily_limit) {
 				EventManager em1 = Services.Get<EventManager>();
-				em1.SendEvent((int)EngineEvent.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, null);
+				em1.SendEvent((int)EGameEvents.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, null);
 				return;
 			}
 
 			EventManager em = Services.Get<EventManager>();
-			em.SendEvent((int)EngineEvent.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, result.data);
+			em.SendEvent((int)EGameEvents.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, result.data);
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace ELNONEX.HTTPRequests {
 		static void OnErrorHandled(object userData)
 		{
 			EventManager em = Services.Get<EventManager>();
-			em.SendEvent((int)EngineEvent.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, null);
+			em.SendEvent((int)EGameEvents.EVENT_HTTP_SHARED_FRIENDCODE_REWARD, null);
 		}
 	}
 }

@@ -46,7 +46,7 @@ namespace ELNONEX.HTTPRequests {
 			}
 
 			EventManager em = Services.Get<EventManager>();
-			em.SendEvent((int)EngineEvent.EVENT_HTTP_SHARED_FRIENDCODE_REWARD_STATE, stateData.data);
+			em.SendEvent((int)EGameEvents.EVENT_HTTP_SHARED_FRIENDCODE_REWARD_STATE, stateData.data);
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace ELNONEX.HTTPRequests {
 		static void OnErrorHandled(object userData)
 		{
 			EventManager em = Services.Get<EventManager>();
-			em.SendEvent((int)EngineEvent.EVENT_HTTP_SHARED_FRIENDCODE_REWARD_STATE, null);
+			em.SendEvent((int)EGameEvents.EVENT_HTTP_SHARED_FRIENDCODE_REWARD_STATE, null);
 		}
 	}
 }

@@ -46,7 +46,7 @@ public class StartChallenge {
     static void OnHandledError(object userData) {
         RiDebug.Log(string.Format("[StartChallenge] OnHandledError"));
         EventManager er = Services.Get<EventManager>();
-        er.SendEvent((int)EngineEvent.EVENT_HTTP_CHALLENGE_START_FAILED,null);
+        er.SendEvent((int)EGameEvents.EVENT_HTTP_CHALLENGE_START_FAILED,null);
     }
     //---------------------------------------
     static string MakeURL(string key) {

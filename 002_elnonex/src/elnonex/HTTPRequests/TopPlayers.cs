@@ -41,13 +41,13 @@ namespace ELNONEX.HTTPRequests
             // PostProcess runs before the event, so listeners receive processed data.
             retData.data.PostProcess();
             EventManager em = Services.Get<EventManager>();
-            em.SendEvent((int)EngineEvent.EVENT_HTTP_WORLD_RANKS_SUCCESS, retData);
+            em.SendEvent((int)EGameEvents.EVENT_HTTP_WORLD_RANKS_SUCCESS, retData);
         }
 
         static void OnErrorHandled(object userData)
         {
             EventManager em = Services.Get<EventManager>();
-            em.SendEvent((int)EngineEvent.EVENT_HTTP_WORLD_RANKS_FAILED, null);
+            em.SendEvent((int)EGameEvents.EVENT_HTTP_WORLD_RANKS_FAILED, null);
         }
         #endregion
         /// <summary>

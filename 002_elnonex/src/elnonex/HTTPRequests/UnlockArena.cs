@@ -35,7 +35,7 @@ namespace ELNONEX.HTTPRequests
             }
 
             EventManager eventManager = Services.Get<EventManager>();
-            eventManager.SendEvent((int)EngineEvent.EVENT_HTTP_UNLOCK_ARENA, result.data);
+            eventManager.SendEvent((int)EGameEvents.EVENT_HTTP_UNLOCK_ARENA, result.data);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace ELNONEX.HTTPRequests
         static void OnErrorHandled(object userData)
         {
             EventManager eventManager = Services.Get<EventManager>();
-            eventManager.SendEvent((int)EngineEvent.EVENT_HTTP_UNLOCK_ARENA, false);
+            eventManager.SendEvent((int)EGameEvents.EVENT_HTTP_UNLOCK_ARENA, false);
         }
     }
 }

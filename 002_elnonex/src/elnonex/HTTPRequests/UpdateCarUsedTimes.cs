@@ -1,6 +1,5 @@
 using ELNONEX.Networking;
 using ELNONEX.Utils;
-using ELNONEX.Networking.Account;
 
 namespace ELNONEX.HTTPRequests
 {
@@ -22,7 +21,7 @@ namespace ELNONEX.HTTPRequests
         {
             // Nothing is raised on success or on failure beyond what the error handler itself
             // does.
-            HttpRequestError.HandleError(data);
+            HttpRequestError.HandleError(id, data);
         }
     }
 }

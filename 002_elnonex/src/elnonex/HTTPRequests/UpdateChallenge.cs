@@ -1,4 +1,3 @@
-using ELNONEX.GameLogic;
 using ELNONEX.Event;
 using ELNONEX.Utils;
 

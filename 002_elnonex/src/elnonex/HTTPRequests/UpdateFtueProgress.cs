@@ -56,7 +56,7 @@ namespace ELNONEX.HTTPRequests {
 				((UpdateFtueProgressCb)userData).Invoke ();
 			}
             EventManager em = Services.Get<EventManager>();
-            em.SendEvent((int)EngineEvent.EVENT_HTTP_FTUE_PROGRESS_UPDATED, null);
+            em.SendEvent((int)EGameEvents.EVENT_HTTP_FTUE_PROGRESS_UPDATED, null);
         }
 
 		/// <summary>

@@ -3,7 +3,6 @@ using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Service;
 using ELNONEX.Utils;
-using RI.Debug;
 
 namespace ELNONEX.Init
 {
@@ -34,12 +33,12 @@ namespace ELNONEX.Init
 		protected override void OnStart()
 		{
 			Services.Get<CountlyService>().SendResourcesCheckingStart("asset-bundle");
-			Services.Get<EventManager>().SendEvent(EngineEvents.Loading_UpdateInitText, LocalizationManager.Localize("UI_INIT_LOADING_ASSET_BUNDLES"));
+			Services.Get<EventManager>().SendEvent(EGameEvents.Loading_UpdateInitText, LocalizationManager.Localize("UI_INIT_LOADING_ASSET_BUNDLES"));
 			// On a restart the bundles are already in memory, so the bar jumps to full and the
 			// task completes here.
 			if (m_haveBundlesBeenLoaded)
 			{
-				Services.Get<EventManager>().SendEvent(EngineEvents.Loading_Progress, 1.0f);
+				Services.Get<EventManager>().SendEvent(EGameEvents.Loading_Progress, 1.0f);
 				ChangeState(TaskState.Completed);
 				return;
 			}
@@ -51,7 +50,7 @@ namespace ELNONEX.Init
 				m_listener.Destroy();
 			}
 			
-			Services.Get<EventManager>().SendEvent(EngineEvents.Loading_Progress, 0.0f);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Loading_Progress, 0.0f);
 			m_listener = new GameEventListener();
 			m_listener.ListenForEvent(EGameEvents.MainGame_AssetBundleLoadFailure, OnAssetBundleFailure);
 			
@@ -104,7 +103,7 @@ namespace ELNONEX.Init
 		private void OnBundlesLoaded()
 		{
 			Services.Get<CountlyService>().SendResourcesCheckingFinish("asset-bundle");
-			Services.Get<EventManager>().SendEvent(EngineEvents.Loading_Progress, 1.0f);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Loading_Progress, 1.0f);
 			m_haveBundlesBeenLoaded = true;
 			ChangeState(TaskState.Completed);
 			
@@ -115,7 +114,7 @@ namespace ELNONEX.Init
 		
 		private void RestartInit()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 		}
 	}
 }

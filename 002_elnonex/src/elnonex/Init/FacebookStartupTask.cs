@@ -23,7 +23,7 @@ namespace ELNONEX.Init
 		
 		protected override void OnStart()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Loading_UpdateInitText, LocalizationManager.Localize("UI_INIT_LOADING_FACEBOOK"));
+			Services.Get<EventManager>().SendEvent(EGameEvents.Loading_UpdateInitText, LocalizationManager.Localize("UI_INIT_LOADING_FACEBOOK"));
 			ServiceLocator<FaceBookManager>.Instance.Initialize();
 		}
 		

@@ -23,7 +23,7 @@ namespace ELNONEX.Init
 		protected override void OnStart()
 		{
 			ChangeState(TaskState.Completed);
-			Services.Get<EventManager>().SendEvent(EngineEvents.Scene_FinishedInitGame, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Scene_FinishedInitGame, null);
 		}		
 		protected override void OnReset() { }
 		

@@ -133,7 +133,7 @@ namespace ELNONEX.Init
 		
 		private static void RestartInit()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 		}
 	}
 }

@@ -70,7 +70,7 @@ namespace ELNONEX.Init
 		}
 		private void RestartInit()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 		}
 	}
 }

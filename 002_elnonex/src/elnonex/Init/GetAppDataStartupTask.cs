@@ -1,7 +1,6 @@
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Utils;
-using RI.Debug;
 using ELNONEX.Service;
 
 namespace ELNONEX.Init
@@ -76,7 +75,7 @@ namespace ELNONEX.Init
 		private EventResult OnGotMatchMakingInfo(object data)
 		{
 			PvpServerData pvpServer = (PvpServerData)data;
-			Services.Get<EventManager>().SendEvent(EngineEvents.MatchMaking_UpdatePing, pvpServer);
+			Services.Get<EventManager>().SendEvent(EGameEvents.MatchMaking_UpdatePing, pvpServer);
 			Services.Get<CountlyService>().SendResourcesCheckingFinish("match-making");
 			ChangeState(TaskState.Completed);
 			return null;
@@ -84,7 +83,7 @@ namespace ELNONEX.Init
 
 		private void RestartInit()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 		}
 	}
 }

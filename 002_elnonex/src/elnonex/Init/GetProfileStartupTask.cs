@@ -145,7 +145,7 @@ namespace ELNONEX.Init
 		{
 			m_listener.StopListeningForEvent(EGameEvents.Network_GotResetAccount);
 			LocalSavedGarageData.DeleteAllLocalData();
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 			return null;
 		}
 
@@ -160,7 +160,7 @@ namespace ELNONEX.Init
 
 		private void RestartInit()
 		{
-			Services.Get<EventManager>().SendEvent(EngineEvents.Lobby_RestartInit, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_RestartInit, null);
 		}
 	}
 }

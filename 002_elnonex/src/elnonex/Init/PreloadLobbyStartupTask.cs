@@ -190,7 +190,7 @@ namespace ELNONEX.Init
         /// </summary>
         private void OnPreloadRestarted()
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEnums.EVENT.EVENT_RESTART_PRELOAD, null);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_RESTART_PRELOAD, null);
         }
     }
 }

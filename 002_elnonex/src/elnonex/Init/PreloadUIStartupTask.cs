@@ -51,7 +51,7 @@ namespace ELNONEX.Init
         {
         }
 
-        void OnAssetLoaded(UnityEngine.Object obj, string assetName, object userData)
+        void OnAssetLoaded(ELNONEX.Res.AssetbundleAssets obj, string assetName, object userData)
         {
             // A failed load never decrements the counter, so the task stays incomplete until the
             // restart event is sent.
@@ -87,7 +87,7 @@ namespace ELNONEX.Init
 
         void RestartInit()
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EventId.Restart, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Restart, null);
         }
         #endregion
     }

@@ -106,7 +106,7 @@ namespace ELNONEX.Init
 
         private void RestartInit()
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEnums.EVENT.EVENT_RESTART_INIT);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_RESTART_INIT);
         }
     }
 }

@@ -1,17 +1,13 @@
-using ReStart.Tcp;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.Networking.Messages.StartBattle;
+using static ELNONEX.Networking.Messages.StartBattle;
 using ELNONEX.RB.Data;
 using ELNONEX.StateManagement;
 using ELNONEX.Tasks;
 using ELNONEX.Utils;
 using ELNONEX.Init;
 using ELNONEX.Networking.Server;
-using ELNONEX.RB.Enums;
-using RI.INetworkControl.Messages;
-using ELNONEX.Networking.GameLift.Messages.Entities;
-using RI.Loading;
+using static ELNONEX.RB.Enums;
 using ELNONEX;
 using ELNONEX.Networking;
 
@@ -78,7 +74,7 @@ public class ServerInitLoadingTask : ELNONEX.StateManagement.Task
 		// Clearing first stops a second Resume from stacking a duplicate chain of tasks.
 		m_startupManager.Clear();
 
-		ELNONEX.Init.GetAppDataStartupTask getAppData = new ELNONEX.Init.GetAppDataStartupTask();
+		ELNONEX.Init.GetAppDataStartupTask getAppData = new ELNONEX.Init.GetAppDataStartupTask((ELNONEX.Init.StartupTask)null);
 		m_startupManager.AddTask (getAppData);
 
 		// Each task depends on the one before, so the chain runs app data, garage, stadium and

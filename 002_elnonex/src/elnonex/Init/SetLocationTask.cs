@@ -1,7 +1,6 @@
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using RI.LiteJSON;
 
 namespace ELNONEX.Init
 {
@@ -27,7 +26,7 @@ namespace ELNONEX.Init
         {
             RiDebug.LogWarning("starting location task");
             m_listener = new EventListener();
-            m_listener.ListenForEvent(GameEnums.EVENT.SET_LOCATION, OnSetLoc);    
+            m_listener.ListenForEvent(EGameEvents.SET_LOCATION, OnSetLoc);    
         }
 
         protected override void OnReset()

@@ -73,7 +73,7 @@ namespace ELNONEX.Init
             if(m_lastFinishCount != count && m_isAutoHandleLoadingBar)
             {
                 m_process = (float)count / (float)m_tasks.Count;
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEnums.EVENT.EVENT_STARTUP_PROGRESS, m_process);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_STARTUP_PROGRESS, m_process);
                 m_lastFinishCount = count;
             }
 

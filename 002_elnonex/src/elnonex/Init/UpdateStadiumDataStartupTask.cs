@@ -1,7 +1,6 @@
 using ELNONEX;
 using ELNONEX.Event;
 using GameFlowRB = ELNONEX.RB.GameFlow;
-using RI.AssetBundles.MiniJSON;
 
 namespace ELNONEX.Init
 {
@@ -29,7 +28,7 @@ namespace ELNONEX.Init
             m_listener = new EventListener();
             // The listener is registered before the request is sent so that the response cannot be
             // missed.
-            m_listener.ListenForEvent(GameEnums.EVENT.EVENT_GET_ARENAS_RESPONSE, OnGotArenas);
+            m_listener.ListenForEvent(EGameEvents.EVENT_GET_ARENAS_RESPONSE, OnGotArenas);
             HTTPRequests.GetArenas.Send();
         }
 
@@ -81,7 +80,7 @@ namespace ELNONEX.Init
 
         private void RestartInit()
         {
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEnums.EVENT.EVENT_RESTART_INIT);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_RESTART_INIT);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace ELNONEX.Init
                 ELNONEX.Utils.Services.Get<RTAService>().FailedToAuth = false;
             }
 
-            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(GameEnums.EVENT.EVENT_RESTART_INIT);
+            ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.EVENT_RESTART_INIT);
         }
     }
 }

@@ -22,10 +22,10 @@ public class NotificationManager : EventListener
 
     public NotificationManager() {
         Services.Get<ELNONEX.Event.EventManager>();
-        ListenForEvent(Events.EVENT_PLAYER_PROFILE_FETCHED, OnGotProfile);
-        ListenForEvent(Events.EVENT_PAUSE, OnAppPaused);
-        ListenForEvent(Events.EVENT_RESUME, OnAppResumed);
-        ListenForEvent(Events.EVENT_QUIT, OnAppQuit);
+        ListenForEvent(EGameEvents.EVENT_PLAYER_PROFILE_FETCHED, OnGotProfile);
+        ListenForEvent(EGameEvents.EVENT_PAUSE, OnAppPaused);
+        ListenForEvent(EGameEvents.EVENT_RESUME, OnAppResumed);
+        ListenForEvent(EGameEvents.EVENT_QUIT, OnAppQuit);
         // Starting from a clean slate drops reminders left scheduled by a previous session.
         CancelScheduledNotifications();
       
@@ -187,7 +187,7 @@ public class NotificationManager : EventListener
         }
 
         // Stops after the first profile fetch so the handlers are added at most once per manager.
-        StopListeningForEvent(Events.EVENT_PLAYER_PROFILE_FETCHED);
+        StopListeningForEvent(EGameEvents.EVENT_PLAYER_PROFILE_FETCHED);
         return null;
     }
 
@@ -195,7 +195,7 @@ public class NotificationManager : EventListener
     private EventResult OnUpdate(object evtData)
     {
         if (!m_waitingForToken) {
-            StopListeningForEvent(Events.EVENT_UPDATE);
+            StopListeningForEvent(EGameEvents.EVENT_UPDATE);
             return null;
         }
 

@@ -7,9 +7,10 @@ namespace ELNONEX.Replay {
     using ELNONEX.Event;
     using ELNONEX.HTTPRequests;
     using ELNONEX.Networking.Messages;
-    using ELNONEX.States;
     using ELNONEX.Utils;
     using UnityEngine;
+    using Vector3 = UnityEngine.Vector3;
+    using Quaternion = UnityEngine.Quaternion;
     using Object = UnityEngine.Object;
 
     public class ReplayManager : IUpdatable {
@@ -276,7 +277,7 @@ namespace ELNONEX.Replay {
             }
 
             // Sends the replay window bounds under the keys "current" and "end".
-            Services.Get<EventManager>().SendEvent((int) EEvents.ON_EXITGAME, hashtable, false);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_EXITGAME, hashtable, false);
         }
 
         /// <summary>
@@ -284,8 +285,8 @@ namespace ELNONEX.Replay {
         /// </summary>
         private void StartLoopReplay() {
             ResetCarRespawnType();
-            Services.Get<EventManager>().SendEvent((int) EEvents.REPLAY_START);
-            if (isRecordMode) Services.Get<EventManager>().SendEvent((int) EEvents.REPLAY_END);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.REPLAY_START);
+            if (isRecordMode) Services.Get<EventManager>().SendEvent((int) EGameEvents.REPLAY_END);
             if (m_camera == null) {
                 m_camera = Services.Get<MainGameDataManager>().CarCamera;
             }
@@ -462,7 +463,7 @@ namespace ELNONEX.Replay {
                     continue;
                 if (m_transformCache[i].m_bulletVehicle.playerId != m_goalData.hitCarPlayerId)
                     continue;
-                Services.Get<EventManager>().SendEvent((int) EEvents.REPLAY_LAST_HIT, new Hashtable() {
+                Services.Get<EventManager>().SendEvent((int) EGameEvents.REPLAY_LAST_HIT, new Hashtable() {
                     {
                         "userID", m_transformCache[i].m_bulletVehicle.m_StatsData.userID
                     }
@@ -485,14 +486,14 @@ namespace ELNONEX.Replay {
             currentTime += deltaTime;
             if (m_goalData != null) {
                 if (currentTime >= m_goalTime) {
-                    Services.Get<EventManager>().SendEvent((int) EEvents.ON_GOAL, m_goalData, false);
+                    Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GOAL, m_goalData, false);
                 }
                 // This compares currentTime with m_endTime minus m_goalTime, an end time minus an
                 // absolute time. Once it passes, the goal overlay ends and every car respawns with
                 // NONE.
                 if (currentTime >= m_endTime - m_goalTime) {
                     m_goalData = null;
-                    Services.Get<EventManager>().SendEvent((int) EEvents.ON_GOAL_ENDED, null, false);
+                    Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GOAL_ENDED, null, false);
                     if (m_transformCache != null) {
                         for (int i = 0; i < m_transformCache.Length; ++i) {
                             if (m_transformCache[i].m_bulletVehicle != null) {
@@ -508,7 +509,7 @@ namespace ELNONEX.Replay {
                 if (currentTime >= replayData.Peek().matchTime) {
                     if (m_transformCache != null) {
                         if (currentTime >= m_goalTime) {
-                            Services.Get<EventManager>().SendEvent((int) EEvents.ON_GOAL,m_LoopReplayList.GetReplayGroup(m_LoopReplayList.GetLoopCount()-1).GoalData , false);
+                            Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GOAL,m_LoopReplayList.GetReplayGroup(m_LoopReplayList.GetLoopCount()-1).GoalData , false);
                         }
                         ReplayTimestep nextFrame = new ReplayTimestep();
                         // The step two positions ahead of the one about to be dequeued is used
@@ -635,7 +636,7 @@ namespace ELNONEX.Replay {
             currentTime += deltaTime;
             if (m_goalData != null) {
                 if (currentTime >= m_goalTime) {
-                    Services.Get<EventManager>().SendEvent((int) EEvents.ON_GOAL, m_goalData, false);
+                    Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GOAL, m_goalData, false);
                     if (isRecordMode) {
                         // In record mode, one second after the goal a timer shows an end card
                         // naming the last hitter. The blue team is searched after red, so a match
@@ -679,7 +680,7 @@ namespace ELNONEX.Replay {
                 if (currentTime >= m_endTime - 0.3f) {
                     m_goalData = null;
                     if (isRecordMode) {
-                        Services.Get<EventManager>().SendEvent((int) EEvents.NEXT_RECORD_REQUEST);
+                        Services.Get<EventManager>().SendEvent((int) EGameEvents.NEXT_RECORD_REQUEST);
                     } else {
                         StartLoopReplay();
                     }
@@ -695,7 +696,7 @@ namespace ELNONEX.Replay {
                 timeLeft, normalizedTime
             };
 
-            Services.Get<EventManager>().SendEvent((int) EEvents.REPLAY_TIME_UPDATE, times, false);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.REPLAY_TIME_UPDATE, times, false);
 
             if (replayData != null && replayData.Count > 0) {
                 if (currentTime >= replayData.Peek().matchTime) {
@@ -850,6 +851,10 @@ namespace ELNONEX.Replay {
         /// <summary>
         /// 차 리스폰 타입 리셋
         /// </summary>
+        public void ResetAllCar() {
+            ResetCarRespawnType();
+        }
+
         private void ResetCarRespawnType() {
             for (int i = 0; i < m_transformCache.Length; i++) {
                 if (m_transformCache[i].m_bulletVehicle == null) continue;
@@ -910,7 +915,7 @@ namespace ELNONEX.Replay {
 
             hashtable.Add("TeamType",       Group.m_TeamType);
 
-            Services.Get<EventManager>().SendEvent((int) EEvents.REPLAY_LOOP_START, hashtable, false);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.REPLAY_LOOP_START, hashtable, false);
         }
 
         public void SetRecordMode(bool _isRecord) {
@@ -991,7 +996,7 @@ namespace ELNONEX.Replay {
                 {"saves",saves}
             };
 
-            Services.Get<EventManager>().SendEvent((int) EEvents.ON_SHARE_REQUEST_SHOW, ht, false);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_SHARE_REQUEST_SHOW, ht, false);
         }
 
         public void OnDestroy() {
@@ -1052,7 +1057,7 @@ namespace ELNONEX.Replay {
                 // once. HasShard is set in either case.
                 if (!Services.Get<MainGameDataManager>().HasShard) {
                     ShareVideoRequest.GetRewards();
-                    Services.Get<EventManager>().SendEvent((int) EEvents.ON_GIVE_REWARD);
+                    Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GIVE_REWARD);
                 }
                 Services.Get<MainGameDataManager>().HasShard = true;
             };
@@ -1061,7 +1066,7 @@ namespace ELNONEX.Replay {
                 RiDebug.Log("[Megacool] - DismissedSharing!");
                 if (!Services.Get<MainGameDataManager>().HasShard) {
                     ShareVideoRequest.GetRewards();
-                    Services.Get<EventManager>().SendEvent((int) EEvents.ON_GIVE_REWARD);
+                    Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GIVE_REWARD);
                 }
                 Services.Get<MainGameDataManager>().HasShard = true;
                 

@@ -18,6 +18,11 @@
   	public class FaceBookManager : MonoBehaviour
   	{
   		public delegate void GetFriendListCb();
+
+        /// <summary>
+        /// Called each time the player's Facebook picture has been fetched (or dropped on an error).
+        /// </summary>
+        public System.Action UpdateIconCallback;
   		
   		public FacebookFriendData[] m_FriendList
   		{
@@ -594,9 +599,13 @@
 
   		private void SetProfile(Texture2D profile)
   		{
-            // The texture is not used. Only the Network_GotProfile event reaches listeners, which
-            // can start OnGotProfile's auto-login.
+            // The texture is not used. Only the Network_GotProfile event, which can start
+            // OnGotProfile's auto-login, and UpdateIconCallback reach listeners.
             Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Network_GotProfile, null);
+            if (UpdateIconCallback != null)
+            {
+                UpdateIconCallback();
+            }
   		}
 
   		public void DoUploadVideo(string videoPath)

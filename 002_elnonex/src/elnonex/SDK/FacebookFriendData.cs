@@ -1,4 +1,3 @@
-using SimpleJSON;
 
 namespace ELNONEX.SDK
 {

@@ -2,7 +2,6 @@ namespace ELNONEX.Service
 {
 	using UnityEngine;
 	using ri;
-	using fun.gameframework.client.modules;
 	using ELNONEX.Countly;
 	using ELNONEX.SDK;
 	using ELNONEX.Utils;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using ELNONEX.Event;
-using ELNONEX.Events;
-using ELNONEX.GameEventTypes;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Utils;
 
@@ -17,7 +15,11 @@ namespace ELNONEX.Service
         {
             Offline = 0,
             Online,
-            InMatch
+            InMatch,
+            /// <summary>
+            /// Searching for a match; the friends list sorts it after players in a match.
+            /// </summary>
+            Matching
         }
 
         public class UserStatusInfo
@@ -186,7 +188,7 @@ namespace ELNONEX.Service
             UserStatusInfo info;
             if (m_userStatusMap.TryGetValue(userId, out info))
             {
-                UserStatusChanged changed = new UserStatusChanged();
+                GameEventTypes.UserStatusChanged changed = new GameEventTypes.UserStatusChanged();
                 changed.userId = userId;
                 changed.canBeChallenged = info.canBeChallenged;
                 changed.matchmakingRegion = info.matchmakingRegion;
@@ -198,7 +200,7 @@ namespace ELNONEX.Service
 
         private EventResult OnStatusChanged(object evtData)
         {
-            UserStatusChanged ev = (UserStatusChanged)evtData;
+            GameEventTypes.UserStatusChanged ev = (GameEventTypes.UserStatusChanged)evtData;
             UserStatusInfo info;
             if (!m_userStatusMap.TryGetValue(ev.userId, out info))
             {
@@ -243,7 +245,7 @@ namespace ELNONEX.Service
         /// </summary>
         private EventResult OnUnfriended(object evtData)
         {
-            FriendInviteData friendInviteData = (FriendInviteData)evtData;
+            GameEventTypes.FriendInviteData friendInviteData = (GameEventTypes.FriendInviteData)evtData;
             SubscribeToUser(friendInviteData.userId, true);
             GetOnlineStatus.Send(friendInviteData.userId);
 
@@ -256,7 +258,7 @@ namespace ELNONEX.Service
         /// </summary>
         private EventResult OnOtherAcceptedFriend(object evtData)
         {
-            FriendInviteData friendInviteData = (FriendInviteData)evtData;
+            GameEventTypes.FriendInviteData friendInviteData = (GameEventTypes.FriendInviteData)evtData;
             m_followedUserIds.Remove(friendInviteData.userId);
 
             return null;

@@ -1,5 +1,4 @@
 using ELNONEX;
-using RI.Tools;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,7 +26,11 @@ namespace ELNONEX.Service
         {
             Low = 1,
             Middle,
-            High
+            High,
+            /// <summary>
+            /// Settings picked one by one instead of a preset; the slider does not leave it.
+            /// </summary>
+            CUSTOM
         }
 
         public QualityService()

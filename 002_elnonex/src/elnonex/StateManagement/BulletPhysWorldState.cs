@@ -2,7 +2,6 @@ using UnityEngine;
 using ELNONEX.Utils;
 using ELNONEX.Event;
 using ELNONEX.Service;
-using RI.ST;
 using ELNONEX.UI;
 
 namespace ELNONEX.StateManagement
@@ -40,7 +39,7 @@ namespace ELNONEX.StateManagement
 
 
         private bool m_isFirstPlaySFX = true;
-        private ELNONEX.Utils.Timer m_nextRoundTimer;
+        private ELNONEX.Timer m_nextRoundTimer;
 
         private IGameFlowManager m_flowMgr;
         private int m_touchCount;
@@ -93,12 +92,12 @@ namespace ELNONEX.StateManagement
                 TASK_FTUE_INTRO = TaskManager.CreateState();
                 TASK_FTUE_MAIN = TaskManager.CreateState();
 
-                TaskManager.AddTask(new ELNONEX.Tasks.ReplayTask(), TaskManager.AllStates());
+                TaskManager.AddTask(new ReplayTask(), TaskManager.AllStates());
                 // AllStates() with TASK_GAME_OVER and TASK_VICTORY_RESULT XORed out keeps the
                 // replay UI alive in every state except those two. XOR only removes a bit that is
                 // set, so every operand must be a distinct state already in the mask; XORing the
                 // same state twice would add it back.
-                TaskManager.AddTask(new ELNONEX.Tasks.ReplayUITask(), TaskManager.AllStates() ^ TASK_GAME_OVER ^ TASK_VICTORY_RESULT);
+                TaskManager.AddTask(new ReplayUITask(), TaskManager.AllStates() ^ TASK_GAME_OVER ^ TASK_VICTORY_RESULT);
             });
 
             // Loading step 2: Camera
@@ -110,7 +109,7 @@ namespace ELNONEX.StateManagement
             // Loading step 3: Normal game & hit ball
             m_loadingSteps.AddStep(() =>
             {
-                TaskManager.AddTask(new ELNONEX.Tasks.BulletPhysWorldMainTask(), TaskManager.AllStates());
+                TaskManager.AddTask(new BulletPhysWorldMainTask(), TaskManager.AllStates());
                 TaskManager.AddTask(new ELNONEX.Tasks.BulletGameBallTask(), TaskManager.AllStates());
             });
 
@@ -156,7 +155,7 @@ namespace ELNONEX.StateManagement
             // Loading step 5: Game start countdown
             m_loadingSteps.AddStep(() =>
             {
-                TaskManager.AddTask(new ELNONEX.Tasks.MainGameBeginingTask(), TASK_BEGIN);
+                TaskManager.AddTask(new MainGameBeginingTask(), TASK_BEGIN);
 
             });
 
@@ -174,27 +173,27 @@ namespace ELNONEX.StateManagement
             {                
                 TaskManager.AddTask(new ELNONEX.UI.Tasks.GameResultTask(), TASK_VICTORY_RESULT);
                 TaskManager.AddTask(new ELNONEX.UI.Tasks.RecordHighlightUiTask(), TASK_RECORD_HIGHLIGHT);
-                TaskManager.AddTask(new UITask<ELNONEX.UI.AnnounceWinnerUI>(), TASK_PRE_GAME_OVER);
+                TaskManager.AddTask(new UITask<AnnounceWinnerUI>(), TASK_PRE_GAME_OVER);
                
             });
 
             // Loading step 8: Paused Task
             m_loadingSteps.AddStep(() =>
             {
-                TaskManager.AddTask(new ELNONEX.Tasks.PauseTask(), TASK_PAUSE);
+                TaskManager.AddTask(new PauseTask(), TASK_PAUSE);
             });
 
             // Loading step 9: StatusMessageTask
             m_loadingSteps.AddStep(() =>
             {
-                TaskManager.AddTask(new ELNONEX.Tasks.StatusMessageTask(), TaskManager.AllStates() ^ TASK_VICTORY_RESULT ^ TASK_RECORD_MODE ^ TASK_RECORD_HIGHLIGHT);
+                TaskManager.AddTask(new StatusMessageTask(), TaskManager.AllStates() ^ TASK_VICTORY_RESULT ^ TASK_RECORD_MODE ^ TASK_RECORD_HIGHLIGHT);
             });
 
             // Loading step 10: VirtualJoystickTask
             m_loadingSteps.AddStep(() =>
             {
                 if(!ELNONEX.Utils.Services.Get<NetworkDataManager>().IsSpectator)
-                    TaskManager.AddTask(new ELNONEX.Tasks.VirtualJoystickTask(), TaskManager.AllStates() ^ TASK_GAME_OVER ^ TASK_VICTORY_RESULT ^ TASK_RECORD_MODE ^ TASK_RECORD_HIGHLIGHT ^ TASK_FTUE_INTRO);
+                    TaskManager.AddTask(new VirtualJoystickTask(), TaskManager.AllStates() ^ TASK_GAME_OVER ^ TASK_VICTORY_RESULT ^ TASK_RECORD_MODE ^ TASK_RECORD_HIGHLIGHT ^ TASK_FTUE_INTRO);
             });
 
             // Loading step 11: Main Ui Task & lock game state
@@ -228,11 +227,11 @@ namespace ELNONEX.StateManagement
                         // forfeited.
                         if (!ServiceLocator<GameSettingsService>.Instance.Data.IsDebugMode)
                         {
-                            TaskManager.AddTask(new ELNONEX.Tasks.ForfeitCountDownTask(), TASK_MAIN);
+                            TaskManager.AddTask(new ForfeitCountDownTask(), TASK_MAIN);
                         }
                         break;
                     case GameMode.Practice_FreePlayWithAI:
-                        TaskManager.AddTask(new ELNONEX.Tasks.StatusMessageServerTask(), TaskManager.AllStates());
+                        TaskManager.AddTask(new StatusMessageServerTask(), TaskManager.AllStates());
                         break;
                     case GameMode.Practice_HitBallWithBrake:
                         Services.Get<MainGameDataManager>().Arena.GetComponent<ArenaController>().SetBrakeCircleActive(true);
@@ -243,7 +242,7 @@ namespace ELNONEX.StateManagement
             });
             m_loadingSteps.AddStep(() =>
             {
-                TaskManager.AddTask(new ELNONEX.Tasks.ArenaGoalCelebrateTask(), TaskManager.AllStates());
+                TaskManager.AddTask(new ArenaGoalCelebrateTask(), TaskManager.AllStates());
             });
             
             Services.Get<EventManager>().SendEvent(EGameEvents.Engine_StartLoadEnvAndMusic, true);
@@ -409,7 +408,7 @@ namespace ELNONEX.StateManagement
         private ELNONEX.Event.EventResult OnExitClick(System.Object data)
         {
             // Destroy all UI / Task immediately to prevent duplicated clik event
-            ELNONEX.UI.MainUiManager.Instance.DeactiveEventSystem();
+            ELNONEX.MainUiManager.Instance.DeactiveEventSystem();
             SoundManager.Instance.StopAllSfx();
             Services.Get<CountlyService>().SendOwnGoalsScored();
             Services.Get<CountlyService>().RecordMatchTimeEnd();
@@ -616,7 +615,7 @@ namespace ELNONEX.StateManagement
         {
             if (newTaskState == TASK_BEGIN)
             {
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.SoundDirector_ClearQueue, null); // Clear Sound Director Event
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SoundDirector_ClearQueue, null); // Clear Sound Director Event
                 if (m_nextRoundTimer != null)
                 {
                     ELNONEX.Utils.Services.Get<TimerManager>().Remove(m_nextRoundTimer);
@@ -631,8 +630,8 @@ namespace ELNONEX.StateManagement
         /// </summary>
         private ELNONEX.Event.EventResult OnGameBeginOver(System.Object data)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.MainGame_GameBeginStart, null);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.BulletCar_UpdateSwitch, true);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MainGame_GameBeginStart, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.BulletCar_UpdateSwitch, true);
             
             ELNONEX.Utils.Services.Get<MainGameDataManager>().MyBulletCar.StopUpdate = false;
             
@@ -646,7 +645,7 @@ namespace ELNONEX.StateManagement
 
         private ELNONEX.Event.EventResult OnGoal(System.Object data)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.BulletCar_UpdateSwitch, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.BulletCar_UpdateSwitch, false);
             return null;
         }
 
@@ -682,8 +681,8 @@ namespace ELNONEX.StateManagement
             if (ELNONEX.Utils.Services.Get<NetworkDataManager>().roleType == NetworkDataManager.RoleType.Client)
             {
                 // Update profile before change to gameover page
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainGameScreen_PendingPanel_Request, true);
-                ListenForEvent(ELNONEX.ST.EGameEvents.Network_GotProfile, OnGameOverStep2, 0);
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainGameScreen_PendingPanel_Request, true);
+                ListenForEvent(EGameEvents.Network_GotProfile, OnGameOverStep2, 0);
                 ELNONEX.HTTPRequests.GetProfile.Send();
             }
             else
@@ -698,7 +697,7 @@ namespace ELNONEX.StateManagement
         /// </summary>
         private ELNONEX.Event.EventResult OnGameOverStep2(System.Object eventData)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainGameScreen_PendingPanel_Request, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainGameScreen_PendingPanel_Request, false);
             StopListenForEvent(EGameEvents.Network_GotProfile);
 
             var data = ELNONEX.Utils.Services.Get<MainGameDataManager>();
@@ -776,8 +775,8 @@ namespace ELNONEX.StateManagement
             // Network_UnlockedAchievement arrives. Otherwise it continues immediately.
             if (hasSpecialCareerUnlocked)
             {
-                ListenForEvent(ELNONEX.ST.EGameEvents.Network_UnlockedAchievement, OnSendPostMatchComplete, 0);
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainGameScreen_PendingPanel_Request, true);
+                ListenForEvent(EGameEvents.Network_UnlockedAchievement, OnSendPostMatchComplete, 0);
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainGameScreen_PendingPanel_Request, true);
             }
             else
             {
@@ -806,19 +805,19 @@ namespace ELNONEX.StateManagement
         /// </summary>
         private ELNONEX.Event.EventResult OnSendPostMatchComplete(System.Object date)
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainGameScreen_PendingPanel_Request, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainGameScreen_PendingPanel_Request, false);
             StopListenForEvent(EGameEvents.Network_UnlockedAchievement);
             // Only the player who created a friend match counts it. The flag is cleared so the
             // count rises once per match.
-            if( ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false) != null && ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false).AchievementCreateMatchOwner)
+            if( ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false) != null && ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false).AchievementCreateMatchOwner)
             {
-                ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false).AchievementCreateMatchOwner = false;
-                ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false).FriendMatchesStartedTimes++;
+                ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false).AchievementCreateMatchOwner = false;
+                ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false).FriendMatchesStartedTimes++;
 
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.Achievement_UpdateFriendMatchesStarted);
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Achievement_UpdateFriendMatchesStarted);
 
                 // Long live the achivement.
-                ELNONEX.Utils.Services.Get<ELNONEX.Service.PlayerManager>().GetLocalPlayer(false).SendStats();
+                ELNONEX.Utils.Services.Get<ELNONEX.PlayerManager>().GetLocalPlayer(false).SendStats();
             }
 
             // Single player goes straight to the result screen. Multiplayer shows the highlight
@@ -836,14 +835,14 @@ namespace ELNONEX.StateManagement
             gameOverMsg.redScore = m_forPassRedTeamScore;
             gameOverMsg.blueScore = m_forPassBlueTeamScore;
 
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_PlayerStatistic_Update, gameOverMsg);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_PlayerStatistic_Update, gameOverMsg);
 
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.Engine_PlayLobbyMusic);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.Engine_StartLoadEnvAndMusic, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Engine_PlayLobbyMusic);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Engine_StartLoadEnvAndMusic, false);
 
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.Network_PostMatchSent);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.MainGame_PostMatchResultShow);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.MainGame_PostMatchComplete);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Network_PostMatchSent);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MainGame_PostMatchResultShow);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MainGame_PostMatchComplete);
 
             ELNONEX.Utils.Services.Get<MainGameDataManager>().IsReplay = true;
             
@@ -879,7 +878,7 @@ namespace ELNONEX.StateManagement
                         ELNONEX.Utils.Services.Get<ELNONEX.Service.VibrationService>().PlayVibration(ELNONEX.Service.VibrationService.VibrationType.MATCH_START);
 
                         // Cubemap switch
-                        ELNONEX.Utils.Services.Get<ELNONEX.Service.CubemapService>().SwitchToSceneCubemap();
+                        ELNONEX.Utils.Services.Get<CubemapService>().SwitchToSceneCubemap();
 
                         m_isFirstPlaySFX = false;
                     }
@@ -958,11 +957,11 @@ namespace ELNONEX.StateManagement
         /// </summary>
         private ELNONEX.Event.EventResult OnEngineRestart(System.Object data)
         {
-            ELNONEX.UI.MainUiManager.Instance.HideScDebugUI();
+            ELNONEX.MainUiManager.Instance.HideScDebugUI();
 
             ELNONEX.Utils.Services.Get<MainGameDataManager>().IsGameOver = false;
 
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.BulletWorld_OnGameOver, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.BulletWorld_OnGameOver, null);
 
             PopupManager.Instance.DestroyAllBasePage();
             PopupManager.Instance.DestroyAllPopups();
@@ -997,20 +996,20 @@ namespace ELNONEX.StateManagement
         {
             // The popup request flag is false here and true in OnStartRecordMode, so it is toggled
             // between the result screen and the highlight screen.
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainUI_Popup_Request, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainUI_Popup_Request, false);
             TaskManager.ChangeState(TASK_VICTORY_RESULT);
         }
         private void OnStartRecordMode()
         {           
             TaskManager.ChangeState(TASK_RECORD_HIGHLIGHT);
-            ELNONEX.UI.MainUiManager.Instance.ShowMainBg(false);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.ST.EGameEvents.UI_MainUI_Popup_Request, true);
+            ELNONEX.MainUiManager.Instance.ShowMainBg(false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_MainUI_Popup_Request, true);
         }
 
         private ELNONEX.Event.EventResult OnRecordBackClicked(object eventData)
         {
             ChangeToGameResultTask();
-            ELNONEX.UI.MainUiManager.Instance.ShowMainBg(true);
+            ELNONEX.MainUiManager.Instance.ShowMainBg(true);
             return null;
         }
 

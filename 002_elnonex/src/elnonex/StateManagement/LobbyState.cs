@@ -1,11 +1,8 @@
-using RI.Data;
 using ELNONEX.UI;
 using UnityEngine;
 using ELNONEX.UI.Tasks;
 using ELNONEX.RB.Data;
-using ELNONEX.UI.Base;
 using System.Collections.Generic;
-using GameSpyNetworkLib;
 using ELNONEX.Tasks;
 using ELNONEX.HTTPRequests;
 using LobbyStatus = CreateMatchService.LobbyStatus;
@@ -13,14 +10,9 @@ using System;
 using ELNONEX.Event;
 using ELNONEX.Networking.Realtime;
 using ELNONEX.Networking.Client;
-using ELNONEX.Networking.Core;
 using ri.Data;
 using ELNONEX.Countly;
-using ELNONEX.RB.Data.Configurations.GameFitting;
 using ELNONEX.RB;
-using ELNONEX.Networking.Protocol.TCP;
-using ELNONEX.Networking.Model.Dedicated;
-using ELNONEX.Networking.Protocol.UDP;
 using UnityEngine.Purchasing.Security;
 using ELNONEX.Service;
 using ELNONEX.Utils;
@@ -181,7 +173,7 @@ namespace ELNONEX.StateManagement
             // Input stays off at the very start of the FTUE, or while an FTUE step is on standby.
             // This keeps taps from reaching the lobby before the tutorial takes over.
             if ((FtueStatus.ShouldStart() && FtueStatus.GetProgress() == 0) ||
-            (TaskManager.GetTask<FtueTask>() != null && TaskManager.GetTask<FtueTask>().StandByStep != StandByStep.NONE))
+            (TaskManager.GetTask<FtueTask>() != null && TaskManager.GetTask<FtueTask>().StandByStep != FtueTask.FtueStep.None))
             {
                 MainUiManager.Instance.DeactiveEventSystem();
             }

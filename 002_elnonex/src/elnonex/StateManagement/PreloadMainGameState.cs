@@ -1,6 +1,7 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using BulletUnity;
-using ELNONEX.Class.Const;
 using System.Collections.Generic;
 using ri.MainGame;
 using ELNONEX.Networking.Messages;

@@ -1,5 +1,4 @@
 using System.Collections;
-using RB.AchievementService;
 using ELNONEX.Utils;
 
 namespace ELNONEX.Tasks

@@ -7,7 +7,6 @@ using ELNONEX.UI.Views;
 using ELNONEX.Utils;
 using ELNONEX.RB.Data;
 using ELNONEX.HTTPRequests;
-using RI.Core;
 
 namespace ELNONEX.Tasks
 {
@@ -365,12 +364,12 @@ namespace ELNONEX.Tasks
             // empty own code reports SELF_REFER.
             if (Services.Get<PlayerManager>().GetLocalPlayer().ReferralCode == m_view.GetInputInviteCode())
             {
-                Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_CODE_INPUT_ERROR, ELNONEX.RB.Services.InviteCodeErrorType.SELF_REFER);
+                Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_CODE_INPUT_ERROR, ELNONEX.RB.InviteCodeErrorType.SELF_REFER);
                 return null;
             }
             if (string.IsNullOrEmpty(m_view.GetInputInviteCode()))
             {
-                Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_CODE_INPUT_ERROR, ELNONEX.RB.Services.InviteCodeErrorType.CODE_NOT_FOUND);
+                Services.Get<EventManager>().SendEvent(EGameEvents.FRIEND_CODE_INPUT_ERROR, ELNONEX.RB.InviteCodeErrorType.CODE_NOT_FOUND);
                 return null;
             }
 
@@ -459,7 +458,7 @@ namespace ELNONEX.Tasks
             if (tempProfileDataRoot != null)
             {
                 ClaimGift.GiftReferralData tempData;
-                PlayerData tempPlayerData = Services.Get<PlayerManager>().GetLocalPlayer();
+                LocalPlayerCtrl tempPlayerData = Services.Get<PlayerManager>().GetLocalPlayer();
                 // A profile is handled if it is the referrer or has referral data; any other
                 // profile reply is ignored and stays in the waiting list.
                 if (tempProfileDataRoot.userId == tempPlayerData.ReferredBy) 

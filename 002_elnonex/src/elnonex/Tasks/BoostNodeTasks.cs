@@ -6,8 +6,8 @@ using ELNONEX.Res;
 using ELNONEX.Event;
 using ELNONEX.Networking.Messages;
 using ri.MainGame;
-using ELNONEX.Class.Const;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace ELNONEX.Tasks
 {

@@ -1,4 +1,4 @@
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using ELNONEX.StateManagement;
 using UnityEngine;
@@ -77,11 +77,11 @@ namespace ELNONEX.Tasks
             Services.Get<MainGameDataManager>().Ball = m_ball;
 
             // Send ball need RB to everyone
-            Services.Get<EventManager>().SendEvent(EEventType.MainGame_BulletRBNeedUnique,
+            Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_BulletRBNeedUnique,
                                                     new UniqueIdTransforms(m_ball.GetUniqueID(), m_ball.GetRigidBody()));
             // The camera task waits for this event to get its follow target, so the ball must
             // exist before it is sent.
-            Services.Get<EventManager>().SendEvent(EEventType.MainGame_BallCreated, m_ball);
+            Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_BallCreated, m_ball);
             // The ball is reset after the creation events go out. Listeners therefore hold the
             // ball before it is moved to its start position.
             ResetBall();

@@ -105,7 +105,7 @@ namespace ELNONEX.Tasks
                 // The new camera starts in the mode stored in MainGameDataManager. The event tells
                 // listeners which view is active.
                 Services.Get<MainGameDataManager>().CarCamera.SetCarCamera(Services.Get<MainGameDataManager>().CameraMode);
-                Services.Get<EventManager>().SendEvent(EEventType.MainGame_ChangePlayCameraView, Services.Get<MainGameDataManager>().CameraMode);
+                Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ChangePlayCameraView, Services.Get<MainGameDataManager>().CameraMode);
             }
         }
 
@@ -273,7 +273,7 @@ namespace ELNONEX.Tasks
             // and an "achievementType" value. A missing piece throws.
             Hashtable data = (Hashtable)eventData;
             GameObject target = (GameObject)data["collisionObj"];
-            AchievementSettings.AchievementType type = (AchievementSettings.AchievementType)data["achievementType"];
+            ELNONEX.RB.Data.AchievementSettings.AchievementType type = (ELNONEX.RB.Data.AchievementSettings.AchievementType)data["achievementType"];
 
             BulletVehicle vehicle = target.GetComponent<BulletVehicle>();
             m_replayCamera.SetLastHitData(vehicle, vehicle.PlayerNameObj.GetPlayerName, type);
@@ -370,7 +370,7 @@ namespace ELNONEX.Tasks
             }
 
             // Send Event | TV-5034
-            Services.Get<EventManager>().SendEvent(EEventType.MainGame_ChangePlayCameraView,
+            Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ChangePlayCameraView,
                                                             Services.Get<MainGameDataManager>().CameraMode);
             return null;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using ELNONEX.StateManagement;
 using ELNONEX.Event;
-using GameEvents;
+using static GameEvents;
 using ELNONEX.Utils;
 using ELNONEX.Input;
 
@@ -160,7 +160,7 @@ namespace ELNONEX.Tasks
             if (m_camera != null){
                 // Unlike Update, the replay and late-update handlers don't check m_camera for
                 // null.
-                m_camera.SetCarTrans(Services.Get<MainGameDataManager>().MyCar.transform);
+                m_camera.ChangePlayer(Services.Get<MainGameDataManager>().MyBulletCar);
             }
             return null;
         }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameEvents;
+using static GameEvents;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
 using ELNONEX.Utils;

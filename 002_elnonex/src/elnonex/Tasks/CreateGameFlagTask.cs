@@ -1,5 +1,4 @@
 using ri.MainGame;
-using ELNONEX.Networking.PacketType;
 using ELNONEX.RB;
 using ELNONEX.RB.Data;
 using ELNONEX.StateManagement;

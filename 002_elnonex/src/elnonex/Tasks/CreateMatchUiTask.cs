@@ -1,24 +1,16 @@
 using System.Collections.Generic;
-using LitJson;
 using ri.MainGame;
-using RI.Common;
 using ELNONEX.CreateMatch;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.ChatChannel;
-using ELNONEX.HTTPRequests.Join;
-using ELNONEX.HTTPRequests.UpdateTeam;
-using RI.MatchEndData;
-using RI.MatchmakerData;
 using ELNONEX.Service;
-using RI.SIF;
 using ELNONEX.Tasks;
-using ELNONEX.UI.Menu;
 using ELNONEX.UI.Views;
 using ELNONEX.Utils;
 using ELNONEX.StateManagement;
 using UnityEngine;
-using ELNONEX.HTTPRequests.GetFriends;
+using static ELNONEX.HTTPRequests.GetFriends;
 using ELNONEX.RB.Data;
+using ELNONEX.Common;
 
 namespace ELNONEX.Tasks
 {

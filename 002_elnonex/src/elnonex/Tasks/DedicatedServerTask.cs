@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ri.MainGame;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.RB;
 using ELNONEX.RB.Data;
 using ELNONEX.Networking.Client;
@@ -267,7 +267,7 @@ namespace ELNONEX.Tasks
                 }
                 else if (vehicleObj.playerId == crashPlayerId)
                 {
-                    if (BulletVehicle.VehicleCtrlType.AI == vehicleObj.CtrlType)
+                    if (ControllerType.Ai == vehicleObj.CtrlType)
                     {
                         (vehicleObj.CtrlObj as VehicleCtrlAI).SetAiFreeze(true);
                     }
@@ -332,7 +332,7 @@ namespace ELNONEX.Tasks
                 vehicleObj = Services.Get<GameVehicleManager>().GetBulletVehicleByIdx(i);
                 if (vehicleObj.playerId == respawnPlayerId)
                 {
-                    if (BulletVehicle.VehicleCtrlType.AI == vehicleObj.CtrlType)
+                    if (ControllerType.Ai == vehicleObj.CtrlType)
                     {
                         (vehicleObj.CtrlObj as VehicleCtrlAI).SetAiFreeze(false);
                     }

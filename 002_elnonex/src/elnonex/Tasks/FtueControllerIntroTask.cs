@@ -29,12 +29,12 @@ namespace ELNONEX.Tasks
 				true);
 
 			// Each event carries a bool that turns one control tutorial on or off.
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_GAS_INTRODUCTION, OnShowGasIntroduction);
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_STEER_INTRODUCTION, OnShowSteerIntroduction);
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_BOOST_INTRODUCTION, OnShowBoostIntroduction);
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_JUMP_INTRODUCTION, OnShowJumpIntroduction);
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_CAMERA_INTRODUCTION, OnShowCameraSwitchIntroduction);
-			ListenForEvent (GameEvents.EGameEvents.FTUE_SHOW_FLIP_INTRODUCTION, OnShowFlipIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_GAS_INTRODUCTION, OnShowGasIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_STEER_INTRODUCTION, OnShowSteerIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_BOOST_INTRODUCTION, OnShowBoostIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_JUMP_INTRODUCTION, OnShowJumpIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_CAMERA_INTRODUCTION, OnShowCameraSwitchIntroduction);
+			ListenForEvent (EGameEvents.FTUE_SHOW_FLIP_INTRODUCTION, OnShowFlipIntroduction);
 		}
 
 		public override void Destroy()

@@ -33,10 +33,10 @@ namespace ELNONEX.Tasks
 
 			// Payloads: bool for SET_PARENT and SET_BUTTON, float for SET_POSITION, string for
 			// SET_TEXT.
-			ListenForEvent (ELNONEX.Utils.GameEvents.EGameEvents.FTUE_MESSAGE_SET_PARENT, OnSetParent);
-			ListenForEvent (ELNONEX.Utils.GameEvents.EGameEvents.FTUE_MESSAGE_SET_POSITION, OnSetPosition);
-			ListenForEvent (ELNONEX.Utils.GameEvents.EGameEvents.FTUE_MESSAGE_SET_TEXT, OnSetText);
-			ListenForEvent (ELNONEX.Utils.GameEvents.EGameEvents.FTUE_MESSAGE_SET_BUTTON, OnSetButton);
+			ListenForEvent (EGameEvents.FTUE_MESSAGE_SET_PARENT, OnSetParent);
+			ListenForEvent (EGameEvents.FTUE_MESSAGE_SET_POSITION, OnSetPosition);
+			ListenForEvent (EGameEvents.FTUE_MESSAGE_SET_TEXT, OnSetText);
+			ListenForEvent (EGameEvents.FTUE_MESSAGE_SET_BUTTON, OnSetButton);
 		}
 
 		public override void Destroy()

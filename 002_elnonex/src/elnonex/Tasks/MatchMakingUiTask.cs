@@ -1,4 +1,6 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 
 namespace ELNONEX.Tasks
 {
@@ -8,7 +10,7 @@ namespace ELNONEX.Tasks
     using ELNONEX.HTTPRequests;
     using ELNONEX.Networking.Client;
     using ELNONEX.Networking.Messages;
-    using ELNONEX.Networking.Messages.RoomState;
+    using static ELNONEX.Networking.Messages.RoomState;
     using ELNONEX.Service;
     using ELNONEX.StateManagement;
     using ELNONEX.UI.Views;

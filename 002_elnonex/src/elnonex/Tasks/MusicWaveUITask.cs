@@ -1,10 +1,6 @@
 using UnityEngine;
-using RI.Data;
-using RI.PlayerDescription;
-using RI.PushNotifications;
-using ELNONEX.StateManagement.Tasks;
-using RI.Ui;
-using ELNONEX.RB.Data.BGMSettings;
+using ri.Data;
+using static ELNONEX.RB.Data.BGMSettings;
 
 namespace ELNONEX.Tasks
 {

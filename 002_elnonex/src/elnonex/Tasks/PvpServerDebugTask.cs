@@ -1,7 +1,7 @@
 using UnityEngine;
 using ELNONEX.Utils;
 
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Event;
 using ri.MainGame;
 using ELNONEX.Tasks;

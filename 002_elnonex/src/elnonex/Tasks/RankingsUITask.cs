@@ -1,7 +1,6 @@
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.GetProfile;
-using RI.License.Models;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Service;
 using ELNONEX.StateManagement;
 using ELNONEX.UI;
@@ -11,7 +10,7 @@ using ELNONEX.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 using ri.Data;
-using ri.Data.TournamentResponseData;
+using static ri.Data.TournamentResponseData;
 
 namespace ELNONEX.Tasks
 {
@@ -98,17 +97,17 @@ namespace ELNONEX.Tasks
 			this.m_view = new RankingsView();
 			this.m_view.Preload(null);
 
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_Loaded, this.OnRankingsChanged);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_Destroyed, this.OnRankingsChanged);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_BackPressed, this.OnBackPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_FriendRequestPressed, this.OnFriendRequestPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_UnFriendRequestPressed, this.OnUnFriendRequestPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_ViewProfilePressed, this.OnViewProfilePressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_TabsPressed, this.OnTabsPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_SubTabsPressed, this.OnSubTabsPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_HeadIconPressed, this.OnHeadIconPressed, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.UI_RANKINGS_ClosePopupClicked, this.OnClosePopupClicked, false);
-			this.ListenForEvent(ELNONEX.License.Models.EGameEvents.Leaderboard_ShowErrorPopup, this.OnShowErrorPopup, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_Loaded, this.OnRankingsChanged);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_Destroyed, this.OnRankingsChanged);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_BackPressed, this.OnBackPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_FriendRequestPressed, this.OnFriendRequestPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_UnFriendRequestPressed, this.OnUnFriendRequestPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_ViewProfilePressed, this.OnViewProfilePressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_TabsPressed, this.OnTabsPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_SubTabsPressed, this.OnSubTabsPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_HeadIconPressed, this.OnHeadIconPressed, false);
+			this.ListenForEvent(EGameEvents.UI_RANKINGS_ClosePopupClicked, this.OnClosePopupClicked, false);
+			this.ListenForEvent(EGameEvents.Leaderboard_ShowErrorPopup, this.OnShowErrorPopup, false);
 		}
 
 		#endregion Public Constructors
@@ -488,7 +487,7 @@ namespace ELNONEX.Tasks
 				if (m_tempUserListForUpdateLevel.Count > 0)
 				{
 					ELNONEX.Utils.Services.Get<PlayerManager>().UpdateProfile(m_tempUserListForUpdateLevel);
-					this.ListenForEvent(ELNONEX.License.Models.EGameEvents.Network_GotOthersProfilesDone, this.OnGotOthersProfilesDone);
+					this.ListenForEvent(EGameEvents.Network_GotOthersProfilesDone, this.OnGotOthersProfilesDone);
 				}
 				this.AddRanker(tempRankerList);
 			}
@@ -538,7 +537,7 @@ namespace ELNONEX.Tasks
 				}
 				m_tempUserListForUpdateLevel.Clear();
 			}
-			StopListeningForEvent(ELNONEX.License.Models.EGameEvents.Network_GotOthersProfilesDone);
+			StopListeningForEvent(EGameEvents.Network_GotOthersProfilesDone);
 			ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_SPINNER_PERSIST, false);
 			return null;
 		}
@@ -594,7 +593,7 @@ namespace ELNONEX.Tasks
 				if (m_tempUserListForUpdateLevel.Count > 0)
 				{
 					ELNONEX.Utils.Services.Get<PlayerManager>().UpdateProfile(m_tempUserListForUpdateLevel);
-					this.ListenForEvent(ELNONEX.License.Models.EGameEvents.Network_GotOthersProfilesDone, this.OnGotOthersProfilesDone);
+					this.ListenForEvent(EGameEvents.Network_GotOthersProfilesDone, this.OnGotOthersProfilesDone);
 				}
 				this.AddRanker(playersData);
 			}

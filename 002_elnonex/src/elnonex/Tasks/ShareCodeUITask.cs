@@ -1,8 +1,5 @@
-using RI.Analytics;
-using RI.Common;
-using RI.Context;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.SendInviteCode;
+using static ELNONEX.HTTPRequests.SendInviteCode;
 using ELNONEX.SDK;
 using ELNONEX.Service;
 using ELNONEX.StateManagement;

@@ -7,13 +7,10 @@ using ELNONEX.HTTPRequests;
 using ELNONEX.RB.Data;
 using ELNONEX.RB.Units;
 using ELNONEX.StateManagement;
-using ELNONEX.Tools;
 using ELNONEX.UI;
 using ELNONEX.UI.Views;
-using ELNONEX.Unity;
 using ELNONEX.Utils;
 using UnityEngine;
-using EGameEvents = ELNONEX.RB.EGameEvents;
 using Player = ELNONEX.RB.Player;
 
 namespace ELNONEX.Tasks
@@ -114,8 +111,8 @@ namespace ELNONEX.Tasks
                 SetProductType(m_defaultType);
 
                 MainUiManager.Instance.ShowMainBg(true);
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)UI2DTaskRunner.Event.EventType.SetControl_3D_UI, true);
-                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EventTypes.MusicPlay, (int)SfxTypes.SFX.Tutorial_Select);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.SetControl_3D_UI, true);
+                ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.MusicPlay, (int)SfxTypes.SFX.Tutorial_Select);
                 ELNONEX.Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_Local_Chat_SetVisible, false);
             }
             else
@@ -658,7 +655,7 @@ namespace ELNONEX.Tasks
             // Closes any loading window still open before navigating back, so it does not stay
             // over the previous screen.
             ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.UI_SHOW_LOADING_WINDOW, false);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)UI2DTaskRunner.Event.EventType.Back, null);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.Back, null);
             return null;
         }
 

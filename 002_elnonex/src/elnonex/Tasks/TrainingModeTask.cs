@@ -1,4 +1,3 @@
-using RI.Analytics;
 using ELNONEX.Event;
 using ELNONEX.RB.Data;
 using ELNONEX.StateManagement;
@@ -80,7 +79,7 @@ namespace ELNONEX.Tasks {
       StartLoadingTrainingMode(gameMode);
 
       // call start loading event
-      ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.Loading_Lobby_Start, null);
+      ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.Loading_Lobby_Start, null);
 
       return null;
     }

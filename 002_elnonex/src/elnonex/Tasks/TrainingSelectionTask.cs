@@ -7,8 +7,6 @@ using ELNONEX.Utils;
 using ELNONEX.StateManagement;
 using ELNONEX.UI;
 using ELNONEX.UI.Views;
-using ELNONEX.UI.Transitions;
-using ELNONEX.UI.MessageBoxes;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Service;
 using ELNONEX.RB;
@@ -83,10 +81,10 @@ namespace ELNONEX.Tasks
 				SetTrainingUi ();
 
 				// Show main window
-				Services.Get<EventManager>().SendEvent(EventId.Set_Main_UI_Buttons_CanvasGroup, true);
-				Services.Get<EventManager>().SendEvent(EventId.Set_Main_UI_Scroll_Button, false);
+				Services.Get<EventManager>().SendEvent(EGameEvents.Set_Main_UI_Buttons_CanvasGroup, true);
+				Services.Get<EventManager>().SendEvent(EGameEvents.Set_Main_UI_Scroll_Button, false);
 
-				Services.Get<EventManager> ().SendEvent (EventId.Set_Main_UI_Tabs_Mask, (int)UI.MainUiManager.Tabs.Training);
+				Services.Get<EventManager> ().SendEvent (EGameEvents.Set_Main_UI_Tabs_Mask, (int)UI.MainUiManager.Tabs.Training);
 			}
 		}
 
@@ -161,7 +159,7 @@ namespace ELNONEX.Tasks
 			}
 
 			RiDebug.Log (string.Format ("Training selection snap to {0}", indexToSnap));
-			Services.Get<EventManager>().SendEvent(EventId.Tween_To_Training_Selection_Status_Ball, false);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Tween_To_Training_Selection_Status_Ball, false);
 			MainUiManager.Instance.HideLoadingWindow ();
 		}
 
@@ -211,7 +209,7 @@ namespace ELNONEX.Tasks
 		{
 			if (m_isClosing) return;
 			m_isClosing = true;
-			Services.Get<EventManager>().SendEvent(EventId.Tween_To_Training_Selection_Status_Ball, true);
+			Services.Get<EventManager>().SendEvent(EGameEvents.Tween_To_Training_Selection_Status_Ball, true);
 		}
 
 		/// <summary>
@@ -356,7 +354,7 @@ namespace ELNONEX.Tasks
 
 		public EventResult OnHitBall(object eventData)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_HitBall);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_HitBall);
 			// Each start records the card index so SetTrainingUi can snap back to it on return.
 			// The hit-ball variants all map to card 0.
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 0;
@@ -364,20 +362,20 @@ namespace ELNONEX.Tasks
 		}
 		public EventResult OnHitBallWithBoost(object eventData)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_HitBallWithBoost);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_HitBallWithBoost);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 0;
 			return null;
 		}
 		public EventResult OnHitBallWithBrake(object eventData)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_HitBallWithBrake);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_HitBallWithBrake);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 0;
 			return null;
 		}
 		public EventResult OnHitBallWithJump(object eventData)
 		{
 			Services.Get<CountlyService> ().SendTrainingNewHeights ();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_HitBallWithJump);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_HitBallWithJump);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 0;
 
 			return null;
@@ -385,7 +383,7 @@ namespace ELNONEX.Tasks
 		public EventResult OnGoalie(object eventData)
 		{
 			Services.Get<CountlyService> ().SendTrainingGoalie ();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_Goalie);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_Goalie);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 1;
 
 			return null;
@@ -393,7 +391,7 @@ namespace ELNONEX.Tasks
 		public EventResult OnShooting(object eventData)
 		{
 			Services.Get<CountlyService> ().SendTrainingShooting ();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_Shooting);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_Shooting);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 2;
 
 			return null;
@@ -406,7 +404,7 @@ namespace ELNONEX.Tasks
 				return null;
 			}
 			Services.Get<CountlyService>().SendTrainingFreePractice();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_FreePlayWithAI);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_FreePlayWithAI);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 3;
 
 			return null;
@@ -414,7 +412,7 @@ namespace ELNONEX.Tasks
 		public EventResult OnFreePlay(object eventData)
 		{
 			Services.Get<CountlyService> ().SendTrainingSolo ();
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EventId.VirtualHitEnd, GameMode.Practice_FreePlay);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.VirtualHitEnd, GameMode.Practice_FreePlay);
 			Services.Get<MainGameDataManager>().m_LastEnterTrainingIndex = 4;
 
 			return null;

@@ -10,6 +10,8 @@ using ELNONEX.UI.Views;
 
 namespace ELNONEX.Tasks
 {
+	using Input = UnityEngine.Input;
+
 	public class VehicleShowPlatformTask : Task
 	{
 		/// <summary>
@@ -570,7 +572,7 @@ namespace ELNONEX.Tasks
 				ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_ShowSideBar, null);
 				ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_HideInfo_Platform,null);
 			}
-			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_AutoRotate,false);
+			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (EGameEvents.VehiclePlatform_AutoRotate,false);
 
 			return null;
 		}
@@ -582,8 +584,8 @@ namespace ELNONEX.Tasks
 			m_bottomBarOpen = false;
 			m_carNameCtrl.OnCarNameAnim (m_carNameShowPosX, m_carNameHidePosX);
 			//把時間滑動效果輸入
-			ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_SetCameraPos,new Vector2(-0.23f,0f));
-			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_AutoRotate,true);
+			ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.VehiclePlatform_SetCameraPos,new Vector2(-0.23f,0f));
+			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (EGameEvents.VehiclePlatform_AutoRotate,true);
 			return null;
 		}
 		//下方Topbar開啟時調用
@@ -602,8 +604,8 @@ namespace ELNONEX.Tasks
 			}
 
 			//把時間滑動效果輸入
-			ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_SetCameraPos,new Vector2(0f,-0.08f));
-			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_AutoRotate,true);
+			ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.VehiclePlatform_SetCameraPos,new Vector2(0f,-0.08f));
+			ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (EGameEvents.VehiclePlatform_AutoRotate,true);
 			return null;
 		}
 
@@ -625,7 +627,7 @@ namespace ELNONEX.Tasks
 				ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_CarStatsInfo_Close);
 
 				ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_HideInfo_Platform,null);
-				ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (ELNONEX.Utils.EGameEvents.VehiclePlatform_AutoRotate,false);
+				ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ().SendEvent (EGameEvents.VehiclePlatform_AutoRotate,false);
 			}
 
 

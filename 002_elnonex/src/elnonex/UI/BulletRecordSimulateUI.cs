@@ -30,16 +30,16 @@ namespace ELNONEX.UI
 			m_serverToggle = GameObjectUtils.GetChildComponentByPath<Toggle>(Root, "Toogles/Server");
 			Event.EventManager evtMan = Services.Get<Event.EventManager>();
 			// The toggle state (arg0) is sent as the event data so listeners get the new value.
-			m_serverToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(GameEvents.EGameEvents.Simulate_ServerToggleChanged, arg0); });
+			m_serverToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(EGameEvents.Simulate_ServerToggleChanged, arg0); });
 
 			Toggle beforeToggle = GameObjectUtils.GetChildComponentByPath<Toggle>(Root, "Toogles/Before");
-			beforeToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(GameEvents.EGameEvents.Simulate_BeforeToggleChanged, arg0); });
+			beforeToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(EGameEvents.Simulate_BeforeToggleChanged, arg0); });
 
 			Toggle afterToggle = GameObjectUtils.GetChildComponentByPath<Toggle>(Root, "Toogles/After");
-			afterToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(GameEvents.EGameEvents.Simulate_AfterToggleChanged, arg0); });
+			afterToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(EGameEvents.Simulate_AfterToggleChanged, arg0); });
 
 			Toggle pureToggle = GameObjectUtils.GetChildComponentByPath<Toggle>(Root, "Toogles/Pure");
-			pureToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(GameEvents.EGameEvents.Simulate_PureToggleChanged, arg0); });
+			pureToggle.onValueChanged.AddListener((arg0) => { evtMan.SendEvent(EGameEvents.Simulate_PureToggleChanged, arg0); });
 		}
 
 		public void SetDebugInfoText( string info )
@@ -64,32 +64,32 @@ namespace ELNONEX.UI
 				m_playBtnTxt.text = "Play";
 			}
 
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_PlayBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_PlayBtnClick);
 		}
 
 		public void OnPauseBtnClick()
 		{
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_PauseBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_PauseBtnClick);
 		}
 
 		public void OnRecordBtnClick()
 		{
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_RecordBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_RecordBtnClick);
 		}
 
 		public void OnStopBtnClick()
 		{
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_StopBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_StopBtnClick);
 		}
 
 		public void OnForwardBtnClick()
 		{
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_ForwardBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_ForwardBtnClick);
 		}
 
 		public void OnBackwardBtnClick()
 		{
-			Services.Get<Event.EventManager>().SendEvent(GameEvents.EGameEvents.Simulate_BackwardBtnClick);
+			Services.Get<Event.EventManager>().SendEvent(EGameEvents.Simulate_BackwardBtnClick);
 		}
 	}
 }

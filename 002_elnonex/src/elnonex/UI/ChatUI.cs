@@ -7,12 +7,9 @@ using TMPro;
 using ELNONEX.Utils;
 using ELNONEX.Common;
 using ELNONEX.Event;
-using ELNONEX.Network;
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.Chat;
-using ELNONEX.HTTPRequests.GetFriends;
+using static ELNONEX.HTTPRequests.GetFriends;
 using ELNONEX.Service;
-using ELNONEX.ME;
 using ELNONEX.Challenge;
 using ELNONEX.Pool;
 using ELNONEX.SDK;
@@ -389,7 +386,7 @@ namespace ELNONEX.UI
         {
             if (!m_sendBtnEffect.m_IsShowing && !m_emojiBtnEffect.m_IsShowing)
             {
-                ManagerComponent<ELNONEX.Audio.SoundManager>.Instance.PlaySfx(SFX.KEYBOARD_UP);
+                ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CLICK);
                 m_sendBtnEffect.RegisterCb(() =>
                 {
                     if (m_chatMessage.text == string.Empty)
@@ -409,7 +406,7 @@ namespace ELNONEX.UI
 
         private void OnStickerClicked()
         {
-            ManagerComponent<ELNONEX.Audio.SoundManager>.Instance.PlaySfx(SFX.KEYBOARD_UP);
+            ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CLICK);
         }
 
         private EventResult OnSetMessage(object data)
@@ -466,7 +463,7 @@ namespace ELNONEX.UI
         {
             if (!m_emojiBtnEffect.m_IsShowing && !m_sendBtnEffect.m_IsShowing)
             {
-                ManagerComponent<ELNONEX.Audio.SoundManager>.Instance.PlaySfx(SFX.KEYBOARD_UP);
+                ManagerComponent<SoundManager>.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CLICK);
                 m_emojiBtnEffect.RegisterCb(() =>
                 {
                     if (m_emojiBox.IsShow)
@@ -1140,7 +1137,7 @@ namespace ELNONEX.UI
         {
             if (m_groupChannelContentRoot != null)
             {
-				GameObject newGo = (GameObject)GameObject.Instantiate(Services.Get<ELNONEX.Service.ResourceManager>().LoadFromUiBundle("GroupChannelContentUI.prefab"));
+				GameObject newGo = (GameObject)GameObject.Instantiate(Services.Get<ELNONEX.ResourceManager>().Load("Assets/Bundles/UIPrefabs/GroupChannelContentUI.prefab", "ui_prefabs"));
                 if (newGo != null)
                 {
 
@@ -1509,7 +1506,7 @@ namespace ELNONEX.UI
             {
                 return null;
             }
-            LaunchUrl.CopyChatUrlToClipboard(m_curChannelId.Substring(SendbirdChat.CHAT_CHANNEL_PREFIX.Length));
+            LaunchUrl.CopyRoomUrlToClipboard(m_curChannelId.Substring(SendbirdChat.CHAT_CHANNEL_PREFIX.Length));
 
             return null;
         }

@@ -1,6 +1,5 @@
-using RI.Data;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.GetRankedDataRequest;
+using static ELNONEX.HTTPRequests.GetRankedDataRequest;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using ri.Data;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BralaNia;
 using ELNONEX.Utils;
 using ELNONEX.HTTPRequests;
 using TMPro;

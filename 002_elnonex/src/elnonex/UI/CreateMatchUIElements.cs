@@ -57,7 +57,7 @@ namespace ELNONEX.UI
 		/// </summary>
 		public void HandleMessageChange()
 		{
-			Services.Get<EventManager>().SendEvent(EventId.CreateMatchChatMessageChanged);
+			Services.Get<EventManager>().SendEvent(EGameEvents.CreateMatchChatMessageChanged);
 		}
 	}
 }

@@ -63,17 +63,17 @@ namespace ELNONEX.UI
         public void OnClickCollect()
         {
             SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_UI_3, false, false, 0.0f, 0.5f, 1.0f);
-            Services.Get<EventManager>().SendEvent(EventId.Show_Reconnect_Message_Box, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.Show_Reconnect_Message_Box, true);
             // Listen before sending the claim, so a fast success reply is not missed.
-            m_eventListner.ListenForEvent(EventId.ClaimGift_Success, OnClaimGift);
+            m_eventListner.ListenForEvent(EGameEvents.ClaimGift_Success, OnClaimGift);
             ELNONEX.HTTPRequests.ClaimGift.Send(m_rewardData.giftId);
         }
 
         private ELNONEX.Event.EventResult OnClaimGift(object eventData)
         {
             // Stop listening first so a duplicate success event is ignored.
-            m_eventListner.StopListeningForEvent(EventId.ClaimGift_Success);
-            Services.Get<EventManager>().SendEvent(EventId.Show_Reconnect_Message_Box, false);
+            m_eventListner.StopListeningForEvent(EGameEvents.ClaimGift_Success);
+            Services.Get<EventManager>().SendEvent(EGameEvents.Show_Reconnect_Message_Box, false);
             // Clears the pending reward so the popup is not shown again.
             Services.Get<TournamentService>().PlayerEventFinishReward = null;
 
@@ -85,7 +85,7 @@ namespace ELNONEX.UI
 
             Destroy(gameObject);
 
-            Services.Get<EventManager>().SendEvent(EventId.RefreshGarageGemCount, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.RefreshGarageGemCount, true);
             return null;
         }
 
@@ -137,7 +137,7 @@ namespace ELNONEX.UI
             if (0 != rewardData.TrailRewards.Count)
             {
                 var skuName = rewardData.TrailRewards[0].SkuName;
-                var singleDt = garageService.m_TrailData.GetCarInfoBySku(skuName);
+                var singleDt = garageService.GetTrailInfoBySku(skuName);
                 var boostTrail = boostTrailService.GetBoostTrailBySku(skuName);
                 Services.Get<ResourceManager>().LoadSprite(boostTrail.icon_key
                     , "GarageTrailIconAtlas", m_trialImg, "atlas_garage_trail_icon");

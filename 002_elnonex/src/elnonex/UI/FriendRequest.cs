@@ -3,9 +3,9 @@ using UnityEngine;
 using ELNONEX;
 using ELNONEX.UI;
 using ELNONEX.Utils;
-using ELNONEX.HTTPRequests.GetProfile;
-using ELNONEX.HTTPRequests.GetRankedDataRequest;
-using ELNONEX.HTTPRequests.GetPendingFriendRequests;
+using static ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetRankedDataRequest;
+using static ELNONEX.HTTPRequests.GetPendingFriendRequests;
 using ELNONEX.Event;
 
 namespace ELNONEX.UI

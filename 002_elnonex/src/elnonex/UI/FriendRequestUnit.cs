@@ -55,7 +55,7 @@ namespace ELNONEX.UI
 		private void OnEnable()
 		{
 			// Enabling a request row hides the friends screen's status text.
-			Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
+			Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
 		}
 
 
@@ -93,7 +93,7 @@ namespace ELNONEX.UI
 
 				Utils.Services.Get<CountlyService>().SendFriendAccepted();
 
-				Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_DELETE_FROM_NOTIFICATION, m_userId, false);
+				Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_DELETE_FROM_NOTIFICATION, m_userId, false);
 			}
 			else
 			{
@@ -108,7 +108,7 @@ namespace ELNONEX.UI
 
 						Utils.Services.Get<CountlyService>().SendFriendAccepted();
 
-						Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_DELETE_FROM_NOTIFICATION, m_userId, false);
+						Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_DELETE_FROM_NOTIFICATION, m_userId, false);
 					});
 					m_yesBtnEffect.ShowEffect();
 				}

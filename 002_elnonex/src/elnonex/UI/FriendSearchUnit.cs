@@ -87,14 +87,14 @@ namespace ELNONEX.UI
 			m_FriendRequestButton.interactable = false;
 			// The listener is added per click and removed in the callback, so only the next
 			// FRIEND_REQUEST result reaches this row.
-			m_eventListener.ListenForEvent(EventId.FRIEND_REQUEST, OnFriendRequestCallBack);
+			m_eventListener.ListenForEvent(EGameEvents.FRIEND_REQUEST, OnFriendRequestCallBack);
 
 			SendFriendRequest.Send(m_userId);
 		}
 
 		private EventResult OnFriendRequestCallBack(object evtData)
 		{
-			m_eventListener.StopListeningForEvent(EventId.FRIEND_REQUEST);
+			m_eventListener.StopListeningForEvent(EGameEvents.FRIEND_REQUEST);
 			// The confirmation popup appears only for a true result; a false or null result just
 			// leaves the button disabled.
 			if (evtData != null && (bool)evtData == true)

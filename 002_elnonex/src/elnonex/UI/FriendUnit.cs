@@ -83,8 +83,8 @@ namespace ELNONEX.UI
 				m_eventListener = new GameEventListener();
 			}
 
-			m_eventListener.ListenForEvent(EventId.USER_STATUS_CHANGED, OnUserStatusChanged);
-			m_eventListener.ListenForEvent(EventId.FRIENDS_STATE_CHANGED, SetNotification);
+			m_eventListener.ListenForEvent(EGameEvents.USER_STATUS_CHANGED, OnUserStatusChanged);
+			m_eventListener.ListenForEvent(EGameEvents.FRIENDS_STATE_CHANGED, SetNotification);
 		}
 
 		public void Initial(GetFriends.FriendListData data, bool isBlockList = false)
@@ -240,9 +240,9 @@ namespace ELNONEX.UI
 					m_eventListener = new GameEventListener();
 				}
 
-				if (!m_eventListener.isListeningForEvent(EventId.PROFILE_GET))
+				if (!m_eventListener.isListeningForEvent(EGameEvents.PROFILE_GET))
 				{
-					m_eventListener.ListenForEvent(EventId.PROFILE_GET, OnGotProfile);
+					m_eventListener.ListenForEvent(EGameEvents.PROFILE_GET, OnGotProfile);
 				}
 				Utils.Services.Get<PlayerManager>().GetOrUpdateProfile(srcData.user.userId);
 			}
@@ -268,7 +268,7 @@ namespace ELNONEX.UI
 			{
 				if (m_eventListener != null)
 				{
-					m_eventListener.StopListeningForEvent(EventId.PROFILE_GET);
+					m_eventListener.StopListeningForEvent(EGameEvents.PROFILE_GET);
 				}
 			}
 

@@ -50,16 +50,16 @@ namespace ELNONEX.UI
 		private void Awake()
 		{
 			m_gameEventListener = new GameEventListener();
-			m_gameEventListener.ListenForEvent(EventId.USER_STATUS_CHANGED, OnStatusChanged);
+			m_gameEventListener.ListenForEvent(EGameEvents.USER_STATUS_CHANGED, OnStatusChanged);
 
-			m_gameEventListener.ListenForEvent(EventId.UNBLOCK_CLICKED, OnUnblockClicked);
+			m_gameEventListener.ListenForEvent(EGameEvents.UNBLOCK_CLICKED, OnUnblockClicked);
 
 			m_SearchFriendBtn.onClick.AddListener(SearchFriend);
 		}
 
 		public override void Show()
 		{
-			Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
+			Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
 
 			Reset();
 		}

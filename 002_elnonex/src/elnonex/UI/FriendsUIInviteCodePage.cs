@@ -19,8 +19,8 @@ namespace ELNONEX.UI
 		private void Awake()
 		{
 			m_gameEventListener = new GameEventListener();
-			m_gameEventListener.ListenForEvent(EventId.FRIEND_EDIT_INVITECODE_CLICK, OnEditInviteCodeClicked);
-			m_gameEventListener.ListenForEvent(EventId.FRIEND_SENDINVITECODE, OnNetworkSendInviteCode);
+			m_gameEventListener.ListenForEvent(EGameEvents.FRIEND_EDIT_INVITECODE_CLICK, OnEditInviteCodeClicked);
+			m_gameEventListener.ListenForEvent(EGameEvents.FRIEND_SENDINVITECODE, OnNetworkSendInviteCode);
 		}
 
 		private void OnDestroy()
@@ -34,7 +34,7 @@ namespace ELNONEX.UI
 
 		public override void Show()
 		{
-			Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
+			Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_SHOW_TEXTSTATU, new GameEventTypes.FriendShowTextStatus { show = false });
 
 			// The characters-left counter is refreshed on show, since the field may keep text from
 			// an earlier visit.
@@ -63,7 +63,7 @@ namespace ELNONEX.UI
 				return;
 			}
 				// Input is blocked while the request is in flight.
-				Utils.Services.Get<EventManager>().SendEvent((int)EventId.BLOCK_INTERACT, true);
+				Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.BLOCK_INTERACT, true);
 			SendInviteCode.Send(m_textInputFieldInviteCode.text);
 		}
 
@@ -79,7 +79,7 @@ namespace ELNONEX.UI
 			// payloads are ignored.
 			if (evtData is SendInviteCode.InviteCodeRoot)
 			{
-				Utils.Services.Get<EventManager>().SendEvent((int)EventId.FRIEND_SHOW_FRIEND, null);
+				Utils.Services.Get<EventManager>().SendEvent((int)EGameEvents.FRIEND_SHOW_FRIEND, null);
 			}
 			return null;
 		}

@@ -60,9 +60,9 @@ namespace ELNONEX.UI
         private void Awake()
         {
             m_gameEventListener = new GameEventListener();
-            m_gameEventListener.ListenForEvent ( ( int ) ELNONEX.Event.GameEventTypes.SearchPlayerComplete,         OnSearchPlayersComplete );
-            m_gameEventListener.ListenForEvent ( ( int ) ELNONEX.Event.GameEventTypes.FacebookUpdateProfileImage,   OnFacebookUpdateProfileImage );
-            m_gameEventListener.ListenForEvent ( ( int ) ELNONEX.Event.GameEventTypes.FriendDeclined,                OnFriendDeclined );
+            m_gameEventListener.ListenForEvent ( ( int ) EGameEvents.FriendSearchComplete,         OnSearchPlayersComplete );
+            m_gameEventListener.ListenForEvent ( ( int ) EGameEvents.FB_Update_Profile_Image,   OnFacebookUpdateProfileImage );
+            m_gameEventListener.ListenForEvent ( ( int ) EGameEvents.FRIEND_REQUEST_CANCELED,                OnFriendDeclined );
         }
 
     
@@ -71,7 +71,7 @@ namespace ELNONEX.UI
         /// </summary>
         public override void Show()
         {
-            Services.Get<EventManager>().SendEvent ( ( int ) ELNONEX.Event.GameEventTypes.FriendShowTextStatus , new GameEventTypes.FriendShowTextStatus { show = false } );
+            Services.Get<EventManager>().SendEvent ( ( int ) EGameEvents.FRIEND_SHOW_TEXTSTATU , new GameEventTypes.FriendShowTextStatus { show = false } );
             // Hides the Facebook login button if a login has already succeeded. It never shows the
             // button again; only UpdateFBStatus does that.
             OnLoginCallback ();

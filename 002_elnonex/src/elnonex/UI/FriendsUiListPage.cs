@@ -40,11 +40,11 @@ namespace ELNONEX.UI
         private void Awake()
         {
             m_gameEventListener = new GameEventListener();
-            m_gameEventListener.ListenForEvent ( (int) ELNONEX.Event.GameEventTypes.FriendsListUpdated,      OnFriendUpdate );
-            m_gameEventListener.ListenForEvent ( (int) ELNONEX.Event.GameEventTypes.FriendExpandItem,        OnItemExpand );
-            m_gameEventListener.ListenForEvent ( (int) ELNONEX.Event.GameEventTypes.FriendStatusChanged,     OnStatusChanged );
-            m_gameEventListener.ListenForEvent ( (int) ELNONEX.Event.GameEventTypes.FriendListUpdated,       OnFriendRequestUpdate );
-            m_gameEventListener.ListenForEvent ( (int) ELNONEX.Event.GameEventTypes.FriendUnSubscribe,       CheckNotification );
+            m_gameEventListener.ListenForEvent ( (int) EGameEvents.FriendsListUpdated,      OnFriendUpdate );
+            m_gameEventListener.ListenForEvent ( (int) EGameEvents.Friend_ItemExpand,        OnItemExpand );
+            m_gameEventListener.ListenForEvent ( (int) EGameEvents.USER_STATUS_CHANGED,     OnStatusChanged );
+            m_gameEventListener.ListenForEvent ( (int) EGameEvents.FriendRequestListUpdate,       OnFriendRequestUpdate );
+            m_gameEventListener.ListenForEvent ( (int) EGameEvents.FriendUnSubscribe,       CheckNotification );
             
             // The search button only refilters rows that already exist. It sends no server
             // request.
@@ -91,7 +91,7 @@ namespace ELNONEX.UI
 
         private void SearchFriend()
         {
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ( ).SendEvent ( ( int ) ELNONEX.Event.GameEventTypes.FriendPageRefresh , null );
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager> ( ).SendEvent ( ( int ) EGameEvents.FriendPageRefresh , null );
             ResetPosition ( );
         }
 
@@ -121,7 +121,7 @@ namespace ELNONEX.UI
                 CreateFriendsList ( );
             }
 
-            Services.Get<EventManager> ( ).SendEvent ( (int)ELNONEX.Event.GameEventTypes.FriendShowTextStatus , new GameEventTypes.FriendShowTextStatus { show = false } );
+            Services.Get<EventManager> ( ).SendEvent ( (int)EGameEvents.FRIEND_SHOW_TEXTSTATU , new GameEventTypes.FriendShowTextStatus { show = false } );
             return null;
         }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.Utils;
+using ELNONEX.RB.Data;
 
 namespace ELNONEX.UI
 {
@@ -226,11 +227,11 @@ namespace ELNONEX.UI
 
 			if (p_toggle.isOn)
 			{
-				Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GAME_SELECT_DIFFERENT_GARAGE_ICON_CAR, m_setting.data.car_id);
+				Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GAME_SELECT_DIFFERENT_GARAGE_ICON_CAR, m_setting.data.car_id);
 
 				if (null == m_ownerData)
 				{
-					Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, 0));
+					Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, 0));
 
 					ShowActiveButton(false);
 					ShowInUseImage(false);
@@ -238,7 +239,7 @@ namespace ELNONEX.UI
 				}
 				else
 				{
-					Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, m_ownerData.unitId));
+					Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, m_ownerData.unitId));
 
 					// Activate and in-use are exclusive: the activate button shows only when this
 					// unit is not the one currently selected.
@@ -257,7 +258,7 @@ namespace ELNONEX.UI
 					}
 				}
 
-				SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, autoStop: true);
+				SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, loop: false);
 			}
 			else
 			{
@@ -279,17 +280,17 @@ namespace ELNONEX.UI
 			m_OnImgMask.SetActive(false);
 			if (p_toggle.isOn)
 			{
-				SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, autoStop: true);
+				SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, loop: false);
 
 				if (null != m_setting)
 				{
 					if (m_ownerData == null)
 					{
-						Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, 0));
+						Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, 0));
 					}
 					else
 					{
-						Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, m_ownerData.unitId));
+						Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(m_setting.data.car_id, m_ownerData.unitId));
 					}
 
 				}
@@ -333,18 +334,18 @@ namespace ELNONEX.UI
 		{
 			// The loading screen is hidden on failure here, but on success it is left to whoever
 			// handles GARAGE_SLOT_PURCHASED.
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, true);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, true);
 			ELNONEX.HTTPRequests.PurchaseCarSlots.Send(m_currencyType, OnPurchaseCarSlotComplete, OnPurchaseCarSlotFailed);
 		}
 
 		private void OnPurchaseCarSlotFailed()
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, false);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, false);
 		}
 
 		private void OnPurchaseCarSlotComplete(ELNONEX.HTTPRequests.PurchaseCarSlotData p_data)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_SLOT_PURCHASED, p_data);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_SLOT_PURCHASED, p_data);
 		}
 
 		public bool IsOwned()
@@ -367,8 +368,8 @@ namespace ELNONEX.UI
 					m_OnImgMask.SetActive(false);
 					ShowActiveButton(false);
 					ShowInUseImage(true);
-					Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, m_carUnitID);
-					SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, autoStop: true);
+					Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, m_carUnitID);
+					SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, loop: false);
 				});
 				m_activeBtnEffect.ShowEffect();
 			}
@@ -426,7 +427,7 @@ namespace ELNONEX.UI
 			Services.Get<ELNONEX.Service.CountlyService>().SendPartsPlayerGot("car", m_setting.data.sell_parts_currency);
 			Services.Get<ELNONEX.Service.CountlyService>().SendCarSale(m_setting.sku);
 
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, true);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, true);
 		}
 
 		void SellCarsCallback(ELNONEX.HTTPRequests.SellCarsRequest.SellCarsDataRoot p_data)
@@ -449,9 +450,9 @@ namespace ELNONEX.UI
 			{
 				ELNONEX.HTTPRequests.GetProfile.Send();
 
-				Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_REFRESH);
+				Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_REFRESH);
 
-				Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, false);
+				Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, false);
 			});
 
 			Services.Get<ELNONEX.Service.CountlyService>().SendCarCount();
@@ -495,17 +496,17 @@ namespace ELNONEX.UI
 				if (unitId != 0)
 				{
 					Services.Get<MainGameDataManager>().SetSelectedCarUnitId(unitId);
-					Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, unitId);
-					Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(carId, unitId));
+					Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, unitId);
+					Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA, new MainGameDataManager.SelectedCarData(carId, unitId));
 				}
 			}
 			else
 			{
 				// Selling a different car re-sends the current selection so listeners redraw from
 				// fresh garage data.
-				Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, currentSelectedCarUnitID);
+				Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.MAIN_GAME_GARAGE_LOBBY_ACTIVE_CAR, currentSelectedCarUnitID);
 				Services.Get<ELNONEX.Event.EventManager>().SendEvent(
-					ELNONEX.Event.Id.MAIN_GAME_GARAGE_SELECTED_CAR_DATA,
+					EGameEvents.MAIN_GAME_GARAGE_SELECTED_CAR_DATA,
 					new MainGameDataManager.SelectedCarData(
 						Services.Get<PlayerManager>().GetLocalPlayer().GetSelectedCarId(),
 						currentSelectedCarUnitID));
@@ -535,7 +536,7 @@ namespace ELNONEX.UI
 			}
 
 			ELNONEX.HTTPRequests.RepairCarsRequest.Send(m_carUnitID, 1, RepairCarsCallback);
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, true);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, true);
 		}
 
 		public void OnRepairBtnClick_Coin()
@@ -559,7 +560,7 @@ namespace ELNONEX.UI
 			}
 
 			ELNONEX.HTTPRequests.RepairCarsRequest.Send(m_carUnitID, 0, RepairCarsCallback);
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, true);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, true);
 		}
 
 		void RepairCarsCallback(ELNONEX.HTTPRequests.RepairCarsRequest.RepairCarsResponse p_data)
@@ -604,8 +605,8 @@ namespace ELNONEX.UI
 
 		private void RefreshCarPage()
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_REFRESH); //car count text should be up to date
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, false);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_REFRESH); //car count text should be up to date
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, false);
 		}
 
 		void OnDisable()
@@ -640,11 +641,11 @@ namespace ELNONEX.UI
 
 		public void ShowActiveButton(bool active)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_SHOW_ACTIVE_BUTTON, active);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_SHOW_ACTIVE_BUTTON, active);
 		}
 		public void ShowInUseImage(bool active)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_SHOW_IN_USE_IMAGE, active);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_SHOW_IN_USE_IMAGE, active);
 		}
 
 		public void ShowSellButton(bool active)
@@ -653,7 +654,7 @@ namespace ELNONEX.UI
 
 		public void ShowPreviewText(bool active)
 		{
-			Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_SHOW_PREVIEW_TEXT, active);
+			Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_SHOW_PREVIEW_TEXT, active);
 		}
 
 		public void SetMask(bool show)

@@ -51,8 +51,8 @@ namespace ELNONEX.UI
         {
             if (p_toggle.isOn)
             {
-                Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_UPDATE_CAR_MODEL, m_modelName);
-                SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, autoStop: true);
+                Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_UPDATE_CAR_MODEL, m_modelName);
+                SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CAR_CHOICE, loop: false);
             }
             else
             {
@@ -67,8 +67,8 @@ namespace ELNONEX.UI
 
         void RefreshCarPage()
         {
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.GARAGE_REFRESH); //car count text should be up to date
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.Id.SHOW_LOADING_SCREEN, false);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.GARAGE_REFRESH); //car count text should be up to date
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.SHOW_LOADING_SCREEN, false);
         }
 
         void OnDisable()

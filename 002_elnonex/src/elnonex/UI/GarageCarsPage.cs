@@ -1,5 +1,4 @@
-using RI.Data;
-using ELNONEX.HTTPRequests.GetGameConst;
+using ri.Data;
 using ELNONEX.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -163,7 +163,7 @@ namespace ELNONEX.UI
 		void Update() 
 		{
 			// if the mouse not click on light bule icon, and the nameBox appears, then disapear it
-			if(Input.GetMouseButtonDown(0))
+			if(UnityEngine.Input.GetMouseButtonDown(0))
 			{
 				if(m_nameBox.activeInHierarchy && m_imageHighlight.gameObject.activeInHierarchy)
 				{

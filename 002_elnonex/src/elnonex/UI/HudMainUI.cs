@@ -29,13 +29,13 @@ namespace ELNONEX.UI
             m_eventListener = new GameEventListener();
             m_eventListener.ListenForEvent( EGameEvents.MainGame_ResultDone, OnResultDone );
             m_eventListener.ListenForEvent( EGameEvents.MainGame_ShowVictoryResultsUI, OnUpdateCurrencies);
-            UIEventListener.Get(m_buttonCoin).onClick = (e) =>
+            UIEventListener.Get(m_buttonCoin).onClickGameObject = (e) =>
             {
-                if( Common.Tools.Network.CheckNetwork() )
+                if( Tools.Network.CheckNetwork() )
                 {
                     // Coins open the shop on the exchange tab and bills on the purchase tab; both
                     // use the same event.
-                    Services.Get<EventManager>().SendEvent( (int)RI_UI.ScreenEvents.OPEN_COIN_SHOP, ELNONEX.RB.Data.IAPSettings.EProductType.Exchange );
+                    Services.Get<EventManager>().SendEvent( (int)EGameEvents.OPEN_COIN_SHOP, ELNONEX.RB.Data.IAPSettings.EProductType.Exchange );
                 }
                 else
                 {
@@ -50,11 +50,11 @@ namespace ELNONEX.UI
                 }
             };
 
-            UIEventListener.Get(m_buttonBill).onClick = (e) =>
+            UIEventListener.Get(m_buttonBill).onClickGameObject = (e) =>
             {
-                if( Common.Tools.Network.CheckNetwork() )
+                if( Tools.Network.CheckNetwork() )
                 {
-                    Services.Get<EventManager>().SendEvent( (int)RI_UI.ScreenEvents.OPEN_COIN_SHOP, ELNONEX.RB.Data.IAPSettings.EProductType.Purchase );
+                    Services.Get<EventManager>().SendEvent( (int)EGameEvents.OPEN_COIN_SHOP, ELNONEX.RB.Data.IAPSettings.EProductType.Purchase );
                 }
                 else
                 {

@@ -56,7 +56,7 @@ namespace ELNONEX.UI
             // dialog.
             UIEventListener.Get(m_btnWatch).onClick = delegate ()
             {
-                ManagerComponent<SoundManager>.Instance.PlaySfx((int)ESfxIds.CommonButtonClick);
+                ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundManager.SFX_DEFINE.SFX_CLICK);
 
                 ManagerComponent<PopupManager>.Instance.LoadDialogBox(delegate (DialogueBoxUI p_popup)
                 {
@@ -93,7 +93,7 @@ namespace ELNONEX.UI
 
             m_eventListener.ListenForEvent((int)EGameEvents.Lobby_OnGoToShopClicked, delegate (object eventData)
             {
-                ManagerComponent<SoundManager>.Instance.PlaySfx((int)ESfxIds.CommonButtonClick);
+                ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundManager.SFX_DEFINE.SFX_CLICK);
 
                 // This path plays the click sound itself because it is started by an event, not by
                 // the toggle.

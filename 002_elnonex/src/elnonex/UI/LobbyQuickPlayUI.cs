@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using ELNONEX.Utils;
 using ELNONEX.RB;
-using ELNONEX.Text;
 using ELNONEX.RB.Data;
 using ELNONEX.UI;
 using ELNONEX.Event;

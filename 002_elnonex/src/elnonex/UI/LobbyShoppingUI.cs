@@ -31,7 +31,7 @@ namespace ELNONEX.UI
             // An unknown product type leaves this null, and callers go on to use the result.
             GameObject retObj = null;
 
-            switch (setting.type)
+            switch (setting.productEnumType)
             {
                 case IAPSettings.EProductType.Purchase:
                     retObj = MonoBehaviour.Instantiate(Services.Get<ResourceManager>().Load(RES_PRODUCT, "ui_prefabs") as GameObject);
@@ -59,7 +59,7 @@ namespace ELNONEX.UI
                 // name must stay an integer.
                 gameObj.name = setting.id.ToString();
                 GameObjectUtils.FindChildByPath(gameObj, "TextTitle").GetComponent<TextMeshProUGUI>().text = setting.amount.ToString();
-                GameObjectUtils.FindChildByPath(gameObj, "TextBody").GetComponent<TextMeshProUGUI>().text = setting.purchaseType == IAPSettings.EPurchaseType.Coin ? "COINS" : "BILLS";
+                GameObjectUtils.FindChildByPath(gameObj, "TextBody").GetComponent<TextMeshProUGUI>().text = setting.purchaseEnumType == IAPSettings.EItemType.Coins ? "COINS" : "BILLS";
             }
         }
 
@@ -211,7 +211,7 @@ namespace ELNONEX.UI
                     {
                         // Settings of the other type are skipped; only matching ones are counted
                         // for the grid width.
-                        if(iter.Current.type == _productType)
+                        if(iter.Current.productEnumType == _productType)
                         {
                             //add products
                             productGameObj = ProductFactory.Make(iter.Current);
@@ -258,7 +258,7 @@ namespace ELNONEX.UI
         // ------------------------
         private void OnProductClicked(GameObject sender)
         {
-            ManagerComponent<SoundManager>.Instance.PlaySfx((int)ESfxIds.CommonButtonClick);
+            ManagerComponent<SoundManager>.Instance.PlaySfx((int)SoundManager.SFX_DEFINE.SFX_CLICK);
 
             // Throws if the clicked object's name is not an integer id.
             int productId = int.Parse(sender.transform.name);
@@ -266,7 +266,7 @@ namespace ELNONEX.UI
             //search the product version by name
             IAPSettings.Setting setting = m_iapSettings.GetSetting(productId);
 
-            IAPSettings.EProductType type = setting.type;
+            IAPSettings.EProductType type = setting.productEnumType;
             switch (type)
             {
                 case IAPSettings.EProductType.Purchase:

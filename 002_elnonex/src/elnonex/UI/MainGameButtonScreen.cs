@@ -264,7 +264,7 @@ namespace ELNONEX.UI
             }
 
             // Hit-ball practice never shows the controller picker.
-            if (Services.Get<NetworkDataManager>().GameMode == ri.MainGame.GameMode.Practice_HitBall)
+            if (Services.Get<NetworkDataManager>().GameMode == ELNONEX.GameMode.Practice_HitBall)
             {
                 this._controllerButton.gameObject.SetActive(false);
             }
@@ -975,7 +975,7 @@ namespace ELNONEX.UI
         public void SetCameraType(CarCamera.CameraMode mode)
         {
             // Any camera mode other than Ball shows the car icon.
-            if (mode == CarCamera.CameraMode.Ball)
+            if (mode == CarCamera.CameraMode.FollowBall)
             {
                 Services.Get<ResourceManager>().LoadSprite("HUD_Camera_Ball", "JoyStickAtlas", this._cameraImage, "ui_joystick");
             }

@@ -7,9 +7,11 @@ using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Networking.Client;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.Messages.RoomState;
+using static ELNONEX.Networking.Messages.RoomState;
 using ELNONEX.Utils;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using UnityEngine.UI;
 
 namespace ELNONEX.UI

@@ -290,14 +290,14 @@ namespace ELNONEX.UI
 		}
 
 		/// <summary>
-		/// Online text hides for Unknown and InMatch; the in-match text is never shown on the local
+		/// Online text hides for Offline and InMatch; the in-match text is never shown on the local
 		/// player's row.
 		/// </summary>
 		private void SetOnlineCheckMark(ELNONEX.Service.OnlineStatusChecker.UserStatus status)
 		{
 			// ステータス表示
 			if (m_uiElements.OnlineTextObject != null)
-				m_uiElements.OnlineTextObject.SetActive(status != ELNONEX.Service.OnlineStatusChecker.UserStatus.Unknown && status != ELNONEX.Service.OnlineStatusChecker.UserStatus.InMatch);
+				m_uiElements.OnlineTextObject.SetActive(status != ELNONEX.Service.OnlineStatusChecker.UserStatus.Offline && status != ELNONEX.Service.OnlineStatusChecker.UserStatus.InMatch);
 			if (m_uiElements.InMatchTextObject != null)
 			{
 				if (m_userId != ELNONEX.Utils.Services.Get<PlayerManager>().GetLocalPlayerUserID())

@@ -1,5 +1,4 @@
 using System;
-using strange.extensions.dispatcher.eventdispatcher.api;
 using UnityEngine;
 using ELNONEX.HTTPRequests;
 

@@ -1,4 +1,4 @@
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -42,12 +42,12 @@ namespace ELNONEX.UI
             {
                 SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CLICK);
                 // Sends true for the player toggle and false for the spectator toggle.
-                Services.Get<EventManager>().SendEvent(EventId.TogglePlayer, true); 
+                Services.Get<EventManager>().SendEvent(EGameEvents.TogglePlayer, true); 
             };
             UIEventListener.Get(GameObjectUtils.FindChild(Root, "SpectatorToggle")).onClick = () => 
             {
                 SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_CLICK);
-                Services.Get<EventManager>().SendEvent(EventId.TogglePlayer, false); 
+                Services.Get<EventManager>().SendEvent(EGameEvents.TogglePlayer, false); 
             };
         }
 
@@ -63,17 +63,17 @@ namespace ELNONEX.UI
 
         private void OnOnePlayerClicked()
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnTitleScreenOnePlayButtonClicked, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnTitleScreenOnePlayButtonClicked, null);
         }
 
         private void OnCreateBattleClicked()
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnTitleScreenCreateBattleButtonClicked, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnTitleScreenCreateBattleButtonClicked, null);
         }
 
         private void OnAddBattleClicked()
         {
-            Services.Get<EventManager>().SendEvent(EventId.OnTitleScreenAddBattleButtonClicked, null);
+            Services.Get<EventManager>().SendEvent(EGameEvents.OnTitleScreenAddBattleButtonClicked, null);
         }
     }
 }

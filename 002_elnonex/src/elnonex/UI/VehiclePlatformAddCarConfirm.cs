@@ -1,6 +1,5 @@
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.Service.CrashReport;
 using ELNONEX.Utils;
 
 namespace ELNONEX.UI
@@ -23,7 +22,7 @@ namespace ELNONEX.UI
             eventListener = new GameEventListener();
             // Practice completion only sets a flag here; ShowGarageUI reads it the next time it
             // runs.
-            eventListener.ListenForEvent(GlobalEvents.LOBBY_PRACTICE_COMPLETE, OnPracticeModeComplete);
+            eventListener.ListenForEvent(EGameEvents.LOBBY_PRACTICE_COMPLETE, OnPracticeModeComplete);
 		}
 		
 		/// <summary>
@@ -206,20 +205,20 @@ namespace ELNONEX.UI
             }
 
             // Input stays locked until OnPurchasedSlot or OnFailedToGetSlot unlocks it.
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_LOCKED_USER_INPUT, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_LOCKED_USER_INPUT, true);
             PurchaseCarSlots.Send(m_purchaseType, OnPurchasedSlot, OnFailedToGetSlot);
         }
 
         private void OnFailedToGetSlot()
         {
             // On failure the car is not added. Only the shown event and the input unlock are sent.
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_VEHILCE_SHOWN);
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_LOCKED_USER_INPUT, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_VEHILCE_SHOWN);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_LOCKED_USER_INPUT, false);
         }
 
         private void OnPurchasedSlot(PurchaseCarSlotData data)
         {
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_LOCKED_USER_INPUT, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_LOCKED_USER_INPUT, false);
             LocalPlayerCtrl player = Services.Get<PlayerManager>().GetLocalPlayer(false);
 
             if (data != null)
@@ -290,9 +289,9 @@ namespace ELNONEX.UI
             {
                 Services.Get<GarageService>().CurrentPreviewCarId = gs.GachaCarId;
                 Services.Get<GarageService>().CurrentPreviewCarUnitId = claimedCarUnitID;
-                Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_SHOW_VEHICLE_PLATFORM, tempData.GetCarModelType().ToString());
-                Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_SELECT_CAR_UPDATE, scd);
-                Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_SHOW_VEHICLE_PLATFORM_ANIM);
+                Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_SHOW_VEHICLE_PLATFORM, tempData.GetCarModelType().ToString());
+                Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_SELECT_CAR_UPDATE, scd);
+                Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_SHOW_VEHICLE_PLATFORM_ANIM);
             });
 
             // Runs immediately, before the scheduled platform events.
@@ -304,10 +303,10 @@ namespace ELNONEX.UI
             SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_GACHA_WIN_COIN, false, false, 0f, 0.5f, 1f);
             // Input stays locked until LOBBY_GOT_DISCARD_GIFT arrives. The listener is added per
             // scrap and removed in OnGotDiscardGift.
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_LOCKED_USER_INPUT, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_LOCKED_USER_INPUT, true);
             if (eventListener != null)
             {
-                eventListener.ListenForEvent(GlobalEvents.LOBBY_GOT_DISCARD_GIFT, OnGotDiscardGift);
+                eventListener.ListenForEvent(EGameEvents.LOBBY_GOT_DISCARD_GIFT, OnGotDiscardGift);
             }
             ELNONEX.HTTPRequests.Gacha.GachaData tempData = Services.Get<GarageService>().CurrentGachaData;
             if (tempData != null && tempData.gift != null && tempData.gift.changes[0] != null)
@@ -326,11 +325,11 @@ namespace ELNONEX.UI
 
         private EventResult OnGotDiscardGift(object evtResult)
         {
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_LOCKED_USER_INPUT, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_LOCKED_USER_INPUT, false);
 
             if (eventListener != null)
             {
-                eventListener.StopListeningForEvent(GlobalEvents.LOBBY_GOT_DISCARD_GIFT);
+                eventListener.StopListeningForEvent(EGameEvents.LOBBY_GOT_DISCARD_GIFT);
             }
             // Only a boolean true counts as success. Any other payload just unlocks input and
             // leaves the platform shown.
@@ -340,7 +339,7 @@ namespace ELNONEX.UI
                 MainGameDataManager.SelectedCarData scd = new MainGameDataManager.SelectedCarData();
                 scd.SelectedCarUnitId = Services.Get<PlayerManager>().GetLocalPlayer(false).GetSelectedCarUnitId();
                 scd.SelectedCarId = Services.Get<PlayerManager>().GetLocalPlayer(false).GetSelectedCarId();
-                Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_HIDE_VEHICLE_PLATFORM, scd);
+                Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_HIDE_VEHICLE_PLATFORM, scd);
             }
             return null;
         }
@@ -354,7 +353,7 @@ namespace ELNONEX.UI
 
         private void ShowGarageUI()
         {
-            Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_VEHILCE_SHOWN);
+            Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_VEHILCE_SHOWN);
 
             // The event system is switched off during FTUE or right after practice. The practice
             // flag is cleared so the garage rotation starts only once.
@@ -365,11 +364,11 @@ namespace ELNONEX.UI
                 if (m_isFtueCompleted)
                 {
                     m_isFtueCompleted = false;
-                    Services.Get<EventManager>().SendEvent(GlobalEvents.LOBBY_GARAGE_START_ROTATION);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.LOBBY_GARAGE_START_ROTATION);
                 }
                 else
                 {
-                    Services.Get<EventManager>().SendEvent(GlobalEvents.STORE_SET_TOUR_BUTTON_ACTIVATED);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.STORE_SET_TOUR_BUTTON_ACTIVATED);
                 }
             }
         }

@@ -49,10 +49,10 @@ namespace Ri.Social
         {
             m_receivedData = new StringBuilder();
 
-            ListenForEvent(EventTypes.TCPData, GotSocketData);
-            ListenForEvent(EventTypes.Update, OnUpdate);
-            ListenForEvent(EventTypes.ApplicationQuit, OnAppQuit);
-            ListenForEvent(EventTypes.Social_ChatChannelHistoryDownloaded, OnGotChannelHistory);
+            ListenForEvent(EGameEvents.TCPData, GotSocketData);
+            ListenForEvent(EGameEvents.Update, OnUpdate);
+            ListenForEvent(EGameEvents.ApplicationQuit, OnAppQuit);
+            ListenForEvent(EGameEvents.Social_ChatChannelHistoryDownloaded, OnGotChannelHistory);
         }
 
         public ChatServiceState getState()
@@ -104,7 +104,7 @@ namespace Ri.Social
             // The id 2 must match the socketId filter in GotSocketData.
             m_socket = new Socket(2);
 
-            if (!m_socket.Start("irc.chat-server.example", 40201))
+            if (!m_socket.Start(System.Environment.GetEnvironmentVariable("GAME_CHAT_HOST") ?? "irc.chat-server.example", int.Parse(System.Environment.GetEnvironmentVariable("GAME_CHAT_PORT") ?? "40201")))
             {
                 // A failed start goes straight to Disconnected, so the update loop retries after
                 // RECONNECT_DELAY.
@@ -235,7 +235,7 @@ namespace Ri.Social
 
             if (Services.Has<EventManager>())
             {
-                Services.Get<EventManager>().SendEvent(EventTypes.Social_ChatDisconnected);
+                Services.Get<EventManager>().SendEvent(EGameEvents.Social_ChatDisconnected);
             }
         }
 
@@ -313,7 +313,7 @@ namespace Ri.Social
                 createdTime = time
             };
 
-            Services.Get<EventManager>().SendEvent(EventTypes.Social_ChatMessage, chatMsg);
+            Services.Get<EventManager>().SendEvent(EGameEvents.Social_ChatMessage, chatMsg);
         }
 
         //
@@ -523,7 +523,7 @@ namespace Ri.Social
                         {
                             JoinChannel("Live_Sys", (bool success2, ChatChannel channel2) =>
                                 {
-                                    Services.Get<EventManager>().SendEvent(EventTypes.Social_ChatConnected);
+                                    Services.Get<EventManager>().SendEvent(EGameEvents.Social_ChatConnected);
                                 });
                         });
                 }
@@ -559,7 +559,7 @@ namespace Ri.Social
                 {
                     Hashtable data = new Hashtable {{"who", userName}, {"message", message}};
 
-                    Services.Get<EventManager>().SendEvent(EventTypes.Social_ChatNickMessage, data);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.Social_ChatNickMessage, data);
                     return;
                 }
 
@@ -609,7 +609,7 @@ namespace Ri.Social
                 }
 
 
-                Services.Get<EventManager>().SendEvent(EventTypes.Social_ChatJoinedChannel, channel);
+                Services.Get<EventManager>().SendEvent(EGameEvents.Social_ChatJoinedChannel, channel);
             }
         }
 

@@ -4,7 +4,6 @@ using System.Xml;
 using UnityEngine;
 using ELNONEX.UI;
 using ELNONEX.Utils;
-using Utils;
 
 
 namespace ELNONEX.AI.Parser

@@ -12,12 +12,12 @@ namespace ELNONEX.AI.Utility
 		private MethodInfo m_actionUpdateMethod;
 
 		/// <summary>
-		/// Finds the static Begin and Update methods by class name in RI.AI.Utility.Actions. An
+		/// Finds the static Begin and Update methods by class name in ELNONEX.AI.Utility.Actions. An
 		/// unknown name leaves both null.
 		/// </summary>
 		public void FromData(ELNONEX.AI.Utility.Data.Action data, DataBank db)
 		{
-			Type actionType = Type.GetType(String.Format("RI.AI.Utility.Actions.{0}", data.className));
+			Type actionType = Type.GetType(String.Format("ELNONEX.AI.Utility.Actions.{0}", data.className));
 
 			if (actionType == null)
 			{

@@ -1,4 +1,3 @@
-using ELNONEX.MainGame;
 using ri.MainGame;
 using UnityEngine;
 

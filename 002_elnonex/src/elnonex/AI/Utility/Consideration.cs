@@ -44,9 +44,9 @@ namespace ELNONEX.AI.Utility
 			}
 
 			m_id = data.id;
-			// Looks up the class in RI.AI.Utility.Considerations. An unknown name is logged and
+			// Looks up the class in ELNONEX.AI.Utility.Considerations. An unknown name is logged and
 			// leaves m_scoreMethod null.
-			Type considerationType = Type.GetType(String.Format("RI.AI.Utility.Considerations.{0}", data.className));
+			Type considerationType = Type.GetType(String.Format("ELNONEX.AI.Utility.Considerations.{0}", data.className));
 
 			if (considerationType == null)
 			{

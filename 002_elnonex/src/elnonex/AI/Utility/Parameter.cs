@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ELNONEX.AI.Utility.Data;
-using JsonFx.Json;
 
 namespace ELNONEX.AI.Utility
 {
@@ -65,7 +64,7 @@ namespace ELNONEX.AI.Utility
                 case ParameterType.Zone:
                     int zoneInt = 0;
                     int.TryParse(strValue, out zoneInt);
-                    return (Zone)zoneInt;
+                    return (ZoneType)zoneInt;
                 case ParameterType.String:
                     return value;
                 default:

@@ -1,20 +1,15 @@
-using log4net.Util;
 using LiteNetLib;
 using LiteNetLib.Utils;
 using ELNONEX.Event;
-using RI.Logging;
 using ELNONEX.Networking.Messages;
-using ELNONEX.Networking.Sessions;
 using ELNONEX.RB;
 using ELNONEX.RB.Data;
-using ELNONEX.RB.Data.Stadiums;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using ri;
-using RI.Panini.Lib.Http.Message;
-using RI.ObjectPool;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using ELNONEX.Event;
 
 namespace ELNONEX.Networking.Client
@@ -59,7 +54,7 @@ namespace ELNONEX.Networking.Client
             m_eventListener = new GameEventListener();
             // Latency simulation settings are only reapplied on this event; the new client keeps
             // the library defaults until the match variables next change.
-            m_eventListener.ListenForEvent((int)GameEvents.EVT_MATCH_VARIABLE_CHANGE, OnMatchVariableChange, ELNONEX.Event.EventManager.PROCESS_TYPE.FROM_NOW_ON);
+            m_eventListener.ListenForEvent((int)EGameEvents.EVT_MATCH_VARIABLE_CHANGE, OnMatchVariableChange, ELNONEX.Event.EventManager.PROCESS_TYPE.FROM_NOW_ON);
 
         }
 
@@ -143,7 +138,7 @@ namespace ELNONEX.Networking.Client
         {
             m_server = peer;
             RiDebug.Log("[Client] connected to " + peer.EndPoint.ToString());
-            Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_CLIENT_CONNECTED, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_CLIENT_CONNECTED, null);
         }
 
         /// <summary>
@@ -156,7 +151,7 @@ namespace ELNONEX.Networking.Client
                 m_server = null;
             string peerStr = peer == null ? string.Empty : peer.EndPoint.ToString();
             RiDebug.Log("[Client] disconnected from " + peerStr + " because " + reason.ToString());
-            Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_DISCONNECTED, reason);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_DISCONNECTED, reason);
         }
 
         public void OnNetworkError(NetEndPoint endPoint, int socketErrorCode)
@@ -264,7 +259,7 @@ namespace ELNONEX.Networking.Client
                 RiDebug.LogError("[Client] Local Player Not Exists!");
             }
 
-            Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NETWORK_READY, null);
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NETWORK_READY, null);
         }
 
         /// <summary>
@@ -287,7 +282,7 @@ namespace ELNONEX.Networking.Client
                 {
                     if (Services.Get<NetworkDataManager>().BattleInfo.players.Length == 2)
                     {
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_GOT_DISCONNECT, sendData);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_GOT_DISCONNECT, sendData);
                     }
                 }
             }
@@ -314,10 +309,10 @@ namespace ELNONEX.Networking.Client
                 AchievementSettings.AchievementType achievement = (AchievementSettings.AchievementType)id;
                 RiDebug.Log("[Client] Got player achievement : " + achievement.ToString());
 
-                Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_PLAY_ACHIEVEMENT_SOUND, achievement);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_PLAY_ACHIEVEMENT_SOUND, achievement);
                 if (achievement == AchievementSettings.AchievementType.DESTRUCTION)
                 {
-                    Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_TURN_DESTORY_ANNOUNCE, null);
+                    Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_TURN_DESTORY_ANNOUNCE, null);
 
                     int vehicle_num = Services.Get<GameVehicleManager>().GetNumGameVehicles();
 
@@ -364,9 +359,9 @@ namespace ELNONEX.Networking.Client
                         GameEvents.EventCameraShakeData eventData = new GameEvents.EventCameraShakeData();
                         eventData.Amount = Vector3.one * matchVars.CameraShakeCarCrash;
                         eventData.Time = matchVars.CameraShakeCarCrashTime;
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_CAMERA_SHAKE, eventData);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_CAMERA_SHAKE, eventData);
 
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_PLAY_HUD_EVENT_CAR_CRASH, null);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_PLAY_HUD_EVENT_CAR_CRASH, null);
                         myVehicle.m_StatsData.beDestroyed++;
                         SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SCC_CROWD_AWW, false, false, 0f, 0.5f, 1f);
                     }
@@ -412,7 +407,7 @@ namespace ELNONEX.Networking.Client
                 {
                     if (myVehicle.isMyCar)
                     {
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_PLAY_HUD_EVENT_RESPAWN, null);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_PLAY_HUD_EVENT_RESPAWN, null);
                     }
 
                     // Puts the explosion object back under the car, which reverses the move made
@@ -445,7 +440,7 @@ namespace ELNONEX.Networking.Client
                 case MessageType.TimeFrameState:
                     {
                         TimeFrameState.Data msg = TimeFrameState.Read(reader);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_TS, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_TS, msg);
                     }
                     break;
                 case MessageType.ClientConnected:
@@ -462,7 +457,7 @@ namespace ELNONEX.Networking.Client
                     {
                         RoomState.Data msg = RoomState.Read(reader);
                         RiDebug.Log("[Client] Got room state : " + msg.ToString());
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_CUSTOM_MATCH_STATE_CHANGE, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_CUSTOM_MATCH_STATE_CHANGE, msg);
                     }
                     break;
                 case MessageType.StartMatch:
@@ -475,15 +470,15 @@ namespace ELNONEX.Networking.Client
                         // Generic version of launching a match with different stadium.
                         Services.Get<ri.StadiumDataService>().SelectStadium(msg.stadiumId, msg.stadiumResId);
 
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_STATE_CHANGE_PLAY_WALK_CUT_SCENE, false);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_START_BATTLE, null);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_STATE_CHANGE_PLAY_WALK_CUT_SCENE, false);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_START_BATTLE, null);
                     }
                     break;
                 case MessageType.GameStepChange:
                     {
                         RB.Enums.GameStep gameStep = GameStepChange.Read(reader);
                         RiDebug.Log("[Client] Got gamestep change : " + gameStep.ToString());
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_GAME_STEP_CHANGED, gameStep);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_GAME_STEP_CHANGED, gameStep);
                     }
                     break;
                 case MessageType.SyncGoal:
@@ -491,23 +486,23 @@ namespace ELNONEX.Networking.Client
                         SyncGoal.Data msg = SyncGoal.Read(reader);
                         RiDebug.Log("[Client] Got sync goal : " + msg.ToString());
                         Services.Get<MainGameDataManager>().ChangeTeamScore(msg.GoalTeam, msg.EarnScore);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_PLAY_GOAL_EFFECT, null);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_PLAY_GOAL_EFFECT, null);
 
                         GameEvents.EventGoalData ed = new GameEvents.EventGoalData(msg);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_GOAL_SCORED, ed);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_GOAL_SCORED, ed);
                     }
                     break;
                 case MessageType.InitialLocations:
                     {
                         InitialLocations.Data msg = InitialLocations.Read(reader);
                         RiDebug.Log("[Client] Got inital locations : " + msg.ToString());
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_SYNC_INITIAL_LOCATIONS, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_SYNC_INITIAL_LOCATIONS, msg);
                     }
                     break;
                 case MessageType.GameTime:
                     {
                         int timeMilliseconds = GameTime.Read(reader);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_GAME_TIME, timeMilliseconds);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_GAME_TIME, timeMilliseconds);
                     }
                     break;
                 case MessageType.PlayerJoined:
@@ -529,21 +524,21 @@ namespace ELNONEX.Networking.Client
                 case MessageType.BoostUpdateNode:
                     {
                         UpdateBoostNode.Data msg = UpdateBoostNode.Read(reader);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_UPDATE_BOOST_NODE, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_UPDATE_BOOST_NODE, msg);
                     }
                     break;
                 case MessageType.ScoreboardInfo:
                     {
                         RiDebug.Log("[Client] Got Scoreboard Info");
                         GamePlayerStats.Data msg = GamePlayerStats.Read(reader);
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_SCOREBOARD_INFO, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_SCOREBOARD_INFO, msg);
                     }
                     break;
                 case MessageType.GameOverInfo:
                     {
                         GamePlayerStats.Data msg = GamePlayerStats.Read(reader);
                         RiDebug.Log("[Client] Got GameOverInfo");
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_GAME_OVER_INFO, msg);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_GAME_OVER_INFO, msg);
                     }
                     break;
                 case MessageType.PlayerDisconnect:
@@ -571,13 +566,13 @@ namespace ELNONEX.Networking.Client
                         int count = reader.GetInt();
                         RiDebug.Log("[Client] Got game count down : " + count.ToString());
                         // The count is sent on as a string, not as an int.
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_GAME_COUNT_DOWN, count.ToString());
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_GAME_COUNT_DOWN, count.ToString());
                     }
                     break;
                 case MessageType.RecieveChatMsg:
                     {
                         RiDebug.Log("[Client] Got game chat message");
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_CHAT_MSG, RecieveChatMsg.Read(reader));
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_CHAT_MSG, RecieveChatMsg.Read(reader));
                     }
                     break;
                 case MessageType.PlaySFX:
@@ -592,41 +587,41 @@ namespace ELNONEX.Networking.Client
                 case MessageType.CaptureFlag:
                     {
                         RiDebug.Log("[Client] Got CaptureFlag");
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_CAPTURE_FLAG_UI, CaptureFlagMessage.Read(reader));
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_CAPTURE_FLAG_UI, CaptureFlagMessage.Read(reader));
                     }
                     break;
                 case MessageType.EmojiResponse:
                 {
                         RiDebug.Log("[Client] Got EmojiResponse");
-                        Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_EMOJI_RESPONE, EmojiResponse.Read(reader));
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_EMOJI_RESPONE, EmojiResponse.Read(reader));
                     }
                     break;
 				case MessageType.ChangeBallMovingPos:
 					{
 						ChangeBallMovingPos.Data msg = ChangeBallMovingPos.Read(reader);
 						RiDebug.LogFormat("[Client] Got ChangeBall startPos = {0}, EndPos = {1}", msg.StartPos, msg.EndPos);
-						Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_CHANGE_BALL, msg);
+						Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_CHANGE_BALL, msg);
 					}
 					break;
 				case MessageType.ChangeSocre:
 					{
 						ChangeSocre.Data msg = ChangeSocre.Read(reader);
 						RiDebug.LogFormat("[Client] Got ChangeTeamSocre team = {0}, score = {1}", msg.team, msg.changeScore);
-						Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_CHANGE_TEAM_SCORE, msg);
+						Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_CHANGE_TEAM_SCORE, msg);
 					}
 					break;
 				case MessageType.PlayBallExplosion:
 					{
 						PlayBallExplosion.Data msg = PlayBallExplosion.Read(reader);
 						RiDebug.LogFormat("[Client] Got PlayBallExplosion type = {0}, pos = {1}", msg.ExplosionType, msg.ExplosionPos);
-						Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_BALL_EXPLOSION, msg);
+						Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_BALL_EXPLOSION, msg);
 					}
 					break;
 				case MessageType.MiniGameResetBallTime:
 					{
 						MiniGameResetBallTime.Data msg = MiniGameResetBallTime.Read(reader);
 						RiDebug.LogFormat("[Client] Got MiniGameResetBallTime resetTime = {0}", msg.ResetTime);
-						Services.Get<EventManager>().SendEvent((int)GameEvents.EVT_NET_MINIGAME_RESET_BALL_TIME, msg);
+						Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_NET_MINIGAME_RESET_BALL_TIME, msg);
 					}
 					break;
 				default:

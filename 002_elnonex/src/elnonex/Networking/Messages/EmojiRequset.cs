@@ -1,5 +1,4 @@
 using LiteNetLib.Utils;
-using RI.Logging;
 using ri;
 using System.Text;
 

@@ -1,4 +1,4 @@
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using LiteNetLib.Utils;
 
 namespace ELNONEX.Networking.Messages

@@ -34,8 +34,8 @@ namespace ELNONEX.Networking.Realtime
 		public RTAService()
 		{
 			m_evtListener = new EventListener();
-			m_evtListener.ListenForEvent( GameEvents.PROFILE_DATA_RETURNED, OnGotProfile );
-			m_evtListener.ListenForEvent( GameEvents.APP_QUIT, OnAppQuit);
+			m_evtListener.ListenForEvent( EGameEvents.PROFILE_DATA_RETURNED, OnGotProfile );
+			m_evtListener.ListenForEvent( EGameEvents.APP_QUIT, OnAppQuit);
 
 			m_msgListener = new MessageListener(1);
 			
@@ -168,11 +168,11 @@ namespace ELNONEX.Networking.Realtime
 		// Setup connection as soon as we get the users profile
 		EventResult OnGotProfile( object evtData )
 		{	
-			m_evtListener.ListenForEvent( GameEvents.UPDATE, OnUpdate );
-			m_evtListener.ListenForEvent( GameEvents.SOCKET_CONNECTED, OnConnected );
-			m_evtListener.ListenForEvent( GameEvents.MSG_PARSE_FAILURE, OnMsgParseFailure );
+			m_evtListener.ListenForEvent( EGameEvents.UPDATE, OnUpdate );
+			m_evtListener.ListenForEvent( EGameEvents.SOCKET_CONNECTED, OnConnected );
+			m_evtListener.ListenForEvent( EGameEvents.MSG_PARSE_FAILURE, OnMsgParseFailure );
 
-			m_evtListener.StopListeningForEvent( GameEvents.PROFILE_DATA_RETURNED );
+			m_evtListener.StopListeningForEvent( EGameEvents.PROFILE_DATA_RETURNED );
 
 			return null;
 		}
@@ -191,7 +191,7 @@ namespace ELNONEX.Networking.Realtime
 			// During a multiplayer physics match this service drops its own socket, and since
 			// m_stopped stays false it reconnects on the first update after leaving that state.
 			// Any open connection popup is closed here too.
-			if( RiEngine.Instance.StateMgr.CurrentState is ELNONEX.StateManagement.BulletPhysWorldState && Services.Get<NetworkDataManager>().GameMode == NetworkDataManager.CurrentGameMode.MultiPlayer )
+			if( RiEngine.Instance.StateMgr.CurrentState is ELNONEX.StateManagement.BulletPhysWorldState && !Services.Get<NetworkDataManager>().IsSinglePlayer() )
 			{
 				if( m_socket != null && m_socket.GetState() == ELNONEX.Networking.Sockets.Socket.State.Connected )
 				{
@@ -205,7 +205,7 @@ namespace ELNONEX.Networking.Realtime
 					if(PopupManager.Instance.CloseWindow(m_popup) == false)
 					{
 						GameObject.Destroy(m_popup);
-						Services.Get<EventManager>().SendEvent( GameEvents.RESET_GAME, null );
+						Services.Get<EventManager>().SendEvent( EGameEvents.RESET_GAME, null );
 					}
 					m_popup = null;
 				}
@@ -219,7 +219,7 @@ namespace ELNONEX.Networking.Realtime
 			}
 				
 			//not connected try recconect quickly
-			if ( m_socket.GetState() == ELNONEX.Networking.Sockets.Socket.State.Disconnected )
+			if ( m_socket.GetState() == ELNONEX.Networking.Sockets.Socket.State.NotConnected )
 			{	
 				//don't pop up if this is not the first connection and socket disconnectd due to backgound mode , momential leave game
 				if ( m_isFirstConnection == false && m_popup == null )
@@ -230,8 +230,8 @@ namespace ELNONEX.Networking.Realtime
 						{	
 							m_popup = p_popup.gameObject;
 							p_popup.transform.SetAsLastSibling();
-							p_popup.SetTitleText(LocalizationManager.Localize("Realtime.ConnectionLostTitle", null));
-							p_popup.SetBodyText(LocalizationManager.Localize("Realtime.ConnectionLostText", null));
+							p_popup.SetTitleText(LocalizationManager.Localize("Realtime.ConnectionLostTitle"));
+							p_popup.SetBodyText(LocalizationManager.Localize("Realtime.ConnectionLostText"));
 							p_popup.SetButtonCount(0);
 							p_popup.SetClosable(false);
 							p_popup.ShowLoadingSpinner(true);
@@ -246,7 +246,7 @@ namespace ELNONEX.Networking.Realtime
 
 				// A failed start swaps in a fresh socket with the same id 1, and the next update
 				// tries again, so reconnects are attempted once per frame until one succeeds.
-				if ( !m_socket.Start("realtime.game.example", 30201) )
+				if ( !m_socket.Start(System.Environment.GetEnvironmentVariable("GAME_RTA_HOST") ?? "realtime.game.example", int.Parse(System.Environment.GetEnvironmentVariable("GAME_RTA_PORT") ?? "30201")) )
 				{
 					RiDebug.LogWarning( "Failed to connect rt api." );;
 					m_socket = null;
@@ -269,7 +269,7 @@ namespace ELNONEX.Networking.Realtime
 						if(PopupManager.Instance.CloseWindow(m_popup) == false)
 						{
 							GameObject.Destroy(m_popup);
-							Services.Get<EventManager>().SendEvent( GameEvents.RESET_GAME, null );
+							Services.Get<EventManager>().SendEvent( EGameEvents.RESET_GAME, null );
 						}
 						m_popup = null;
 					}
@@ -320,13 +320,13 @@ namespace ELNONEX.Networking.Realtime
 			}
 
 			// Listen to check that we successfully authenticated with the server
-			m_evtListener.ListenForEvent( GameEvents.SOCKET_DATA_SENT, OnAuthSent );
+			m_evtListener.ListenForEvent( EGameEvents.SOCKET_DATA_SENT, OnAuthSent );
 
 			// Authenticate ourselves with the server
 			if ( !m_socket.Send( string.Format( "AUTH {0} {1}\n", "YOUR_PRODUCT_ID", Services.Get<HttpRequestManager>().Session ) ) )
 			{
 				RiDebug.LogError("Failed to authenticate with rta server");
-				m_evtListener.StopListeningForEvent( GameEvents.SOCKET_DATA_SENT );
+				m_evtListener.StopListeningForEvent( EGameEvents.SOCKET_DATA_SENT );
 				return null;
 			}
 
@@ -344,7 +344,7 @@ namespace ELNONEX.Networking.Realtime
 				return null;
 			}
 
-			m_evtListener.StopListeningForEvent( GameEvents.SOCKET_DATA_SENT );
+			m_evtListener.StopListeningForEvent( EGameEvents.SOCKET_DATA_SENT );
 
 			if ( !sendEvent.didSend )
 			{
@@ -354,7 +354,7 @@ namespace ELNONEX.Networking.Realtime
 			}
 
 			// Send an initial ping to see if the server is accepting ping messages now that we are authed
-			Services.Get<EventManager>().SendEvent( GameEvents.RTA_CONNECTED, null );
+			Services.Get<EventManager>().SendEvent( EGameEvents.RTA_CONNECTED, null );
 			SendPing();
 
 			// Created after the first ping, so the next one goes out PING_TIME seconds later (10,
@@ -453,7 +453,7 @@ namespace ELNONEX.Networking.Realtime
 					Services.Get<TimerManager>().Destroy();
 					Services.Reset<TimerManager>();
 					Services.Set<TimerManager>(new TimerManager());
-					Services.Get<EventManager>().SendEvent(GameEvents.HARD_RESET, null); 
+					Services.Get<EventManager>().SendEvent(EGameEvents.HARD_RESET, null); 
 				} );
 			});
 
@@ -551,7 +551,7 @@ namespace ELNONEX.Networking.Realtime
 				{
 					// The friend request event is sent only after the sender's profile has loaded,
 					// so listeners can read it.
-					Services.Get<PlayerManager>().GetProfile( fid.userId, (data) => Services.Get<EventManager>().SendEvent( GameEvents.FRIEND_REQUEST_TO_ME, fid ) );
+					Services.Get<PlayerManager>().GetProfile( fid.userId, (data) => Services.Get<EventManager>().SendEvent( EGameEvents.FRIEND_REQUEST_TO_ME, fid ) );
 				}
 				else
 				{
@@ -563,7 +563,7 @@ namespace ELNONEX.Networking.Realtime
 				GameEventTypes.FriendInviteData fid;
 				if ( ParseFriendData( msg.Payload, out fid ) ) 
 				{
-					Services.Get<EventManager>().SendEvent( GameEvents.FRIEND_REQUEST_CANCELED, fid );
+					Services.Get<EventManager>().SendEvent( EGameEvents.FRIEND_REQUEST_CANCELED, fid );
 				}
 				else
 				{
@@ -575,7 +575,7 @@ namespace ELNONEX.Networking.Realtime
 				GameEventTypes.FriendInviteData fid;
 				if ( ParseFriendData( msg.Payload, out fid ) ) 
 				{
-					Services.Get<EventManager>().SendEvent( GameEvents.FRIEND_REQUEST_ACCEPTED, fid );
+					Services.Get<EventManager>().SendEvent( EGameEvents.FRIEND_REQUEST_ACCEPTED, fid );
 				}
 				else
 				{
@@ -587,7 +587,7 @@ namespace ELNONEX.Networking.Realtime
 				GameEventTypes.FriendInviteData fid;
 				if ( ParseFriendData( msg.Payload, out fid ) ) 
 				{
-					Services.Get<EventManager>().SendEvent( GameEvents.FRIEND_LIST_UPDATED, fid );
+					Services.Get<EventManager>().SendEvent( EGameEvents.FRIEND_LIST_UPDATED, fid );
 				}
 			}
 			else if ( msg.Topic == "used_referral_code" )
@@ -790,7 +790,7 @@ namespace ELNONEX.Networking.Realtime
 				msgData.badgeAchievement = msg1; 
 			}
 
-			Services.Get<EventManager>().SendEvent( GameEvents.USER_STATUS_CHANGED, msgData );
+			Services.Get<EventManager>().SendEvent( EGameEvents.USER_STATUS_CHANGED, msgData );
 		}
 
 		/// <summary>
@@ -914,7 +914,7 @@ namespace ELNONEX.Networking.Realtime
 						mmStarted.matchType = (string)data["matchType"]; 
 					}
 
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_STARTED, mmStarted );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_STARTED, mmStarted );
 				}
 			}
 		}
@@ -964,7 +964,7 @@ namespace ELNONEX.Networking.Realtime
 							}
 						}
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_MATCH_PENDING, mmPending );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_PENDING, mmPending );
 				}
 			}
 		}
@@ -985,7 +985,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmPlayerReady.playerId = (int)data["playerId"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_PLAYER_READY, mmPlayerReady );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_PLAYER_READY, mmPlayerReady );
 				}
 			}
 		}
@@ -1059,7 +1059,7 @@ namespace ELNONEX.Networking.Realtime
 
 					RiDebug.LogColor("[GAMELIFT INFO]","red", string.Format("QuickPlay  host = {0},  port = {1}, playerSessionID = {2} ", mmMatchReady.host, mmMatchReady.port, Services.Get<MainGameDataManager>().AWSGameLiftPlayerSessionId));
 
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_MATCH_READY, mmMatchReady );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_READY, mmMatchReady );
 				}
 			}
 		}
@@ -1099,7 +1099,7 @@ namespace ELNONEX.Networking.Realtime
 
 						RiDebug.LogColor("[GAMELIFT INFO]","red", string.Format("Create Match : challengeKey = {0}, host = {1},  port = {2}, playerSessionID = {3} ", startdData.matchKey, startdData.host, startdData.port, Services.Get<MainGameDataManager>().AWSGameLiftPlayerSessionId));
 
-						Services.Get<EventManager>().SendEvent( GameEvents.SERVER_CONNECT_REQUEST, startdData );
+						Services.Get<EventManager>().SendEvent( EGameEvents.SERVER_CONNECT_REQUEST, startdData );
 					}
 					else
 					{
@@ -1140,7 +1140,7 @@ namespace ELNONEX.Networking.Realtime
 							mmTimeout.readyStates[playerId] = isReady;
 						}
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_MATCH_TIMEOUT, mmTimeout );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_TIMEOUT, mmTimeout );
 				}
 			}
 		}
@@ -1157,7 +1157,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmCanceled.userId = (int)data["userId"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.QUICK_PLAY_MATCHMAKING_MATCH_CANCELED, mmCanceled );
+					Services.Get<EventManager>().SendEvent( EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_CANCELED, mmCanceled );
 				}
 			}
 		}
@@ -1202,7 +1202,7 @@ namespace ELNONEX.Networking.Realtime
 						mmInvite.matchType = (string)data["matchType"]; 
 					}
 
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_INVITATION, mmInvite );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_INVITATION, mmInvite );
 				}
 			}
 		}
@@ -1223,7 +1223,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmJoin.invitedBy = (int)data["invitedBy"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_JOINED, mmJoin );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_JOINED, mmJoin );
 				}
 			}
 		}
@@ -1244,7 +1244,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmReject.invitedBy = (int)data["invitedBy"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_REJECTED, mmReject );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_REJECTED, mmReject );
 				}
 			}
 		}
@@ -1265,7 +1265,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmLeft.invitedBy = (int)data["invitedBy"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_LEFT, mmLeft );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_LEFT, mmLeft );
 				}
 			}
 		}
@@ -1282,7 +1282,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmCancel.invitedBy = (int)data["invitedBy"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_CANCELED, mmCancel );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_CANCELED, mmCancel );
 				}
 			}
 		}
@@ -1303,7 +1303,7 @@ namespace ELNONEX.Networking.Realtime
 					{
 						mmRemoved.invitedBy = (int)data["invitedBy"];
 					}
-					Services.Get<EventManager>().SendEvent( GameEvents.MATCHMAKING_TEAM_REMOVED, mmRemoved );
+					Services.Get<EventManager>().SendEvent( EGameEvents.MATCHMAKING_TEAM_REMOVED, mmRemoved );
 				}
 			}
 		}
@@ -1334,7 +1334,7 @@ namespace ELNONEX.Networking.Realtime
 				}
 
 				RiDebug.Log("ProcessChallengeMsgJoined, userId : " + userId);
-				Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_PLAYER_JOINED, userId);
+				Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_PLAYER_JOINED, userId);
 			}
 			else
 			{
@@ -1366,7 +1366,7 @@ namespace ELNONEX.Networking.Realtime
 				challengeStartdData.host = host;
 				challengeStartdData.port = port;
 
-				Services.Get<EventManager>().SendEvent(GameEvents.SERVER_CONNECT_REQUEST, challengeStartdData);
+				Services.Get<EventManager>().SendEvent(EGameEvents.SERVER_CONNECT_REQUEST, challengeStartdData);
 			}
 			else
 			{
@@ -1402,7 +1402,7 @@ namespace ELNONEX.Networking.Realtime
 				GameEventTypes.ChallengePlayerTeamChangedData args = new GameEventTypes.ChallengePlayerTeamChangedData();
 				args.userId = userId;
 				args.team = team;
-				Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_PLAYER_TEAM_CHANGED, args);
+				Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_PLAYER_TEAM_CHANGED, args);
 			}
 			else
 			{
@@ -1439,7 +1439,7 @@ namespace ELNONEX.Networking.Realtime
 
 		void ProcessChallengeMsgCanceled(string matchKey, Dictionary<string, object> data)
 		{
-			Services.Get<EventManager>().SendEvent( GameEvents.CHALLENGE_CANCELED, matchKey);
+			Services.Get<EventManager>().SendEvent( EGameEvents.CHALLENGE_CANCELED, matchKey);
 		}
 
 		void ProcessChallengeMsgUpdated(string matchKey, Dictionary<string, object> data)
@@ -1464,7 +1464,7 @@ namespace ELNONEX.Networking.Realtime
 						teamsize = (int)data["team_size"];
 					}
 
-					Services.Get<EventManager>().SendEvent( GameEvents.CHALLENGE_TEAM_SIZE_UPDATED, teamsize );
+					Services.Get<EventManager>().SendEvent( EGameEvents.CHALLENGE_TEAM_SIZE_UPDATED, teamsize );
 				}
 				if (data.ContainsKey("match_duration"))
 				{
@@ -1482,7 +1482,7 @@ namespace ELNONEX.Networking.Realtime
 						duration = (int)data["match_duration"];
 					}
 					
-					Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_DURATION_UPDATED, duration);
+					Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_DURATION_UPDATED, duration);
 				}
 				if (data.ContainsKey("map_id"))
 				{
@@ -1500,7 +1500,7 @@ namespace ELNONEX.Networking.Realtime
 						mapId = (int)data["map_id"];
 					}
 					
-					Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_MAP_ID_UPDATED, mapId);
+					Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_MAP_ID_UPDATED, mapId);
 				}
 				// Bot counts are applied only when both teams' counts are present; team1 maps to
 				// red and team2 to blue.
@@ -1511,7 +1511,7 @@ namespace ELNONEX.Networking.Realtime
 					int team_2_bots = 0;
 					team_1_bots = (int)data["team1_bots"];
 					team_2_bots = (int)data["team2_bots"];
-					Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_TEAM_BOTS_UPDATED,
+					Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_TEAM_BOTS_UPDATED,
 					                                       new GameEventTypes.ChallengeTeamBotsUpdatedData()
 					                                       {teamRedBots = team_1_bots,teamBlueBots = team_2_bots});
 				}
@@ -1546,7 +1546,7 @@ namespace ELNONEX.Networking.Realtime
 					}
 				}
 				
-				Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_PLAYER_LEFT, userId);
+				Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_PLAYER_LEFT, userId);
 			}
 			else
 			{
@@ -1576,7 +1576,7 @@ namespace ELNONEX.Networking.Realtime
 						RiDebug.LogWarning("[RTA] ProcessPlayerDismissed data type is wrong!");
 					}
 					// A userId of another type is logged but still sent as 0.
-					Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_PLAYER_LEFT, userId);
+					Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_PLAYER_LEFT, userId);
 				}
 				else
 				{
@@ -1615,7 +1615,7 @@ namespace ELNONEX.Networking.Realtime
 					GameEventTypes.ChallengeReadyStateUpdatedData args = new GameEventTypes.ChallengeReadyStateUpdatedData();
 					args.userId = userId;
 					args.ready = isReady;
-					Services.Get<EventManager>().SendEvent(GameEvents.CHALLENGE_READY_STATE_UPDATED, args);
+					Services.Get<EventManager>().SendEvent(EGameEvents.CHALLENGE_READY_STATE_UPDATED, args);
 				}
 				else
 				{

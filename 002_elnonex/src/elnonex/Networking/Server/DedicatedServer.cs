@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LiteNetLib.Utils;
 using LiteNetLib;
-using strange.extensions.signal.impl;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using ri;
@@ -13,9 +12,8 @@ using ELNONEX.RB.Data;
 using Object = UnityEngine.Object;
 using ELNONEX.Event;
 using ELNONEX.Utils;
-using ELNONEX.Utils.MonoExtension;
-using ELNONEX.Networking.Messages.SetUpCustomMatch;
-using ELNONEX.Networking.Messages.StartBattle;
+using static ELNONEX.Networking.Messages.SetUpCustomMatch;
+using static ELNONEX.Networking.Messages.StartBattle;
 using Aws.GameLift;
 using Aws.GameLift.Server;
 using Aws.GameLift.Server.Model;
@@ -466,7 +464,7 @@ namespace ELNONEX.Networking.Server
                 // connect error? add more ai;
                 for (int i = 0; i < Services.Get<NetworkDataManager>().PLAYER_NUM - readyConnectPlayersCount; i++)
                 {
-                    AddConnectedAI(0, ri.Utils.GetNextAvailableTeam(GetAllInitedPlayers()));
+                    AddConnectedAI(0, Utils.GetNextAvailableTeam(GetAllInitedPlayers()));
                 }
             }
         }
@@ -843,7 +841,7 @@ namespace ELNONEX.Networking.Server
             {
                 return;
             }
-            ServerStartup.Instance.TerminateGameSession();
+            ServerStartup.Instance.TerminateGameSession(true);
         }
 
         private void OnBeginMatchRequestFinish(long matchId)
@@ -1026,7 +1024,7 @@ namespace ELNONEX.Networking.Server
             ELNONEX.HTTPRequests.GetScoringPointData.ScoringPointSettings settings = eventData as ELNONEX.HTTPRequests.GetScoringPointData.ScoringPointSettings;
             if (settings != null)
             {
-                ELNONEX.RB.Data.AchievementSettings achievementSettings = ELNONEX.Utils.Services.Get<ELNONEX.RB.Data.MainGameDataManager>().GetAchievementSettings();
+                ELNONEX.RB.Data.AchievementSettings achievementSettings = ELNONEX.Utils.Services.Get<MainGameDataManager>().GetAchievementSettings();
                 if (achievementSettings.GetAchievementData() != null)
                 {
                     int score = 0; 
@@ -1039,7 +1037,7 @@ namespace ELNONEX.Networking.Server
                         }
                     }
                 }
-                ELNONEX.Utils.Services.Get<ELNONEX.RB.Data.MainGameDataManager>().SetAchievementSettings(achievementSettings);
+                ELNONEX.Utils.Services.Get<MainGameDataManager>().SetAchievementSettings(achievementSettings);
             }
 
             return null;

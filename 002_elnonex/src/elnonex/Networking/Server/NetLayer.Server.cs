@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using LiteNetLib;
 using LiteNetLib.Utils;
-using Pathfinding.Util;
 using ELNONEX.Event;
 using ELNONEX.Networking.Messages;
-using ELNONEX.RB.Enums;
+using static ELNONEX.RB.Enums;
 using ELNONEX.Utils;
 using ri.MainGame;
 using ri.Networking.Server;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace ELNONEX.Networking.Server
 {
@@ -92,7 +92,7 @@ public class NetLayer : INetEventListener
 		//send a welcome message
 		m_connectedClients.Add(ci);
 
-		Services.Get<EventManager> ().SendEvent((int)GameEventTypes.GameEventType.OnPeerPreConnected, (object)ci, waitUnit: false);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerPreConnected, (object)ci, waitUnit: false);
 		SendClientConnect (ci);
 
 		m_nextConnectionId++;
@@ -125,7 +125,7 @@ public class NetLayer : INetEventListener
 				PlayerDisconnected.Write (m_dataWriter, playerId);
 				SendToClients (m_connectedClients, m_dataWriter, SendOptions.ReliableOrdered);
 
-				Services.Get<EventManager> ().SendEvent((int)GameEventTypes.GameEventType.OnPeerDisconnected, (object)options);
+				Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerDisconnected, (object)options);
 
 				break;
 			}
@@ -147,7 +147,7 @@ public class NetLayer : INetEventListener
 			{
 				int cancelRequestCsId = GetPlayerIdByPeer(peer);
 				RiDebug.Log("[Server] got cancel private match from " + cancelRequestCsId);
-				Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.OnPeerCancelPrivateRequest, (object)cancelRequestCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerCancelPrivateRequest, (object)cancelRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.InputCommand:
@@ -173,19 +173,19 @@ public class NetLayer : INetEventListener
 					skipRequestCsId = ci.playerId;
 				} 
 				RiDebug.Log ("[Server] got skip replay from " + skipRequestCsId);
-				Services.Get<EventManager> ().SendEvent ((int)GameEventTypes.GameEventType.OnPeerSkipRequest, (object)skipRequestCsId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.OnPeerSkipRequest, (object)skipRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.MainGameCreated:
 			{
 				RiDebug.Log ("[Server] got main game created");
-				Services.Get<EventManager> ().SendEvent ((int)GameEventTypes.GameEventType.OnPeerSceneLoaded, (object)GetClientForPeer (peer).playerId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.OnPeerSceneLoaded, (object)GetClientForPeer (peer).playerId);
 				break;
 			}
             case (byte)NetworkMessageType.LoadingTransitionFinish:
             {
                 RiDebug.Log("[Server] got LoadingTransitionFinish created");
-                Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.OnPeerLoadingCompelete, (object)GetClientForPeer(peer).playerId);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerLoadingCompelete, (object)GetClientForPeer(peer).playerId);
                 break;
             }
 		case (byte)NetworkMessageType.SendChatMessage:
@@ -206,35 +206,35 @@ public class NetLayer : INetEventListener
 				data.data = SetUpCustomMatch.Read (reader);
 				data.peer = peer;
 				RiDebug.Log ("[Server] got match data: " + Pathfinding.Serialization.JsonFx.JsonWriter.Serialize(data.data));
-				Services.Get <EventManager> ().SendEvent ((int)GameEventTypes.GameEventType.OnMatchInfoSet, (object) data);
+				Services.Get <EventManager> ().SendEvent ((int)EGameEvents.OnMatchInfoSet, (object) data);
 				break;
 			}
 		case (byte)NetworkMessageType.TryAgainPrivateMatchRequest:
 			{
 				int tryAgainPrivateMatchCsId = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got try again match from " + tryAgainPrivateMatchCsId);
-				Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.OnPeerTryAgain, (object)tryAgainPrivateMatchCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerTryAgain, (object)tryAgainPrivateMatchCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.AddAiPrivateMatchRequest:
 			{
 				int addAiCsId = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got add ai match from " + addAiCsId);
-				Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.OnPeerAddAi, (object)addAiCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerAddAi, (object)addAiCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.ScoreboardInfoQuery:
 			{
 				int idx = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got scoreboard requset "+ idx);
-				Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.RequestGameOverScoreboardInfo);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.RequestGameOverScoreboardInfo);
 				break;
 			}
 		case (byte)NetworkMessageType.DebugWin:
 			{
 				TeamType teamType = ELNONEX.Networking.Messages.DebugWin.Read (reader);
 				RiDebug.Log ("[Server] got debug win :" + teamType);
-				Services.Get<EventManager>().SendEvent((int)GameEventTypes.GameEventType.DebugWin, (object)teamType);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.DebugWin, (object)teamType);
 				break;
 			}
             case (byte)NetworkMessageType.EmojiRequest:
@@ -717,9 +717,9 @@ public class NetLayer : INetEventListener
 		ci.selectedBoost = (int)pid.selectedBoostTrail;
         ci.selectedCarDamage = (int) pid.selectedCarDamage;
         ci.selectedCarLevel = (int)pid.selectedCarLevel;
-        ci.selectedTrailSku = (long)pid.selectedTrailSku;
-        ci.selectedTopperSku = (long)pid.selectedTopperSku;
-        ci.selectedWheelSku = (long)pid.selectedWheelSku;
+        ci.selectedTrailSku = pid.selectedTrailSku;
+        ci.selectedTopperSku = pid.selectedTopperSku;
+        ci.selectedWheelSku = pid.selectedWheelSku;
         ci.teamType = (TeamType)pid.team;
 		ci.apiUserId = pid.userId;
 		ci.skillCards = pid.skillCards;
@@ -740,7 +740,7 @@ public class NetLayer : INetEventListener
 		PlayerJoined.Write (m_dataWriter, pj);
 		SendToAllClientsExcept (ci, m_dataWriter, SendOptions.ReliableUnordered);
 
-		Services.Get<EventManager> ().SendEvent((int)GameEventTypes.GameEventType.OnPeerConnected, (object)ci);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerConnected, (object)ci);
 	}
 
     public void SendChangeBallMovingPos(Vector3 startPos, Vector3 endPos)

@@ -72,7 +72,7 @@ namespace ELNONEX.Networking.Sockets
                     SocketDataReceived evt = new SocketDataReceived();
                     evt.socketId = m_id;
                     evt.message = msg;
-                    Services.Get<EventManager>().SendEvent(EventId.SOCKET_DATA_RECEIVED, evt);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_DATA_RECEIVED, evt);
                 }
             }
             catch
@@ -127,14 +127,14 @@ namespace ELNONEX.Networking.Sockets
                 SocketConnectedEvent evt = new SocketConnectedEvent();
                 evt.socketId = m_id;
                 evt.didConnect = true;
-                Services.Get<EventManager>().SendEvent(EventId.SOCKET_CONNECTED, evt);
+                Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_CONNECTED, evt);
             }
             catch( System.Exception e )
             {
                 SocketConnectedEvent evt = new SocketConnectedEvent();
                 evt.socketId = m_id;
                 evt.didConnect = false;
-                Services.Get<EventManager>().SendEvent(EventId.SOCKET_CONNECTED, evt);
+                Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_CONNECTED, evt);
 
                 Disconnect();
                 RiDebug.LogError("Socket error on connecting: " + e);
@@ -153,7 +153,7 @@ namespace ELNONEX.Networking.Sockets
             SocketDataReceived evt = new SocketDataReceived();
             evt.socketId = m_id;
             evt.message = null;
-            Services.Get<EventManager>().SendEvent(EventId.SOCKET_DATA_RECEIVED, evt);
+            Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_DATA_RECEIVED, evt);
 
             try
             {                
@@ -211,14 +211,14 @@ namespace ELNONEX.Networking.Sockets
                 // Flushed each time so the message leaves immediately.
                 m_writer.Flush();
                 evt.didSend = true;
-                Services.Get<EventManager>().SendEvent(EventId.SOCKET_DATA_SENT, evt);
+                Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_DATA_SENT, evt);
             }
             catch( System.Exception e )
             {
                 RiDebug.LogErrorFormat("Socket failed to send: {0}", msg);
                 RiDebug.LogErrorFormat("Socket Exception : {0}", e.ToString());
                 evt.didSend = false;
-                Services.Get<EventManager>().SendEvent(EventId.SOCKET_DATA_SENT, evt);
+                Services.Get<EventManager>().SendEvent(EGameEvents.SOCKET_DATA_SENT, evt);
                 Disconnect();
                 return false;
             }

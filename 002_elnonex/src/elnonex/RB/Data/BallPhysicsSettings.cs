@@ -1,4 +1,3 @@
-using MEC;
 using System;
 using UnityEngine;
 

@@ -1,10 +1,6 @@
 using System;
-using JsonFx.Json;
 using UnityEngine;
-using RI.RequestServices;
-using RI.Query;
 using ELNONEX.Event;
-using ELNONEX.Networking.Analytics;
 using ELNONEX.Chest;
 
 namespace ELNONEX.RB.Data

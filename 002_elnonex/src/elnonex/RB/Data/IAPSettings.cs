@@ -109,6 +109,22 @@ namespace ELNONEX.RB.Data
 			}
 		}
 
+		/// <summary>
+		/// SetData with the settings read from their JSON text; null or empty text clears them.
+		/// </summary>
+		public void LoadFromJson(string json)
+		{
+			this.SetData(string.IsNullOrEmpty(json) ? null : UnityEngine.JsonUtility.FromJson<IAPSettings.DataObject>(json));
+		}
+
+		/// <summary>
+		/// Walks the settings in table order.
+		/// </summary>
+		public System.Collections.Generic.List<IAPSettings.Setting>.Enumerator GetIter()
+		{
+			return new System.Collections.Generic.List<IAPSettings.Setting>(this.dataObj != null ? this.dataObj.datas : new IAPSettings.Setting[0]).GetEnumerator();
+		}
+
 		public void SetIAPSettingsCallBack(Action onIapSettingLoadingFinished)
 		{
 			this._onIapSettingLoadingFinished = onIapSettingLoadingFinished;

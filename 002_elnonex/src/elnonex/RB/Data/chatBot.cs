@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ELNONEX.RB.Data;
-using ELNONEX.Tools;
 using UnityEngine;
 
 namespace ELNONEX.RB.Data

@@ -1,6 +1,5 @@
 namespace ELNONEX.UI.Tasks
 {
-	using DataTable;
 	using UnityEngine;
 
 	using ELNONEX.UI.Views;

@@ -2,14 +2,8 @@ using UnityEngine;
 using ELNONEX.UI.Views;
 using ELNONEX.Service;
 using ELNONEX.HTTPRequests;
-using AuthenticationUser = ELNONEX.Model.User;
-using Ri.Utils;
-using User = ELNONEX.Model.User;
-using UserStatus = ELNONEX.Model.UserStatus;
-using Ri.UI.ListView;
-using GameEventTypes = ELNONEX.Utils.GameEventTypes;
-using IVPoolObject = Ri.UI.ListView.IVPoolObject;
-using VPoolSlot = Ri.UI.ListView.VPoolSlot;
+using ELNONEX.Utils;
+using UserStatus = ELNONEX.Service.OnlineStatusChecker.UserStatus;
 
 namespace ELNONEX.UI.Tasks
 {
@@ -32,6 +26,11 @@ namespace ELNONEX.UI.Tasks
 		public const int BLOCKED_INDEX = 2;
 		public const int MAX_INDEX = 3;
 		int _currectTab = 0;
+
+		/// <summary>
+		/// Set by the social task that owns this task; only an active task is updated each frame.
+		/// </summary>
+		public bool Active { get; set; }
 
 		/// <summary>
 		/// Subscribes to events and builds the chat UI at once, so the view must already exist.
@@ -174,7 +173,7 @@ namespace ELNONEX.UI.Tasks
 			ELNONEX.HTTPRequests.GetProfile.ProfileDataRoot data = (ELNONEX.HTTPRequests.GetProfile.ProfileDataRoot)evtData;	
 			if (data != null) {	
 				// A null reply only lifts the blocker and shows no popup.
-				ELNONEX.UI.PopupManager.Instance.ShowPlayerProfile (data);
+				PopupManager.Instance.ShowPlayerProfile (data);
 			}
 			return null;
 		}

@@ -3,19 +3,17 @@ using ELNONEX.Card;
 using ELNONEX.Chest;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
-using ELNONEX.MainGame;
-using ELNONEX.ResourceManager;
+using static ELNONEX.ResourceManager;
 using ELNONEX.Service;
 using ELNONEX.UI.Views;
-using ELNONEX.UI.Popups;
 using ELNONEX.Utils;
-using ELNONEX.UI.TutorialSystem;
 using ELNONEX.Networking.Messages;
 using ELNONEX.RB.Data;
 using ri.MainGame;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace ELNONEX.UI.Tasks
 {

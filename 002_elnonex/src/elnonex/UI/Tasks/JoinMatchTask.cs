@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using RI.Protos;
-using RI.Protos.Game;
-using RI.Protos.Matchmaking;
 using ELNONEX.StateManagement;
 using ELNONEX.UI.Views;
 using ELNONEX.Utils;
@@ -30,8 +28,8 @@ namespace ELNONEX.UI.Tasks
             m_view = MainUiManager.Instance.GetView<JoinMatchView>(UI_PREFAB_PATH);
             m_view.Preload(null);
 
-            ListenForEvent(EGameEvents.UI_JOINMATCH_Loaded, OnJoinMatchChanged, localOnly: true);
-            ListenForEvent(EGameEvents.UI_JOINMATCH_Destroyed, OnJoinMatchChanged, localOnly: true);
+            ListenForEvent(EGameEvents.UI_JOINMATCH_Loaded, OnJoinMatchChanged, isImmediate: true);
+            ListenForEvent(EGameEvents.UI_JOINMATCH_Destroyed, OnJoinMatchChanged, isImmediate: true);
             ListenForEvent(EGameEvents.UI_JOINMATCH_BackPressed, OnBackPressed);
             ListenForEvent(EGameEvents.UI_JOINMATCH_OnButtonGoClick, OnButtonGoClick);
             ListenForEvent(EGameEvents.UI_JOINMATCH_OnItemButtonGoClick, OnItemButtonGoClick);

@@ -1,8 +1,6 @@
 using ELNONEX.Chest;
 using ELNONEX.Event;
-using RI.Tutorial;
 using ELNONEX.Utils;
-using ELNONEX.UI.Popup;
 using ELNONEX.StateManagement;
 using System;
 using ELNONEX.UI.Views;

@@ -1,9 +1,8 @@
-using I2.Loc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Networking.Realtime;
 using ELNONEX.StateManagement;
 using ELNONEX.UI;
@@ -199,7 +198,7 @@ namespace ELNONEX.UI.Tasks
             long challengeId = GetGroupMatchChallengeID(data.message);
             if (challengeId != 0)
             {
-                Services.Get<EventManager>().SendEvent(GameEventTypes.EGameEvents.UI_Challenge_SetFbGroupMatchChallengeId, challengeId);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Challenge_SetFbGroupMatchChallengeId, challengeId);
                 return;
             }
 

@@ -5,11 +5,7 @@ using Ri.Social;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.StateManagement;
-using ELNONEX.Analytic;
 using ELNONEX.UI.Views;
-using ELNONEX.UI.Animation;
-using ELNONEX.Loader;
-using ELNONEX.UserData;
 using ELNONEX.Utils;
 
 namespace ELNONEX.UI.Tasks {
@@ -169,7 +165,7 @@ namespace ELNONEX.UI.Tasks {
             bool isRichMsg = ChatManager.IsRichMsgFormat(msg.message);
             if (isRichMsg && _uiNewChatUiView.CurrentChnnelId != "Live_Match" && msg.userId != Services.Get<PlayerManager>().GetLocalPlayerUserID())
             {
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.ON_RECEIVED_SOLO_MSG, null, false);
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ON_RECEIVED_SOLO_MSG, null, false);
             }
             // The public channel shows only plain text and the match channel shows only rich
             // messages. Anything else must match the current channel exactly.
@@ -266,7 +262,7 @@ namespace ELNONEX.UI.Tasks {
         {
             _uiNewChatUiView.ButtonActionMicOn.gameObject.SetActive(true);
             _uiNewChatUiView.ButtonActionMicOff.gameObject.SetActive(false);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.ON_MICRO_ERROR_CLICKED, null, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ON_MICRO_ERROR_CLICKED, null, false);
             return null;
         }
 
@@ -285,7 +281,7 @@ namespace ELNONEX.UI.Tasks {
             }
             else
             {
-                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.ON_MICRO_CLICKED, null, false);
+                ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.ON_MICRO_CLICKED, null, false);
             }
         }
 
@@ -304,7 +300,7 @@ namespace ELNONEX.UI.Tasks {
             if (!(evtData is Int64))
                 return null;
             long userId = (Int64)evtData;
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.UI_DisplayLoading, true, false);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_DisplayLoading, true, false);
             // This is a one-shot subscription. OnGotOthersProfile removes it, so each profile tap
             // gets exactly one response and one loading-spinner cycle.
             this.m_eventListener.ListenForEvent(EGameEvents.NET_GetOthersProfile, this.OnGotOthersProfile, 0);
@@ -315,7 +311,7 @@ namespace ELNONEX.UI.Tasks {
         private EventResult OnGotOthersProfile(object evtData)
         {
             this.m_eventListener.StopListeningForEvent(EGameEvents.NET_GetOthersProfile);
-            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.UI_DisplayLoading, false, false);
+            ELNONEX.Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_DisplayLoading, false, false);
             // Even when the cast data is null, the loading overlay is still hidden. Only the popup
             // is skipped.
             GetProfile.ProfileDataRoot profileData = (GetProfile.ProfileDataRoot)evtData;

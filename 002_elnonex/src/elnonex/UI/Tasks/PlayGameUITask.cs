@@ -1,20 +1,14 @@
 using System.Linq;
-using RI.Data;
+using ri.Data;
 using ELNONEX.Event;
-using RI.PlayerDescription;
-using ELNONEX.RB.Tasks;
 using ELNONEX.StateManagement;
-using ELNONEX.StateManagement.Tasks;
-using ELNONEX.UI.LoadExternalContent;
 using ELNONEX.UI;
-using ELNONEX.UI.Views.Popup.Ftue;
-using RI.Ui;
 using ELNONEX.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.RB.Data;
 using ELNONEX.Service;
-using Timer = ELNONEX.Utils.Timer;
+using Timer = ELNONEX.Timer;
 
 namespace ELNONEX.UI.Tasks
 {

@@ -8,6 +8,7 @@ using ELNONEX.StateManagement;
 using ELNONEX.Utils;
 using ELNONEX.UI.Views;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace ELNONEX.UI.Tasks
 {
@@ -481,14 +482,14 @@ namespace ELNONEX.UI.Tasks
 				Services.Get<CountlyService>().SendQuickPlayCollect(streakService.GetTotalStreakReward(currentStreak));
 			}
 
-			Services.Get<EventManager>().SendEvent(EventId.UI_Lobby_SwitchToMainOption);
+			Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_SwitchToMainOption);
 			// The 2 second delay lets the 1.2 second count-down tally finish before leaving.
 			Services.Get<TimerManager>().Schedule(m_winTallyStartValue != 0 ? 2.0f : 0.0f, OnBackToLobby);
 		}
 
 		private void OnBackToLobby(Timer data)
 		{
-			Services.Get<EventManager>().SendEvent(EventId.UI_Dashboard_ButtonClicked, null);
+			Services.Get<EventManager>().SendEvent(EGameEvents.UI_Dashboard_ButtonClicked, null);
 		}
 
 		private EventResult OnTryAgainButtonClicked(object eventData)

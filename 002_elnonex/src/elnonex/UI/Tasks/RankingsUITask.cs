@@ -1,6 +1,6 @@
 using UnityEngine;
 using ELNONEX.UI.Views;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Service;
 using ELNONEX.Utils;
 using ELNONEX.Event;

@@ -1,7 +1,6 @@
 using System.Collections;
 
 using ELNONEX.Event;
-using ELNONEX.Loader;
 using ELNONEX.StateManagement;
 using ELNONEX.UI.Views;
 using ELNONEX.Utils;
@@ -50,7 +49,7 @@ namespace ELNONEX.UI.Tasks
 			if (show)
 			{
 				// The car camera is hidden even when the view has not loaded yet.
-				var mCarCam = ELNONEX.Utils.Services.Get<ELNONEX.Utils.MainGameDataManager>().CarCamera;
+				var mCarCam = ELNONEX.Utils.Services.Get<MainGameDataManager>().CarCamera;
 				if (mCarCam != null)
 					mCarCam.Root.SetActive(false);
 				if (null == m_uiView)
@@ -164,7 +163,7 @@ namespace ELNONEX.UI.Tasks
 					if (!Utils.Services.Get<MainGameDataManager>().HasShard)
 					{
 						HTTPRequests.ShareVideoRequest.GetRewards();
-						Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(ELNONEX.Event.EGameEvents.UI_ClaimApiReward, null, false);
+						Utils.Services.Get<ELNONEX.Event.EventManager>().SendEvent(EGameEvents.UI_ClaimApiReward, null, false);
 					}
 					Utils.Services.Get<MainGameDataManager>().HasShard = true;
 				}

@@ -1,4 +1,3 @@
-using GameSetting;
 using ri.Joystick;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
@@ -121,13 +120,13 @@ namespace ELNONEX.UI.Tasks
         {
             // Pause and Resume only toggle the emotion overlay and delegate to Show. Pausing
             // therefore also saves the settings.
-            Services.Get<EventManager>().SendEvent(UIEffect.HIDE_UI_EMOTION, true);
+            Services.Get<EventManager>().SendEvent(EGameEvents.HIDE_UI_EMOTION, true);
             Show(false);
         }
 
         public override void Resume()
         {
-            Services.Get<EventManager>().SendEvent(UIEffect.HIDE_UI_EMOTION, false);
+            Services.Get<EventManager>().SendEvent(EGameEvents.HIDE_UI_EMOTION, false);
             Show(true);
         }
 
@@ -146,9 +145,9 @@ namespace ELNONEX.UI.Tasks
                 }
 
                 m_view.TransitionIn();
-                Services.Get<EventManager>().SendEvent(SoundEvent.BGM_CHANGE, true);
-                Services.Get<EventManager>().SendEvent(SoundEvent.BGM_CHANGE_FADE_USE, SoundManager.BGM_DEFINE.BGM_UI_300);
-                Services.Get<EventManager>().SendEvent(UIEffect.SHOW_ARROW, false);
+                Services.Get<EventManager>().SendEvent(EGameEvents.BGM_CHANGE, true);
+                Services.Get<EventManager>().SendEvent(EGameEvents.BGM_CHANGE_FADE_USE, SoundManager.BGM_DEFINE.BGM_UI_300);
+                Services.Get<EventManager>().SendEvent(EGameEvents.SHOW_ARROW, false);
             }
             else
             {
@@ -570,14 +569,14 @@ namespace ELNONEX.UI.Tasks
                 p_popup.SetBodyText(LocalizationManager.Localize(872));
 
                 p_popup.SetLeftButtonText(LocalizationManager.Localize(3));
-                p_popup.SetLeftButtonCallback((GameObject go) =>
+                p_popup.SetLeftButtonCallback(() =>
                 {
                     // Cancel turns the previously confirmed toggle back on. m_tempLastPvpIndex
                     // must therefore always index an existing toggle.
                     m_view.GetPvpToggleView(m_tempLastPvpIndex).SetPvpServerToggleIsOn(true);
                 });
                 p_popup.SetRightButtonText(LocalizationManager.Localize(16));
-                p_popup.SetRightButtonCallback((GameObject go) =>
+                p_popup.SetRightButtonCallback(() =>
                 {
                     // The confirmed name and index are updated only on OK, so a cancelled change
                     // leaves both at the earlier region.
@@ -802,7 +801,7 @@ namespace ELNONEX.UI.Tasks
                     {
                         // Each toggle is placed 100 units below the one before it. The third
                         // server sits at y = -200.
-                        m_view.CreatePvpServerToggle(tempPvpServerData[i].name, new Vector3(0, (toggleOffset * i), 0), Quaternion.identity);
+                        m_view.CreatePvpServerToggle(tempPvpServerData[i].name, new Vector3(0, (toggleOffset * i), 0), Quaternion.identity, Vector3.one);
 
                         //設定目前toggle的icon及label
                         int PvpToggleIndex = m_view.GetPvpServerToggleLength() - 1;
@@ -953,7 +952,7 @@ namespace ELNONEX.UI.Tasks
                 p_popup.SetButtonCount(2);
                 p_popup.SetLeftButtonText(LocalizationManager.Localize(2));
                 p_popup.SetRightButtonText(LocalizationManager.Localize(1346));
-                p_popup.SetRightButtonCallback((GameObject go) => {
+                p_popup.SetRightButtonCallback(() => {
                     ResetAccountLastWarningPopup();
                 });
             });
@@ -970,7 +969,7 @@ namespace ELNONEX.UI.Tasks
                 p_popup.SetButtonCount(2);
                 p_popup.SetLeftButtonText(LocalizationManager.Localize(2));
                 p_popup.SetRightButtonText(LocalizationManager.Localize(1349));
-                p_popup.SetRightButtonCallback((GameObject go) => { ResetAccount(); });
+                p_popup.SetRightButtonCallback(() => { ResetAccount(); });
             });
         }
 
@@ -995,7 +994,7 @@ namespace ELNONEX.UI.Tasks
             // DeleteAll clears every PlayerPrefs key for the app, not only the keys this screen
             // sets.
             PlayerPrefs.DeleteAll();
-            Services.Get<EventManager>().SendEvent(UILoad.ON_BACK_TO_LOADING_PROCEDURE);
+            Services.Get<EventManager>().SendEvent(EGameEvents.ON_BACK_TO_LOADING_PROCEDURE);
 
             return null;
         }

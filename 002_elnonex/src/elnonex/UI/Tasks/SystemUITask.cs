@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameEventTypes = ELNONEX.Event.GameEventTypes;
 using ELNONEX.Networking.Realtime;
 using ELNONEX.StateManagement;
 using ELNONEX.UI.Views;

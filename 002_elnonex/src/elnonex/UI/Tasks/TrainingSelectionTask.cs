@@ -4,6 +4,7 @@ using ELNONEX.Service;
 using ELNONEX.StateManagement;
 using ELNONEX.HTTPRequests;
 using ELNONEX.UI.Views;
+using ELNONEX.Utils;
 
 namespace ELNONEX.UI.Tasks
 {

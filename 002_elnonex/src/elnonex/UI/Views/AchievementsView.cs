@@ -75,7 +75,7 @@ namespace ELNONEX.UI.Views
             Services.Get<EventManager>().SendEvent((int)EGameEvents.AchievementOff, null);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             SetScrollRect(true);
             MainUiManager.Instance.ShowUI(transform);
@@ -86,7 +86,7 @@ namespace ELNONEX.UI.Views
             }
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             SetScrollRect(false);
             MainUiManager.Instance.HideUI(transform);
@@ -155,9 +155,9 @@ namespace ELNONEX.UI.Views
                 AchvObj.gameObject.SetActive(true);
 
                 m_achievements.Add(AchvObj);
-                // Collectible or claimed achievements always show a full bar, whatever progress
+                // Claimable or claimed achievements always show a full bar, whatever progress
                 // was reported.
-                if(rewardState == AchievementService.RewardStates.Collectible || rewardState == AchievementService.RewardStates.Claimed)
+                if(rewardState == AchievementService.RewardStates.Claimable || rewardState == AchievementService.RewardStates.Claimed)
                 {
                     progress = progressMax;
                 }

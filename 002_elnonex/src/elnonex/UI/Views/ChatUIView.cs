@@ -6,8 +6,6 @@ using ELNONEX.Utils;
 using ELNONEX.Challenge;
 using Ri.Social;
 using TMPro;
-using HighlightingSystem;
-using ELNONEX.UI.Loading;
 
 namespace ELNONEX.UI.Views
 {
@@ -208,7 +206,7 @@ namespace ELNONEX.UI.Views
 			// Until the pool is ready, Show retries every 0.1 s and does nothing else.
 			if(!m_chatMsgGameObjPool.isPoolReady())
 			{
-				ELNONEX.Utils.Services.Get<ELNONEX.Utils.TimerManager>().Schedule(0.1f, 
+				ELNONEX.Utils.Services.Get<ELNONEX.TimerManager>().Schedule(0.1f, 
 					delegate {
 						Show();
 					}, 
@@ -1074,7 +1072,7 @@ namespace ELNONEX.UI.Views
 			return null;
 		}
 
-		private void OnDelaySetupMaskAnchor(ELNONEX.Utils.Timer timer)
+		private void OnDelaySetupMaskAnchor(ELNONEX.Timer timer)
 		{
 			SetupMaskAnchor((string)timer.Data);
 		}

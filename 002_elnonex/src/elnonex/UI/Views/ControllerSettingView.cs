@@ -2,7 +2,6 @@ using UnityEngine;
 using ri;
 using ri.Joystick;
 using ri.MainGame;
-using ri.MainMenu;
 using UnityEngine.UI;
 
 namespace ELNONEX.UI.Views {
@@ -38,12 +37,12 @@ public class ControllerSettingView : MonoBehaviour, IView
         Destroy(gameObject);
     }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback) {
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null) {
             MainUiManager.Instance.ShowUI(transform);
             transform.SetAsLastSibling();
             m_isVisible = true;
         }
-        public void TransitionOut(IViewDelegates.TransitionDone callback) {
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null) {
             MainUiManager.Instance.HideUI(transform);
             m_isVisible = false;
         }

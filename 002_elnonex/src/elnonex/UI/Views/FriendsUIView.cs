@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using StartupModuleManager;
 using ELNONEX.Event;
 using ELNONEX.HTTPRequests;
 using ELNONEX.Utils;
@@ -113,7 +112,7 @@ namespace ELNONEX.UI.Views
         /// IsShow is set only after ShowUI and Show have run, and the callback fires at once
         /// because nothing here waits for an animation.
         /// </summary>
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
             this.Show();
@@ -121,7 +120,7 @@ namespace ELNONEX.UI.Views
             callback?.Invoke();
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.HideUI(transform);
             this.Hide();

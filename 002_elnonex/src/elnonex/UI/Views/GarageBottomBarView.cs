@@ -174,7 +174,7 @@ namespace ELNONEX.UI.Views
 			UnityEngine.Object.Destroy( gameObject );
 		}
 		
-		public void TransitionIn( IViewDelegates.TransitionDone callback )
+		public void TransitionIn( IViewDelegates.TransitionDone callback = null )
 		{
 			MainUiManager.Instance.ShowUI( this.transform );
 			// Scrolling is turned off whenever the bar is hidden and on again only here;
@@ -184,7 +184,7 @@ namespace ELNONEX.UI.Views
 				callback();
 		}
 		
-		public void TransitionOut( IViewDelegates.TransitionDone callback )
+		public void TransitionOut( IViewDelegates.TransitionDone callback = null )
 		{
 			SetAllPagesActive( false );
 			MainUiManager.Instance.HideUI( this.transform );

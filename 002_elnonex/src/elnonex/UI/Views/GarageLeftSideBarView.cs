@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 namespace ELNONEX.UI.Views
 {
-    using Event = ELNONEX.Event.Event;
 
     /// <summary>
     /// Garage sidebar with four cosmetic tabs (trails, wheels, toppers, explosions), the item name
@@ -406,7 +405,7 @@ namespace ELNONEX.UI.Views
         {
             // The dropdown index is sent as the equip show type. SetDropDownValue sets the same
             // index, and a change of value also fires this listener.
-            Services.Get<EventManager>().SendEvent(Event.GARAGE_EQUIP_SHOW_TYPE_CHANGE, dropdownList.value);
+            Services.Get<EventManager>().SendEvent(EGameEvents.GARAGE_EQUIP_SHOW_TYPE_CHANGE, dropdownList.value);
         }
 
         public void SetDropDownValue(int showType)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 namespace ELNONEX.UI.Views
 {
-	using Event = ELNONEX.Event.Event;
 
 	public class JoinMatchView : MonoBehaviour, IView 
 	{
@@ -34,7 +33,7 @@ namespace ELNONEX.UI.Views
 		{
             // The view sends itself as event data when it preloads, and Destroy sends the matching
             // remove event, so the two must stay paired.
-            Services.Get<EventManager>().SendEvent(Event.JOIN_MATCH_VIEW_ADD_LISTENER, this);
+            Services.Get<EventManager>().SendEvent(EGameEvents.JOIN_MATCH_VIEW_ADD_LISTENER, this);
 
 			TransitionOut(null);
 
@@ -51,14 +50,14 @@ namespace ELNONEX.UI.Views
 
         public void Destroy()
 		{
-            Services.Get<EventManager>().SendEvent(Event.JOIN_MATCH_VIEW_REMOVE_LISTENER);
+            Services.Get<EventManager>().SendEvent(EGameEvents.JOIN_MATCH_VIEW_REMOVE_LISTENER);
 
             ClearJoinMatchItems();
 
             Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
 			m_scrollableRect.enabled = true;
 
@@ -70,7 +69,7 @@ namespace ELNONEX.UI.Views
             }
         }
         
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             m_scrollableRect.enabled = false;
 

@@ -35,7 +35,7 @@ namespace ELNONEX.UI.Views
             Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
 
@@ -52,7 +52,7 @@ namespace ELNONEX.UI.Views
         /// Only the close animation is played here; it does not hide the view. The callback fires
         /// at once, not when the animation ends.
         /// </summary>
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
 			PlayAnimation(CLOSE_ANIMATION_NAME);
 

@@ -23,22 +23,22 @@ namespace ELNONEX.UI.Views
 		/// </summary>
 		void Update()
 		{
-			if (Input.GetKeyDown(KeyCode.Alpha1))
+			if (UnityEngine.Input.GetKeyDown(KeyCode.Alpha1))
 			{
 				GetLobbyChestSlotView(0).SetChestImageActive(true);
 				GetLobbyChestSlotView(0).PlayAnimation();
 			}
-			else if (Input.GetKeyDown(KeyCode.Alpha2))
+			else if (UnityEngine.Input.GetKeyDown(KeyCode.Alpha2))
 			{
 				GetLobbyChestSlotView(1).SetChestImageActive(true);
 				GetLobbyChestSlotView(1).PlayAnimation();
 			}
-			else if (Input.GetKeyDown(KeyCode.Alpha3))
+			else if (UnityEngine.Input.GetKeyDown(KeyCode.Alpha3))
 			{
 				GetLobbyChestSlotView(2).SetChestImageActive(true);
 				GetLobbyChestSlotView(2).PlayAnimation();
 			}
-			else if (Input.GetKeyDown(KeyCode.Alpha4))
+			else if (UnityEngine.Input.GetKeyDown(KeyCode.Alpha4))
 			{
 				GetLobbyChestSlotView(3).SetChestImageActive(true);
 				GetLobbyChestSlotView(3).PlayAnimation();

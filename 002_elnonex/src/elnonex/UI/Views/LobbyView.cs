@@ -32,6 +32,14 @@ namespace ELNONEX.UI.Views
 		public const string UI_PREFAB_PATH = "converted/LobbyUI.prefab";
 
 		/// <summary>
+		/// The lobby page a screen names when it sends Lobby_OpenPage.
+		/// </summary>
+		public enum SEL_ITEM
+		{
+			SHOPPING_INDEX
+		}
+
+		/// <summary>
 		/// Starts the view hidden, then reports it as preloaded.
 		/// </summary>
 		public void Preload(IViewDelegates.OnPreloaded callback = null)
@@ -59,7 +67,7 @@ namespace ELNONEX.UI.Views
 			}
 		}
 
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.ShowUI(transform);
 
@@ -67,7 +75,7 @@ namespace ELNONEX.UI.Views
 				callback();
 		}
 
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.HideUI(transform);
 			

@@ -220,7 +220,7 @@ namespace ELNONEX.UI.Views
 			Services.Get<EventManager>().SendEvent(212, null, false);
 		}
 
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.ShowUI(transform);
 
@@ -232,7 +232,7 @@ namespace ELNONEX.UI.Views
 				callback ();
 		}
 		
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.HideUI(transform);
 			

@@ -97,7 +97,7 @@ namespace ELNONEX.UI.Views
             Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             gameObject.SetActive(true);
             MainUiManager.Instance.ShowUI(transform);
@@ -105,7 +105,7 @@ namespace ELNONEX.UI.Views
                 callback();
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             // Unlike TransitionIn, this does not go through the UI manager and only deactivates
             // the object.
@@ -178,7 +178,7 @@ namespace ELNONEX.UI.Views
 
             if (idx < 0 || idx >= m_teamBlueRoots.Count)
             {
-                ri.RiDebug.LogErrorFormat("GetBlueTeamRoot idx = {0} error", idx);
+                RiDebug.LogErrorFormat("GetBlueTeamRoot idx = {0} error", idx);
                 return null;
             }
 
@@ -192,7 +192,7 @@ namespace ELNONEX.UI.Views
 
             if (idx < 0 || idx >= m_teamRedRoots.Count)
             {
-                ri.RiDebug.LogErrorFormat("GetRedTeamRoot idx = {0} error", idx);
+                RiDebug.LogErrorFormat("GetRedTeamRoot idx = {0} error", idx);
                 return null;
             }
 
@@ -211,7 +211,7 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamBlueStartTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamBlueStartPosition index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamBlueStartPosition index = {0} error", index);
                     return Vector3.zero;
                 }
 
@@ -221,14 +221,14 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamRedStartTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamRedStartPosition index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamRedStartPosition index = {0} error", index);
                     return Vector3.zero;
                 }
 
                 return m_teamRedStartTrans[index].position;
             }
 
-            ri.RiDebug.LogError("There isn't none team type start position");
+            RiDebug.LogError("There isn't none team type start position");
             return Vector3.zero;
         }
 
@@ -244,7 +244,7 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamBlueStartTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamBlueStartRotation index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamBlueStartRotation index = {0} error", index);
                     return Quaternion.identity;
                 }
 
@@ -254,14 +254,14 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamRedStartTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamRedStartRotation index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamRedStartRotation index = {0} error", index);
                     return Quaternion.identity;
                 }
 
                 return m_teamRedStartTrans[index].rotation;
             }
 
-            ri.RiDebug.LogError("There isn't none team type start rotation");
+            RiDebug.LogError("There isn't none team type start rotation");
             return Quaternion.identity;
         }
 
@@ -273,7 +273,7 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamBlueEndTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamBlueEndPosition index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamBlueEndPosition index = {0} error", index);
                     return Vector3.zero;
                 }
 
@@ -283,14 +283,14 @@ namespace ELNONEX.UI.Views
             {
                 if (index < 0 || index >= m_teamRedEndTrans.Length)
                 {
-                    ri.RiDebug.LogErrorFormat("GetTeamRedEndPosition index = {0} error", index);
+                    RiDebug.LogErrorFormat("GetTeamRedEndPosition index = {0} error", index);
                     return Vector3.zero;
                 }
 
                 return m_teamRedEndTrans[index].position;
             }
 
-            ri.RiDebug.LogError("There isn't none team type end position");
+            RiDebug.LogError("There isn't none team type end position");
             return Vector3.zero;
         }
 
@@ -305,7 +305,7 @@ namespace ELNONEX.UI.Views
 
             if (idx < 0 || idx >= m_redDoorEffects.Count)
             {
-                ri.RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
+                RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
                 return;
             }
 
@@ -326,7 +326,7 @@ namespace ELNONEX.UI.Views
 
             if (idx < 0 || idx >= m_redDoorEffects.Count)
             {
-                ri.RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
+                RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
                 return;
             }
 
@@ -351,7 +351,7 @@ namespace ELNONEX.UI.Views
 
             if (idx < 0 || idx >= m_redDoorEffects.Count)
             {
-                ri.RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
+                RiDebug.LogErrorFormat("idx : {0} is out of range: {1}", idx, m_redDoorEffects.Count);
                 return;
             }
 

@@ -31,14 +31,14 @@ namespace ELNONEX.UI.Views
             Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
             if (null != callback)
                 callback();
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.HideUI(transform);
             if (null != callback)

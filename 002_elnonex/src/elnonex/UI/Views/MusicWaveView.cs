@@ -1,4 +1,3 @@
-using ELNONEX.Scenario;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -50,14 +49,14 @@ namespace ELNONEX.UI.Views
             Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
             if (null != callback)
                 callback();
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.HideUI(transform);
             if (null != callback)

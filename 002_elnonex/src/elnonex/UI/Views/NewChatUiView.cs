@@ -1,10 +1,9 @@
 using ELNONEX;
 using ELNONEX.Event;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Networking.Realtime;
 using ELNONEX.Res;
 using ELNONEX.Service;
-using ELNONEX.UI.Widgets;
 using ELNONEX.Utils;
 using System;
 using System.Collections.Generic;

@@ -35,7 +35,7 @@ namespace ELNONEX.UI.Views
         public void OnLockAnimFinish()
         {
             var evtMng = Services.Get<EventManager>();
-            evtMng.SendEvent((int)GameEventTypes.PlayGame.LockAnimFinish);
+            evtMng.SendEvent((int)EGameEvents.LockAnimFinish);
         }
 
     #region Implementation of IView
@@ -57,7 +57,7 @@ namespace ELNONEX.UI.Views
             GameObject.Destroy(gameObject);
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
 
@@ -67,7 +67,7 @@ namespace ELNONEX.UI.Views
             }
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.HideUI(transform);
 

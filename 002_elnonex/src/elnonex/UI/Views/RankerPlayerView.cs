@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using ELNONEX;
 using ELNONEX.UI.Views;
 using ELNONEX.UI;
-using Debug = ELNONEX.RiDebug;
+using Debug = RiDebug;
 
 namespace ELNONEX.UI.Views
 {

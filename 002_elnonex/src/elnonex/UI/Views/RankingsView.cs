@@ -88,7 +88,7 @@ namespace ELNONEX.UI.Views {
 
             // The view announces itself when preloaded so listeners can keep a reference and fill
             // it in; Destroy sends the matching close event.
-            Services.Get<EventManager>().SendEvent(EventId.ON_RANKING_VIEW, this);
+            Services.Get<EventManager>().SendEvent(EGameEvents.ON_RANKING_VIEW, this);
             SetPopupFriendRequestButtonText((int)LocalizeKey.KEY_POPUP_ADD_FRIEND_BUTTON);
             TransitionOut(null);
 
@@ -105,7 +105,7 @@ namespace ELNONEX.UI.Views {
             ClearRankingPlayers();
             GameObject.Destroy(gameObject);
 
-            Services.Get<EventManager>().SendEvent(EventId.ON_RANKING_VIEW_CLOSE);
+            Services.Get<EventManager>().SendEvent(EGameEvents.ON_RANKING_VIEW_CLOSE);
         }
 
         public void TransitionIn(IViewDelegates.TransitionDone callback) {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ELNONEX.UI;
 using ELNONEX.UI.Views;
-using ELNONEX.UI.Controllers;
 using UnityEngine.UI.Extension;
 using ELNONEX.Utils;
 

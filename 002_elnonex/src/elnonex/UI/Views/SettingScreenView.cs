@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ELNONEX.UI.Preloads;
 using ELNONEX.Event;
 
 namespace ELNONEX.UI.Views
@@ -102,7 +101,7 @@ namespace ELNONEX.UI.Views
 			GameObject.Destroy(this.gameObject);
 		}
 
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.ShowUI(this.transform);
 
@@ -110,7 +109,7 @@ namespace ELNONEX.UI.Views
 				callback();
 		}
 
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.HideUI(this.transform);
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ELNONEX.HTTPRequests;
-using ELNONEX.HTTPRequests.GetProfile;
+using static ELNONEX.HTTPRequests.GetProfile;
 using ELNONEX.Event;
 using ELNONEX.Service;
 using ELNONEX.Utils;
@@ -81,7 +81,7 @@ namespace ELNONEX.UI.Views
         {
         }
 
-        public void TransitionIn(IViewDelegates.TransitionDone callback)
+        public void TransitionIn(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.ShowUI(transform);
             Show();
@@ -89,7 +89,7 @@ namespace ELNONEX.UI.Views
                 callback();
         }
 
-        public void TransitionOut(IViewDelegates.TransitionDone callback)
+        public void TransitionOut(IViewDelegates.TransitionDone callback = null)
         {
             MainUiManager.Instance.HideUI(transform);
             Hide();

@@ -137,7 +137,7 @@ namespace ELNONEX.UI.Views
 		/// Shows the view and enables the rules scroll.
 		/// </summary>
 		/// <param name="callback">Callback invoked after transition is done🔚.</param>
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.ShowUI(transform);
 			SetScrollRectVisible(true);
@@ -148,7 +148,7 @@ namespace ELNONEX.UI.Views
 		/// Hides the view and disables the rules scroll.
 		/// </summary>
 		/// <param name="callback">Callback invoked after transition is done🔚.</param>
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.HideUI(transform);
 			SetScrollRectVisible(false);

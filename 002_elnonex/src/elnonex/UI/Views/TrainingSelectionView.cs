@@ -77,7 +77,7 @@ namespace ELNONEX.UI.Views
 		/// <summary>
 		/// Shows the view.
 		/// </summary>
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.ShowUI(transform);
 
@@ -87,7 +87,7 @@ namespace ELNONEX.UI.Views
 		/// <summary>
 		/// Hides the view.
 		/// </summary>
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			MainUiManager.Instance.HideUI(transform);
 

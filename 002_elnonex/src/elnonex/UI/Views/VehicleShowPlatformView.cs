@@ -120,7 +120,7 @@ namespace ELNONEX.UI.Views
 		/// Transitions the in.
 		/// </summary>
 		/// <param name="callback">Callback.</param>
-		public void TransitionIn(IViewDelegates.TransitionDone callback)
+		public void TransitionIn(IViewDelegates.TransitionDone callback = null)
 		{
 			gameObject.SetActive(true);
 			MainUiManager.Instance.ShowUI(transform);
@@ -134,7 +134,7 @@ namespace ELNONEX.UI.Views
 		/// Transitions the out.
 		/// </summary>
 		/// <param name="callback">Callback.</param>
-		public void TransitionOut(IViewDelegates.TransitionDone callback)
+		public void TransitionOut(IViewDelegates.TransitionDone callback = null)
 		{
 			gameObject.SetActive(false);
 			MainUiManager.Instance.HideUI(transform);

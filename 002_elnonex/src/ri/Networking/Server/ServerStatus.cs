@@ -47,7 +47,7 @@ namespace ri.Networking.Server
             File.WriteAllText(m_location_prefix + status.ToString(), "hi");            
             m_currentStatus = status;
             
-            Services.Get<EventManager>().SendEvent(EventId.SERVER_STATUS_UPDATE, m_currentStatus);
+            Services.Get<EventManager>().SendEvent(EGameEvents.SERVER_STATUS_UPDATE, m_currentStatus);
 
             Debug.Log("status changed to " + status.ToString());
         }

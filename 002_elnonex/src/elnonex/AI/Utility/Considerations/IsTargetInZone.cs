@@ -13,7 +13,7 @@ namespace ELNONEX.AI.Utility.Considerations
 		public static float Score(DecisionContext context, Dictionary<int, object> parameters)
 		{
 			if (Parameter.GetData(parameters, ParamIds.TARGET, out Target targetType, true) == false ||
-			    Parameter.GetData(parameters, ParamIds.ZONE, out Zone zone, true) == false)
+			    Parameter.GetData(parameters, ParamIds.ZONE, out ZoneType zone, true) == false)
 			{
 				// A missing parameter gives -1, which differs from the 0 given when there are no
 				// targets.

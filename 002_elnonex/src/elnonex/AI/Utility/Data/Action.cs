@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace ELNONEX.AI.Utility.Data
 {
 	/// <summary>
-	/// YAML form of an action. className names a type in RI.AI.Utility.Actions.
+	/// YAML form of an action. className names a type in ELNONEX.AI.Utility.Actions.
 	/// </summary>
 	public class Action : IDable
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace ELNONEX.AI.Utility.Data
 {
     /// <summary>
-    /// YAML form of a consideration. className names a type in RI.AI.Utility.Considerations.
+    /// YAML form of a consideration. className names a type in ELNONEX.AI.Utility.Considerations.
     /// </summary>
     public class Consideration : IDable
     {

@@ -1,0 +1,7 @@
+/// <summary>
+/// The lobby camera place a UI_Lobby_SetLobbyCameraPos event asks for.
+/// </summary>
+public enum LobbyCamPosMark
+{
+    PlayGameCamPos
+}

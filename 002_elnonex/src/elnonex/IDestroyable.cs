@@ -1,0 +1,7 @@
+namespace ELNONEX
+{
+    public interface IDestroyable
+    {
+        void Destroy();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ELNONEX
+{
+    public interface IUpdatable
+    {
+        void Update(float deltaTime);
+    }
+}

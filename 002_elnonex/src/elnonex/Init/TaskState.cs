@@ -1,0 +1,10 @@
+namespace ELNONEX.Init
+{
+    public enum TaskState
+    {
+        NotStarted,
+        Running,
+        Completed,
+        Failed
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace ELNONEX
+{
+    [Serializable]
+    public class RichMsgShareRoom : RichMsg
+    {
+        public string matchKey;
+
+        public RichMsgShareRoom()
+        {
+            type = RichMsgType.ShareRoom;
+        }
+    }
+}
