@@ -14,7 +14,11 @@ namespace Launcher
             int frames = args.Length > 1 && int.TryParse(args[1], out int n) ? n : 3000;
             if (mode == "server")
             {
+                // The server's own requests (app, garage and stadium data, the bundle catalogue) go to the stand-in too.
+                var gameServer = GameServer.StandInServer.Start();
+                gameServer.ApplyClientSettings();
                 Scenes.Play("ServerPortBench", frames);
+                gameServer.Stop();
             }
             else
             {

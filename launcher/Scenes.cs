@@ -13,9 +13,10 @@ namespace Launcher
         public static readonly Dictionary<string, string[]> Content = new Dictionary<string, string[]>
         {
             { "InitScene", new[] { "InitScene: InitScene" } },
-            { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes" } },
+            { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes",
+                "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
-            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup" } },
+            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager" } },
         };
 
         public static void Register()

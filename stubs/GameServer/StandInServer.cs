@@ -53,8 +53,37 @@ namespace GameServer
         /// the dedicated server fills the rest with bots).</summary>
         public int PlayersPerMatch { get; set; } = 1;
 
-        /// <summary>Bundle catalogue text served at .../catalog.txt (empty: no bundles).</summary>
-        public string BundleCatalog { get; set; } = string.Empty;
+        /// <summary>The bundles the bucket holds: the names the game loads its assets from. Each is served as
+        /// a blank file, which the Unity stand-in opens as a blank placeholder bundle.</summary>
+        public List<string> Bundles { get; } = new List<string>
+        {
+            "ui_prefabs", "ui_skillcard", "ui_joystick", "ui_trainingui", "ui_shopping", "ui_announcewinner",
+            "ui_achievementsui", "ui_wheel", "ui_topper", "ui_statusmessage", "ui_creatematch", "ui_scoreboard",
+            "ui_maingamebutton", "ui_lobby", "ui_garage", "atlas", "atlas_common", "atlas_garage_trail_icon",
+            "music", "localization", "chest_silver", "ai",
+        };
+
+        /// <summary>Bundle catalogue text served at .../catalog.txt; when not set, the bucket's Bundles,
+        /// each as four lines: "[name]", CRC, MD5 and hash.</summary>
+        public string BundleCatalog
+        {
+            get
+            {
+                if (m_bundleCatalog != null)
+                {
+                    return m_bundleCatalog;
+                }
+                var catalog = new StringBuilder();
+                foreach (string name in Bundles)
+                {
+                    string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(BundleText(name)))).ToLowerInvariant();
+                    catalog.Append("[" + name + "]\n0\n" + md5 + "\n" + md5 + "\n");
+                }
+                return catalog.ToString();
+            }
+            set { m_bundleCatalog = value; }
+        }
+        private string m_bundleCatalog;
 
         /// <summary>Writes each served request to the console.</summary>
         public bool LogToConsole { get; set; } = true;
@@ -303,7 +332,8 @@ namespace GameServer
         }
 
         /// <summary>The bucket serves the bundle catalogue at
-        /// /cdn/AssetBundles/&lt;env&gt;/&lt;version&gt;/&lt;platform&gt;/catalog.txt; it holds no bundles.</summary>
+        /// /cdn/AssetBundles/&lt;env&gt;/&lt;version&gt;/&lt;platform&gt;/catalog.txt and each of its Bundles
+        /// beside it.</summary>
         private string ServeBucket(string path, out int status)
         {
             if (path.StartsWith("/cdn/AssetBundles/") && path.EndsWith("/catalog.txt"))
@@ -311,8 +341,20 @@ namespace GameServer
                 status = 200;
                 return BundleCatalog;
             }
+            string bundleName = path.Substring(path.LastIndexOf('/') + 1);
+            if (path.StartsWith("/cdn/AssetBundles/") && Bundles.Contains(bundleName))
+            {
+                status = 200;
+                return BundleText(bundleName);
+            }
             status = 404;
             return "404 not found";
+        }
+
+        /// <summary>A blank bundle's file: its name alone.</summary>
+        private static string BundleText(string name)
+        {
+            return name;
         }
 
         private string ServeApi(string method, string path, string query, string body, string session, ServedRequest served, out int status)
