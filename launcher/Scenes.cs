@@ -8,15 +8,16 @@ namespace Launcher
 {
     public static class Scenes
     {
-        // scene name -> its objects: "name[#tag]: the game's components on it" (class names, as Unity's scene file names
-        // them). ManagerComponent<T>.Instance finds the managers on the object tagged "Manager".
+        // scene name -> its objects: "name[#tag]: the components on it" (the game's classes, and the engine's where the
+        // code finds a scene object by name), as Unity's scene file names them. ManagerComponent<T>.Instance finds the
+        // managers on the object tagged "Manager".
         public static readonly Dictionary<string, string[]> Content = new Dictionary<string, string[]>
         {
             { "InitScene", new[] { "InitScene: InitScene" } },
-            { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes",
-                "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
+            { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes VoiceManager",
+                "Directional Light: UnityEngine.Light", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
-            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager" } },
+            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager" } },
         };
 
         public static void Register()
@@ -48,7 +49,7 @@ namespace Launcher
 
         static Type FindGameType(string name)
         {
-            return System.Reflection.Assembly.Load("Game").GetType(name);
+            return System.Reflection.Assembly.Load("Game").GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
         }
 
         // Plays the client's scenes (InitScene, which loads MainGame) or the server's (ServerPortBench, which loads

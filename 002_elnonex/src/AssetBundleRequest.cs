@@ -131,7 +131,7 @@ public class AssetBundleRequest
         // Stops the coroutine so it no longer works on this request after Destroy.
         if(coroutine1 != null)
         {
-            RiEngine.Instance.StopCoroutine(coroutine1);
+            BuildScenes.Instance.StopCoroutine(coroutine1);
             coroutine1 = null;
         }
     }
@@ -165,7 +165,7 @@ public class AssetBundleRequest
         bundleHash = BuildScenes.Instance.GetBundleHash(BundleName);
 
         // URL is filled in later by this coroutine; the loader waits until it is non-empty.
-        coroutine1 = RiEngine.Instance.StartCoroutine(SetURL());
+        coroutine1 = BuildScenes.Instance.StartCoroutine(SetURL());
     }
 
 
@@ -292,7 +292,7 @@ public class AssetBundleRequest
         if (!IsLoaded())
         {
 
-            coroutine1 = RiEngine.Instance.StartCoroutine(LoadFromCacheOrDownload());
+            coroutine1 = BuildScenes.Instance.StartCoroutine(LoadFromCacheOrDownload());
             return false;
         }
         return true;

@@ -85,7 +85,7 @@ public class Door : BGhostObject
                 // A special hit suppresses the goal sounds; in this branch it also ends handling
                 // early.
                 var ballResult = Services.Get<EventManager>().SendEvent((int)EGameEvents.BallController_CanSpecialHit, null, false);
-                bool isSpecial = (bool)ballResult.Response;
+                bool isSpecial = ballResult != null && (bool)ballResult.Response;
                 if (isSpecial)
                     return;
                 
@@ -111,7 +111,7 @@ public class Door : BGhostObject
         if(collisionGO2.CompareTag("Ball"))
         {
             var ballResult = Services.Get<EventManager>().SendEvent((int)EGameEvents.BallController_CanSpecialHit, null, false);
-            bool isSpecial = (bool)ballResult.Response;
+            bool isSpecial = ballResult != null && (bool)ballResult.Response;
             if (!isSpecial)
             {
                 SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_GOAL_WITH_CROWD, false, false, 0.0f, 0.4f,1f);

@@ -47,7 +47,7 @@ public class NetworkDataManager
 	public int RetryConnectCount;
 
 	public RoleType roleType = RoleType.Client;
-	public GameMode GameMode = GameMode.NONE;
+	public GameMode GameMode = GameMode.Normal;
 	public MatchMakingType CurrentMatchMakingType = MatchMakingType.NORMAL;
 
 	public StartBattle.Data BattleInfo = new StartBattle.Data();

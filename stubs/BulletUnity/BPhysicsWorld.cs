@@ -113,9 +113,9 @@ namespace BulletUnity
         /// <summary>
         /// For the Unity stand-in's ray casts: the nearest object that does not move by physics
         /// (the arena: ground, walls) hit by the ray, with the point, normal and distance; ghosts
-        /// and moving bodies are not hit.
+        /// and moving bodies are not hit, nor objects on a layer outside layerMask.
         /// </summary>
-        internal static BCollisionObject Raycast(UnityEngine.Vector3 origin, UnityEngine.Vector3 direction, float maxDistance, out UnityEngine.Vector3 point, out UnityEngine.Vector3 normal, out float distance)
+        internal static BCollisionObject Raycast(UnityEngine.Vector3 origin, UnityEngine.Vector3 direction, float maxDistance, int layerMask, out UnityEngine.Vector3 point, out UnityEngine.Vector3 normal, out float distance)
         {
             point = normal = UnityEngine.Vector3.zero;
             distance = maxDistance;
@@ -126,7 +126,7 @@ namespace BulletUnity
             {
                 CollisionObject target = collisionObject.GetCollisionObject();
                 RigidBody body = target as RigidBody;
-                if (target.m_noContactResponse || (body != null && body.IsDynamic))
+                if (target.m_noContactResponse || (body != null && body.IsDynamic) || (layerMask & (1 << collisionObject.gameObject.layer)) == 0)
                 {
                     continue;
                 }

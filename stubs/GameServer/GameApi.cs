@@ -115,8 +115,8 @@ namespace GameServer
 
         private JsonNode GetMatchmakingInfo(ApiRequest request)
         {
-            Account account = request.RequireAccount();
-            JsonObject entry = QueueEntryOf(account.UserId);
+            // The dedicated server asks without a session: it gets the locations alone.
+            JsonObject entry = request.Account == null ? null : QueueEntryOf(request.Account.UserId);
             return new JsonObject
             {
                 ["locations"] = StandInJson.Array(State.Locations),

@@ -1,7 +1,7 @@
 // Stand-in for the game's servers (which can't be had): the data a fresh stand-in starts with, in its
 // plainest working form: each app data section the client reads (empty lists where the game's own
 // tables would be, a tutorial stadium named "FTUE" and one other), one local matchmaking location,
-// the arenas, and one starter car in the item catalogue. Tests and the launcher may change
+// the arenas, and one starter car and a default part of each type in the item catalogue. Tests and the launcher may change
 // StandInServer.State before the client asks.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -23,7 +23,7 @@ namespace GameServer
             { "iap_settings", """{"datas": []}""" },
             { "car_res_boostTrail", """{"list": []}""" },
             { "car_flip_effect", """{"list": []}""" },
-            { "bgm_setting", """{"datas": []}""" },
+            { "bgm_setting", """{"datas": [{"Index": 1, "AudioName": "BGM 01", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_01.ogg"}, {"Index": 2, "AudioName": "BGM 02", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_02.ogg"}]}""" },
             { "sfx_setting", """{"datas": []}""" },
             { "car_res_settings", """{"datas": [{"id": 1}]}""" },
             { "car_res_classification", """{"datas": []}""" },
@@ -84,6 +84,29 @@ namespace GameServer
                 ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Vehicle" } },
             });
             state.StarterSkus.Add("car_1");
+            // The default trail, topper, wheel and explosion, one of each part type the garage loads.
+            state.Catalogue.Add(Part(2, "trail_default", "Trail"));
+            state.Catalogue.Add(Part(3, "None", "Topper"));
+            state.Catalogue.Add(Part(4, "Default", "Wheel"));
+            state.Catalogue.Add(Part(5, "explosion_default", "Explosion"));
+        }
+
+        private static JsonObject Part(int id, string sku, string partType)
+        {
+            return new JsonObject
+            {
+                ["id"] = id,
+                ["sku"] = sku,
+                ["timestamp"] = "2017-01-01T00:00:00.000Z",
+                ["language"] = "en",
+                ["data"] = new JsonObject { ["soft_currency"] = 0, ["selling_price"] = 0 },
+                ["translated"] = new JsonObject { ["display_name"] = sku, ["sub_name"] = string.Empty },
+                ["tags"] = new JsonArray
+                {
+                    new JsonObject { ["category"] = "Category", ["tag"] = "VehiclePart" },
+                    new JsonObject { ["category"] = "PartType", ["tag"] = partType },
+                },
+            };
         }
 
         private static JsonObject Arena(int id, string name)

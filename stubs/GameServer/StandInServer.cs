@@ -53,14 +53,26 @@ namespace GameServer
         /// the dedicated server fills the rest with bots).</summary>
         public int PlayersPerMatch { get; set; } = 1;
 
-        /// <summary>The bundles the bucket holds: the names the game loads its assets from. Each is served as
-        /// a blank file, which the Unity stand-in opens as a blank placeholder bundle.</summary>
+        /// <summary>The bundles the bucket holds: the names the game loads its assets from, each served as
+        /// BundleFile makes it; the Unity stand-in opens it as a bundle of blank placeholders.</summary>
         public List<string> Bundles { get; } = new List<string>
         {
             "ui_prefabs", "ui_skillcard", "ui_joystick", "ui_trainingui", "ui_shopping", "ui_announcewinner",
             "ui_achievementsui", "ui_wheel", "ui_topper", "ui_statusmessage", "ui_creatematch", "ui_scoreboard",
-            "ui_maingamebutton", "ui_lobby", "ui_garage", "atlas", "atlas_common", "atlas_garage_trail_icon",
-            "music", "localization", "chest_silver", "ai",
+            "ui_maingamebutton", "ui_lobby", "ui_garage", "ui_dialogue", "ui_rankings", "ui_editplayername",
+            "ui_mainhud", "ui_social", "ui_ftue", "ui_tournament", "ui_sharecode", "ui_settingui", "ui_joinmatchui",
+            "ui_gameresult", "ui_carupgrade", "ui_chestanimation", "ui_levelup", "ui_musicwave", "ui_playgame",
+            "ui_minigameselect", "ui_wagermatchselect", "ui_matchmaking", "ui_matchsearch", "ui_logoloading",
+            "ui_announcement", "ui_calendar", "ui_profile", "ui_friendsui", "ui_chatui", "ui_newscenterui",
+            "atlas", "atlas_common", "atlas_tier", "atlas_garage_trail_icon", "music", "localization",
+            "chest_ftue", "chest_silver", "chest_gacha", "ai", "lobbypodium",
+        };
+
+        /// <summary>The data files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest
+        /// working form: the AI definitions (no characters).</summary>
+        public Dictionary<string, Dictionary<string, string>> BundleAssets { get; } = new Dictionary<string, Dictionary<string, string>>
+        {
+            { "ai", new Dictionary<string, string> { { "Assets/Bundles/ai/ai.yaml", "version: 1\n" } } },
         };
 
         /// <summary>Bundle catalogue text served at .../catalog.txt; when not set, the bucket's Bundles,
@@ -76,7 +88,7 @@ namespace GameServer
                 var catalog = new StringBuilder();
                 foreach (string name in Bundles)
                 {
-                    string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(BundleText(name)))).ToLowerInvariant();
+                    string md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(BundleFile(name))).ToLowerInvariant();
                     catalog.Append("[" + name + "]\n0\n" + md5 + "\n" + md5 + "\n");
                 }
                 return catalog.ToString();
@@ -269,6 +281,7 @@ namespace GameServer
             int status = 200;
             string contentType = "application/json";
             string text;
+            byte[] file = null;
             var served = new ServedRequest();
             try
             {
@@ -299,7 +312,8 @@ namespace GameServer
                 if (rawPath.StartsWith("/cdn/"))
                 {
                     contentType = "text/plain";
-                    text = ServeBucket(rawPath, out status);
+                    text = string.Empty;
+                    file = ServeBucket(rawPath, out status);
                 }
                 else
                 {
@@ -319,7 +333,7 @@ namespace GameServer
             }
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(text);
+                byte[] bytes = file ?? Encoding.UTF8.GetBytes(text);
                 context.Response.StatusCode = status;
                 context.Response.ContentType = contentType;
                 context.Response.ContentLength64 = bytes.Length;
@@ -334,27 +348,46 @@ namespace GameServer
         /// <summary>The bucket serves the bundle catalogue at
         /// /cdn/AssetBundles/&lt;env&gt;/&lt;version&gt;/&lt;platform&gt;/catalog.txt and each of its Bundles
         /// beside it.</summary>
-        private string ServeBucket(string path, out int status)
+        private byte[] ServeBucket(string path, out int status)
         {
             if (path.StartsWith("/cdn/AssetBundles/") && path.EndsWith("/catalog.txt"))
             {
                 status = 200;
-                return BundleCatalog;
+                return Encoding.UTF8.GetBytes(BundleCatalog);
             }
             string bundleName = path.Substring(path.LastIndexOf('/') + 1);
             if (path.StartsWith("/cdn/AssetBundles/") && Bundles.Contains(bundleName))
             {
                 status = 200;
-                return BundleText(bundleName);
+                return BundleFile(bundleName);
             }
             status = 404;
-            return "404 not found";
+            return Encoding.UTF8.GetBytes("404 not found");
         }
 
-        /// <summary>A blank bundle's file: its name alone.</summary>
-        private static string BundleText(string name)
+        /// <summary>A bundle's file: a zip archive of its BundleAssets (which the Unity stand-in opens as the
+        /// bundle's text assets), or, for a bundle of art alone, its name (a blank bundle).</summary>
+        private byte[] BundleFile(string name)
         {
-            return name;
+            Dictionary<string, string> assets;
+            if (!BundleAssets.TryGetValue(name, out assets))
+            {
+                return Encoding.UTF8.GetBytes(name);
+            }
+            using (var stream = new MemoryStream())
+            {
+                using (var archive = new System.IO.Compression.ZipArchive(stream, System.IO.Compression.ZipArchiveMode.Create, true))
+                {
+                    foreach (var asset in assets)
+                    {
+                        using (var writer = new StreamWriter(archive.CreateEntry(asset.Key).Open(), new UTF8Encoding(false)))
+                        {
+                            writer.Write(asset.Value);
+                        }
+                    }
+                }
+                return stream.ToArray();
+            }
         }
 
         private string ServeApi(string method, string path, string query, string body, string session, ServedRequest served, out int status)

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Android bridge (UnityEngine.AndroidJavaObject, AndroidJavaClass, AndroidJNI,
 // AndroidJNIHelper, jvalue): there is no Java device here, so calls do nothing and return defaults;
 // an asked-for Java object is a blank stand-in object, so that chained calls go on returning defaults.
+// The one device value asked for, Settings.Secure's "android_id", is the host's device id (Host.DeviceId).
 using System;
 
 namespace UnityEngine
@@ -30,7 +31,12 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(); }
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            if (m_ClassName == "android.provider.Settings$Secure" && methodName == "getString" && args.Length > 1 && (args[1] as string) == "android_id" && typeof(T) == typeof(string))
+                return (T)(object)Host.DeviceId;
+            return Blank<T>();
+        }
         public T Get<T>(string fieldName) { return Blank<T>(); }
         public T GetStatic<T>(string fieldName) { return Blank<T>(); }
         public IntPtr GetRawObject() { return IntPtr.Zero; }

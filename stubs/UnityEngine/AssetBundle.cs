@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.AssetBundle, AssetBundleRequest and Caching: a
-// bundle holds no real assets here; what is asked of it is a blank placeholder of the asked type. Nothing is cached.
+// bundle holds no art here; what is asked of it is a blank placeholder of the asked type. A bundle file that is a zip
+// archive holds text assets (data files) under their asset paths. Nothing is cached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,14 +11,25 @@ namespace UnityEngine
     {
         static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
         readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>();
+        readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
 
         internal AssetBundle()
         {
         }
 
-        internal static AssetBundle Open(string name)
+        internal static AssetBundle Open(string name, byte[] data = null)
         {
             AssetBundle bundle = new AssetBundle { name = name };
+            if (data != null && data.Length > 4 && data[0] == 'P' && data[1] == 'K')
+            {
+                using (var archive = new System.IO.Compression.ZipArchive(new MemoryStream(data)))
+                    foreach (var entry in archive.Entries)
+                        using (var content = new MemoryStream())
+                        {
+                            entry.Open().CopyTo(content);
+                            bundle.m_Files[entry.FullName] = content.ToArray();
+                        }
+            }
             s_Loaded.Add(bundle);
             return bundle;
         }
@@ -42,10 +54,25 @@ namespace UnityEngine
             string key = type.FullName + ":" + name;
             if (m_Assets.TryGetValue(key, out Object asset) && asset)
                 return asset;
-            asset = Placeholders.Create(type == typeof(Object) ? typeof(GameObject) : type, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
+            if (name != null && m_Files.TryGetValue(name, out byte[] file) && type.IsAssignableFrom(typeof(TextAsset)))
+                return m_Assets[key] = new TextAsset(file) { name = Path.GetFileNameWithoutExtension(name) };
+            asset = Placeholders.Create(type == typeof(Object) ? AssetType(name) : type, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
             if ((object)asset != null)
                 m_Assets[key] = asset;
             return asset;
+        }
+
+        // Asked for as Object, an asset comes as the type its file imports as.
+        static Type AssetType(string name)
+        {
+            switch (Path.GetExtension(name ?? "").ToLowerInvariant())
+            {
+                case ".ogg": case ".wav": case ".mp3": return typeof(AudioClip);
+                case ".png": case ".jpg": case ".tga": case ".psd": return typeof(Texture2D);
+                case ".mat": return typeof(Material);
+                case ".txt": case ".bytes": case ".json": case ".yaml": case ".xml": case ".csv": return typeof(TextAsset);
+                default: return typeof(GameObject);
+            }
         }
 
         public AssetBundleRequest LoadAssetAsync(string name)

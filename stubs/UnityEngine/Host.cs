@@ -12,6 +12,11 @@ namespace UnityEngine
 
         public static float FrameDeltaTime = 1f / 30f;
 
+        // The device's id (Android's android_id): UNITY_DEVICE_ID, else one fixed for this machine and user, so the
+        // next run is the same device. A test may set another.
+        public static string DeviceId = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID")
+            ?? Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).Substring(0, 16).ToLowerInvariant();
+
         // What SceneManager.LoadScene(name) runs after destroying every root object not marked DontDestroyOnLoad.
         public static void RegisterScene(string name, Action build)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.WWW and WWWForm: a real HTTP (or file://) download through HttpTransfer; a
-// coroutine may yield it until done. Its asset bundle is a blank stand-in bundle.
+// coroutine may yield it until done. Its asset bundle is a stand-in bundle opened from the downloaded bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,7 +57,7 @@ namespace UnityEngine
             get
             {
                 if (m_Bundle == null && m_Transfer.IsDone && error == null)
-                    m_Bundle = AssetBundle.Open(Path.GetFileName(Uri.TryCreate(m_Url, UriKind.Absolute, out Uri uri) ? uri.AbsolutePath : m_Url));
+                    m_Bundle = AssetBundle.Open(Path.GetFileName(Uri.TryCreate(m_Url, UriKind.Absolute, out Uri uri) ? uri.AbsolutePath : m_Url), m_Transfer.Data);
                 return m_Bundle;
             }
         }

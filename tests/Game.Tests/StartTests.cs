@@ -1,6 +1,12 @@
-// The starts, as the launcher plays them: the client's scenes against the game-server stand-in.
+// The starts, as the launcher plays them, against the game-server stand-in.
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using ELNONEX;
+using ELNONEX.Event;
+using ELNONEX.StateManagement;
 using ELNONEX.Utils;
+using ri.Networking.Server;
 using UnityEngine;
 using Xunit;
 
@@ -11,28 +17,107 @@ namespace Game.Tests
         [Fact]
         public void ClientStartLoadsMainGameAndEntersInitLoadingState()
         {
-            Host.Reset();
-            var server = GameServer.StandInServer.Start();
             try
             {
-                server.ApplyClientSettings();
+                int served = GameRun.Server.RequestLog.Count;
+                GameRun.StartClient("start-test");
+                GameRun.StepUntil(() => GameRun.Server.RequestLog.Skip(served).Any(r => r.Path.EndsWith("/catalog.txt")), 120);
+
+                // RiEngine.Start registered the services and loaded the language file, whose callback entered
+                // InitLoadingState; its first start-up task asked the stand-in for the bundle catalogue.
+                Assert.IsType<InitLoadingState>(GameRun.ClientState);
+                Assert.True(Services.Has<ELNONEX.HTTPRequests.HttpRequestManager>());
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void NewGuestIsSentToTheTutorialMatchAndItsAccountIsReadBackByTheNextRun()
+        {
+            try
+            {
+                GameRun.StartClient("new-guest");
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is PreloadMainGameState, 900));
+                long userId = GameRun.Server.Read(s => s.FindByDevice("new-guest").UserId);
+                Assert.Equal(0, GameRun.Server.Read(s => (int)s.FindByDevice("new-guest").Data["ftue_progress"]));
+
+                int served = GameRun.Server.RequestLog.Count;
+                GameRun.StartClient("new-guest");
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.RequestLog.Skip(served).Any(r => r.Path.Contains("/profiles/me")), 900));
+                Assert.Equal(userId, GameRun.Server.Read(s => s.FindByDevice("new-guest").UserId));
+                Assert.Equal(1, GameRun.Server.Read(s => s.Accounts.Values.Count(a => a.DeviceId == "new-guest")));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void GuestWhoFinishedTheTutorialReachesTheLobbyWithItsTasks()
+        {
+            try
+            {
+                GameRun.Server.AddGuest("lobby-guest", 2);
+                GameRun.StartClient("lobby-guest");
+                FieldInfo playing = typeof(wipeScreen).GetField("m_isPlaying", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<wipeScreen>().Any(w => (bool)playing.GetValue(w)), 900));
+
+                // The art is not in the tree: the wager screen's prefab holds its three match entries, and the wipe's
+                // animation clip calls OnPlayWipeInTransition; here the test does both.
+                var wager = MainUiManager.Instance.GetView<ELNONEX.UI.Views.WagerMatchSelectView>(ELNONEX.UI.Tasks.WagerMatchSelectUiTask.UI_PREFAB_PATH);
+                wager.WagerMatchInfo = new[] { new GameObject("T1").AddComponent<WagerMatchInfo>(), new GameObject("T2").AddComponent<WagerMatchInfo>(), new GameObject("T3").AddComponent<WagerMatchInfo>() };
+                Object.FindObjectsOfType<wipeScreen>().First(w => (bool)playing.GetValue(w)).OnPlayWipeInTransition();
+
+                var lobby = Assert.IsType<LobbyState>(GameRun.ClientState);
+                Assert.NotNull(lobby.TaskManager.GetTask<ELNONEX.Tasks.LobbyUITask>());
+                Assert.NotNull(lobby.TaskManager.GetTask<ELNONEX.UI.Tasks.MainHudTask>());
+                EventResult current = Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState);
+                Assert.Equal(LobbyState.ETask.LobbyUI, current.Response);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void ServerStartRegistersWithGameLiftAndWaitsIdleAndReady()
+        {
+            string markers = Path.Combine(Path.GetTempPath(), "server-start-test-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(markers);
+            string prefix = ServerStatus.m_location_prefix;
+            try
+            {
+                GameRun.Reset();
+                GameServer.StandInServer server = GameRun.Server;
+                ServerStatus.m_location_prefix = Path.Combine(markers, "RBS_");
                 Launcher.Scenes.Register();
-                Host.LoadScene("InitScene");
-                for (int frame = 0; frame < 120 && !server.RequestLog.Exists(r => r.Path.EndsWith("/catalog.txt")); ++frame)
+                Host.LoadScene("ServerPortBench");
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!File.Exists(ServerStatus.m_location_prefix + "Ready") && clock.Elapsed.TotalSeconds < 30)
                 {
                     Host.Step();
                 }
 
-                // RiEngine.Start registered the services and loaded the language file, whose callback entered
-                // InitLoadingState; its first start-up task asked the stand-in for the bundle catalogue.
-                Assert.IsType<InitLoadingState>(RiEngine.Instance.StateMgr.CurrentState);
-                Assert.True(Services.Has<ELNONEX.HTTPRequests.HttpRequestManager>());
-                Assert.Contains(server.RequestLog, r => r.Path.EndsWith("/catalog.txt"));
+                Assert.Equal(ServerStatus.Status.Ready, ServerStatus.CurrentStatus);
+                var states = (StateManager)typeof(ServerStartup).GetField("m_stateMgr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ServerStartup.Instance);
+                Assert.IsType<DedicatedServerIdleState>(states.CurrentState);
+                Assert.InRange(ServerStartup.GameLiftPort, 3000, 5000);
+                Assert.True(Services.Has<ELNONEX.Networking.Server.DedicatedServer>());
             }
             finally
             {
-                server.Stop();
-                Host.Reset();
+                if (Services.Has<ELNONEX.Networking.Server.DedicatedServer>())
+                {
+                    Services.Get<ELNONEX.Networking.Server.DedicatedServer>().Destroy();
+                }
+                ServerStatus.m_location_prefix = prefix;
+                Directory.Delete(markers, true);
+                GameRun.Reset();
             }
         }
     }

@@ -21,7 +21,8 @@ namespace ri.Networking.Server
             Count
         }
 
-        private const string m_location_prefix = "/tmp/RBS_";
+        // The marker files sit in /tmp; a test points this at a folder of its own.
+        public static string m_location_prefix = "/tmp/RBS_";
 
         private static Status m_currentStatus = Status.Invalid;
         public static Status CurrentStatus

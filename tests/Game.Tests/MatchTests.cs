@@ -1,0 +1,268 @@
+// Match play: the AI's behaviour trees as the parser builds them and the tree runs them, the AI data the game
+// ships, and a game flow from kick-off to its end.
+using System.Collections.Generic;
+using ELNONEX;
+using ELNONEX.AI;
+using ELNONEX.AI.Core;
+using ELNONEX.AI.Parser;
+using ELNONEX.Event;
+using ELNONEX.Utils;
+using BulletUnity;
+using UnityEngine;
+using Xunit;
+using static ELNONEX.RB.Enums;
+
+namespace Game.Tests
+{
+    public class MatchTests
+    {
+        static NodeResult Run(BehaviorTree tree, Node root, AiData data, int maxTicks = 10)
+        {
+            NodeResult result = NodeResult.Invalid;
+            tree.Start(root, r => result = r);
+            for (int tick = 0; tick < maxTicks && result == NodeResult.Invalid; ++tick)
+            {
+                tree.Tick(data);
+            }
+            return result;
+        }
+
+        [Fact]
+        public void ParsedTreeTakesTheSequenceSelectorAndDecoratorBranchesOfItsConditions()
+        {
+            var parser = new BehaviorParser();
+            parser.addNodeBank<IsTipOff>();
+            parser.addNodeBank<Log>();
+            // Tip-off: the first sequence succeeds. Otherwise its first child fails, the selector tries the
+            // Not branch (IsTipOff fails, so Not succeeds).
+            const string text =
+                "<Selector>" +
+                "  <Sequence><IsTipOff/><Log msg=\"kick-off\"/></Sequence>" +
+                "  <Sequence><Not><IsTipOff/></Not><Success><IsTipOff/></Success><Log/></Sequence>" +
+                "</Selector>";
+            var vehicle = new VehicleAIData();
+            var data = new AiData { Data = vehicle };
+
+            Node root;
+            BehaviorTree tree = parser.CreateFromText(text, out root);
+            Assert.IsType<ELNONEX.AI.Composites.Selector>(root);
+            Assert.Equal(NodeResult.Success, Run(tree, root, data));
+
+            vehicle.SetTipOff(false);
+            Assert.Equal(NodeResult.Success, Run(tree, root, data));
+
+            // Without the Not the second branch fails as well, and so does the selector.
+            tree = parser.CreateFromText("<Selector><IsTipOff/><Sequence><Log/><IsTipOff/></Sequence></Selector>", out root);
+            Assert.Equal(NodeResult.Failure, Run(tree, root, data));
+            // Without vehicle data the condition fails, and the Not decorator turns it into success.
+            tree = parser.CreateFromText("<Not><IsTipOff/></Not>", out root);
+            Assert.Equal(NodeResult.Success, Run(tree, root, new AiData()));
+
+            // A Repeat runs its children count times over and succeeds after the last round.
+            tree = parser.CreateFromText("<Repeat count=\"3\"><Log/></Repeat>", out root);
+            Assert.Equal(NodeResult.Success, Run(tree, root, data));
+        }
+
+        [Fact]
+        public void ParserRejectsUnknownNodesBadAttributesAndWrongChildCounts()
+        {
+            var parser = new BehaviorParser();
+            parser.addNodeBank<IsTipOff>();
+            parser.addNodeBank<Log>();
+            Node root;
+
+            Assert.Null(parser.CreateFromText("<Sequence><Fly/></Sequence>", out root));
+            Assert.Null(root);
+            Assert.Null(parser.CreateFromText("<Sequence><Log level=\"1\"/></Sequence>", out root));
+            Assert.Null(parser.CreateFromText("<Sequence><IsTipOff><Log/></IsTipOff></Sequence>", out root));
+            Assert.Null(parser.CreateFromText("<Not><Log/><Log/></Not>", out root));
+            Assert.Null(parser.CreateFromText("<Selector/>", out root));
+            Assert.Null(parser.CreateFromText("", out root));
+        }
+
+        [Fact]
+        public void ShippedBehaviourOfEachRoleParsesWithTheNodesTheWorldRegisters()
+        {
+            Services.Set(new EventManager());
+            Services.Set(new ResourceManager());
+            var parser = Services.Set(new BehaviorParser());
+            try
+            {
+                new WorldSimulator();
+                var names = new List<string>();
+                foreach (string role in new[] { "DefenseClearer", "Goalie", "OffenseShooter", "OffensePositioner" })
+                {
+                    names.Add(role + "_default");
+                }
+                names.AddRange(new[] { "CoinGame_easy", "CoinGame_normal", "CoinGame_hard" });
+
+                foreach (string name in names)
+                {
+                    Node root;
+                    Assert.NotNull(parser.CreateFromResource(name, out root));
+                    Assert.NotNull(root);
+                }
+            }
+            finally
+            {
+                WorldSimulator.instance = null;
+                Services.Reset<BehaviorParser>();
+                Services.Reset<ResourceManager>();
+            }
+        }
+
+        [Fact]
+        public void AiServiceLoadsTheAiDataFromItsBundle()
+        {
+            Host.Reset();
+            GameServer.StandInServer server = GameRun.Server;
+            var events = Services.Set(new EventManager());
+            Services.Set(new ResourceManager());
+            var listener = new EventListener();
+            bool loaded = false;
+            listener.ListenForEvent(EGameEvents.AI_LOADED, ok => { loaded = true; return null; });
+            try
+            {
+                // The "ai" bundle as the client downloads it from the bucket and keeps it among the loaded bundles.
+                var download = new WWW(server.BucketUrl + "/AssetBundles/prod/1.0.0/android/ai");
+                for (int frame = 0; frame < 500 && !download.isDone; ++frame)
+                {
+                    System.Threading.Thread.Sleep(10);
+                }
+                AssetBundleRequest.allLoadedBundles["ai"] = download.assetBundle;
+
+                var ai = new ELNONEX.AI.Utility.AIService();
+                ai.load();
+                for (int frame = 0; frame < 10 && !loaded; ++frame)
+                {
+                    events.SendEvent(EGameEvents.Update, Time.deltaTime);
+                }
+
+                Assert.True(loaded);
+            }
+            finally
+            {
+                AssetBundleRequest.allLoadedBundles.Remove("ai");
+                listener.Destroy();
+                Host.Reset();
+            }
+        }
+
+        static GameObject Body<T>(string name, string tag, Vector3 position, Vector3 scale, bool sphere) where T : Component
+        {
+            var gameObject = new GameObject(name);
+            gameObject.tag = tag;
+            gameObject.transform.position = position;
+            if (sphere)
+            {
+                gameObject.AddComponent<BSphereShape>().LocalScaling = scale;
+            }
+            else
+            {
+                gameObject.AddComponent<BBoxShape>().LocalScaling = scale;
+            }
+            gameObject.AddComponent<T>();
+            return gameObject;
+        }
+
+        [Fact]
+        public void FreePlayFlowKicksOffScoresTheBallDrivenIntoTheGoalAndEnds()
+        {
+            Host.Reset();
+            // No player signed in: the sound settings are off.
+            Services.Reset<PlayerManager>();
+            var events = Services.Set(new EventManager());
+            Services.Set(new TimerManager());
+            var data = Services.Set(new MainGameDataManager());
+            Services.Set(new NetworkDataManager()).GameMode = GameMode.Practice_FreePlay;
+            Services.Set(new MatchVariablesDataObject());
+            Services.Set(new GameVehicleManager());
+            Services.Set(new DoorManager());
+            Services.Set(new AccoladeManager());
+            Services.Set(new BehaviorParser());
+            Services.Set(new ResourceManager());
+            // The managers the MainGame scene holds on its object tagged "Manager".
+            var managers = new GameObject("Manager");
+            managers.tag = "Manager";
+            managers.AddComponent<PopupManager>();
+            // The sound table the app data hands the sound manager: one clip a sound.
+            var sounds = new List<ELNONEX.RB.Data.SFXSettings.SFXData>();
+            foreach (SoundManager.SFX_DEFINE sound in System.Enum.GetValues(typeof(SoundManager.SFX_DEFINE)))
+            {
+                sounds.Add(new ELNONEX.RB.Data.SFXSettings.SFXData { Index = (int)sound, AudioName = sound.ToString() });
+            }
+            managers.AddComponent<SoundManager>().SetSfxSettings(new ELNONEX.RB.Data.SFXSettings.SFXDataRoot { datas = sounds.ToArray() });
+            managers.AddComponent<BuildScenes>();
+            new GameObject("SDK").AddComponent<GameSettingsService>();
+            var world = new WorldSimulator();
+            var steps = new List<GameStep>();
+            var listener = new EventListener();
+            listener.ListenForEvent(EGameEvents.MainGame_GameStepChanged, step => { steps.Add((GameStep)step); return null; });
+            bool exited = false;
+            listener.ListenForEvent(EGameEvents.MainGame_ExitClick, nothing => { exited = true; return null; });
+            IGameFlowManager flow = null;
+            try
+            {
+                // The arena as its scene holds it: the ground, the red goal's trigger and the ball in midfield.
+                Body<BCollisionObject>("Ground", "Ground", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 60), false);
+                Body<Door>("RedGoal", "Untagged", new Vector3(0, 2, -20.5f), new Vector3(9, 4, 5), false);
+                var ball = Body<BRigidBody>("Ball", "Ball", new Vector3(0, 1, 0), Vector3.one, true);
+                ball.GetComponent<BRigidBody>().mass = 1;
+
+                // BulletPhysWorldState: the flow of the mode, then each frame the physics step and the flow's update.
+                flow = data.GetGameFlowManager(GameMode.Practice_FreePlay);
+                System.Action frame = () =>
+                {
+                    Host.Step();
+                    world.StepSimulation();
+                    events.SendEvent(EGameEvents.MainGame_Update, Time.deltaTime);
+                    flow.Update(Time.deltaTime);
+                };
+                for (int i = 0; i < 3; ++i)
+                {
+                    frame();
+                }
+                Assert.Equal(GameStep.CountDownToStart, flow.GetCurrentStep());
+                events.SendEvent(EGameEvents.MainGame_CountDownOver);
+                frame();
+                Assert.Equal(GameStep.Playing, flow.GetCurrentStep());
+                Assert.Equal(new[] { GameStep.Init, GameStep.Preparing, GameStep.CountDownToStart, GameStep.Playing }, steps);
+
+                // The ball rolls into the red goal: the goal's trigger scores it for red.
+                ball.GetComponent<BRigidBody>().velocity = new Vector3(0, 0, -30);
+                for (int i = 0; i < 120 && flow.GetCurrentStep() == GameStep.Playing; ++i)
+                {
+                    frame();
+                }
+                Assert.Equal(GameStep.Scored, flow.GetCurrentStep());
+                Assert.Equal(1, data.GetTeamScore(ri.MainGame.TeamType.Red));
+                Assert.Equal(0, data.GetTeamScore(ri.MainGame.TeamType.Blue));
+
+                // Three seconds later the replay runs; a touch ends it and the next round counts down.
+                for (int i = 0; i < 400 && flow.GetCurrentStep() == GameStep.Scored; ++i)
+                {
+                    frame();
+                }
+                Assert.Equal(GameStep.Replay, flow.GetCurrentStep());
+                events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
+                frame();
+                Assert.Equal(GameStep.CountDownToStart, flow.GetCurrentStep());
+
+                // Free play ends when the player confirms leaving.
+                events.SendEvent(EGameEvents.NewsCenter_RequestOK);
+                Assert.True(exited);
+            }
+            finally
+            {
+                if (flow != null)
+                {
+                    flow.Destroy();
+                }
+                listener.Destroy();
+                WorldSimulator.instance = null;
+                Time.timeScale = 1f;
+                Host.Reset();
+            }
+        }
+    }
+}
