@@ -55,6 +55,27 @@ namespace Game.Tests
             Host.LoadScene("InitScene");
         }
 
+        /// <summary>
+        /// Plays the client's start for a guest who finished the tutorial until the lobby is entered. The art is not in
+        /// the tree: the wager screen's prefab holds its three match entries, and the wipe's animation clip calls
+        /// OnPlayWipeInTransition; here the test does both.
+        /// </summary>
+        public static ELNONEX.StateManagement.LobbyState StartInLobby(string deviceId)
+        {
+            Server.AddGuest(deviceId, 2);
+            StartClient(deviceId);
+            System.Reflection.FieldInfo playing = typeof(wipeScreen).GetField("m_isPlaying", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Func<wipeScreen> wiping = () => Array.Find(UnityEngine.Object.FindObjectsOfType<wipeScreen>(), w => (bool)playing.GetValue(w));
+            if (!StepUntil(() => wiping() != null, 900))
+            {
+                return null;
+            }
+            var wager = MainUiManager.Instance.GetView<ELNONEX.UI.Views.WagerMatchSelectView>(ELNONEX.UI.Tasks.WagerMatchSelectUiTask.UI_PREFAB_PATH);
+            wager.WagerMatchInfo = new[] { new GameObject("T1").AddComponent<WagerMatchInfo>(), new GameObject("T2").AddComponent<WagerMatchInfo>(), new GameObject("T3").AddComponent<WagerMatchInfo>() };
+            wiping().OnPlayWipeInTransition();
+            return ClientState as ELNONEX.StateManagement.LobbyState;
+        }
+
         public static bool StepUntil(Func<bool> done, int maxFrames)
         {
             for (int frame = 0; frame < maxFrames; ++frame)

@@ -61,16 +61,7 @@ namespace Game.Tests
         {
             try
             {
-                GameRun.Server.AddGuest("lobby-guest", 2);
-                GameRun.StartClient("lobby-guest");
-                FieldInfo playing = typeof(wipeScreen).GetField("m_isPlaying", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<wipeScreen>().Any(w => (bool)playing.GetValue(w)), 900));
-
-                // The art is not in the tree: the wager screen's prefab holds its three match entries, and the wipe's
-                // animation clip calls OnPlayWipeInTransition; here the test does both.
-                var wager = MainUiManager.Instance.GetView<ELNONEX.UI.Views.WagerMatchSelectView>(ELNONEX.UI.Tasks.WagerMatchSelectUiTask.UI_PREFAB_PATH);
-                wager.WagerMatchInfo = new[] { new GameObject("T1").AddComponent<WagerMatchInfo>(), new GameObject("T2").AddComponent<WagerMatchInfo>(), new GameObject("T3").AddComponent<WagerMatchInfo>() };
-                Object.FindObjectsOfType<wipeScreen>().First(w => (bool)playing.GetValue(w)).OnPlayWipeInTransition();
+                GameRun.StartInLobby("lobby-guest");
 
                 var lobby = Assert.IsType<LobbyState>(GameRun.ClientState);
                 Assert.NotNull(lobby.TaskManager.GetTask<ELNONEX.Tasks.LobbyUITask>());
