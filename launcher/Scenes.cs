@@ -15,7 +15,7 @@ namespace Launcher
         {
             { "InitScene", new[] { "InitScene: InitScene" } },
             { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes VoiceManager",
-                "Directional Light: UnityEngine.Light", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
+                "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
             { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager" } },
         };

@@ -1394,7 +1394,7 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
         if (pIsCollision)
         {
             //trigger hit ball event          
-            Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.MainGame_Car2BallCollision, this, false);
+            Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.MainGame_OnHitBall, this, false);
 
             //On hit ball trigger trail
             if (null != m_mgdmService.Ball)

@@ -76,6 +76,7 @@ public class CreateMatchService
 		m_eventListener = new GameEventListener();
 		m_eventListener.ListenForEvent(EGameEvents.MatchMaking_UpdatePing, OnUpdatePvpServers);
 		m_eventListener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_STARTED, OnMatchmakingStarted);
+		m_eventListener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_PENDING, OnMatchmakingMatchPending);
 		m_eventListener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_READY, OnMatchmakingMatchReady);
 		m_eventListener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_CANCELED, OnMatchmakingEnded);
 		m_eventListener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_TIMEOUT, OnMatchmakingEnded);
@@ -1001,6 +1002,20 @@ public class CreateMatchService
 			m_status = LobbyStatus.InRoom;
 		}
 		m_pendingDomain = string.Empty;
+		return null;
+	}
+
+	/// <summary>
+	/// Matchmaking proposed a match: the queued player answers ready for it.
+	/// </summary>
+	private EventResult OnMatchmakingMatchPending(object eventData)
+	{
+		MatchmakingPending pending = eventData as MatchmakingPending;
+		if (pending == null || m_status != LobbyStatus.InMatchmakingQueue)
+		{
+			return null;
+		}
+		new SendMatchMakingReady().Send(pending.matchId, null);
 		return null;
 	}
 

@@ -116,7 +116,7 @@ public class MainGameBeginingTask : ELNONEX.StateManagement.Task {
                 if (m_remainTime <= 0){
                     SendCountDownEvent();
                     if (Services.Get<EventManager>() != null) {
-                        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_CountDown_Start);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_CountDownOver);
                     }
                 }
                 else{

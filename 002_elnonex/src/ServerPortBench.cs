@@ -160,6 +160,20 @@ public class ServerPortBench : MonoBehaviour
         // Must be set before the scene loads, because ServerStartup reads GameLiftPort when it
         // registers with GameLift.
         ELNONEX.ServerStartup.GameLiftPort = port;        
+        ELNONEX.HTTPRequests.HttpRequestManager.SERVER_PVP_PORT = port;
+        if (m_gameLiftSetting != null)
+        {
+            ELNONEX.HTTPRequests.HttpRequestManager.SERVER_HOST_NAME = m_gameLiftSetting.CONF_PVP_HOSTNAME;
+            // The server's own requests go to the APIs it was started with.
+            if (!string.IsNullOrEmpty(m_gameLiftSetting.CONF_GENERAL_API_URL))
+            {
+                Environment.SetEnvironmentVariable("GAME_API_URL", m_gameLiftSetting.CONF_GENERAL_API_URL);
+            }
+            if (!string.IsNullOrEmpty(m_gameLiftSetting.CONF_SC_API_URL))
+            {
+                Environment.SetEnvironmentVariable("GAME_SC_API_URL", m_gameLiftSetting.CONF_SC_API_URL);
+            }
+        }
         SceneManager.LoadScene("DedicatedServer");
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers (which can't be had): the chat line, a small IRC server. It
 // registers a client (NOTICE, NICK, PING/PONG, USER, MODE), answers JOIN and PART, relays PRIVMSG
-// to a channel's other members or to one nick, and keeps each channel's history for chat/{channel}.
+// to a channel's other members or to one nick, and keeps each channel's history (texts in Base64, as the client reads them) for chat/{channel}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -222,7 +222,7 @@ namespace GameServer
                         history = new List<JsonObject>();
                         m_server.State.ChatHistory[target.Substring(1)] = history;
                     }
-                    history.Add(new JsonObject { ["sender"] = connection.Name, ["text"] = text, ["Timestamp"] = GameServerState.Now() });
+                    history.Add(new JsonObject { ["sender"] = connection.Name, ["text"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)), ["Timestamp"] = GameServerState.Now() });
                 }
             }
             foreach (var receiver in receivers)

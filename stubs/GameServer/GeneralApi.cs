@@ -34,6 +34,7 @@ namespace GameServer
 
             m_server.Map("GET", "profiles/me", GetMyProfile);
             m_server.Map("POST", "profiles/me", SetMyProfile);
+            m_server.Map("POST", "profiles/me/username", ChangeUserName);
             m_server.Map("GET", "profiles/users", GetUsers);
             m_server.Map("GET", "profiles/users/{userId}", GetUser);
             m_server.Map("GET", "profiles/query", QueryUsers);
@@ -307,6 +308,21 @@ namespace GameServer
                 }
             }
             return account.Data.DeepClone();
+        }
+
+        /// <summary>profiles/me/username: the name the player chose becomes the name others see
+        /// (appDisplayName); answers the profile.</summary>
+        private JsonNode ChangeUserName(ApiRequest request)
+        {
+            Account account = request.RequireAccount();
+            string name = StandInJson.Str(request.BodyValue("username"));
+            if (string.IsNullOrEmpty(name))
+            {
+                throw ApiError.BadRequest("bad_request", "username is missing");
+            }
+            account.Profile["appDisplayName"] = name;
+            account.Profile["autoAppDisplayName"] = false;
+            return account.Profile.DeepClone();
         }
 
         /// <summary>profiles/users?ids=1,2&amp;fields=a,b: each user's profile with the asked data
@@ -746,6 +762,7 @@ namespace GameServer
 
         // ------------------------------------------------------------------ chat, iap, push, coupons, daily reward
 
+        /// <summary>chat/{channel}?max=n: the channel's last n lines, newest first.</summary>
         private JsonNode GetChatHistory(ApiRequest request)
         {
             string channel = request.Value("channel");
@@ -756,7 +773,7 @@ namespace GameServer
             return new JsonObject
             {
                 ["channel"] = channel,
-                ["history"] = StandInJson.Array(history.Skip(Math.Max(0, history.Count - max))),
+                ["history"] = StandInJson.Array(history.Skip(Math.Max(0, history.Count - max)).Reverse()),
             };
         }
 

@@ -1,8 +1,9 @@
 // Stand-in for the game's servers (which can't be had): the data a fresh stand-in starts with, in its
-// plainest working form: each app data section the client reads (empty lists where the game's own
-// tables would be, a tutorial stadium named "FTUE" and one other), one local matchmaking location,
-// the arenas, and one starter car and a default part of each type in the item catalogue. Tests and the launcher may change
-// StandInServer.State before the client asks.
+// plainest working form: each app data section the client reads (a sound-effect entry for each sound the
+// game plays, one car with its body and wheels, empty lists where the game's own tables would be, a
+// tutorial stadium named "FTUE", one other and a free practice one), one local matchmaking location, the
+// arenas, the training medals, and one starter car and a default part of each type in the item catalogue.
+// Tests and the launcher may change StandInServer.State before the client asks.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -18,17 +19,17 @@ namespace GameServer
             { "group_match_cost_new", """{"costs": []}""" },
             { "daily_reward_settings", """{"duration": 86400, "hard_currency": 5, "bill_limit": 0}""" },
             { "analytics_event_whitelist", """{"events": []}""" },
-            { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "Arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "Arena2", "aiLevel": 1}]}""" },
-            { "stadium_goal_celebrate", """{"goalCelebrates": []}""" },
+            { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 3, "displayName": "Practice", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}]}""" },
+            { "stadium_goal_celebrate", """{"goalCelebrates": [{"sku": "arena2", "assetPath": "Assets/Bundles/GoalCelebrate/GoalCelebrate_arena2.prefab", "assetBundle": "goal_celebrate"}]}""" },
             { "iap_settings", """{"datas": []}""" },
             { "car_res_boostTrail", """{"list": []}""" },
             { "car_flip_effect", """{"list": []}""" },
             { "bgm_setting", """{"datas": [{"Index": 1, "AudioName": "BGM 01", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_01.ogg"}, {"Index": 2, "AudioName": "BGM 02", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_02.ogg"}]}""" },
-            { "sfx_setting", """{"datas": []}""" },
-            { "car_res_settings", """{"datas": [{"id": 1}]}""" },
-            { "car_res_classification", """{"datas": []}""" },
+            { "sfx_setting", """{"datas": [{"Index": 2, "AudioName": "SFX_CLICK", "Path": "Assets/Bundles/Music/SFX_CLICK.ogg"}, {"Index": 3, "AudioName": "SFX_COLLISION", "Path": "Assets/Bundles/Music/SFX_COLLISION.ogg"}, {"Index": 5, "AudioName": "SFX_CHEERING", "Path": "Assets/Bundles/Music/SFX_CHEERING.ogg"}, {"Index": 9, "AudioName": "SFX_ACTIVATE_CAR", "Path": "Assets/Bundles/Music/SFX_ACTIVATE_CAR.ogg"}, {"Index": 11, "AudioName": "SFX_BOOST_2", "Path": "Assets/Bundles/Music/SFX_BOOST_2.ogg"}, {"Index": 12, "AudioName": "SFX_BOOST_FULL", "Path": "Assets/Bundles/Music/SFX_BOOST_FULL.ogg"}, {"Index": 13, "AudioName": "SFX_BOOST_PARTIAL", "Path": "Assets/Bundles/Music/SFX_BOOST_PARTIAL.ogg"}, {"Index": 14, "AudioName": "SFX_BRAKES", "Path": "Assets/Bundles/Music/SFX_BRAKES.ogg"}, {"Index": 15, "AudioName": "SFX_CAMERA_SWITCH", "Path": "Assets/Bundles/Music/SFX_CAMERA_SWITCH.ogg"}, {"Index": 16, "AudioName": "SFX_CAR_CHOICE", "Path": "Assets/Bundles/Music/SFX_CAR_CHOICE.ogg"}, {"Index": 17, "AudioName": "SFX_CAR_COLLISION", "Path": "Assets/Bundles/Music/SFX_CAR_COLLISION.ogg"}, {"Index": 20, "AudioName": "SFX_COINS", "Path": "Assets/Bundles/Music/SFX_COINS.ogg"}, {"Index": 25, "AudioName": "SFX_CROWD", "Path": "Assets/Bundles/Music/SFX_CROWD.ogg"}, {"Index": 26, "AudioName": "SFX_CROWD_REACT", "Path": "Assets/Bundles/Music/SFX_CROWD_REACT.ogg"}, {"Index": 27, "AudioName": "SFX_DEFEATED", "Path": "Assets/Bundles/Music/SFX_DEFEATED.ogg"}, {"Index": 28, "AudioName": "SFX_DOUBLE_JUMP", "Path": "Assets/Bundles/Music/SFX_DOUBLE_JUMP.ogg"}, {"Index": 30, "AudioName": "SFX_GAME_EDN", "Path": "Assets/Bundles/Music/SFX_GAME_EDN.ogg"}, {"Index": 32, "AudioName": "SFX_GOAL_WITH_CROWD", "Path": "Assets/Bundles/Music/SFX_GOAL_WITH_CROWD.ogg"}, {"Index": 34, "AudioName": "SFX_IDLING_ENGINE", "Path": "Assets/Bundles/Music/SFX_IDLING_ENGINE.ogg"}, {"Index": 37, "AudioName": "SFX_NO_BOOST", "Path": "Assets/Bundles/Music/SFX_NO_BOOST.ogg"}, {"Index": 38, "AudioName": "SFX_OPPONENTS_JOINGING", "Path": "Assets/Bundles/Music/SFX_OPPONENTS_JOINGING.ogg"}, {"Index": 39, "AudioName": "SFX_POINTS_RECEIVED", "Path": "Assets/Bundles/Music/SFX_POINTS_RECEIVED.ogg"}, {"Index": 42, "AudioName": "SFX_TIRE_SQUEEL_LOOP", "Path": "Assets/Bundles/Music/SFX_TIRE_SQUEEL_LOOP.ogg"}, {"Index": 43, "AudioName": "SFX_UI_1", "Path": "Assets/Bundles/Music/SFX_UI_1.ogg"}, {"Index": 44, "AudioName": "SFX_UI_2", "Path": "Assets/Bundles/Music/SFX_UI_2.ogg"}, {"Index": 45, "AudioName": "SFX_UI_3", "Path": "Assets/Bundles/Music/SFX_UI_3.ogg"}, {"Index": 46, "AudioName": "SFX_UI_4", "Path": "Assets/Bundles/Music/SFX_UI_4.ogg"}, {"Index": 47, "AudioName": "SFX_UI_5", "Path": "Assets/Bundles/Music/SFX_UI_5.ogg"}, {"Index": 48, "AudioName": "SFX_VICTORY_STRINGER", "Path": "Assets/Bundles/Music/SFX_VICTORY_STRINGER.ogg"}, {"Index": 49, "AudioName": "SFX_COUNTDOWN_START", "Path": "Assets/Bundles/Music/SFX_COUNTDOWN_START.ogg"}, {"Index": 50, "AudioName": "SFX_BALL_HIT_2", "Path": "Assets/Bundles/Music/SFX_BALL_HIT_2.ogg"}, {"Index": 51, "AudioName": "SFX_GAS_2", "Path": "Assets/Bundles/Music/SFX_GAS_2.ogg"}, {"Index": 52, "AudioName": "SFX_JUMP", "Path": "Assets/Bundles/Music/SFX_JUMP.ogg"}, {"Index": 53, "AudioName": "SFX_JUMP_LAND_2", "Path": "Assets/Bundles/Music/SFX_JUMP_LAND_2.ogg"}, {"Index": 54, "AudioName": "SCC_COUNT_DOWN_CROWD", "Path": "Assets/Bundles/Music/SCC_COUNT_DOWN_CROWD.ogg"}, {"Index": 55, "AudioName": "SCC_CROWD_AWW", "Path": "Assets/Bundles/Music/SCC_CROWD_AWW.ogg"}, {"Index": 56, "AudioName": "SCC_CROWD_INTENSIFYING", "Path": "Assets/Bundles/Music/SCC_CROWD_INTENSIFYING.ogg"}, {"Index": 57, "AudioName": "SFX_COUNTDOWN_1SEC", "Path": "Assets/Bundles/Music/SFX_COUNTDOWN_1SEC.ogg"}, {"Index": 58, "AudioName": "SFX_HORN1_1A", "Path": "Assets/Bundles/Music/SFX_HORN1_1A.ogg"}, {"Index": 60, "AudioName": "SFX_GARAGE_EXPAND", "Path": "Assets/Bundles/Music/SFX_GARAGE_EXPAND.ogg"}, {"Index": 61, "AudioName": "SFX_DAILY_BONUS", "Path": "Assets/Bundles/Music/SFX_DAILY_BONUS.ogg"}, {"Index": 62, "AudioName": "SFX_DAILY_BONUS_TIME_NOT_OVER", "Path": "Assets/Bundles/Music/SFX_DAILY_BONUS_TIME_NOT_OVER.ogg"}, {"Index": 63, "AudioName": "SFX_GACHA_INTO", "Path": "Assets/Bundles/Music/SFX_GACHA_INTO.ogg"}, {"Index": 64, "AudioName": "SFX_GACHA_START_SPIN", "Path": "Assets/Bundles/Music/SFX_GACHA_START_SPIN.ogg"}, {"Index": 65, "AudioName": "SFX_GACHA_SPINNING", "Path": "Assets/Bundles/Music/SFX_GACHA_SPINNING.ogg"}, {"Index": 66, "AudioName": "SFX_GACHA_STOP_SPINNING_1", "Path": "Assets/Bundles/Music/SFX_GACHA_STOP_SPINNING_1.ogg"}, {"Index": 67, "AudioName": "SFX_GACHA_STOP_SPINNING_2", "Path": "Assets/Bundles/Music/SFX_GACHA_STOP_SPINNING_2.ogg"}, {"Index": 68, "AudioName": "SFX_GACHA_STOP_SPINNING_3", "Path": "Assets/Bundles/Music/SFX_GACHA_STOP_SPINNING_3.ogg"}, {"Index": 69, "AudioName": "SFX_GACHA_WIN_COIN", "Path": "Assets/Bundles/Music/SFX_GACHA_WIN_COIN.ogg"}, {"Index": 70, "AudioName": "SFX_GACHA_WIN_CAR", "Path": "Assets/Bundles/Music/SFX_GACHA_WIN_CAR.ogg"}, {"Index": 71, "AudioName": "SFX_COINS_AWARDED", "Path": "Assets/Bundles/Music/SFX_COINS_AWARDED.ogg"}]}""" },
+            { "car_res_settings", """{"datas": [{"id": 1, "classification": "Sedan", "wheelType": "Sedan"}]}""" },
+            { "car_res_classification", """{"datas": [{"id": "Sedan", "bodyResPath": "Sedan/Sedan"}]}""" },
             { "car_res_vehicleType", """{"datas": []}""" },
-            { "car_res_wheelType", """{"datas": []}""" },
+            { "car_res_wheelType", """{"datas": [{"id": "Sedan", "wheelResourcePath": "Sedan/Sedan_Wheel"}]}""" },
             { "car_res_wheelMaterial", """{"datas": []}""" },
             { "car_res_lightType", """{"datas": []}""" },
             { "car_res_pipeFlame", """{"datas": []}""" },
@@ -73,6 +74,7 @@ namespace GameServer
             state.Locations.Add(new JsonObject { ["name"] = "local", ["label"] = "Local", ["ping"] = StandInServer.Host });
             state.Arenas.Add(Arena(1, "FTUE"));
             state.Arenas.Add(Arena(2, "Arena2"));
+            state.Arenas.Add(Arena(3, "Practice", "practice"));
             state.Catalogue.Add(new JsonObject
             {
                 ["id"] = 1,
@@ -89,6 +91,20 @@ namespace GameServer
             state.Catalogue.Add(Part(3, "None", "Topper"));
             state.Catalogue.Add(Part(4, "Default", "Wheel"));
             state.Catalogue.Add(Part(5, "explosion_default", "Explosion"));
+            // The medals of the eight trainings (the hit-ball drills, then the training screen's cards), each paying coins.
+            int achievementId = 1;
+            for (int training = 1; training <= 8; ++training)
+            {
+                foreach (string medal in new[] { "Bronze", "Silver", "Gold" })
+                {
+                    state.Achievements.Add(new JsonObject
+                    {
+                        ["id"] = achievementId++,
+                        ["name"] = "Training" + training + "_" + medal,
+                        ["changes"] = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "soft_currency", ["data"] = "10" } },
+                    });
+                }
+            }
         }
 
         private static JsonObject Part(int id, string sku, string partType)
@@ -109,13 +125,13 @@ namespace GameServer
             };
         }
 
-        private static JsonObject Arena(int id, string name)
+        private static JsonObject Arena(int id, string name, string category = "arena")
         {
             return new JsonObject
             {
                 ["id"] = id,
                 ["name"] = name,
-                ["category"] = "arena",
+                ["category"] = category,
                 ["permissions"] = new JsonArray { "play" },
                 ["data"] = new JsonObject { ["entry_fee"] = 0, ["hard_currency_fee"] = 0, ["winning_cut_percent"] = 0, ["humans_only"] = 0 },
                 ["translated"] = new JsonObject(),

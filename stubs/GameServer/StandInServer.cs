@@ -63,9 +63,12 @@ namespace GameServer
             "ui_mainhud", "ui_social", "ui_ftue", "ui_tournament", "ui_sharecode", "ui_settingui", "ui_joinmatchui",
             "ui_gameresult", "ui_carupgrade", "ui_chestanimation", "ui_levelup", "ui_musicwave", "ui_playgame",
             "ui_minigameselect", "ui_wagermatchselect", "ui_matchmaking", "ui_matchsearch", "ui_logoloading",
-            "ui_announcement", "ui_calendar", "ui_profile", "ui_friendsui", "ui_chatui", "ui_newscenterui",
+            "ui_announcement", "ui_calendar", "ui_profile", "ui_friendsui", "ui_chatui", "ui_chatmessage", "ui_newscenterui",
             "atlas", "atlas_common", "atlas_tier", "atlas_garage_trail_icon", "music", "localization",
-            "chest_ftue", "chest_silver", "chest_gacha", "ai", "lobbypodium",
+            "chest_ftue", "chest_silver", "chest_gacha", "ai", "lobbypodium", "arena2_bullet",
+            "assets/bundles/car/sedan/sedan", "assets/bundles/car/sedan/sedan_wheel", "assets/bundles/car/common/engine_glow",
+            "assets/bundles/prefabs/bulletvehicle", "assets/bundles/cubemaps/cubemap_scene",
+            "assets/bundles/prefabs/ball", "skybox/skybox_arena2", "goal_celebrate", "ui_matchfinalcountdown",
         };
 
         /// <summary>The data files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest
@@ -355,7 +358,8 @@ namespace GameServer
                 status = 200;
                 return Encoding.UTF8.GetBytes(BundleCatalog);
             }
-            string bundleName = path.Substring(path.LastIndexOf('/') + 1);
+            // The bundle's name is the path after <env>/<version>/<platform>/ (a car's is a path of its own).
+            string bundleName = string.Join("/", path.Split('/').Skip(6));
             if (path.StartsWith("/cdn/AssetBundles/") && Bundles.Contains(bundleName))
             {
                 status = 200;

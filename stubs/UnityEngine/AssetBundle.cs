@@ -70,6 +70,7 @@ namespace UnityEngine
                 case ".ogg": case ".wav": case ".mp3": return typeof(AudioClip);
                 case ".png": case ".jpg": case ".tga": case ".psd": return typeof(Texture2D);
                 case ".mat": return typeof(Material);
+                case ".cubemap": return typeof(Cubemap);
                 case ".txt": case ".bytes": case ".json": case ".yaml": case ".xml": case ".csv": return typeof(TextAsset);
                 default: return typeof(GameObject);
             }

@@ -39,8 +39,14 @@ namespace UnityEngine
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = CopyNode(original, parent, map, pairs);
             root.name = original.name + "(Clone)";
+            // A placeholder's references left blank past the nesting limit are filled anew, as an instance of a wired
+            // prefab has them.
             foreach (KeyValuePair<Component, Component> pair in pairs)
+            {
                 CopyFields(pair.Key, pair.Value, map);
+                if (pair.Value.gameObject.m_Placeholder)
+                    Placeholders.FillReferences(pair.Value, 1);
+            }
             if (position.HasValue)
             {
                 root.transform.position = position.Value;

@@ -151,6 +151,8 @@ namespace ELNONEX.StateManagement
             {
                 m_userPlayDurations[clientInfoList[i].apiUserId] = 0;
             }
+            // The server's match is built: its clients are sent the battle start.
+            Services.Get<EventManager>().SendEvent(EGameEvents.NetworkServer_ServerMainGameCreated, null, false);
         }
 
         public override void Update(float deltaTime)

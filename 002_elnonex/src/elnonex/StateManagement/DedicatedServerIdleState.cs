@@ -38,7 +38,7 @@ namespace ELNONEX.StateManagement {
             dedicatedServer.Init(
                 ServerStartup.GameLiftPort, "fakeConnectionKey");
             ListenForEvent(EGameEvents.NetworkServer_ClientConnect, OnClientConnected, 0);
-            ListenForEvent(EGameEvents.NetworkClient_StartGame, OnStartBattle, 0);
+            ListenForEvent(EGameEvents.Network_ConnectAsServerSuccess, OnStartBattle, 0);
             ListenForEvent(EGameEvents.StartupInitFinished, OnInitFinished, 0);
 
             INIT_LOADING = TaskManager.CreateState();

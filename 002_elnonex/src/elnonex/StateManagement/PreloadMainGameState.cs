@@ -335,6 +335,11 @@ namespace ELNONEX.StateManagement
             if (m_preloadCount <= 0)
             {
                 SoundManager.Instance.PlayBgmVolumeFade(false, 0.5f, 0, 1);
+                if (ELNONEX.Utils.Services.Get<NetworkDataManager>().roleType == NetworkDataManager.RoleType.Server)
+                {
+                    StateManager.ChangeState(new DedicatedServerGameState(StateManager));
+                    return;
+                }
                 StateManager.ChangeState(new BulletPhysWorldState(StateManager));
             }
         }

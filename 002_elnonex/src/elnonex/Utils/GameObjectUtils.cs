@@ -34,6 +34,11 @@ namespace ELNONEX.Utils
             }
 
             Transform child = FindChild(root.transform, name);
+            if (child == null)
+            {
+                // Then by Transform.Find, which also gives the named child of a blank placeholder prefab.
+                child = root.transform.Find(name);
+            }
             return child != null ? child.gameObject : null;
         }
 

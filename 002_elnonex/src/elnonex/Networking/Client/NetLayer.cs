@@ -471,7 +471,7 @@ namespace ELNONEX.Networking.Client
                         Services.Get<ri.StadiumDataService>().SelectStadium(msg.stadiumId, msg.stadiumResId);
 
                         Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_STATE_CHANGE_PLAY_WALK_CUT_SCENE, false);
-                        Services.Get<EventManager>().SendEvent((int)EGameEvents.EVT_START_BATTLE, null);
+                        Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_StartBattle, null);
                     }
                     break;
                 case MessageType.GameStepChange:

@@ -57,8 +57,8 @@ namespace ELNONEX.Networking.Messages
             dw.Put(data.selectedCarId);
             dw.Put(data.selectedUnitId);
             dw.Put(data.selectedBoostTrail);
-            // Length is only a presence flag here; Read tests it for zero and then reads with the
-            // fixed cap, so a null name or SKU throws here.
+            // Length is only a presence flag here; Read passes over it and reads the string, whose
+            // own count is zero when it is empty. A null name or SKU throws here.
             dw.Put(data.playerName.Length);
             dw.Put(data.playerName, MAX_NAME_LENGTH);
             dw.Put(data.version);
@@ -102,7 +102,7 @@ namespace ELNONEX.Networking.Messages
             data.selectedBoostTrail = dr.GetInt();
             var nameLength = dr.GetInt();
             // Empty values come back as string.Empty, not null.
-            data.playerName = nameLength == 0 ? string.Empty : dr.GetString(MAX_NAME_LENGTH);
+            data.playerName = dr.GetString(MAX_NAME_LENGTH);
             data.version = dr.GetInt();
 
             data.userId = dr.GetLong();
@@ -110,17 +110,17 @@ namespace ELNONEX.Networking.Messages
             data.selectedCarLevel = dr.GetInt();
 
             var selectedTrailSkuLength = dr.GetInt();
-            data.selectedTrailSku = selectedTrailSkuLength == 0 ? string.Empty : dr.GetString(MAX_NAME_LENGTH);
+            data.selectedTrailSku = dr.GetString(MAX_NAME_LENGTH);
             // The same local is reused for the topper and wheel lengths.
             selectedTrailSkuLength = dr.GetInt();
-            data.selectedTopperSku = selectedTrailSkuLength == 0 ? string.Empty : dr.GetString(MAX_NAME_LENGTH);
+            data.selectedTopperSku = dr.GetString(MAX_NAME_LENGTH);
             selectedTrailSkuLength = dr.GetInt();
-            data.selectedWheelSku = selectedTrailSkuLength == 0 ? string.Empty : dr.GetString(MAX_NAME_LENGTH);
+            data.selectedWheelSku = dr.GetString(MAX_NAME_LENGTH);
             // Any int casts to TeamType unchecked, including values with no named member.
             data.team = (TeamType)dr.GetInt();
 
             var gameliftsessionkeyLength = dr.GetInt();
-            data.gameliftsessionkey = gameliftsessionkeyLength == 0 ? string.Empty : dr.GetString(MAX_SESSION_LENGTH);
+            data.gameliftsessionkey = dr.GetString(MAX_SESSION_LENGTH);
 
             var totalSkillCards = dr.GetByte();
             data.skillCards = new PlayerInfo.SkillCardData[totalSkillCards];

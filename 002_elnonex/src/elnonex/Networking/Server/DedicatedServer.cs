@@ -94,6 +94,7 @@ namespace ELNONEX.Networking.Server
         {
             InitVariables();
 
+            Services.Get<NetworkDataManager>().roleType = NetworkDataManager.RoleType.Server;
             m_netLayer = new NetLayer();
             m_netLayer.Init(connectionKey, 10, port, 15, false);
             m_randomNamesTable = Services.Get<ResourceManager>().Load("Data/RandomNames") as TextAsset;

@@ -92,7 +92,7 @@ public class NetLayer : INetEventListener
 		//send a welcome message
 		m_connectedClients.Add(ci);
 
-		Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerPreConnected, (object)ci, waitUnit: false);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientConnect, (object)ci, waitUnit: false);
 		SendClientConnect (ci);
 
 		m_nextConnectionId++;
@@ -125,7 +125,7 @@ public class NetLayer : INetEventListener
 				PlayerDisconnected.Write (m_dataWriter, playerId);
 				SendToClients (m_connectedClients, m_dataWriter, SendOptions.ReliableOrdered);
 
-				Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerDisconnected, (object)options);
+				Services.Get<EventManager> ().SendEvent((int)EGameEvents.Network_PlayerDisconnected, (object)options);
 
 				break;
 			}
@@ -147,7 +147,7 @@ public class NetLayer : INetEventListener
 			{
 				int cancelRequestCsId = GetPlayerIdByPeer(peer);
 				RiDebug.Log("[Server] got cancel private match from " + cancelRequestCsId);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerCancelPrivateRequest, (object)cancelRequestCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientCancelMatch, (object)cancelRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.InputCommand:
@@ -173,19 +173,19 @@ public class NetLayer : INetEventListener
 					skipRequestCsId = ci.playerId;
 				} 
 				RiDebug.Log ("[Server] got skip replay from " + skipRequestCsId);
-				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.OnPeerSkipRequest, (object)skipRequestCsId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientSkipReplay, (object)skipRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.MainGameCreated:
 			{
 				RiDebug.Log ("[Server] got main game created");
-				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.OnPeerSceneLoaded, (object)GetClientForPeer (peer).playerId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientMainGameCreated, (object)GetClientForPeer (peer).playerId);
 				break;
 			}
             case (byte)NetworkMessageType.LoadingTransitionFinish:
             {
                 RiDebug.Log("[Server] got LoadingTransitionFinish created");
-                Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerLoadingCompelete, (object)GetClientForPeer(peer).playerId);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientLoadingTransitionFinish, (object)GetClientForPeer(peer).playerId);
                 break;
             }
 		case (byte)NetworkMessageType.SendChatMessage:
@@ -206,7 +206,7 @@ public class NetLayer : INetEventListener
 				data.data = SetUpCustomMatch.Read (reader);
 				data.peer = peer;
 				RiDebug.Log ("[Server] got match data: " + Pathfinding.Serialization.JsonFx.JsonWriter.Serialize(data.data));
-				Services.Get <EventManager> ().SendEvent ((int)EGameEvents.OnMatchInfoSet, (object) data);
+				Services.Get <EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_OnGetMatchSetting, (object) data);
 				break;
 			}
 		case (byte)NetworkMessageType.TryAgainPrivateMatchRequest:
@@ -220,21 +220,21 @@ public class NetLayer : INetEventListener
 			{
 				int addAiCsId = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got add ai match from " + addAiCsId);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerAddAi, (object)addAiCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientAddAiMatch, (object)addAiCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.ScoreboardInfoQuery:
 			{
 				int idx = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got scoreboard requset "+ idx);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.RequestGameOverScoreboardInfo);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientScoreboardRequset);
 				break;
 			}
 		case (byte)NetworkMessageType.DebugWin:
 			{
 				TeamType teamType = ELNONEX.Networking.Messages.DebugWin.Read (reader);
 				RiDebug.Log ("[Server] got debug win :" + teamType);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.DebugWin, (object)teamType);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_DebugWin, (object)teamType);
 				break;
 			}
             case (byte)NetworkMessageType.EmojiRequest:
@@ -740,7 +740,7 @@ public class NetLayer : INetEventListener
 		PlayerJoined.Write (m_dataWriter, pj);
 		SendToAllClientsExcept (ci, m_dataWriter, SendOptions.ReliableUnordered);
 
-		Services.Get<EventManager> ().SendEvent((int)EGameEvents.OnPeerConnected, (object)ci);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientInited, (object)ci);
 	}
 
     public void SendChangeBallMovingPos(Vector3 startPos, Vector3 endPos)
