@@ -117,7 +117,7 @@ public class RobotMatchClient : MonoBehaviour
             TeammateIds.Add(teammate.UserId);
         }
         var robotInviteMatchMakerTeammates = new RobotSendMatchMakerTeammatesInvitation();
-        robotInviteMatchMakerTeammates.Send(m_requestMgr, NetworkDataManager.MatchMakingType.NORMAL,TeammateIds.ToArray(), new MatchPlayerData(), teamSize, 0, OnInviteRequestFinish);
+        robotInviteMatchMakerTeammates.Send(m_requestMgr, NetworkDataManager.MatchMakingType.QUICK,TeammateIds.ToArray(), new MatchPlayerData(), teamSize, 0, OnInviteRequestFinish);
     }
 
     private void OnInviteRequestFinish(bool isOK)
@@ -196,7 +196,7 @@ public class RobotMatchClient : MonoBehaviour
         playerData.SelectedTopperSku = string.Empty;
         playerData.SelectedWheelSku = string.Empty;
         // Team size comes from the controller constant, not from the size passed to InvitePlayer.
-        robotSendMatchMakingStart.Send(m_requestMgr,NetworkDataManager.MatchMakingType.NORMAL, playerData, TeammateIds.ToArray(), "nam-1", RobotMatchController.TEST_TEAM_SIZE, 0, null);
+        robotSendMatchMakingStart.Send(m_requestMgr,NetworkDataManager.MatchMakingType.QUICK, playerData, TeammateIds.ToArray(), "nam-1", RobotMatchController.TEST_TEAM_SIZE, 0, null);
     }
 
     private void OnMatchMakingPendingFinish(ri.Data.MatchmakingPending pendingData)

@@ -32,7 +32,7 @@ public class UnitTest_AddRobot : SimpleUnitTesting.BaseUnitTesting
 	{
 		// Option text not listed here leaves both the match type and the wager id unchanged.
 		if (data.text == "quick") {
-			Services.Get<ScDebugDataManager> ().RobotMatchType = NetworkDataManager.MatchMakingType.NORMAL;
+			Services.Get<ScDebugDataManager> ().RobotMatchType = NetworkDataManager.MatchMakingType.QUICK;
 			m_wagerId = 0;
 		}
 		else if (data.text == "ranked") {

@@ -1090,8 +1090,8 @@ namespace GameServer
         // ------------------------------------------------------------------ chest slots
 
         /// <summary>The player's chest slots, profile data lock_chests: {size, Chests: [{sku, state,
-        /// curWin, maxWin, unlock_time}]}, state one of empty, locked, unlocking, unlocked;
-        /// unlock_time is when an unlocking chest opens (ms since the epoch).</summary>
+        /// curWin, maxWin, unlock_time}]}, state one of empty, locked, unlocking; unlock_time is when an
+        /// unlocking chest opens (ms since the epoch), so an unlocked chest is one whose time has passed.</summary>
         public static JsonObject ChestSlots(GameServerState state, Account account)
         {
             var slots = account.Data["lock_chests"] as JsonObject;
@@ -1147,7 +1147,6 @@ namespace GameServer
             if (slotState == "unlocking" && now >= StandInJson.Long(slot["unlock_time"]))
             {
                 slotState = "unlocked";
-                slot["state"] = slotState;
             }
             switch (request.Value("action"))
             {
@@ -1178,7 +1177,7 @@ namespace GameServer
                         perMinute = settings["instant_unlock_cost_per_minute"] == null ? 0 : double.Parse(settings["instant_unlock_cost_per_minute"].ToJsonString(), CultureInfo.InvariantCulture);
                     }
                     StandInJson.Pay(account, "hard_currency", (int)Math.Ceiling(Math.Ceiling(left / 60000.0) * perMinute));
-                    slot["state"] = "unlocked";
+                    slot["state"] = "unlocking";
                     slot["unlock_time"] = now;
                     break;
                 case "open":

@@ -1,7 +1,7 @@
 // Part of the stand-in for Pathfinding.Serialization.JsonFx: turns JSON read into an untyped place
 // (object) into the values JsonFx gives: Dictionary<string, object> for objects, an array typed by
-// its items when they all share one type (else object[]), int or long for whole numbers, double for
-// the others, string, bool and null.
+// the type all its items can be held as (e.g. [[{...}],[]] gives object[][]; else object[]), int or
+// long for whole numbers, double for the others, string, bool and null.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -55,9 +55,16 @@ namespace Pathfinding.Serialization.JsonFx
 						{
 							itemType = type;
 						}
-						else if (itemType != type)
+						else if (!itemType.IsAssignableFrom(type))
 						{
-							mixed = true;
+							if (type.IsAssignableFrom(itemType))
+							{
+								itemType = type;
+							}
+							else
+							{
+								mixed = true;
+							}
 						}
 					}
 					Array array = Array.CreateInstance(mixed || itemType == null ? typeof(object) : itemType, items.Count);

@@ -1,6 +1,7 @@
 // The developers' tools as the code starts them: the loopback test server and client, the debug panel opened from
 // the client start, and a robot client added from that panel.
 using System.Collections.Generic;
+using System.Linq;
 using ELNONEX;
 using ELNONEX.Utils;
 using UnityEngine;
@@ -99,6 +100,33 @@ namespace Game.Tests
                 }
                 Assert.NotNull(account);
                 Assert.Contains(server.RequestLog, r => r.Path == "/v1/mm/info" && r.Status == 200 && r.UserId == account.UserId);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void RobotSetToQuickFromTheDebugPanelAsksForAQuickMatch()
+        {
+            GameServer.StandInServer server = GameRun.Server;
+            try
+            {
+                // The robot's start request reads the match location from the signed-in player's settings.
+                GameRun.StartInLobby("debug-robot-quick");
+                MainUiManager.Instance.ShowScDebugUI();
+                SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
+                new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
+                Host.Step();
+
+                // The list opens on "quick"; choosing it again is picking another option and then "quick".
+                Dropdown matchType = panel.transform.Find("UnitTest_AddRobot/ChangeMatchType").GetComponent<Dropdown>();
+                matchType.value = 1;
+                matchType.value = 0;
+                int served = server.RequestLog.Count;
+                panel.transform.Find("UnitTest_AddRobot/AddRobot").GetComponent<Button>().onClick.Invoke();
+                Assert.True(GameRun.StepUntil(() => { System.Threading.Thread.Sleep(5); return server.RequestLog.Skip(served).Any(r => r.Path == "/v1/mm/quick"); }, 300));
             }
             finally
             {

@@ -141,6 +141,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MatchWithAnEmptyTeamReachesTheLobbyWithOneEmptySide()
+        {
+            try
+            {
+                GameRun.StartInLobby("online-one-player");
+                ri.Data.MatchmakingMatchReady ready = null;
+                ELNONEX.Event.EventListener listener = new ELNONEX.Event.EventListener();
+                listener.ListenForEvent(EGameEvents.QUICK_PLAY_MATCHMAKING_MATCH_READY, data => { ready = (ri.Data.MatchmakingMatchReady)data; return null; }, 100);
+
+                // A one-player match: the matchmaker sends the other team as an empty list.
+                long me = GameRun.Server.Read(st => st.FindByDevice("online-one-player").UserId);
+                System.Text.Json.Nodes.JsonNode side = System.Text.Json.Nodes.JsonNode.Parse("{\"userId\": " + me + ", \"data\": {\"SelectCarId\": 1, \"PlayerName\": \"me\", \"SelectedTopperSku\": \"\", \"SelectedWheelSku\": \"\"}}");
+                GameRun.Server.Push(me, "me", "matchmaking_match", new System.Text.Json.Nodes.JsonObject
+                {
+                    ["host"] = "127.0.0.1",
+                    ["port"] = 1,
+                    ["sides"] = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonArray(side), new System.Text.Json.Nodes.JsonArray()),
+                });
+                Assert.True(GameRun.StepUntil(() => ready != null, 300));
+                Assert.Equal((int)me, ready.sides[0].Single().userId);
+                Assert.Empty(ready.sides[1]);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void ServerAcceptsTheMatchedPlayerSessionBeginsTheMatchAndLoadsIt()
         {
             string markers = Path.Combine(Path.GetTempPath(), "online-match-test-" + System.Guid.NewGuid().ToString("N"));
