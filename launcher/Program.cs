@@ -1,6 +1,9 @@
-// dotnet run --project launcher -- client [frames]   |   dotnet run --project launcher -- server [frames] [-startPort N -endPort N ...]
+// dotnet run --project launcher -- client [frames] [tutorial step] [quick]   |   dotnet run --project launcher -- server [frames] [-startPort N -endPort N ...]
 // The server reads its own flags from the process command line, as it does under Unity. The client runs against
-// the game-server stand-in (stubs/GameServer), started here on 127.0.0.1.
+// the game-server stand-in (stubs/GameServer), started here on 127.0.0.1; a tutorial step given makes this device a
+// guest at that step (2: the tutorial finished, so the start goes to the lobby), and "quick" starts a quick match
+// once the lobby shows. With GAMELIFT_FLEET_PORT set in both shells, the client's matches are placed on the server
+// (stubs/GameLift/FleetChannel.cs).
 using System;
 using System.IO;
 
@@ -17,7 +20,15 @@ namespace Launcher
                 // The server's own requests (app, garage and stadium data, the bundle catalogue) go to the stand-in too.
                 var gameServer = GameServer.StandInServer.Start();
                 gameServer.ApplyClientSettings();
-                Scenes.Play("ServerPortBench", frames);
+                // The host (a fleet's) starts the server process anew once it has ended (ProcessEnding after its
+                // match), so a server waits idle for the next match; each start binds a port of the range.
+                Scenes.Play("ServerPortBench", frames, () =>
+                {
+                    if (Aws.GameLift.Server.GameLiftServerAPI.ProcessEnded)
+                    {
+                        StartServerProcess();
+                    }
+                });
                 gameServer.Stop();
             }
             else
@@ -28,10 +39,38 @@ namespace Launcher
                     ?? Path.Combine(Path.GetTempPath(), "game-server-stand-in.json");
                 var server = GameServer.StandInServer.Start(stateFile);
                 server.ApplyClientSettings();
-                Scenes.Play("InitScene", frames);
+                if (args.Length > 2)
+                {
+                    server.AddGuest(UnityEngine.Host.DeviceId, int.Parse(args[2]));
+                }
+                if (Aws.GameLift.Server.FleetChannel.Port != 0)
+                {
+                    server.PlaceGameSession = (gameSession, playerSessions) => server.DedicatedServerPort = Aws.GameLift.Server.FleetChannel.PlaceGameSession(playerSessions);
+                }
+                bool quick = args.Length > 3 && args[3] == "quick";
+                Scenes.Play("InitScene", frames, () =>
+                {
+                    if (quick && ELNONEX.RiEngine.Instance != null && ELNONEX.RiEngine.Instance.StateMgr != null && ELNONEX.RiEngine.Instance.StateMgr.CurrentState is ELNONEX.StateManagement.LobbyState)
+                    {
+                        // What the room's Start does for a quick match.
+                        quick = false;
+                        ELNONEX.Utils.Services.Get<CreateMatchService>().StartQuickMatch();
+                    }
+                });
                 server.Stop();
             }
             return 0;
+        }
+
+        /// <summary>Starts the server as the host starts its process: the boot scene, ServerPortBench, with no
+        /// bundle loaded yet (the game keeps its loaded bundles in statics). A test's server is started the same way.</summary>
+        public static void StartServerProcess()
+        {
+            UnityEngine.Host.Reset();
+            AssetBundleRequest.ClearLoadedBundles();
+            Aws.GameLift.Server.GameLiftServerAPI.ProcessEnded = false;
+            Scenes.Register();
+            UnityEngine.Host.LoadScene("ServerPortBench");
         }
     }
 }

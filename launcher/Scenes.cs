@@ -10,18 +10,20 @@ namespace Launcher
     {
         // scene name -> its objects: "name[#tag]: the components on it" (the game's classes, and the engine's where the
         // code finds a scene object by name), as Unity's scene file names them. ManagerComponent<T>.Instance finds the
-        // managers on the object tagged "Manager".
+        // managers on the object tagged "Manager". "Art" plays what the art holds (Art.cs).
         public static readonly Dictionary<string, string[]> Content = new Dictionary<string, string[]>
         {
             { "InitScene", new[] { "InitScene: InitScene" } },
             { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes VoiceManager",
-                "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService" } },
+                "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService", "Art: Launcher.Art" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
             { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager" } },
         };
 
         public static void Register()
         {
+            MatchArt.RegisterPrefabs();
+            Art.RegisterPrefabs();
             foreach (var scene in Content)
             {
                 string[] objects = scene.Value;
@@ -49,16 +51,23 @@ namespace Launcher
 
         static Type FindGameType(string name)
         {
-            return System.Reflection.Assembly.Load("Game").GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
+            return System.Reflection.Assembly.Load("Game").GetType(name) ?? typeof(GameObject).Assembly.GetType(name) ?? Type.GetType(name);
         }
 
         // Plays the client's scenes (InitScene, which loads MainGame) or the server's (ServerPortBench, which loads
-        // DedicatedServer) and steps frames until Application.Quit or maxFrames.
-        public static int Play(string firstScene, int maxFrames)
+        // DedicatedServer) and steps frames until Application.Quit or maxFrames; eachFrame, when given, is the host's
+        // part before each frame.
+        public static int Play(string firstScene, int maxFrames, Action eachFrame = null)
         {
             Register();
             Host.LoadScene(firstScene);
-            return Host.Run(maxFrames);
+            int frames = 0;
+            while (frames < maxFrames && !Host.QuitRequested)
+            {
+                eachFrame?.Invoke();
+                frames += Host.Run(1);
+            }
+            return frames;
         }
     }
 }

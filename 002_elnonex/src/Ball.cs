@@ -358,6 +358,8 @@ public class Ball : BulletGameObject
         }
 
         Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_HidePersonalIndicator);
+        // A car hit the ball: what waits for the ball to be hit (the tutorial's and the hit-ball drill's steps) hears it.
+        Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_OnBallBeHitted, vehicleObj);
 
         // play vibration
         if (vehicleObj.isMyCar) {

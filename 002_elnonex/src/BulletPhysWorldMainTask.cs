@@ -335,8 +335,8 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
         }
         string prefab_name = arena_name + "_Bullet.prefab";
         string bundle_name = arena_short_name + "_bullet";
-        //show last arena on main_game ui
-		if (!arena_name.Contains("training")) {
+        //show last arena on main_game ui (a client's; the dedicated server has no signed-in player)
+		if (!arena_name.Contains("training") && Services.Get<NetworkDataManager>().roleType != NetworkDataManager.RoleType.Server) {
             Services.Get<PlayerManager>().GetLocalPlayer(false).SetLastArenaName(arena_name);
 		}
 
@@ -383,7 +383,8 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
 
     private void OnLoadSkyboxFinish(AssetbundleAssets res, string assetName, object userData)
     {
-        Material skybox = res.asset as Material;
+        // A match setting with no skybox (the dedicated server's) is called back at once with no asset.
+        Material skybox = res != null ? res.asset as Material : null;
         if (skybox != null)
         {
             ApplyShader.ReassignShader(skybox);

@@ -89,8 +89,8 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
     public bool isMyCar
     {
         get {
-            // Single is counted as the player's own car too.
-            return CtrlType == ELNONEX.ControllerType.Local || CtrlType == ELNONEX.ControllerType.Single;
+            // Single and SinglePlayer (the player among AI cars) are the player's own car too.
+            return CtrlType == ELNONEX.ControllerType.Local || CtrlType == ELNONEX.ControllerType.Single || CtrlType == ELNONEX.ControllerType.SinglePlayer;
         }
     }
 

@@ -42,7 +42,8 @@ public class CoinGameBaseServerFlowMgr : BaseServerFlowManager
 		
 		m_bonusTime = m_miniGameMgr.GetBonusTime(m_gameMode);
 		
-		m_eventListener.ListenForEvent(EGameEvents.BulletVehicle_HitEvent, OnBallHit);
+		// The car that hits the target reports it as its ball hit.
+		m_eventListener.ListenForEvent(EGameEvents.MainGame_OnHitBall, OnBallHit);
 		m_eventListener.ListenForEvent(EGameEvents.BoostNode_Change, OnEatBoostNode);
 		
 

@@ -91,6 +91,8 @@ public class CreateMatchService
 		m_eventListener.ListenForEvent(EGameEvents.CHALLENGE_TEAM_BOTS_UPDATED, OnChallengeTeamBotsUpdated);
 		m_eventListener.ListenForEvent(EGameEvents.CHALLENGE_CANCELED, OnChallengeCanceled);
 		m_eventListener.ListenForEvent((int)EGameEvents.ChallengeFindComplete, OnChallengeFound);
+		m_eventListener.ListenForEvent(EGameEvents.CAREER_SelectChallenge, OnWagerMatchSelected);
+		m_eventListener.ListenForEvent(EGameEvents.Network_CheckJoinRoom, OnJoinRoomByCode);
 	}
 
 	private static long LocalUserId
@@ -106,8 +108,9 @@ public class CreateMatchService
 	#region Room
 
 	/// <summary>
-	/// Opens a private room owned by the local player, with the current options; the player
-	/// sits on Blue and the room's chat channel is joined.
+	/// Opens a private-match room owned by the local player, with the current options; the
+	/// room browser lists it (public access) and its code joins it. The player sits on Blue and
+	/// the room's chat channel is joined.
 	/// </summary>
 	public void CreateRoom(Action<bool> callback)
 	{
@@ -116,7 +119,7 @@ public class CreateMatchService
 		request.mapId = m_mapIndex;
 		request.arenaId = GetMapStadiumId(m_mapIndex);
 		request.matchDuration = MATCH_DURATIONS[m_durationIndex];
-		request.access = "private";
+		request.access = "public";
 		request.location = ServiceLocator<GameSettingsService>.Instance.Data.PvpServer;
 		CreateChallenge.Send(request, (ELNONEX.HTTPRequests.CreateChallenge.ResponseData room) =>
 		{
@@ -134,7 +137,6 @@ public class CreateMatchService
 			// Kept in the profile, so a room left open by a crash is closed at the next start.
 			Services.Get<PlayerManager>().GetLocalPlayer().SetMatchKey(m_matchKey);
 			Services.Get<IChatService>().JoinChannel(GetChannelId());
-			SendRoomChanged();
 			if (callback != null) callback(true);
 		});
 	}
@@ -170,7 +172,6 @@ public class CreateMatchService
 		m_ownerId = LocalUserId;
 		Member me = m_members.Add(TeamType.Blue, m_ownerId);
 		me.ready = true;
-		SendRoomChanged();
 	}
 
 	private void ResetRoom()
@@ -705,12 +706,24 @@ public class CreateMatchService
 			}
 			SetRoom(room);
 			Services.Get<IChatService>().JoinChannel(GetChannelId());
-			Services.Get<EventManager>().SendEvent((int)EGameEvents.Lobby_EnterCreateMatch, matchType);
+			Services.Get<NetworkDataManager>().CurrentMatchMakingType = matchType;
+			Services.Get<EventManager>().SendEvent((int)EGameEvents.CreateMatch_InviteeJoinedRoom, null);
 		});
 	}
 
 	/// <summary>
-	/// Makes the room the server describes the current room.
+	/// A room code typed in or picked in the room browser, or a room link: the player joins
+	/// that room and it opens.
+	/// </summary>
+	private EventResult OnJoinRoomByCode(object eventData)
+	{
+		InviteJoinRoom(NetworkDataManager.MatchMakingType.PRIVATE, true, 0L, (string)eventData);
+		return null;
+	}
+
+	/// <summary>
+	/// Makes the room the server describes the current room; the room screen reads it as it
+	/// shows (its team panels are built then).
 	/// </summary>
 	private void SetRoom(ELNONEX.HTTPRequests.CreateChallenge.ResponseData room)
 	{
@@ -739,7 +752,6 @@ public class CreateMatchService
 				}
 			}
 		}
-		SendRoomChanged();
 	}
 
 	public void AddInviteRoomBlocker(long inviterId)
@@ -946,6 +958,22 @@ public class CreateMatchService
 	public void StartWagerMatch()
 	{
 		StartMatchmaking(NetworkDataManager.MatchMakingType.WAGER, WagerId);
+	}
+
+	/// <summary>
+	/// A wager arena was picked on the wager screen: when the player can pay its entry fee, the
+	/// room of a wager match opens.
+	/// </summary>
+	private EventResult OnWagerMatchSelected(object eventData)
+	{
+		int wagerId = Convert.ToInt32(eventData);
+		if (!Services.Get<ri.StadiumDataService>().IsPopupEnoughEntryFee(wagerId))
+		{
+			return null;
+		}
+		WagerId = wagerId;
+		Services.Get<EventManager>().SendEvent((int)EGameEvents.Lobby_EnterCreateMatch, NetworkDataManager.MatchMakingType.WAGER);
+		return null;
 	}
 
 	/// <summary>
@@ -1230,6 +1258,7 @@ public class CreateMatchService
 		if (room != null && room.key == m_matchKey)
 		{
 			SetRoom(room);
+			SendRoomChanged();
 		}
 		return null;
 	}

@@ -13,9 +13,14 @@ public class FtueStatus {
     }
 
     /// <summary>
-    /// Assumes a local player with a profile exists.
+    /// Assumes a local player with a profile exists, except on the dedicated server, which signs
+    /// in no player and plays no tutorial.
     /// </summary>
     public static bool ShouldStart() {
+        if (Services.Get<NetworkDataManager>().roleType == NetworkDataManager.RoleType.Server)
+        {
+            return false;
+        }
         return !Services.Get<PlayerManager>().GetLocalPlayer(false).GetProfile().data.IsFinishedFTUE();
     }
 

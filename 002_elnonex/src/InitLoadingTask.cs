@@ -132,5 +132,7 @@ public class InitLoadingTask : ELNONEX.StateManagement.Task {
 	public override void Destroy () {
 		base.Destroy();
 		DestroyScreen();
+		// The start-up tasks stop listening with the screen, as on Pause.
+		m_startupManager.Destroy();
 	}
 }

@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The overlay shown while a goal replay plays (ReplayScreen prefab): the name tag of the player
-/// the replay follows and, in record mode, the touch button.
+/// the replay follows and, once the match's recording has started, the touch button that ends
+/// the replay.
 /// </summary>
 public class ReplayScreen : ScreenBase, IDestroyable
 {

@@ -46,6 +46,7 @@ public class RobotClient : MonoBehaviour
     private int m_wagerId;
 
     private MatchmakingMatchReady m_matchReadyData;
+    private MatchmakingPending m_matchPendingData;
     private PvpServerData m_pvpServerData; // for debuging
 
     /// <summary>
@@ -190,6 +191,14 @@ public class RobotClient : MonoBehaviour
                     // The ready listener is registered right after the start request is sent and
                     // is removed again in OnMatchReady, so a robot takes at most one ready event.
                     m_eventListener.ListenForEvent(EGameEvents.RTA_MatchMaking_MatchReady, OnMatchReady);
+                    // The match found is confirmed for the robot too before it is placed.
+                    m_eventListener.ListenForEvent(EGameEvents.RTA_MatchMaking_Pending, OnMatchPending);
+                }
+                break;
+            case Step.ReadyMatch:
+                {
+                    var robotSendMatchMakingReady = new RobotSendMatchMakingReady();
+                    robotSendMatchMakingReady.Send(m_requestMgr, m_matchPendingData.matchId, OnReadyFinish);
                 }
                 break;
             case Step.ConnectToServer:
@@ -263,6 +272,14 @@ public class RobotClient : MonoBehaviour
             }
        }, null);
         return null; 
+    }
+
+    private EventResult OnMatchPending(object eventData)
+    {
+        m_eventListener.StopListeningForEvent(EGameEvents.RTA_MatchMaking_Pending);
+        m_matchPendingData = (MatchmakingPending)eventData;
+        SetCurStep(Step.ReadyMatch);
+        return null;
     }
 
     private void OnReadyFinish( bool isOK)

@@ -36,7 +36,7 @@ public class UnitTest_MatchmakingStats : BaseUnitTesting
 
         // The log runs in the callback, so it reads player and domain values at response time, not
         // at press time.
-        new SendMatchMakingStats().Send(NetworkDataManager.MatchMakingType.NORMAL, teamsize, delegate(SendMatchMakingStats.MatchMakingStats matchMakingStats)
+        new SendMatchMakingStats().Send(NetworkDataManager.MatchMakingType.QUICK, teamsize, delegate(SendMatchMakingStats.MatchMakingStats matchMakingStats)
         {
             RiDebug.LogColorFormat("MatchMakingQuickStats", "red", "User Id:{0}, elo:{1}, Current Match Domain:{2}, Type:{3}, PvpServer Location:{4}, Team Size:{5}, Waiting Players:{6}, Avg Wait Time:{7}", Utils.Services.Get<PlayerManager>().GetLocalPlayer().UserId, Utils.Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.elo, Utils.Services.Get<CreateMatchService>().GetPvpServerPendingDomain(), "Quick", ServiceLocator<GameSettingsService>.Instance.Data.PvpServer, teamsize, matchMakingStats.data.waitingPlayers, matchMakingStats.data.avgWaitTime);
         });
@@ -47,7 +47,7 @@ public class UnitTest_MatchmakingStats : BaseUnitTesting
     {
         int teamsize = m_teamSize == -1 ? Utils.Services.Get<CreateMatchService>().GetTeamSize() : m_teamSize;
 
-        // EVENT is the queue this panel labels "Ranked"; NORMAL is "Quick".
+        // EVENT is the queue this panel labels "Ranked"; QUICK is "Quick".
         new SendMatchMakingStats().Send(NetworkDataManager.MatchMakingType.EVENT, teamsize, delegate(SendMatchMakingStats.MatchMakingStats matchMakingStats)
         {
             RiDebug.LogColorFormat("MatchMakingRankedStats", "red", "User Id:{0}, elo:{1}, Current Match Domain:{2}, Type:{3}, PvpServer Location:{4}, Team Size:{5}, Waiting Players:{6}, Avg Wait Time:{7}", Utils.Services.Get<PlayerManager>().GetLocalPlayer().UserId, Utils.Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.elo, Utils.Services.Get<CreateMatchService>().GetPvpServerPendingDomain(), "Ranked", ServiceLocator<GameSettingsService>.Instance.Data.PvpServer, teamsize, matchMakingStats.data.waitingPlayers, matchMakingStats.data.avgWaitTime);
@@ -61,7 +61,7 @@ public class UnitTest_MatchmakingStats : BaseUnitTesting
         string matchMakingType = string.Empty;
         switch (Utils.Services.Get<NetworkDataManager>().CurrentMatchMakingType)
         {
-            case NetworkDataManager.MatchMakingType.NORMAL:
+            case NetworkDataManager.MatchMakingType.QUICK:
                 matchMakingType = "Quick";
                 break;
             case NetworkDataManager.MatchMakingType.EVENT:

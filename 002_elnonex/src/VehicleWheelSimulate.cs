@@ -622,7 +622,7 @@ public class VehicleWheelSimulate
 
                 if (m_currentSpeed > 0 && throttle < 0 && m_simulateData.BulltVehicleObj.isMyCar && !bDrift)
                 {
-                    bool ai = (bool)ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound).Response;
+                    bool ai = (bool)(ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound)?.Response ?? false);
                     if (!ai)
                     {
                         SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_BRAKES, false, false, 0.0f, 0.4f, 1.0f);
@@ -734,7 +734,7 @@ public class VehicleWheelSimulate
                 m_simulateData.physicState.isDoubleJump = true;
                 if (m_simulateData.BulltVehicleObj.isMyCar)
                 {
-                    bool ai = (bool)ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound).Response;
+                    bool ai = (bool)(ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound)?.Response ?? false);
                     if (!ai)
                     {
                         SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_DOUBLE_JUMP, false, false, 0.0f, 0.5f, 1.0f);
@@ -994,7 +994,7 @@ public class VehicleWheelSimulate
         {
             if (m_simulateData.BulltVehicleObj.isMyCar && m_isPlaySound && ELNONEX.Utils.Services.Get<MainGameDataManager>().CanPlaySfx())
             {
-                bool ai = (bool)ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound).Response;
+                bool ai = (bool)(ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.Tutorial_CanPlaySound)?.Response ?? false);
                 if (!ai)
                 {
                     SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_JUMP_LAND_2, false, false, 0.0f, 0.4f, 1.0f);

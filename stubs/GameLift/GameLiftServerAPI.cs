@@ -2,7 +2,7 @@
 // process registered by ProcessReady and the one game session in memory; StartGameSession, called by
 // the launcher or a test, plays the fleet's part: it opens a session with the player session ids
 // the clients will present and calls the process's OnStartGameSession. AcceptPlayerSession takes
-// only those ids, each once.
+// only those ids, each once. Between processes the fleet places sessions through FleetChannel.
 using System.Collections.Generic;
 using Aws.GameLift.Server.Model;
 
@@ -47,6 +47,7 @@ namespace Aws.GameLift.Server
                     return Failed("InitSDK has not been called");
                 }
                 s_process = processParameters;
+                FleetChannel.Listen(() => { lock (s_lock) { return s_process != null && s_gameSession == null ? s_process.Port : 0; } });
                 return Succeeded();
             }
         }
@@ -138,10 +139,17 @@ namespace Aws.GameLift.Server
             }
         }
 
+        /// <summary>
+        /// Stand-in only (the fleet's record, which the host of the process reads): the process has said it
+        /// ends (ProcessEnding); the host clears it as it starts the process anew.
+        /// </summary>
+        public static bool ProcessEnded { get; set; }
+
         public static GenericOutcome ProcessEnding()
         {
             lock (s_lock)
             {
+                ProcessEnded = true;
                 s_process = null;
                 s_gameSession = null;
                 s_gameSessionActive = false;

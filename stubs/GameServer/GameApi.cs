@@ -315,6 +315,11 @@ namespace GameServer
             if (ready.All(p => StandInJson.Bool(p.Value)))
             {
                 string gameSessionId = "gamesession-" + State.NewId();
+                var playerSessions = players.ToDictionary(player => player, player => "psess-" + player + "-" + State.NewId());
+                if (m_server.PlaceGameSession != null)
+                {
+                    m_server.PlaceGameSession(gameSessionId, playerSessions.Values.ToArray());
+                }
                 match["host"] = m_server.DedicatedServerHost;
                 match["port"] = m_server.DedicatedServerPort;
                 match["gameSessionId"] = gameSessionId;
@@ -335,7 +340,7 @@ namespace GameServer
                         ["port"] = m_server.DedicatedServerPort,
                         ["sides"] = match["sides"].DeepClone(),
                         ["gameData"] = new JsonObject { ["gameSessionId"] = gameSessionId },
-                        ["playerData"] = new JsonObject { ["playerSessionId"] = "psess-" + player + "-" + State.NewId() },
+                        ["playerData"] = new JsonObject { ["playerSessionId"] = playerSessions[player] },
                     });
                 }
             }
@@ -564,6 +569,17 @@ namespace GameServer
             return challenge;
         }
 
+        /// <summary>A challenge as the challenges/* routes answer it, a room: its settings (data) beside its players.</summary>
+        private static JsonObject Room(JsonObject challenge)
+        {
+            var room = (JsonObject)challenge.DeepClone();
+            foreach (var setting in (JsonObject)challenge["data"])
+            {
+                room[setting.Key] = setting.Value == null ? null : setting.Value.DeepClone();
+            }
+            return room;
+        }
+
         private static List<long> ChallengeMembers(JsonObject challenge)
         {
             var members = new List<long> { StandInJson.Long(challenge["creator"]["userId"]) };
@@ -591,7 +607,7 @@ namespace GameServer
                 ["host"] = string.Empty,
                 ["port"] = 0,
                 ["matchKey"] = key,
-                ["isOpenChallenge"] = StandInJson.Bool(request.BodyValue("isOpenChallenge")),
+                ["isOpenChallenge"] = StandInJson.Bool(request.BodyValue("isOpenChallenge")) || StandInJson.Str(request.BodyValue("access")) == "public",
                 ["teamSize"] = StandInJson.Int(request.BodyValue("teamSize"), 2),
                 ["mapId"] = StandInJson.Int(request.BodyValue("mapId")),
                 ["matchDuration"] = StandInJson.Int(request.BodyValue("matchDuration")),
@@ -621,7 +637,7 @@ namespace GameServer
             {
                 m_server.Push(invited, "me", "challenge_invitation", new JsonObject { ["userId"] = account.UserId, ["key"] = key });
             }
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         /// <summary>challenges/my/{key}: the creator changes the settings, or starts the match
@@ -702,7 +718,7 @@ namespace GameServer
             }
             challenge["canceled"] = GameServerState.Now();
             PushChallenge(challenge, new JsonObject { ["event"] = "challenge_canceled" });
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         private JsonNode GetOpenChallenges(ApiRequest request)
@@ -711,13 +727,13 @@ namespace GameServer
             string location = request.QueryValue("location");
             return StandInJson.Array(State.Challenges.Values.Where(c =>
                 StandInJson.Bool(c["data"]["isOpenChallenge"]) && StandInJson.Long(c["started"]) == 0 && StandInJson.Long(c["canceled"]) == 0
-                && (string.IsNullOrEmpty(location) || StandInJson.Str(c["location"]) == location)));
+                && (string.IsNullOrEmpty(location) || StandInJson.Str(c["location"]) == location)).Select(Room));
         }
 
         private JsonNode GetChallenge(ApiRequest request)
         {
             request.RequireAccount();
-            return FindChallenge(request.Value("key")).DeepClone();
+            return Room(FindChallenge(request.Value("key")));
         }
 
         private JsonNode GetMyChallenges(ApiRequest request)
@@ -780,7 +796,7 @@ namespace GameServer
                 invited.Remove(invitation);
             }
             PushChallenge(challenge, new JsonObject { ["event"] = "challenge_joined", ["userId"] = account.UserId, ["team"] = team ?? StandInJson.Str(existing["team"]) });
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         private JsonNode LeaveChallenge(ApiRequest request)
@@ -794,7 +810,7 @@ namespace GameServer
                 PushChallenge(challenge, new JsonObject { ["event"] = "challenge_left", ["userId"] = account.UserId });
                 invitees.Remove(existing);
             }
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         private JsonNode InviteToChallenge(ApiRequest request)
@@ -824,7 +840,7 @@ namespace GameServer
                 invited.Remove(invitation);
             }
             PushChallenge(challenge, new JsonObject { ["event"] = "challenge_declined", ["userId"] = account.UserId });
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         private JsonNode UpdateChallengePlayers(ApiRequest request)
@@ -856,7 +872,7 @@ namespace GameServer
                     PushChallenge(challenge, new JsonObject { ["event"] = "team_changed", ["userId"] = userId, ["team"] = StandInJson.Str(update["team"]) });
                 }
             }
-            return challenge.DeepClone();
+            return Room(challenge);
         }
 
         private JsonNode Subscribe(ApiRequest request, bool subscribe)
@@ -915,12 +931,12 @@ namespace GameServer
             int cost = Price(item, currency);
             StandInJson.Pay(account, currency, cost);
             JsonArray changes = ChestContents(item);
-            JsonObject gift = GeneralApi.GiveGift(m_server, account, "gacha", changes, new JsonObject { ["gacha_level"] = sku });
+            JsonObject gift = GeneralApi.GiveGift(m_server, account, "chest_gacha", changes, new JsonObject { ["gacha_level"] = sku });
             return new JsonObject
             {
                 ["cost"] = cost,
                 ["currency"] = currency,
-                ["gift"] = new JsonObject { ["category"] = "gacha", ["changes"] = changes.DeepClone() },
+                ["gift"] = new JsonObject { ["category"] = "chest_gacha", ["changes"] = changes.DeepClone() },
                 ["claimed"] = "false",
                 ["discardChanges"] = new JsonArray(),
                 ["won"] = StandInJson.Str(gift["id"]),
@@ -1046,21 +1062,27 @@ namespace GameServer
             return new JsonObject { ["cost"] = price, ["currency"] = currency, ["slot"] = slots + 1 };
         }
 
-        /// <summary>Exchanges currencies at the rate of the economy_conversions section
-        /// ({"soft_per_hard": n}), or 100 coins a gold bill without it.</summary>
+        /// <summary>Exchanges currencies at the price tiers of the economy_conversions section
+        /// ({pay_with: {product: [{startAmount, multiplyBy, divideBy}]}}: the last tier the amount
+        /// reaches prices it at amount * multiplyBy / divideBy), or 100 coins a gold bill without it.</summary>
         private JsonNode ExchangeCurrency(ApiRequest request)
         {
             Account account = request.RequireAccount();
             string payWith = StandInJson.Str(request.BodyValue("pay_with"), "hard_currency");
             string product = StandInJson.Str(request.BodyValue("product"), "soft_currency");
             int amount = Math.Max(0, StandInJson.Int(request.BodyValue("amount")));
-            int rate = 100;
+            int cost = payWith == "hard_currency" ? amount / 100 : amount * 100;
             string text;
             if (State.AppData.TryGetValue("economy_conversions", out text))
             {
-                rate = StandInJson.Int(JsonNode.Parse(text)["soft_per_hard"], rate);
+                JsonNode pay = JsonNode.Parse(text)[payWith];
+                JsonArray tiers = pay == null ? null : pay[product] as JsonArray;
+                JsonNode tier = tiers == null ? null : tiers.LastOrDefault(t => amount >= StandInJson.Int(t["startAmount"])) ?? tiers.FirstOrDefault();
+                if (tier != null)
+                {
+                    cost = amount * StandInJson.Int(tier["multiplyBy"]) / Math.Max(1, StandInJson.Int(tier["divideBy"], 1));
+                }
             }
-            int cost = payWith == "hard_currency" ? (amount + rate - 1) / rate : amount * rate;
             int balance = StandInJson.Pay(account, payWith, cost);
             int total = StandInJson.Int(account.Data[product]) + amount;
             account.Data[product] = total;
@@ -1130,7 +1152,7 @@ namespace GameServer
 
         /// <summary>economy/chests/{position}/{action}: "unlock" starts the chest's unlock time
         /// (one chest at a time), "instant" unlocks it now for hard currency by the minutes left,
-        /// "open" turns an unlocked chest into a "chest" gift of its contents and empties the slot.</summary>
+        /// "open" turns an unlocked chest into a "chest_gacha" gift of its contents and empties the slot.</summary>
         private JsonNode ChestAction(ApiRequest request)
         {
             Account account = request.RequireAccount();
@@ -1185,7 +1207,7 @@ namespace GameServer
                     {
                         throw ApiError.BadRequest("bad_chest_state", "the chest is " + slotState);
                     }
-                    GeneralApi.GiveGift(m_server, account, "chest", ChestContents(item), new JsonObject { ["gacha_level"] = StandInJson.Str(slot["sku"]) });
+                    GeneralApi.GiveGift(m_server, account, "chest_gacha", ChestContents(item), new JsonObject { ["gacha_level"] = StandInJson.Str(slot["sku"]) });
                     slot["sku"] = string.Empty;
                     slot["state"] = "empty";
                     slot["unlock_time"] = 0;
@@ -1215,7 +1237,7 @@ namespace GameServer
                     roll -= Math.Max(1, StandInJson.Int(candidate["weight"], 1));
                     if (roll < 0)
                     {
-                        changes.Add(new JsonObject { ["kind"] = "inventory", ["target"] = StandInJson.Str(candidate["sku"]), ["data"] = "1" });
+                        changes.Add(new JsonObject { ["kind"] = "inventory_inc", ["target"] = StandInJson.Str(candidate["sku"]), ["data"] = "1" });
                         break;
                     }
                 }
@@ -1223,7 +1245,7 @@ namespace GameServer
             int soft = StandInJson.Int(item["data"]["content_soft_currency"]);
             if (soft > 0)
             {
-                changes.Add(new JsonObject { ["kind"] = "currency", ["target"] = "soft_currency", ["data"] = soft.ToString(CultureInfo.InvariantCulture) });
+                changes.Add(new JsonObject { ["kind"] = "profile_inc", ["target"] = "soft_currency", ["data"] = soft.ToString(CultureInfo.InvariantCulture) });
             }
             return changes;
         }
@@ -1267,13 +1289,29 @@ namespace GameServer
                 throw ApiError.NotFound("card");
             }
             JsonObject unit = units[0];
-            int need = Math.Max(0, Price(item, "upgrade_cards"));
+            int level = StandInJson.Int(unit["data"]["level"], 1);
+            // The level tables of cards_all_data, by the card's upgrade_type: the cards its level
+            // takes, and the price of the next level.
+            string text;
+            JsonNode table = State.AppData.TryGetValue("cards_all_data", out text) ? JsonNode.Parse(text)[StandInJson.Str(item["data"]["upgrade_type"], string.Empty)] : null;
+            JsonArray levels = table == null ? null : table["data"] as JsonArray;
+            JsonNode current = levels == null ? null : levels.FirstOrDefault(l => StandInJson.Int(l["level"]) == level);
+            JsonNode next = levels == null ? null : levels.FirstOrDefault(l => StandInJson.Int(l["level"]) == level + 1);
+            int need = current != null ? StandInJson.Int(current["cards_to_upgrade"]) : Math.Max(0, Price(item, "upgrade_cards"));
+            if (levels != null && next == null)
+            {
+                throw ApiError.BadRequest("max_level");
+            }
             if (StandInJson.Int(unit["amount"]) < need + 1)
             {
                 throw ApiError.BadRequest("not_enough_cards");
             }
+            if (next != null)
+            {
+                StandInJson.Pay(account, StandInJson.Str(next["upgrade_cost_type"], "soft_currency"), StandInJson.Int(next["upgrade_cost"]));
+            }
             unit["amount"] = StandInJson.Int(unit["amount"]) - need;
-            unit["data"]["level"] = StandInJson.Int(unit["data"]["level"], 1) + 1;
+            unit["data"]["level"] = level + 1;
             return true;
         }
 

@@ -497,7 +497,7 @@ namespace GameServer
         /// <summary>Tournament events whose end lies ahead (range now_future), at most max.</summary>
         private JsonNode GetEvents(ApiRequest request)
         {
-            long now = GameServerState.Now() / 1000;
+            long now = GameServerState.Now();
             int max = request.QueryInt("max", 20);
             IEnumerable<JsonObject> events = State.Events;
             if (request.QueryValue("range", "now_future") == "now_future")
@@ -651,6 +651,7 @@ namespace GameServer
             return StandInJson.Array(gifts);
         }
 
+        /// <summary>Claims gifts by id: {gifts: [the gifts with the changes applied]}.</summary>
         private JsonNode ClaimGifts(ApiRequest request)
         {
             Account account = request.RequireAccount();
@@ -672,7 +673,7 @@ namespace GameServer
                 view["changes"] = applied;
                 result.Add(view);
             }
-            return result;
+            return new JsonObject { ["gifts"] = result };
         }
 
         private JsonNode DiscardGifts(ApiRequest request)

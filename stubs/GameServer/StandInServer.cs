@@ -49,6 +49,12 @@ namespace GameServer
         public string DedicatedServerHost { get; set; } = Host;
         public int DedicatedServerPort { get; set; }
 
+        /// <summary>The fleet's part when matchmaking places a match: called with the game session id and the
+        /// players' session ids before the players are sent to the dedicated server, so the server's GameLift
+        /// stand-in can open that session (GameLiftServerAPI.StartGameSession); it may set DedicatedServerPort to the
+        /// port of the server process that opens it.</summary>
+        public Action<string, string[]> PlaceGameSession { get; set; }
+
         /// <summary>How many queued players of one kind make a match (1: a player is matched alone,
         /// the dedicated server fills the rest with bots).</summary>
         public int PlayersPerMatch { get; set; } = 1;
@@ -68,7 +74,8 @@ namespace GameServer
             "chest_ftue", "chest_silver", "chest_gacha", "ai", "lobbypodium", "arena2_bullet",
             "assets/bundles/car/sedan/sedan", "assets/bundles/car/sedan/sedan_wheel", "assets/bundles/car/common/engine_glow",
             "assets/bundles/prefabs/bulletvehicle", "assets/bundles/cubemaps/cubemap_scene",
-            "assets/bundles/prefabs/ball", "skybox/skybox_arena2", "goal_celebrate", "ui_matchfinalcountdown",
+            "assets/bundles/prefabs/ball", "skybox/skybox_arena2", "goal_celebrate", "ui_matchfinalcountdown", "debug",
+            "ui_ftuedirectionui", "ftue/opening", "assets/bundles/prefabs/boostnode",
         };
 
         /// <summary>The data files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest

@@ -138,6 +138,8 @@ namespace UnityEngine
             component.m_GameObject = this;
             m_Components.Add(component);
             Placeholders.FillReferences(component, placeholderDepth);
+            if (m_Placeholder && Host.PrefabContent.TryGetValue(componentType, out Action<Component> fillAsPrefab))
+                fillAsPrefab(component);
             if (component is MonoBehaviour script && !m_Building && !component.m_Destroyed)
                 EngineRuntime.RefreshScript(script, activeInHierarchy);
             return component;

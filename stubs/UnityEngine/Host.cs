@@ -12,6 +12,14 @@ namespace UnityEngine
 
         public static float FrameDeltaTime = 1f / 30f;
 
+        // What a prefab holds beyond blank references, by component type (the art, which no file holds): the launcher
+        // says it, and a blank placeholder's component of that type is filled with it as it is added.
+        public static readonly Dictionary<Type, Action<Component>> PrefabContent = new Dictionary<Type, Action<Component>>();
+
+        // What a prefab holds by its name, where the code reads its content before it asks the prefab for a component:
+        // a loaded blank prefab of that name is filled with it.
+        public static readonly Dictionary<string, Action<GameObject>> NamedPrefabContent = new Dictionary<string, Action<GameObject>>();
+
         // The device's id (Android's android_id): UNITY_DEVICE_ID, else one fixed for this machine and user, so the
         // next run is the same device. A test may set another.
         public static string DeviceId = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID")

@@ -63,7 +63,12 @@ namespace UnityEngine
             if (type.IsAbstract || type.IsInterface)
                 return null;
             if (type == typeof(GameObject))
-                return NewObject(name, parent);
+            {
+                GameObject go = NewObject(name, parent);
+                if (parent == null && Host.NamedPrefabContent.TryGetValue(name, out Action<GameObject> fillAsPrefab))
+                    fillAsPrefab(go);
+                return go;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (depth >= k_MaxDepth)

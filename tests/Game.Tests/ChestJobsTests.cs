@@ -1,8 +1,9 @@
-// The lobby's chest job: a chest in a slot is unlocked or claimed from the lobby's chest panel, against the
+// The lobby's chest job: a chest in a slot is unlocked, claimed and opened from the lobby's chest panel, against the
 // game-server stand-in.
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using ELNONEX;
 using ELNONEX.Chest;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
@@ -38,18 +39,7 @@ namespace Game.Tests
                 Assert.NotNull(GameRun.StartInLobby("chest-guest"));
                 Assert.True(Settle());
                 EventManager events = Services.Get<EventManager>();
-
-                // The chest panel's prefab holds its four slots and its unlock dialogue; here the test wires them, and
-                // the player comes back to the lobby from the garage so the panel reads the slots again.
                 LobbyChestView view = Object.FindObjectsOfType<LobbyChestView>().Single();
-                typeof(LobbyChestView).GetField("m_chestSlotViews", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(view, Enumerable.Range(0, 4).Select(i => new GameObject("Slot" + i).AddComponent<LobbyChestSlotView>()).ToArray());
-                typeof(LobbyChestView).GetField("m_unlockChestView", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(view, new GameObject("UnlockChest").AddComponent<UnlockChestView>());
-                events.SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
-                events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
-                Assert.True(Settle());
-                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(Shows(view, 0, "m_normalParent"));
                 Assert.True(Shows(view, 1, "m_openParent"));
 
@@ -64,7 +54,7 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.UI_LobbyChest_ClaimChest, 1);
                 Assert.True(GameRun.StepUntil(() => Shows(view, 1, "m_emptyParent"), 300));
                 Assert.Equal("empty", Slot("chest-guest", 1)["state"].GetValue<string>());
-                Assert.Contains(GameRun.Server.Read(s => s.FindByDevice("chest-guest").Gifts.ToList()), g => StandInJson.Str(g["category"]) == "chest");
+                Assert.Contains(GameRun.Server.Read(s => s.FindByDevice("chest-guest").Gifts.ToList()), g => StandInJson.Str(g["category"]) == "chest_gacha");
 
                 // Slot 0 again: the player unlocks the unlocking chest at once (the stand-in's default settings price it
                 // at nothing); the slot shows it open.
@@ -78,6 +68,118 @@ namespace Game.Tests
                 GameRun.Reset();
                 GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_1")));
             }
+        }
+
+        [Fact]
+        public void ClaimedChestPlaysItsOpeningThroughToTheRewardsShown()
+        {
+            // The guest's car stands on the lobby's podium; the guest's gold chest in slot 0 has unlocked; it holds 50
+            // coins.
+            GameRun.Server.AddGuest("opening-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50 } });
+                Account account = s.FindByDevice("opening-guest");
+                PutCarOnPodium(account);
+                GameApi.GiveChest(s, account, "chest_gold_2");
+                JsonNode slot = GameApi.ChestSlots(s, account)["Chests"][0];
+                slot["state"] = "unlocking";
+                slot["unlock_time"] = GameServerState.Now() - 1000;
+                return account;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("opening-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().CurrentPreviewCarId == 1, 300));
+
+                // The player claims the chest; its gift is claimed and the podium turns to the chest (the podium's
+                // clip ends with its rotate-end event, sent here).
+                events.SendEvent(EGameEvents.UI_LobbyChest_ClaimChest, 0);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("opening-guest").Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, null);
+                Assert.Equal(LobbyState.ETask.CHEST_OPENING, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+
+                // The gold chest opens; its clip's open-finish event shows the coins' card, which the player closes.
+                OpenChestAnimationView opening = null;
+                Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
+                GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
+                Assert.Equal(new[] { false, true, false, false }, chests.Select(c => c.activeSelf));
+                opening.AnimationEvent_ChestOpenFinish();
+                CardAnimationView card = null;
+                Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 60));
+                UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
+
+                // The result screen lists the reward; its confirm button ends the opening back in the lobby.
+                ChestResultView result = null;
+                Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 60));
+                Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
+                FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Equal(new[] { "+50" }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
+                result.OnPopupClosed();
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("opening-guest").Data["soft_currency"])));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_2")));
+            }
+        }
+
+        [Fact]
+        public void ShopCrateBoughtWithGoldOpensLikeAChest()
+        {
+            // The shop sells a silver crate for 10 gold holding 30 coins; the guest holds 15 gold and a car on the
+            // podium.
+            GameRun.Server.AddGuest("crate-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(new JsonObject { ["id"] = 9103, ["sku"] = "chest_silver_9", ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Chest" } }, ["data"] = new JsonObject { ["hard_currency"] = 10, ["content_soft_currency"] = 30, ["card_amounts"] = new JsonArray(), ["content_cards"] = new JsonArray(), ["shop_display"] = 1, ["start_date"] = "2000-01-01", ["end_date"] = "2999-01-01" } });
+                Account account = s.FindByDevice("crate-guest");
+                PutCarOnPodium(account);
+                return account.Data["hard_currency"] = 15;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("crate-guest"));
+                Assert.True(Settle());
+                Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().CurrentPreviewCarId == 1, 300));
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_ShopCratesPressed, null);
+                Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+
+                // The player taps the crate's buy button and confirms; the crate's gift is claimed and the podium turns
+                // to it (its clip's rotate-end event sent here), where the silver chest opens.
+                events.SendEvent(EGameEvents.UI_Garage_GachaBuyClick, "chest_silver_9");
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)), 60));
+                Object.FindObjectsOfType<DialoguePopup>().Single(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)).OnRightButtonClicked();
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("crate-guest").Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, null);
+                OpenChestAnimationView opening = null;
+                Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
+                GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
+                Assert.Equal(new[] { true, false, false, false }, chests.Select(c => c.activeSelf));
+
+                Account account = GameRun.Server.Read(s => s.FindByDevice("crate-guest"));
+                Assert.Equal(5, GameRun.Server.Read(s => StandInJson.Int(account.Data["hard_currency"])));
+                Assert.Equal(30, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_9")));
+            }
+        }
+
+        /// <summary>The guest's first car, with the default trail, stands on the lobby's podium.</summary>
+        static void PutCarOnPodium(Account account)
+        {
+            account.Data["client__selectedCarUnitId"] = account.Inventory[1][0]["unitId"].DeepClone();
+            account.Data["client__selectedBoostItemId"] = 2;
         }
 
         /// <summary>Whether the lobby's chest slot shows the part of the given state alone (one of the slot's parents).</summary>

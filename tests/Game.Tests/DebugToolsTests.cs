@@ -73,60 +73,69 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RobotAddedFromTheDebugPanelSignsInAgainstTheGameServer()
+        public void RobotAddedFromTheDebugPanelSignsInAndJoinsTheMatchOnTheDedicatedServer()
         {
             GameServer.StandInServer server = GameRun.Server;
+            ServerWorld dedicatedServer = null;
             try
             {
-                SCDebugUI panel = StartClientAndOpenPanelWith<UnitTest_AddRobot>("debug-robot");
-                Host.Step();
-
-                panel.transform.Find("UnitTest_AddRobot/AddRobot").GetComponent<Button>().onClick.Invoke();
-                RobotClient robot = Object.FindObjectOfType<RobotClient>();
-                for (int frame = 0; frame < 300 && robot.curStep < RobotClient.Step.StartMatch; ++frame)
-                {
-                    Host.Step();
-                    System.Threading.Thread.Sleep(5);
-                }
-
-                // The robot signed up by its own device id, then asked for the matchmaking info in that session.
-                Assert.False(MainUiManager.Instance.GetScDebugUIVisible());
-                Assert.Equal(RobotClient.Step.StartMatch, robot.curStep);
-                GameServer.Account account = null;
-                foreach (GameServer.Account each in server.State.Accounts.Values)
-                {
-                    if (each.DeviceId != null && each.DeviceId.StartsWith("RobotTest_"))
-                        account = each;
-                }
-                Assert.NotNull(account);
-                Assert.Contains(server.RequestLog, r => r.Path == "/v1/mm/info" && r.Status == 200 && r.UserId == account.UserId);
-            }
-            finally
-            {
-                GameRun.Reset();
-            }
-        }
-
-        [Fact]
-        public void RobotSetToQuickFromTheDebugPanelAsksForAQuickMatch()
-        {
-            GameServer.StandInServer server = GameRun.Server;
-            try
-            {
-                // The robot's start request reads the match location from the signed-in player's settings.
-                GameRun.StartInLobby("debug-robot-quick");
+                // The robot plays alongside the signed-in player: matchmaking puts the two in one match.
+                server.PlayersPerMatch = 2;
+                GameRun.StartInLobby("debug-robot");
+                long player = server.Read(st => st.FindByDevice("debug-robot").UserId);
+                dedicatedServer = ServerWorld.StartFor(server);
                 MainUiManager.Instance.ShowScDebugUI();
                 SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
                 new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
                 Host.Step();
 
-                // The list opens on "quick"; choosing it again is picking another option and then "quick".
+                // The match type list opens on "quick"; choosing it again is picking another option and then "quick".
                 Dropdown matchType = panel.transform.Find("UnitTest_AddRobot/ChangeMatchType").GetComponent<Dropdown>();
                 matchType.value = 1;
                 matchType.value = 0;
-                int served = server.RequestLog.Count;
                 panel.transform.Find("UnitTest_AddRobot/AddRobot").GetComponent<Button>().onClick.Invoke();
-                Assert.True(GameRun.StepUntil(() => { System.Threading.Thread.Sleep(5); return server.RequestLog.Skip(served).Any(r => r.Path == "/v1/mm/quick"); }, 300));
+                RobotClient robot = Object.FindObjectOfType<RobotClient>();
+                Assert.True(dedicatedServer.StepUntil(() => robot.curStep == RobotClient.Step.StartMatch, 300));
+                int served = server.RequestLog.Count;
+                Services.Get<CreateMatchService>().StartQuickMatch();
+                Assert.True(dedicatedServer.StepUntil(() => server.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
+
+                // The robot signed up by its own device id, queued for a quick match, confirmed the match found and
+                // connected: the server began the match with the robot and the player, no bots.
+                Assert.False(MainUiManager.Instance.GetScDebugUIVisible());
+                Assert.Equal(RobotClient.Step.ConnectToServer, robot.curStep);
+                long robotUser = server.Read(st => st.Accounts.Values.Single(a => a.DeviceId != null && a.DeviceId.StartsWith("RobotTest_")).UserId);
+                string begin = server.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
+                Assert.Contains("\"userId\":" + robotUser, begin);
+                Assert.Contains("\"userId\":" + player, begin);
+                Assert.DoesNotContain("\"botsCount\":1", begin);
+            }
+            finally
+            {
+                server.PlayersPerMatch = 1;
+                if (dedicatedServer != null)
+                {
+                    dedicatedServer.Dispose();
+                }
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void MatchmakingQuickStatsFromTheDebugPanelAskForTheQuickQueue()
+        {
+            GameServer.StandInServer server = GameRun.Server;
+            try
+            {
+                GameRun.StartInLobby("debug-mm-stats");
+                MainUiManager.Instance.ShowScDebugUI();
+                SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
+                new GameObject(typeof(UnitTest_MatchmakingStats).Name).AddComponent<UnitTest_MatchmakingStats>().transform.SetParent(panel.transform, false);
+                Host.Step();
+
+                int served = server.RequestLog.Count;
+                panel.transform.Find("UnitTest_MatchmakingStats/GetMatchMakingQuickStats").GetComponent<Button>().onClick.Invoke();
+                Assert.True(GameRun.StepUntil(() => { System.Threading.Thread.Sleep(5); return server.RequestLog.Skip(served).Any(r => r.Path == "/v1/mm/quick/stats" && r.Status == 200); }, 300));
             }
             finally
             {

@@ -38,6 +38,8 @@ namespace Game.Tests
             ClearStatic(typeof(RiEngine), "m_servicesInited");
             ClearStatic(typeof(ELNONEX.SDK.FaceBookManager), "m_initCalled");
             ClearStatic(typeof(ELNONEX.Init.AssetBundleStartupTask), "m_haveBundlesBeenLoaded");
+            // The chat manager is made once and listens on the event manager of the start that made it.
+            ELNONEX.Utils.Services.Reset<ChatManager>();
         }
 
         static void ClearStatic(Type type, string field)
@@ -56,23 +58,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Plays the client's start for a guest who finished the tutorial until the lobby is entered. The art is not in
-        /// the tree: the wager screen's prefab holds its three match entries, and the wipe's animation clip calls
-        /// OnPlayWipeInTransition; here the test does both.
+        /// Plays the client's start for a guest who finished the tutorial until the lobby is entered (the launcher's
+        /// scene plays what the art holds: the wipe's clip events, the wager screen's entries).
         /// </summary>
         public static ELNONEX.StateManagement.LobbyState StartInLobby(string deviceId)
         {
             Server.AddGuest(deviceId, 2);
             StartClient(deviceId);
-            System.Reflection.FieldInfo playing = typeof(wipeScreen).GetField("m_isPlaying", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            Func<wipeScreen> wiping = () => Array.Find(UnityEngine.Object.FindObjectsOfType<wipeScreen>(), w => (bool)playing.GetValue(w));
-            if (!StepUntil(() => wiping() != null, 900))
-            {
-                return null;
-            }
-            var wager = MainUiManager.Instance.GetView<ELNONEX.UI.Views.WagerMatchSelectView>(ELNONEX.UI.Tasks.WagerMatchSelectUiTask.UI_PREFAB_PATH);
-            wager.WagerMatchInfo = new[] { new GameObject("T1").AddComponent<WagerMatchInfo>(), new GameObject("T2").AddComponent<WagerMatchInfo>(), new GameObject("T3").AddComponent<WagerMatchInfo>() };
-            wiping().OnPlayWipeInTransition();
+            StepUntil(() => ClientState is ELNONEX.StateManagement.LobbyState, 900);
             return ClientState as ELNONEX.StateManagement.LobbyState;
         }
 

@@ -1,5 +1,5 @@
-// The lobby's jobs (garage, shop, daily bonus), reached from the lobby the way a player reaches them, against the
-// game-server stand-in.
+// The lobby's jobs (garage, card upgrade, shop, daily bonus, level-up), reached from the lobby the way a player reaches
+// them, against the game-server stand-in.
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -7,6 +7,7 @@ using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
 using ELNONEX.UI;
+using ELNONEX.UI.Views;
 using ELNONEX.Utils;
 using GameServer;
 using UnityEngine;
@@ -17,6 +18,9 @@ namespace Game.Tests
 {
     public class LobbyJobsTests
     {
+        /// <summary>The store's one product: 500 coins for 5 gold.</summary>
+        const string Exchange = """{"datas": [{"id": 2, "type": "Exchange", "productId": "coins_500", "amount": 500, "price": 5, "purchaseType": "Coins", "costType": "Bills"}]}""";
+
         [Fact]
         public void GarageActivatesAnotherCarAndTheProfileHoldsIt()
         {
@@ -112,6 +116,80 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShopExchangeTurnsGoldIntoCoinsInTheProfile()
+        {
+            // The store exchanges 5 gold for 500 coins; the guest holds 12 gold.
+            string products = SetAppData("iap_settings", Exchange);
+            GameRun.Server.AddGuest("exchange-guest", 2);
+            GameRun.Server.Read(s => s.FindByDevice("exchange-guest").Data["hard_currency"] = 12);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("exchange-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_CurrencyCoinPressed, null);
+                Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+
+                // The player taps the exchange and confirms it; the shop tells the purchase succeeded.
+                events.SendEvent(EGameEvents.UI_Shopping_ProductItemClick, 2);
+                Assert.True(GameRun.StepUntil(() => OpenDialogue() != null, 60));
+                DialoguePopup confirm = OpenDialogue();
+                confirm.OnRightButtonClicked();
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(1127)), 300));
+
+                Account account = GameRun.Server.Read(s => s.FindByDevice("exchange-guest"));
+                Assert.Equal(500, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
+                Assert.Equal(7, GameRun.Server.Read(s => StandInJson.Int(account.Data["hard_currency"])));
+                Assert.Equal(500, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("iap_settings", products);
+            }
+        }
+
+        [Fact]
+        public void ShopRefusesAnExchangeOrCrateThePlayerCannotPay()
+        {
+            // The guest holds 4 gold; the exchange costs 5 and the crate 10.
+            string products = SetAppData("iap_settings", Exchange);
+            GameRun.Server.AddGuest("poor-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(new JsonObject { ["id"] = 9104, ["sku"] = "chest_silver_8", ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Chest" } }, ["data"] = new JsonObject { ["hard_currency"] = 10 } });
+                return s.FindByDevice("poor-guest").Data["hard_currency"] = 4;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("poor-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_CurrencyCoinPressed, null);
+                Assert.True(Settle());
+                int served = GameRun.Server.RequestLog.Count;
+                string notEnoughGold = string.Format(LocalizationManager.Localize((int)TextID.Window_notenoughCurrency_title), LocalizationManager.Localize((int)TextID.Amount_HardCurrency));
+
+                // Each tap brings the not-enough-currency dialogue instead of the confirmation; nothing is bought.
+                foreach (System.Action tap in new System.Action[] { () => events.SendEvent(EGameEvents.UI_Shopping_ProductItemClick, 2), () => events.SendEvent(EGameEvents.UI_Garage_GachaBuyClick, "chest_silver_8") })
+                {
+                    tap();
+                    Assert.True(GameRun.StepUntil(() => OpenDialogue() != null && OpenDialogue().GetTitleText() == notEnoughGold, 60));
+                    OpenDialogue().OnLeftButtonClicked();
+                    Assert.True(Settle());
+                }
+                Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.Contains("economy/"));
+                Assert.Equal(4, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("poor-guest").Data["hard_currency"])));
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("iap_settings", products);
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_8")));
+            }
+        }
+
+        [Fact]
         public void DailyBonusClaimFromTheHudCreditsTheRewardOnce()
         {
             try
@@ -135,6 +213,160 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        [Fact]
+        public void CardUpgradeSpendsCurrencyAndRaisesTheCardLevel()
+        {
+            // The guest's car is a sports_A model; the guest holds three turn-in cards for it; a level 1 card takes
+            // two cards and 50 coins to reach level 2.
+            string cards = SetAppData("cards_all_data", """{"card_turn_in": {"data": [{"level": 1, "cards_to_upgrade": 2}, {"level": 2, "cards_to_upgrade": 4, "upgrade_cost": 50, "upgrade_cost_type": "soft_currency"}]}}""");
+            GameRun.Server.AddGuest("card-guest", 2);
+            int unitId = GameRun.Server.Read(s =>
+            {
+                ((JsonArray)s.FindItem("car_1")["tags"]).Add(new JsonObject { ["category"] = "car_model", ["tag"] = "sports_A" });
+                var card = new JsonObject { ["id"] = 9201, ["sku"] = "card_turn_in_sports_A", ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "SkillCard" } }, ["data"] = new JsonObject { ["upgrade_type"] = "card_turn_in", ["target_model"] = "sports_A" } };
+                s.Catalogue.Add(card);
+                Account account = s.FindByDevice("card-guest");
+                account.Data["soft_currency"] = 80;
+                s.AddUnits(account, card, 3);
+                return StandInJson.Int(account.Inventory[1][0]["unitId"]);
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("card-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
+
+                // The player picks the car in the garage's cars tab, then its upgrade button.
+                events.SendEvent(EGameEvents.UI_Garage_CarsPageTabClick, null);
+                FieldInfo modelName = typeof(GarageCarModelIcon).GetField("m_modelName", BindingFlags.NonPublic | BindingFlags.Instance);
+                GarageCarModelIcon model = Object.FindObjectsOfType<GarageCarModelIcon>().Single(i => (string)modelName.GetValue(i) == "sports_A");
+                Tap(model.GetComponent<Toggle>(), model.OnClick);
+                GarageCarIcon icon = Object.FindObjectsOfType<GarageCarIcon>().Single(i => i.CarUnitID == unitId);
+                Tap(icon.GetComponent<Toggle>(), icon.OnClick);
+                events.SendEvent(EGameEvents.UI_Garage_OnCarUpgradeButtonClicked, null);
+                Assert.Equal(LobbyState.ETask.CAR_UPGRADE_UI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+
+                // The player taps the card in the collection, then its upgrade button.
+                events.SendEvent(EGameEvents.UI_CarUpgrade_OnCardClicked, SkillCardService.SkillCardsType.Card_Turn_In);
+                CarUpgradeUIView view = Object.FindObjectsOfType<CarUpgradeUIView>().Single();
+                RIButtonAction upgrade = (RIButtonAction)typeof(CarUpgradeUIView).GetField("m_UpgradeButtonAction", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+                Assert.Equal("50", ((Text)typeof(CarUpgradeUIView).GetField("m_upgradeCostText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text);
+                events.SendEvent(EGameEvents.UI_CarUpgrade_OnUpgradeButtonClicked, upgrade.EventData);
+
+                Assert.True(GameRun.StepUntil(() => CardUnit("card-guest")["data"]["level"].GetValue<int>() == 2, 300));
+                Assert.True(Settle());
+                Assert.Equal(30, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("card-guest").Data["soft_currency"])));
+                Assert.Equal(1, CardUnit("card-guest")["amount"].GetValue<int>());
+                FieldInfo levelText = typeof(SkillCard).GetField("m_cardLevelText", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<SkillCard>().Any(c => c.CardData != null && c.CardData.Sku == "card_turn_in_sports_A" && ((Text)levelText.GetValue(c)).text.EndsWith(" 2")), 60));
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("cards_all_data", cards);
+                GameRun.Server.Read(s =>
+                {
+                    var tags = (JsonArray)s.FindItem("car_1")["tags"];
+                    tags.Remove(tags.Last());
+                    return s.Catalogue.Remove(s.FindItem("card_turn_in_sports_A"));
+                });
+            }
+        }
+
+        static JsonNode CardUnit(string deviceId)
+        {
+            return GameRun.Server.Read(s => s.FindByDevice(deviceId).Inventory[9201][0].DeepClone());
+        }
+
+        [Fact]
+        public void LevelUpShowsTheNewLevelAndItsRewards()
+        {
+            // Reaching level 2 pays 3 gold and 20 coins.
+            string rewards = SetAppData("xp_levels_reward_new", """{"levels": [{"level": 2, "coins": 20, "bills": 3}]}""");
+            try
+            {
+                EventManager events = LevelUpInLobby("levelup-guest");
+                LevelUpUIView levelUp = Object.FindObjectsOfType<LevelUpUIView>().Single();
+                Assert.Equal("2", ((Text)typeof(LevelUpUIView).GetField("m_textLevelNow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(levelUp)).text);
+
+                // The screen's clip opens it, the player taps OK, its closing clip ends: the rewards show one by one,
+                // the player taps through them.
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnCloseEnd, null);
+                RewardUI reward = null;
+                Assert.True(GameRun.StepUntil(() => (reward = Object.FindObjectsOfType<RewardUI>().SingleOrDefault()) != null, 60));
+                FieldInfo card = typeof(RewardUI).GetField("m_reward_Currency_Card", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo number = typeof(SkillCard).GetField("m_currencyNumberText", BindingFlags.NonPublic | BindingFlags.Instance);
+                var shown = new System.Collections.Generic.List<string>();
+                for (int i = 0; i < 2; ++i)
+                {
+                    shown.Add(((Text)number.GetValue(card.GetValue(reward))).text);
+                    events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+                    events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+                }
+                Assert.Equal(new[] { "3", "20" }, shown);
+                Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("xp_levels_reward_new", rewards);
+            }
+        }
+
+        [Fact]
+        public void LevelUpWithoutARewardClosesBackToTheLobby()
+        {
+            string rewards = SetAppData("xp_levels_reward_new", """{"levels": [{"level": 2, "coins": 0, "bills": 0}]}""");
+            try
+            {
+                // OK on the level-up screen closes it; no reward screen comes, and the lobby's queue goes on.
+                EventManager events = LevelUpInLobby("plain-levelup-guest");
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnCloseEnd, null);
+                Assert.True(GameRun.StepUntil(() => LobbyState.ETask.LobbyUI.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 60));
+                Assert.Empty(Object.FindObjectsOfType<RewardUI>());
+                Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("xp_levels_reward_new", rewards);
+            }
+        }
+
+        /// <summary>Sets a section of the stand-in's app data; returns what it was.</summary>
+        static string SetAppData(string name, string value)
+        {
+            return GameRun.Server.Read(s =>
+            {
+                string was = s.AppData[name];
+                s.AppData[name] = value;
+                return was;
+            });
+        }
+
+        /// <summary>
+        /// A guest in the lobby whom a match has taken to level 2: the game reads the profile again, and the home
+        /// button takes the player back to the lobby, where the level-up screen comes first.
+        /// </summary>
+        static EventManager LevelUpInLobby(string deviceId)
+        {
+            GameRun.Server.AddGuest(deviceId, 2);
+            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            Assert.True(Settle());
+            GameRun.Server.Read(s => s.FindByDevice(deviceId).Data["level"] = 2);
+            ELNONEX.HTTPRequests.GetProfile.Send();
+            Assert.True(Settle());
+            EventManager events = Services.Get<EventManager>();
+            events.SendEvent(EGameEvents.Lobby_DirectBackToLobby, null);
+            Assert.Equal(LobbyState.ETask.LEVELUP, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+            return events;
         }
 
         /// <summary>The newest dialogue popup the popup manager has opened.</summary>

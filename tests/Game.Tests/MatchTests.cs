@@ -64,6 +64,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TreeStoppedAndRestartedByItsObserverEndsTheTickAndRunsAgainNext()
+        {
+            var parser = new BehaviorParser();
+            parser.addNodeBank<Log>();
+            Node root;
+            BehaviorTree tree = parser.CreateFromText("<Sequence><Log/></Sequence>", out root);
+            var data = new AiData { Data = new VehicleAIData() };
+            int rounds = 0;
+            // As an AI role that ends switches to the next one: the tree is stopped and started anew in the observer.
+            Node.Observer restartOnce = null;
+            restartOnce = result =>
+            {
+                if (++rounds == 1)
+                {
+                    tree.Stop(data);
+                    tree.Start(root, restartOnce);
+                }
+            };
+            tree.Start(root, restartOnce);
+
+            // The restarted tree waits for the next tick and then runs its second round to the end.
+            for (int tick = 0; tick < 10 && rounds < 2; ++tick)
+            {
+                tree.Tick(data);
+            }
+            Assert.Equal(2, rounds);
+        }
+
+        [Fact]
         public void ParserRejectsUnknownNodesBadAttributesAndWrongChildCounts()
         {
             var parser = new BehaviorParser();
@@ -169,6 +198,8 @@ namespace Game.Tests
         public void FreePlayFlowKicksOffScoresTheBallDrivenIntoTheGoalAndEnds()
         {
             Host.Reset();
+            // The bundles' host is kept for the process: it is the stand-in's, whichever test comes first.
+            GameServer.StandInServer server = GameRun.Server;
             // No player signed in: the sound settings are off.
             Services.Reset<PlayerManager>();
             var events = Services.Set(new EventManager());

@@ -1,5 +1,5 @@
-// Offline modes: a training drill entered from the lobby as the training screen's card starts it, played from its
-// kick-off through its rounds to its result.
+// Offline modes, each entered from the lobby as its screen's button starts it and played to its result: a training
+// drill, a career match against AI cars and a coin mini-game.
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
@@ -36,8 +36,8 @@ namespace Game.Tests
                 {
                     Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
                     GameRun.StepUntil(() => false, 5);
-                    // As the car's collision callback reports touching the ball.
-                    events.SendEvent(EGameEvents.MainGame_OnHitBall, data.MyBulletCar);
+                    // The car is driven into the ball: its collision callback reports the contact.
+                    data.MyBulletCar.SetPosition(data.Ball.transform.position);
                     Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 600));
                 }
 
@@ -52,6 +52,181 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        [Fact]
+        public void CareerMatchFromThePlayScreenPlaysAgainstThreeAiCarsUntilItsTimeRunsOut()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("offline-modes-career"));
+                var events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
+                GameRun.StepUntil(() => false, 30);
+                events.SendEvent(EGameEvents.UI_Lobby_OnPracticeContinue, null);
+
+                // The first country of the career: the player and three AI cars in free play with AI.
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 600));
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                IGameFlowManager flow = null;
+                Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null && flow.GetCurrentStep() == GameStep.Playing, 600));
+                Assert.IsType<FreePlayWithAIGameFlowManager>(flow);
+                var data = Services.Get<MainGameDataManager>();
+                BulletVehicle[] cars = System.Array.FindAll(Services.Get<GameVehicleManager>().GetAllBulletVehicles(), car => car != null);
+                Assert.Equal(4, cars.Length);
+                Assert.Equal(3, System.Array.FindAll(cars, car => car.CtrlObj is VehicleCtrlAI).Length);
+                Assert.NotNull(data.MyBulletCar);
+                // The AI cars play on their own: from the kick-off each drives over the arena's ground toward the ball.
+                BulletVehicle[] aiCars = System.Array.FindAll(cars, car => !car.isMyCar);
+                float[] kickOff = System.Array.ConvertAll(aiCars, car => Vector3.Distance(car.transform.position, data.Ball.transform.position));
+                float[] closest = (float[])kickOff.Clone();
+                for (int frame = 0; frame < 60; ++frame)
+                {
+                    Host.Step();
+                    for (int i = 0; i < aiCars.Length; ++i)
+                    {
+                        closest[i] = Mathf.Min(closest[i], Vector3.Distance(aiCars[i].transform.position, data.Ball.transform.position));
+                    }
+                }
+                for (int i = 0; i < aiCars.Length; ++i)
+                {
+                    Assert.True(closest[i] < kickOff[i] - 1f, "AI car " + i + " came no nearer the ball than " + closest[i] + " from " + kickOff[i]);
+                }
+
+                // The match's minute runs out: the flow ends it and hands its match data to the result screens.
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 2400));
+                Assert.True(data.IsGameOver);
+                Assert.Equal(2, data.PlayerStatsResult.blueStats.Length);
+                Assert.Equal(2, data.PlayerStatsResult.redStats.Length);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void CoinGameFromTheMiniGameScreenScoresTheCarsHitOnTheTargetAndEndsWhenTimeRunsOut()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("offline-modes-coin"));
+                var events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
+                GameRun.StepUntil(() => false, 30);
+                events.SendEvent(EGameEvents.UI_Lobby_miniGameClicked, null);
+                GameRun.StepUntil(() => false, 30);
+                events.SendEvent(EGameEvents.UI_MINIGAME_SELECT_T1, null);
+                // The matchmaking-style loading screen's animation ends.
+                GameRun.StepUntil(() => false, 20);
+                events.SendEvent(EGameEvents.UI_MatchMaking_AllShowFinish);
+
+                // The client's flow follows the local fake server from the countdown to play.
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 600));
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                IGameFlowManager flow = null;
+                // Before the first game of the mode its how-to-play bar shows; the player taps its button.
+                Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null, 600));
+                GameRun.StepUntil(() => false, 30);
+                events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null);
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
+                Assert.IsType<CoinGameClientFlowManager>(flow);
+
+                // The player's car runs into the target: the hit scores for the player's team.
+                var data = Services.Get<MainGameDataManager>();
+                data.MyBulletCar.SetPosition(data.Ball.transform.position);
+                Assert.True(GameRun.StepUntil(() => data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE) > 0, 60));
+                Assert.Equal(100, data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE));
+
+                // Its half minute runs out with the player ahead: the game is over and its result shown.
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 1200));
+                Assert.True(data.IsGameOver);
+                Assert.Single(data.PlayerStatsResult.blueStats);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void NewGuestPlaysTheTutorialMatchFromItsOpeningThroughItsStepsToTheFlipGoal()
+        {
+            try
+            {
+                GameRun.StartClient("offline-modes-tutorial");
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 1500));
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                IGameFlowManager flow = null;
+                Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null, 600));
+                Assert.IsType<ELNONEX.FTUE.FtueGameFlowManager>(flow);
+                var events = Services.Get<EventManager>();
+                var data = Services.Get<MainGameDataManager>();
+                GameRun.StepUntil(() => false, 30);
+
+                // The direction popup's button; the opening clip plays (its events from the launcher's art) and hands
+                // the car back at the gas step's start.
+                PlayTutorialStep(flow, "IntroduceStep", () => events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null));
+                PlayTutorialStep(flow, "InitStep", () => { });
+                // The player holds the gas button: the car drives onto the boost node ahead of it and takes its boost.
+                PlayTutorialStep(flow, "GasStep", () => events.SendEvent(EGameEvents.VirtualJoystick_Forward, true));
+                Assert.True(data.MyBulletCar.GetPosition().z > -6f);
+                Assert.True(data.MyBulletCar.BoostValue > 0f);
+                events.SendEvent(EGameEvents.VirtualJoystick_Forward, false);
+                PlayTutorialStep(flow, "SteerStepSetup", () => events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null));
+                // Steered onto the highlighted node, then boosting onto the centre one.
+                PlayTutorialStep(flow, "SteerStep", () => data.MyBulletCar.SetPosition(data.Arena.transform.Find("BoostNodes/Node4").position));
+                PlayTutorialStep(flow, "BoostStep", () =>
+                {
+                    events.SendEvent(EGameEvents.VirtualJoystick_Boost, true);
+                    data.MyBulletCar.SetPosition(data.Arena.transform.Find("BoostNodes/Node8").position);
+                });
+                events.SendEvent(EGameEvents.VirtualJoystick_Boost, false);
+                PlayTutorialStep(flow, "BallTeleportStep", () => { });
+                PlayTutorialStep(flow, "CameraSwitchStep", () => events.SendEvent(EGameEvents.VirtualJoystick_Camera, null));
+                // The ball is hit once, then three times jumping at it where it hangs.
+                System.Action hitBall = () =>
+                {
+                    events.SendEvent(EGameEvents.VirtualJoystick_Jump, true);
+                    data.MyBulletCar.SetPosition(data.Ball.transform.position);
+                };
+                PlayTutorialStep(flow, "HitBallStep", hitBall);
+                PlayTutorialStep(flow, "JumpStepSetup", () => events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null));
+                PlayTutorialStep(flow, "JumpStep", hitBall);
+                PlayTutorialStep(flow, "FlipStepSetup", () => events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null));
+                // The flip sends the ball into the goal behind it: the goal ends the step and counts for the player.
+                PlayTutorialStep(flow, "FlipStep", () =>
+                {
+                    hitBall();
+                    GameRun.StepUntil(() => false, 3);
+                    data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
+                });
+                Assert.Equal(1, data.MyBulletCar.m_StatsData.goals + data.MyBulletCar.m_StatsData.ownGoals);
+                Assert.Equal("MovingFlipStep", TutorialStep(flow));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        // The tutorial step the flow runs now (the head of its step queue), played by the player until the next begins.
+        static void PlayTutorialStep(IGameFlowManager flow, string step, System.Action player)
+        {
+            Assert.Equal(step, TutorialStep(flow));
+            for (int attempt = 0; attempt < 10 && TutorialStep(flow) == step; ++attempt)
+            {
+                player();
+                GameRun.StepUntil(() => TutorialStep(flow) != step, 120);
+            }
+            Assert.NotEqual(step, TutorialStep(flow));
+        }
+
+        static string TutorialStep(IGameFlowManager flow)
+        {
+            var steps = (System.Collections.Generic.Queue<ELNONEX.FTUE.BaseFtueStep>)typeof(ELNONEX.FTUE.FtueGameFlowManager)
+                .GetField("m_ftueSteps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(flow);
+            return steps.Count > 0 ? steps.Peek().GetType().Name : null;
         }
     }
 }

@@ -1,18 +1,12 @@
-// The online match on loopback, one end at a time. The client game and the dedicated server cannot run in one process
-// (both register their own EventManager, NetworkDataManager and MainGameDataManager in the one static Services), so
-// each test runs one end as the launcher starts it and plays the other end's part of the handshake with the game's own
-// network layer and messages: the client matched to a game server, and the server accepting a matched player.
-using System.IO;
+// The online match on loopback: the dedicated server runs as a second game instance in this process (ServerWorld),
+// started as `launcher -- server` starts it, and the client as `launcher -- client` does; the game-server stand-in
+// matches the two.
 using System.Linq;
-using System.Reflection;
 using ELNONEX;
 using ELNONEX.Event;
-using ELNONEX.Networking.Messages;
 using ELNONEX.StateManagement;
 using ELNONEX.Utils;
-using LiteNetLib;
-using LiteNetLib.Utils;
-using ri.Networking.Server;
+using static ELNONEX.RB.Enums;
 using UnityEngine;
 using Xunit;
 
@@ -20,124 +14,142 @@ namespace Game.Tests
 {
     public class OnlineMatchTests
     {
-        class LoopbackClient : ELNONEX.Networking.Client.NetLayer
+        [Fact]
+        public void QuickMatchOnTheDedicatedServerInThisProcessIsPlayedToItsResult()
         {
-            public override void OnNetworkReceive(NetPeer peer, NetDataReader reader)
+            // A server in debug mode, which it reads when it starts.
+            PlayQuickMatch("online-match", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
             {
-                byte type = reader.GetByte();
-                if (type == Types.ClientConnected)
-                {
-                    SetUpCustomMatch.Data setup = new SetUpCustomMatch.Data();
-                    setup.stadiumId = 1;
-                    setup.stadiumResId = 1;
-                    setup.teamSize = 1;
-                    setup.players = new SetUpCustomMatch.PlayerData[0];
-                    setup.gameMode = GameMode.Normal;
-                    SendSetUpCustomMatch(setup);
-                }
-                else if (type == Types.SetUpCustomMatch)
-                {
-                    SendPlayerInfo("online-test", 7001, 1, 1, 0, 0, 0, "trail", "topper", "wheel", ri.MainGame.TeamType.Red, null, "psess-online-test");
-                }
-            }
-        }
+                object serverGame = server.Service("MainGameDataManager");
 
-        /// <summary>Plays the game server's side of the handshake with the game's own messages.</summary>
-        class LoopbackServer : INetEventListener
-        {
-            public NetServer Net;
-            public PlayerInfo.Data Player;
-            public bool Answered;
+                // The player's gas reaches the server as input commands for its car.
+                Services.Get<EventManager>().SendEvent(EGameEvents.VirtualJoystick_Forward, true);
+                object serverClient = ((System.Collections.IList)server.GameType("ELNONEX.Networking.Server.DedicatedServer").GetMethod("GetConnectedPlayers").Invoke(server.Service("ELNONEX.Networking.Server.DedicatedServer"), null))[0];
+                Assert.True(server.StepUntil(() => (int)serverClient.GetType().GetField("lastSerial").GetValue(serverClient) > 0, 60));
 
-            public void OnPeerConnected(NetPeer peer)
-            {
-                NetDataWriter writer = new NetDataWriter();
-                ClientConnected.Write(writer, new ClientConnected.Data { playerId = 1, version = ri.Networking.MessageVersion.Version });
-                peer.Send(writer, SendOptions.ReliableOrdered);
-            }
+                // The server's state frames place the client's ball where the server's is.
+                MoveBall(server, 6f, 3f, 9f);
+                Assert.True(server.StepUntil(() => { Vector3 ball = Services.Get<MainGameDataManager>().Ball.GetPosition(); return Mathf.Abs(ball.x - 6f) < 0.5f && Mathf.Abs(ball.z - 9f) < 0.5f; }, 30));
 
-            public void OnNetworkReceive(NetPeer peer, NetDataReader reader)
-            {
-                byte type = reader.GetByte();
-                NetDataWriter writer = new NetDataWriter();
-                if (type == Types.SetUpCustomMatch)
-                {
-                    SetUpCustomMatch.Write(writer, SetUpCustomMatch.Read(reader));
-                    peer.Send(writer, SendOptions.ReliableOrdered);
-                }
-                else if (type == Types.PlayerInfo)
-                {
-                    Player = PlayerInfo.Read(reader);
-                    StartBattle.Data battle = new StartBattle.Data();
-                    battle.stadiumId = 1;
-                    battle.stadiumResId = 1;
-                    battle.roundTimeInSec = 180;
-                    battle.countdownTimeInSec = 3;
-                    battle.players = new[]
-                    {
-                        new StartBattle.PlayerData { id = 1, teamType = ri.MainGame.TeamType.Red, name = Player.playerName, userId = Player.userId, selectedCarId = Player.selectedCarId },
-                        new StartBattle.PlayerData { id = 2, teamType = ri.MainGame.TeamType.Blue, name = "AI", userId = 0, selectedCarId = Player.selectedCarId },
-                    };
-                    StartBattle.Write(writer, battle);
-                    peer.Send(writer, SendOptions.ReliableOrdered);
-                    Answered = true;
-                }
-            }
+                // The in-match debug panel (its prefab holds the PvP test component) on the popup canvas, a root
+                // canvas of the scene: Blue Win sends the debug win, which the server, in debug mode, plays as
+                // the match's end.
+                MainUiManager.Instance.UiPopupCanvas.SetParent(null, false);
+                PopupManager.Instance.ShowPvpDebugUI();
+                PvpDebugUI panel = null;
+                Assert.True(server.StepUntil(() => (panel = Object.FindObjectOfType<PvpDebugUI>()) != null, 100));
+                new GameObject(typeof(UnitTest_PvpWin).Name).AddComponent<UnitTest_PvpWin>().transform.SetParent(panel.transform, false);
+                Host.Step();
+                panel.transform.Find("UnitTest_PvpWin/BlueWin").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 300));
 
-            public void OnPeerDisconnected(NetPeer peer, DisconnectReason reason, int socketErrorCode) { }
-            public void OnNetworkError(NetEndPoint endPoint, int socketErrorCode) { }
-            public void OnNetworkReceiveUnconnected(NetEndPoint endPoint, NetDataReader reader, UnconnectedMessageType msgType) { }
-            public void OnNetworkLatencyUpdate(NetPeer peer, int latency) { }
+                // Both sides record Blue 99, Red 0; the client shows the end of the match with the player's stats,
+                // and the server ends its game session.
+                Assert.Equal(new[] { 99, 0 }, Scores(server));
+                Assert.Equal(new[] { 99, 0 }, new[] { Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Blue), Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Red) });
+                Assert.Equal(me, Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats.Single().userID);
+                Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
+                Assert.True(server.StepUntil(() => server.HasStatus("Shutdown"), 600));
+
+                // The winner screen's Continue leads on, once the player's profile is read again, to the match's
+                // highlights (their back button to the result screen).
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                long highlights = (long)typeof(BulletPhysWorldState).GetField("TASK_RECORD_HIGHLIGHT", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world);
+                UIEventListener continueButton = null;
+                Assert.True(server.StepUntil(() => (continueButton = System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == "ContinueButton" && b.onClick != null && b.gameObject.activeInHierarchy)) != null, 300));
+                Assert.NotEqual(highlights, world.TaskManager.CurrentState);
+                continueButton.OnPointerClick(null);
+                Assert.True(server.StepUntil(() => world.TaskManager.CurrentState == highlights, 300));
+            });
         }
 
         [Fact]
-        public void QuickPlayMatchConnectsTheClientWithItsPlayerSessionAndLoadsTheMatchOnBattleStart()
+        public void QuickMatchEndsByItsClockOnceTheBallLandsAndTheServerWaitsIdleAgain()
         {
-            LoopbackServer gameServer = new LoopbackServer();
-            int port = 0;
+            // A quick match of 3 seconds.
+            PlayQuickMatch("online-clock", "all_match_times", "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}", (server, me) =>
+            {
+                // A goal for Red, as the door of Red's target sends it; after the replay play goes on until the clock
+                // runs out.
+                object goal = System.Activator.CreateInstance(server.GameType("GameEvents+EventGoalData"));
+                goal.GetType().GetField("GoalTeam").SetValue(goal, System.Enum.Parse(server.GameType("ri.MainGame.TeamType"), "Red"));
+                goal.GetType().GetField("EarnScore").SetValue(goal, 1);
+                server.GameType("ELNONEX.Event.EventManager").GetMethod("SendEvent", new[] { typeof(int), typeof(object), typeof(bool) }).Invoke(server.Service("ELNONEX.Event.EventManager"), new object[] { (int)EGameEvents.MainGame_Goal, goal, false });
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Red) == 1, 60));
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                Assert.True(server.StepUntil(() => world.GetFlowManager().GetCurrentStep() == GameStep.Replay, 300));
+                Assert.True(server.StepUntil(() => world.GetFlowManager().GetCurrentStep() == GameStep.Playing, 900));
+                // The ball high in the air as the time runs out with the score not level: the match ends as it lands.
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetGameTime() <= 1, 300));
+                MoveBall(server, 0f, 30f, 0f);
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 300));
+                Assert.Equal(new[] { 0, 1 }, Scores(server));
+                Assert.Equal(new[] { 0, 1 }, new[] { Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Blue), Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Red) });
+                Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
+                // The server ends its game session and process, and, started anew by its host, waits idle.
+                Assert.True(server.StepUntil(() => server.HasStatus("Shutdown"), 600));
+                Assert.True(server.StepUntil(() => server.HasStatus("Ready"), 3000));
+            });
+        }
+
+        /// <summary>
+        /// The player's quick match placed on the dedicated server started in this process (with one app data section
+        /// of the game-server stand-in changed before it starts, as the server reads it then), played to its kick-off.
+        /// </summary>
+        static void PlayQuickMatch(string deviceId, string appDataSection, string appData, System.Action<ServerWorld, long> play)
+        {
+            GameServer.StandInServer gameServer = GameRun.Server;
+            ServerWorld server = null;
+            string kept = gameServer.Read(s => s.AppData[appDataSection]);
             try
             {
-                GameRun.StartInLobby("online-client");
-                gameServer.Net = new NetServer(gameServer, 10, "fakeConnectionKey");
-                for (port = 5600; !gameServer.Net.Start(port); ++port)
-                {
-                }
+                gameServer.Read(s => s.AppData[appDataSection] = appData);
+                GameRun.StartInLobby(deviceId);
+                long me = gameServer.Read(st => st.FindByDevice(deviceId).UserId);
+                server = ServerWorld.StartFor(gameServer);
 
-                // Matchmaking placed the player in a 1v1 on the game server: matchmaking_match with its address and the
-                // player's GameLift session, as the matchmaker sends it.
-                long me = GameRun.Server.Read(st => st.FindByDevice("online-client").UserId);
-                System.Text.Json.Nodes.JsonNode side = System.Text.Json.Nodes.JsonNode.Parse("{\"userId\": " + me + ", \"data\": {\"SelectCarId\": 1, \"PlayerName\": \"me\", \"SelectedTopperSku\": \"\", \"SelectedWheelSku\": \"\"}}");
-                System.Text.Json.Nodes.JsonNode other = System.Text.Json.Nodes.JsonNode.Parse("{\"userId\": 99, \"data\": {\"SelectCarId\": 1, \"PlayerName\": \"other\", \"SelectedTopperSku\": \"\", \"SelectedWheelSku\": \"\"}}");
-                GameRun.Server.Push(me, "me", "matchmaking_match", new System.Text.Json.Nodes.JsonObject
-                {
-                    ["matchId"] = "match-online",
-                    ["host"] = "127.0.0.1",
-                    ["port"] = port,
-                    ["sides"] = new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonArray(side), new System.Text.Json.Nodes.JsonArray(other)),
-                    ["gameData"] = new System.Text.Json.Nodes.JsonObject { ["gameSessionId"] = "gamesession-online" },
-                    ["playerData"] = new System.Text.Json.Nodes.JsonObject { ["playerSessionId"] = "psess-online-client" },
-                });
-                Assert.True(GameRun.StepUntil(() => { gameServer.Net.PollEvents(); System.Threading.Thread.Sleep(1); return gameServer.Answered; }, 3000));
-                Assert.Equal("psess-online-client", gameServer.Player.gameliftsessionkey);
-
-                // The battle start shows the players' loading screen behind the wipe; the art is not in the tree, so the
-                // test plays the wipe clip's call and the screen animation's end, which move the client on to the match.
-                FieldInfo playing = typeof(wipeScreen).GetField("m_isPlaying", BindingFlags.NonPublic | BindingFlags.Instance);
-                System.Func<wipeScreen> wiping = () => System.Array.Find(Object.FindObjectsOfType<wipeScreen>(), w => (bool)playing.GetValue(w));
-                Assert.True(GameRun.StepUntil(() => wiping() != null, 300));
-                wiping().OnPlayWipeInTransition();
+                // Matchmaking places the match on the server (the fleet opens a game session with the players'
+                // sessions) and sends the player there.
+                int served = gameServer.RequestLog.Count;
+                Services.Get<CreateMatchService>().StartQuickMatch();
+                // The players' loading screen shows on the battle start; its animation's end moves the client on.
+                Assert.True(server.StepUntil(() => Object.FindObjectOfType<MatchMakingLoadingUI>() != null, 3000));
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_MatchMaking_AllShowFinish);
-                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is PreloadMainGameState, 300));
-                Assert.Equal(2, Services.Get<NetworkDataManager>().BattleInfo.players.Length);
+                Assert.True(server.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 3000));
+                // The server accepted the player's session, gave the empty seat to an AI and began the match with the
+                // game server on its own port.
+                GameServer.ServedRequest begin = gameServer.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start");
+                Assert.Contains("\"port\":" + server.Port, begin.Body);
+                Assert.Contains("\"userId\":" + me, begin.Body);
+                Assert.Contains("\"botsCount\":1", begin.Body);
+                // Kick-off: the server's flow counts down and starts play, and the client follows its steps.
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                Assert.True(server.StepUntil(() => world.GetFlowManager() != null && world.GetFlowManager().GetCurrentStep() == GameStep.Playing, 900));
+                play(server, me);
             }
             finally
             {
-                if (gameServer.Net != null)
+                gameServer.Read(s => s.AppData[appDataSection] = kept);
+                if (server != null)
                 {
-                    gameServer.Net.Stop();
+                    server.Dispose();
                 }
                 GameRun.Reset();
             }
+        }
+
+        static void MoveBall(ServerWorld server, float x, float y, float z)
+        {
+            object serverBall = server.Service("MainGameDataManager").GetType().GetField("Ball").GetValue(server.Service("MainGameDataManager"));
+            serverBall.GetType().GetMethod("SetPosition").Invoke(serverBall, new[] { server.Vector(x, y, z) });
+        }
+
+        /// <summary>Blue's and Red's score on the server.</summary>
+        static int[] Scores(ServerWorld server)
+        {
+            object game = server.Service("MainGameDataManager");
+            System.Func<string, int> score = team => (int)game.GetType().GetMethod("GetTeamScore").Invoke(game, new[] { System.Enum.Parse(server.GameType("ri.MainGame.TeamType"), team) });
+            return new[] { score("Blue"), score("Red") };
         }
 
         [Fact]
@@ -165,57 +177,6 @@ namespace Game.Tests
             }
             finally
             {
-                GameRun.Reset();
-            }
-        }
-
-        [Fact]
-        public void ServerAcceptsTheMatchedPlayerSessionBeginsTheMatchAndLoadsIt()
-        {
-            string markers = Path.Combine(Path.GetTempPath(), "online-match-test-" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(markers);
-            string prefix = ServerStatus.m_location_prefix;
-            LoopbackClient client = new LoopbackClient();
-            string matchTimes = GameRun.Server.Read(s => s.AppData["all_match_times"]);
-            try
-            {
-                GameRun.Reset();
-                GameServer.StandInServer server = GameRun.Server;
-                // The quick-play arena's match and matchmaking times, which the server reads when the match is set up.
-                server.Read(s => s.AppData["all_match_times"] = "{\"play\": [{\"id\": 1, \"gameTime\": 180, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}");
-                ServerStatus.m_location_prefix = Path.Combine(markers, "RBS_");
-                Launcher.Scenes.Register();
-                Host.LoadScene("ServerPortBench");
-                Assert.True(GameRun.StepUntil(() => File.Exists(ServerStatus.m_location_prefix + "Ready"), 3000));
-                var states = (StateManager)typeof(ServerStartup).GetField("m_stateMgr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ServerStartup.Instance);
-
-                Assert.True(Aws.GameLift.Server.GameLiftServerAPI.StartGameSession("psess-online-test").Success);
-                int served = server.RequestLog.Count;
-                client.Init("fakeConnectionKey", "127.0.0.1", ServerStartup.GameLiftPort, 15);
-                Assert.True(GameRun.StepUntil(() => { client.Update(); System.Threading.Thread.Sleep(1); return states.CurrentState is PreloadMainGameState; }, 3000));
-
-                // The player session was accepted, the empty seat went to an AI, and the match was begun with the game
-                // server on this server's port before the match's arena and cars were loaded.
-                Assert.Equal(NetworkDataManager.RoleType.Server, Services.Get<NetworkDataManager>().roleType);
-                GameServer.ServedRequest begin = server.RequestLog.Skip(served).Single(r => r.Path.EndsWith("/server/matches/start"));
-                Assert.Contains("\"port\":" + ServerStartup.GameLiftPort, begin.Body);
-                Assert.Contains("\"userId\":7001", begin.Body);
-                Assert.Contains("\"botsCount\":1", begin.Body);
-            }
-            finally
-            {
-                if (Services.Has<NetworkDataManager>())
-                {
-                    client.Stop();
-                }
-                if (Services.Has<ELNONEX.Networking.Server.DedicatedServer>())
-                {
-                    Services.Get<ELNONEX.Networking.Server.DedicatedServer>().Destroy();
-                }
-                Aws.GameLift.Server.GameLiftServerAPI.TerminateGameSession();
-                GameRun.Server.Read(s => s.AppData["all_match_times"] = matchTimes);
-                ServerStatus.m_location_prefix = prefix;
-                Directory.Delete(markers, true);
                 GameRun.Reset();
             }
         }

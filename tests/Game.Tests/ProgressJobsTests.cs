@@ -1,7 +1,8 @@
-// The lobby's progress jobs (rankings), reached from the lobby the way a player reaches them, against the game-server
+// The lobby's progress jobs (rankings, tournament, calendar, achievements and gifts), reached from the lobby the way a player reaches them, against the game-server
 // stand-in.
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
@@ -71,6 +72,185 @@ namespace Game.Tests
                     return s;
                 });
             }
+        }
+
+        /// <summary>A tournament event as the stand-in serves it, running from startOffset to endOffset (ms from now).</summary>
+        static JsonObject AddEvent(int id, string name, long startOffset, long endOffset)
+        {
+            long now = GameServer.GameServerState.Now();
+            var tournament = new JsonObject { ["id"] = id, ["starttime"] = now + startOffset, ["endtime"] = now + endOffset, ["translated"] = new JsonObject { ["name"] = name } };
+            GameRun.Server.Read(s => { s.Events.Add(tournament); return s; });
+            return tournament;
+        }
+
+        static void RemoveEvent(JsonObject tournament)
+        {
+            GameRun.Server.Read(s => s.Events.Remove(tournament));
+        }
+
+        [Fact]
+        public void TournamentScreenShowsTheStandInsRunningEventAndReadsItsLeaderboards()
+        {
+            JsonObject tournament = AddEvent(71, "Spring Cup", -60000, 3600000);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("tour-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                int served = GameRun.Server.RequestLog.Count;
+                events.SendEvent(EGameEvents.UI_Lobby_TournamentClicked, null);
+                Assert.Equal(LobbyState.ETask.TOURNAMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Settle());
+
+                Assert.Contains(GameRun.Server.RequestLog.Skip(served), r => r.Path.EndsWith("leaderboards/top/events/71"));
+                Assert.Contains(GameRun.Server.RequestLog.Skip(served), r => r.Path.EndsWith("leaderboards/friends/event/71"));
+                TournamentView view = MainUiManager.Instance.GetUi<TournamentView>("converted/TournamentUi.prefab");
+                Assert.Equal("Spring Cup", ViewText(view, "m_seasonNameText"));
+                Assert.Equal(GameRun.Server.Read(s => s.FindByDevice("tour-guest").DisplayName), ViewText(view, "m_profileUserName"));
+            }
+            finally
+            {
+                GameRun.Reset();
+                RemoveEvent(tournament);
+            }
+        }
+
+        [Fact]
+        public void TournamentButtonOpensNoScreenWhileTheOnlyEventIsStillToCome()
+        {
+            JsonObject tournament = AddEvent(72, "Summer Cup", 3600000, 7200000);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("tour-early"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                Assert.Equal(0, Services.Get<TournamentService>().GetCurrentId());
+                events.SendEvent(EGameEvents.UI_Lobby_TournamentClicked, null);
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+            }
+            finally
+            {
+                GameRun.Reset();
+                RemoveEvent(tournament);
+            }
+        }
+
+        [Fact]
+        public void EndedEventsRewardGiftMakesItsPlacementThePlayersBestTournamentRank()
+        {
+            // The player finished an earlier event 5th; the event that ended now left a gift for 3rd place.
+            long me = GameRun.Server.AddGuest("event-end-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Get(me).Data["client__tournamentRank"] = 5;
+                var parts = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "parts_currency", ["data"] = "50" } };
+                return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "event_end_rewards", parts, new JsonObject { ["placement"] = 3 });
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("event-end-guest"));
+                Assert.True(GameRun.StepUntil(() => Services.Get<TournamentService>().PlayerEventFinishReward != null, 300));
+                Assert.Equal(50, Services.Get<TournamentService>().PlayerEventFinishReward.rewardData.PartsRewardNum);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.Get(me).Data["client__tournamentRank"])) == 3, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void CalendarBooksTodaysCheckInIntoTheStandInsProfile()
+        {
+            string month = "calendar_" + System.DateTime.Now.ToString("MM_yyyy");
+            GameRun.Server.Read(s => s.AppData[month] = "{\"1\": [{\"kind\": \"add\", \"target\": \"soft_currency\", \"data\": 100}]}");
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("calendar-guest"));
+                Assert.True(Settle());
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CalendarClicked, null);
+                Assert.True(Settle());
+
+                Assert.Single(Object.FindObjectsOfType<ELNONEX.UI.CalendarUI>(), c => c.gameObject.activeInHierarchy);
+                Assert.Equal(1, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinCount"]));
+                Assert.Equal(System.DateTime.Now.Month, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinMonth"]));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.AppData.Remove(month));
+            }
+        }
+
+        [Fact]
+        public void AchievementClaimedOnItsScreenIsUnlockedOnTheStandInWithItsReward()
+        {
+            // One achievement for a won match, paying 5 gold; the guest has won one.
+            string achievements = GameRun.Server.Read(s => s.AppData["achievements"]);
+            var achievement = new JsonObject { ["id"] = 901, ["name"] = "ach_2", ["changes"] = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "hard_currency", ["data"] = "5" } } };
+            GameRun.Server.Read(s =>
+            {
+                s.AppData["achievements"] = "{\"datas\": [{\"id\": 2, \"g_id\": 1, \"stars\": 1, \"achievementname\": \"ach_2\", \"requirements\": {\"matches_won\": 1}, \"rewards\": {}}]}";
+                s.Achievements.Add(achievement);
+                return s;
+            });
+            long me = GameRun.Server.AddGuest("achievement-guest", 2);
+            GameRun.Server.Read(s => s.Get(me).Data["won"] = 1);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("achievement-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_AchievementPressed, null);
+                Assert.Equal(LobbyState.ETask.ACHIEVEMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Services.Get<AchievementService>().CheckAchievementClaimable("ach_2"));
+
+                events.SendEvent(EGameEvents.UI_ACHIEVEMENTS_ClaimReward, "ach_2");
+                Assert.True(Settle());
+                Assert.True(GameRun.Server.Read(s => s.Get(me).UnlockedAchievements.ContainsKey(901)));
+                Assert.Equal(5, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
+                Assert.True(Services.Get<AchievementService>().IsAchievementClaimed("ach_2"));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s =>
+                {
+                    s.AppData["achievements"] = achievements;
+                    return s.Achievements.Remove(achievement);
+                });
+            }
+        }
+
+        [Fact]
+        public void GachaGiftWithTwoCarsIsClaimedOnEnteringTheLobbyAndCountsOneWonCar()
+        {
+            long me = GameRun.Server.AddGuest("gift-guest", 2);
+            var cars = new JsonArray
+            {
+                new JsonObject { ["kind"] = "inventory_own", ["target"] = "car_1", ["data"] = "1" },
+                new JsonObject { ["kind"] = "inventory_own", ["target"] = "car_1", ["data"] = "1" },
+            };
+            JsonObject gift = GameRun.Server.Read(s => GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "gacha", cars));
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("gift-guest"));
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => (bool)gift["claimed"]), 300));
+                Assert.True(Settle());
+                Assert.Equal(3, GameRun.Server.Read(s => s.Get(me).Inventory[1].Sum(u => (int)u["amount"])));
+                // A gift that hands over cars counts one won car, however many it holds; the count is kept in the profile.
+                Assert.Equal(1, Services.Get<PlayerManager>().GetLocalPlayer().WonCarCount);
+                Assert.Equal(1, GameRun.Server.Read(s => (int)s.Get(me).Data["client__wonCarCount"]));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        static string ViewText(object view, string field)
+        {
+            return ((UnityEngine.UI.Text)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text;
         }
 
         /// <summary>Steps until the game has no request in flight, as a player waits for a screen to fill.</summary>

@@ -1,6 +1,7 @@
-// The lobby's social jobs (friends, chat, name edit), played from the lobby against the game-server stand-in.
+// The lobby's social jobs (friends, chat, profiles, news center and announcements, share code), played from the lobby against the game-server stand-in.
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.Utils;
@@ -21,6 +22,282 @@ namespace Game.Tests
                 new GameObject("Tab" + tab).AddComponent<BaseTab>().transform.SetParent(tabScreen.transform, false);
             }
             typeof(TabScreen).GetMethod("ResetToggles", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tabScreen, null);
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        [Fact]
+        public void AnotherPlayersProfileOpenedFromTheFriendsScreenShowsTheirStats()
+        {
+            // A ranked event runs, and the rival has played 16 matches in it, won 12, at level 3.
+            long now = GameServer.GameServerState.Now();
+            var tournament = new JsonObject { ["id"] = 81, ["starttime"] = now - 60000, ["endtime"] = now + 3600000, ["translated"] = new JsonObject { ["name"] = "Cup" } };
+            long rival = GameRun.Server.AddGuest("profile-rival", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Events.Add(tournament);
+                JsonObject data = s.Get(rival).Data;
+                data["won"] = 12;
+                data["lost"] = 4;
+                data["level"] = 3;
+                data["event_tier"] = "tier_7";
+                data["client__Country"] = "FR";
+                return s;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("profile-viewer"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                // The player taps the rival once the screen has settled.
+                Assert.True(GameRun.StepUntil(() => !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
+                Services.Get<EventManager>().SendEvent(EGameEvents.Friend_OnViewProfileClicked, rival);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ProfileUI>().Any(p => Field<UnityEngine.UI.Text>(p, "m_textTotalMatches").text != string.Empty), 300));
+
+                ProfileUI profile = Object.FindObjectsOfType<ProfileUI>().Single();
+                UnityEngine.UI.InputField name = Field<UnityEngine.UI.InputField>(profile, "m_inputPlayerName");
+                Assert.Equal(GameRun.Server.Read(s => s.Get(rival).DisplayName), name.text);
+                Assert.False(name.interactable);
+                Assert.Equal("FR", Field<UnityEngine.UI.Text>(profile, "m_textCountry").text);
+                Assert.Equal("16", Field<UnityEngine.UI.Text>(profile, "m_textTotalMatches").text);
+                Assert.Equal("75.00%", Field<UnityEngine.UI.Text>(profile, "m_textWinPercentage").text);
+                Assert.Equal("3", Field<UnityEngine.UI.Text>(profile, "m_textLevel").text);
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.Events.Remove(tournament));
+            }
+        }
+
+        [Fact]
+        public void FriendRequestArrivingInTheLobbyIsShownInTheNewsCenter()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("news-to"));
+                long me = GameRun.Server.Read(s => s.FindByDevice("news-to").UserId);
+                long sender = GameRun.Server.AddGuest("news-from", 2);
+                // The other player's client (another process) asks; the stand-in keeps the request and tells this player.
+                string senderName = GameRun.Server.Read(s =>
+                {
+                    s.FriendRequests.Add(new JsonObject { ["sender"] = sender, ["recipient"] = me, ["timestamp"] = GameServer.GameServerState.NowText() });
+                    return s.Get(sender).DisplayName;
+                });
+                GameRun.Server.Push(me, "me", "new_friend_invitation", new JsonObject { ["userId"] = sender, ["displayName"] = senderName });
+
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<NewsCenterFriendRequestUI>().Any(r => r.gameObject.activeInHierarchy && Field<UnityEngine.UI.Text>(r, "m_textName").text != string.Empty), 300));
+                NewsCenterFriendRequestUI request = Object.FindObjectsOfType<NewsCenterFriendRequestUI>().Single();
+                Assert.Equal(senderName, Field<UnityEngine.UI.Text>(request, "m_textName").text);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void AnnouncementButtonShowsTheStandInsNewsAndClosingItCountsTheView()
+        {
+            var news = new JsonObject
+            {
+                ["id"] = 31,
+                ["language"] = "en",
+                ["category"] = "event",
+                ["timestamp"] = "2026-01-01T00:00:00.000Z",
+                ["data"] = new JsonObject { ["max_views"] = 3, ["version"] = 0 },
+                ["translated"] = new JsonObject { ["message"] = "Double coins weekend" },
+            };
+            GameRun.Server.Read(s => { s.News.Add(news); return s; });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("news-reader"));
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_AnnouncementClicked);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.AnnouncementUi>().Length == 1, 120));
+                ELNONEX.UI.AnnouncementUi announcement = Object.FindObjectsOfType<ELNONEX.UI.AnnouncementUi>()[0];
+                Assert.Equal("Double coins weekend", Field<UnityEngine.UI.Text>(announcement, "Message").text);
+
+                // The close button, as the prefab binds it.
+                announcement.OnClose();
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("news-reader").NewsViews.ContainsKey(31)), 300));
+                Assert.Equal(1, GameRun.Server.Read(s => s.FindByDevice("news-reader").NewsViews[31]));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.News.Remove(news));
+            }
+        }
+
+        [Fact]
+        public void GoingToTheBackgroundSchedulesTheReturnRemindersAndComingBackCancelsThem()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("notify-guest"));
+                Host.SetPaused(true);
+                var delays = Velnotia.Notifications.AndroidNotifications.Scheduled.Select(n => n.delay.TotalHours).ToList();
+                Assert.Contains(23.0, delays);
+                Assert.Contains(47.0, delays);
+                Assert.Contains(71.0, delays);
+
+                Host.SetPaused(false);
+                Assert.Empty(Velnotia.Notifications.AndroidNotifications.Scheduled);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void ShareCodeScreenShowsThePlayersCodeAndAQrCodeEncodingIt()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("share-guest"));
+                Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_ShareCodeClicked);
+                Assert.Equal(ELNONEX.StateManagement.LobbyState.ETask.SHARECODE, Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                var view = MainUiManager.Instance.GetView<ELNONEX.UI.Views.ShareCodeView>(ELNONEX.UI.Tasks.ShareCodeTask.UI_PREFAB_PATH);
+                ShareCodeUIElements elements = Field<ShareCodeUIElements>(view, "m_uiElements");
+                Assert.True(GameRun.StepUntil(() => elements.RawImageQRCode.texture != null, 120));
+
+                long me = GameRun.Server.Read(s => s.FindByDevice("share-guest").UserId);
+                string code = GameRun.Server.Read(s => (string)s.FindByDevice("share-guest").Data["referral_code"]);
+                Assert.Equal(code, elements.TextInviteCode.text);
+                // The texture read back as a camera would: its QR code holds the source, the player and the code.
+                var texture = (Texture2D)elements.RawImageQRCode.texture;
+                byte[] luminance = texture.GetPixels32().Select(p => p.r).ToArray();
+                var source = new ZXing.RGBLuminanceSource(luminance, texture.width, texture.height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8);
+                ZXing.Result scanned = new ZXing.QrCode.QRCodeReader().decode(new ZXing.BinaryBitmap(new ZXing.Common.HybridBinarizer(source)));
+                Assert.Equal("INVITE_CODE$" + me + "$" + code, scanned.Text);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void ScannedInviteCodeRedeemsTheReferralUnlessThePlayerWasReferredWhenItAsksForFriendship()
+        {
+            long referrer = GameRun.Server.AddGuest("referrer", 2);
+            long referredBefore = GameRun.Server.AddGuest("referred-before", 2);
+            string code = GameRun.Server.Read(s =>
+            {
+                s.Get(referredBefore).Data["referred_by"] = referrer;
+                return (string)s.Get(referrer).Data["referral_code"];
+            });
+            string scanned = "INVITE_CODE$" + referrer + "$" + code;
+            try
+            {
+                // On the share code screen the camera reads the referrer's code: the code is redeemed, and the screen
+                // offers no second scan.
+                Assert.NotNull(GameRun.StartInLobby("referred-now"));
+                long me = GameRun.Server.Read(s => s.FindByDevice("referred-now").UserId);
+                Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_ShareCodeClicked);
+                var view = MainUiManager.Instance.GetView<ELNONEX.UI.Views.ShareCodeView>(ELNONEX.UI.Tasks.ShareCodeTask.UI_PREFAB_PATH);
+                ShareCodeUIElements elements = Field<ShareCodeUIElements>(view, "m_uiElements");
+                Assert.True(GameRun.StepUntil(() => elements.GoButtonScan.activeSelf, 120));
+                Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_QRScanned, scanned);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Long(s.Get(me).Data["referred_by"])) == referrer, 300));
+                Assert.True(GameRun.StepUntil(() => !elements.GoButtonScan.activeSelf, 120));
+
+                // A player referred before: the same code asks its owner for friendship instead.
+                Assert.NotNull(GameRun.StartInLobby("referred-before"));
+                Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_QRScanned, scanned);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FriendRequests.Any(r => GameServer.StandInJson.Long(r["sender"]) == referredBefore && GameServer.StandInJson.Long(r["recipient"]) == referrer)), 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void LatestLinesOfThePublicChannelShowInTheHudMiniChat()
+        {
+            long rival = GameRun.Server.AddGuest("mini-rival", 2);
+            var lines = new[] { "kick-off soon", "see you on the pitch" }.Select(text => new JsonObject
+            {
+                ["sender"] = "USER_" + rival,
+                ["text"] = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)),
+                ["Timestamp"] = GameServer.GameServerState.Now(),
+            }).ToList();
+            GameRun.Server.Read(s =>
+            {
+                if (!s.ChatHistory.ContainsKey("Live_Public"))
+                {
+                    s.ChatHistory["Live_Public"] = new System.Collections.Generic.List<JsonObject>();
+                }
+                s.ChatHistory["Live_Public"].AddRange(lines);
+                return s;
+            });
+            // The art is not in the tree: the HUD's prefab holds its two mini chat lines, each a name and a message text.
+            var views = new System.Collections.Generic.List<ELNONEX.UI.Views.MiniChatMessageView>();
+            System.Action<Component> hudPrefab = hud =>
+            {
+                var slots = new ELNONEX.UI.Views.MiniChatMessageView[2];
+                for (int i = 0; i < slots.Length; ++i)
+                {
+                    var line = new GameObject("MiniChatMessage" + i, typeof(RectTransform));
+                    line.transform.SetParent(hud.transform, false);
+                    slots[i] = line.AddComponent<ELNONEX.UI.Views.MiniChatMessageView>();
+                    foreach (string text in new[] { "m_nameText", "m_messageText" })
+                    {
+                        var label = new GameObject(text, typeof(RectTransform));
+                        label.transform.SetParent(line.transform, false);
+                        typeof(ELNONEX.UI.Views.MiniChatMessageView).GetField(text, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slots[i], label.AddComponent<InlieText>());
+                    }
+                }
+                typeof(ELNONEX.UI.Views.MainHudView).GetField("m_miniChatMessageViews", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hud, slots);
+                views.AddRange(slots);
+            };
+            Host.PrefabContent[typeof(ELNONEX.UI.Views.MainHudView)] = hudPrefab;
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("mini-reader"));
+                Assert.True(GameRun.StepUntil(() => views.Count > 0 && views[views.Count - 1].GetText() == "see you on the pitch", 300));
+                var hudLines = views.Skip(views.Count - 2).ToList();
+                Assert.Equal("kick-off soon", hudLines[0].GetText());
+                Assert.Equal(GameRun.Server.Read(s => s.Get(rival).DisplayName) + ": ", hudLines[1].GetName());
+                Assert.Equal(rival, hudLines[1].GetUserId());
+            }
+            finally
+            {
+                Host.PrefabContent.Remove(typeof(ELNONEX.UI.Views.MainHudView));
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.ChatHistory["Live_Public"].RemoveAll(lines.Contains));
+            }
+        }
+
+        [Fact]
+        public void ChatMicAsksForSpeechRecognitionAndRecordsNothingWhileItIsNotAllowed()
+        {
+            var recording = new ELNONEX.Event.EventListener();
+            int recordings = 0;
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("mic-guest"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_ChatPressed, "Live_Public");
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.Views.NewChatUiView>().Any(v => v.gameObject.activeSelf && v.CurrentChnnelId == "Live_Public"), 120));
+                recording.ListenForEvent((int)EGameEvents.ON_MICRO_CLICKED, data => { ++recordings; return null; });
+
+                // The mic button, as the prefab binds it: the device's recogniser is asked, and refuses.
+                Services.Get<EventManager>().SendEvent(EGameEvents.ON_MICRO_ON_CLICKED);
+                Assert.Equal(KKSpeech.AuthorizationStatus.Denied, KKSpeech.SpeechRecognizer.GetAuthorizationStatus());
+                Assert.False(Services.Get<ELNONEX.Service.SpeechToText>().CanRecord());
+                Assert.Equal(0, recordings);
+            }
+            finally
+            {
+                recording.Destroy();
+                GameRun.Reset();
+            }
         }
 
         [Fact]
@@ -65,8 +342,6 @@ namespace Game.Tests
                 Services.Get<EventManager>().SendEvent(EGameEvents.ON_SEND_BUTTON_CLICKED);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.ChatHistory.ContainsKey("Live_Public") && s.ChatHistory["Live_Public"].Count > 0), 300));
 
-                // The other player's client is another process: it starts with no chat manager of the first.
-                Services.Reset<ChatManager>();
                 Assert.NotNull(GameRun.StartInLobby("chat-to"));
                 Assert.True(GameRun.StepUntil(() => { var c = Services.Get<ChatManager>().GetChannel("Live_Public"); return Enumerable.Range(0, c.GetNumMessages()).Any(i => c.GetMessage(i).userId == senderId && c.GetMessage(i).message.Trim() == "hello lobby"); }, 300));
             }

@@ -881,14 +881,14 @@ namespace ELNONEX
         }
 
         private EventResult OnClaimedGift(object evtResult) {
-            var mGiftListData = evtResult as List<HTTPRequests.ClaimGift.GiftData>;
+            var mGiftListData = evtResult as HTTPRequests.ClaimGift.GiftData[];
 
             if (mGiftListData == null) return null;
 
             // At most one car is added per claimed-gift event, however many "inventory_own"
             // changes it carries.
             bool bAddCar = false;
-            for (int i = 0; i < mGiftListData.Count; i++) {
+            for (int i = 0; i < mGiftListData.Length; i++) {
 
                 if (bAddCar) {
                     break;

@@ -86,6 +86,8 @@ namespace ELNONEX
             Services.Set<SkillCardService>(new SkillCardService());
             Services.Set<ELNONEX.Chest.ChestService>(new ELNONEX.Chest.ChestService());            
             Services.Set<DailyDealService>(new DailyDealService());    
+            // The match preload and the cars read the quality setting on the server too.
+            Services.Set<ELNONEX.Service.QualityService>(new ELNONEX.Service.QualityService());
             BuildScenes.Instance.DownloadCatalog();
             
 

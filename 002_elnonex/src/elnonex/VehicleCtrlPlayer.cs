@@ -143,6 +143,12 @@ namespace ELNONEX
                 return null;
             });
 
+            // The ball, hit by the player's car, asks whether it is boosting.
+            m_eventListener.ListenForEvent(EGameEvents.MainGame_IsBoosting, (eventData) =>
+            {
+                return new EventResult(true, m_vehicleParams.isBoost);
+            });
+
             m_eventListener.ListenForEvent(EGameEvents.VirtualJoystick_Jump, (eventData) =>
             {
                 m_vehicleParams.isJump = (bool) eventData;

@@ -81,6 +81,8 @@ namespace ELNONEX
 			data.startRotate = rotation;
 			vehicle.TeamType = team;
 			vehicle.SetData(data);
+			// The match stats name the car's player, by which the server adds the player's user.
+			vehicle.m_StatsData.playerId = playerId;
 			data.SetPosition(startPosition);
 			data.SetRotation(rotation);
 
@@ -96,6 +98,13 @@ namespace ELNONEX
 				case ControllerType.Local:
 					return new VehicleCtrlLocalPlayer(data);
 				case ControllerType.Single:
+					// The player's own car of an online match: driven here and sent to the server,
+					// whose state frames correct it.
+					if (!Services.Get<NetworkDataManager>().IsSinglePlayer())
+					{
+						return new VehicleCtrlLocalPlayer(data);
+					}
+					return new VehicleCtrlSinglePlayer(data);
 				case ControllerType.SinglePlayer:
 					return new VehicleCtrlSinglePlayer(data);
 				case ControllerType.Ai:

@@ -116,7 +116,9 @@ namespace BulletSharp.Math
         }
 
         /// <summary>
-        /// Rotation by angle radians about axis.
+        /// Rotation by angle radians about axis, laid out as BulletSharp lays it out, for row vectors
+        /// (v * M): in this column form it is the transpose, a turn by -angle. The game's wheel code
+        /// (steering) builds on that layout.
         /// </summary>
         public static Matrix RotationAxis(Vector3 axis, float angle)
         {
@@ -126,7 +128,7 @@ namespace BulletSharp.Math
             Quaternion rotation = new Quaternion(axis.X * sin, axis.Y * sin, axis.Z * sin, (float)System.Math.Cos(half));
             Matrix result;
             RotationQuaternion(ref rotation, out result);
-            return result;
+            return Transpose(result);
         }
 
         public static void RotationQuaternion(ref Quaternion rotation, out Matrix result)

@@ -600,6 +600,11 @@ namespace ELNONEX.HTTPRequests
             // This runs only after every earlier section has been accepted, just before success is
             // reported.
             Services.Get<NetworkDataManager>().RetryConnectCount = response.parsedData.pvp_server_setting.RetryCount;
+            // The dedicated server takes its settings (the debug switch) from the same section.
+            if (Services.Has<Networking.Server.DedicatedServer>())
+            {
+                Services.Get<Networking.Server.DedicatedServer>().ServerSetting = response.parsedData.pvp_server_setting;
+            }
             Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, true);
         }
         /// <summary>

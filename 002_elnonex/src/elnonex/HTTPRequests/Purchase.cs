@@ -91,7 +91,7 @@ namespace ELNONEX.HTTPRequests
             }
             else
             {
-                eventManager.SendEvent(EGameEvents.OnPurchaseGoldsSucceed, data);
+                eventManager.SendEvent(EGameEvents.OnPurchaseGoldsSucceed, jsonReponse);
             }
 		}
 

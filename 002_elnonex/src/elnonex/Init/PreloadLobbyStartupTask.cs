@@ -49,6 +49,7 @@ namespace ELNONEX.Init
             {"SystemUI.prefab", "ui_social"},
             {"Popup/FriendsUi.prefab", "ui_friendsui"},
             {"converted/CreateMatchUI.prefab", "ui_creatematch"},
+            {"converted/ChatMessageAreaUI.prefab", "ui_creatematch"},
             {"converted/TournamentUi.prefab", "ui_tournament"},
             {"converted/ShoppingUi.prefab", "ui_shopping"},
             {"converted/AchievementsUi.prefab", "ui_achievementsui"},

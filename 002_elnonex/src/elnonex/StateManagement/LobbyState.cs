@@ -96,6 +96,7 @@ namespace ELNONEX.StateManagement
 			Services.Get<NetworkDataManager>().IsGroupMatch = false;
 			BulletUtils.IsLocalCarSync = false;
 			Services.Get<FriendsService>().Initial();
+			Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_OnInit, null);
 
 			//ReturnToPage
 			Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ReturnToShareCode, null);

@@ -77,9 +77,9 @@ namespace ELNONEX.Tasks
 				Services.Get<MainGameDataManager>().ChangeTeamScore (TeamType.Red, 99);
 			}
 
-			// The scores are set first so that whatever handles PreGameOver sees the forced
-			// result.
-			Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_GameStepChanged, GameStep.PreGameOver);
+			// The scores are set first so that the server's flow, moved on to PreGameOver (which
+			// it sends on to the clients), ends the match with the forced result.
+			Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ServerChangeGameStep, GameStep.PreGameOver);
 
 			return null;
 		}

@@ -42,7 +42,16 @@ namespace ELNONEX.AI.Core
                     node.Halt( data );
                 }
             }
-            m_activeNodes.Clear();
+            // Only the nodes go: a tree stopped from inside a Tick keeps that Tick's end mark.
+            for( var entry = m_activeNodes.First; entry != null; )
+            {
+                var next = entry.Next;
+                if( entry.Value != null )
+                {
+                    m_activeNodes.Remove( entry );
+                }
+                entry = next;
+            }
         }
 
         private bool Step( AiData data )

@@ -66,7 +66,11 @@ namespace ELNONEX.Networking.Messages
         {
             value = value ?? string.Empty;
             dw.Put(value.Length);
-            dw.Put(value, PlayerInfo.MAX_NAME_LENGTH);
+            // An empty string is its length alone, as GetString reads it.
+            if (value.Length > 0)
+            {
+                dw.Put(value, PlayerInfo.MAX_NAME_LENGTH);
+            }
         }
 
         private static string GetString(NetDataReader dr)

@@ -13,11 +13,13 @@ namespace ELNONEX.RB.Data
 	{
 		private const string CAR_RES_PATH = "Assets/Bundles/Car/";
 
-		public class Setting
+		/// <summary>
+		/// A car's handling is its classification's (the fields it inherits); the rest is the car's own.
+		/// </summary>
+		public class Setting : CarClassificationData
 		{
-			public int id;
+			public new int id;
 
-			public string bodyResPath = string.Empty;
 			public string resourcePath = string.Empty;
 			public string carBundleName = string.Empty;
 			public string carBodyMaterialPath = string.Empty;
@@ -39,57 +41,6 @@ namespace ELNONEX.RB.Data
 			public float carNamePosition;
 			public float carSubNamePosition;
 
-			public float wheelFrontRadius;
-			public float wheelRearRadius;
-			public float suspensionRestLength;
-			public float jumpForce;
-			public float jumpForceDecrease;
-			public float jumpForceBoost;
-			public float jumpForceTurnBack;
-			public float doubleJumpForce;
-			public float revertForce;
-			public float revertTorque;
-			public float revertSideForce;
-			public float revertSideTorque;
-			public float LinearDamping;
-			public float AngularDamping;
-			public float JumpLinearDamping;
-			public float JumpAngularDamping;
-			public float BoostLinearDamping;
-			public float BoostAngularDamping;
-			public float airMoveRightTorque;
-			public float airMoveForwardTorque;
-			public float bicycleMoveForwardTurnForce;
-			public float bicycleMoveForwardForce;
-			public float bicycleMoveRightTurnForce;
-			public float bicycleMoveRightForce;
-			public float bicycleMoveRightAddForce;
-			public float suspensionStiffness;
-			public float suspensionDamping;
-			public float suspensionCompression;
-			public float rollInfluence;
-			public float maxSuspensionTravelCm;
-			public float frictionSlip;
-			public float maxSuspensionForce;
-			public float sideFriction;
-			public float forceDirection;
-			public float flyRatio;
-			public float driftFrontSlip;
-			public float driftRearSlip;
-			public float gasForce;
-			public float groundBoostForce;
-			public float airBoostForce;
-			public float shootAssistAngle;
-			public float shootAssistLerp;
-			public float crashMultiplier;
-			public float ballForceMaxValue1;
-			public float flyRatioFactor1;
-			public float forceDirectionFactor1;
-			public float ballForceMaxValue2;
-			public float flyRatioFactor2;
-			public float forceDirectionFactor2;
-			public float flyRatioFactor3;
-			public float forceDirectionFactor3;
 			/// <summary>
 			/// Steering values the classification does not carry; they start as the model
 			/// physics defaults (ModelBasePhysics).
@@ -144,7 +95,6 @@ namespace ELNONEX.RB.Data
 
 				Setting setting = new Setting();
 				setting.id = car.id;
-				setting.bodyResPath = classification.bodyResPath;
 				setting.resourcePath = CAR_RES_PATH + classification.bodyResPath;
 				setting.carBundleName = setting.resourcePath.ToLower();
 				setting.carBodyMaterialPath = GetPath(vehicleTypeMap, car.vehicleType);
@@ -159,57 +109,10 @@ namespace ELNONEX.RB.Data
 					setting.car2DimagesAtlas = image.car2DimagesAtlas;
 				}
 
-				setting.wheelFrontRadius = classification.wheelFrontRadius;
-				setting.wheelRearRadius = classification.wheelRearRadius;
-				setting.suspensionRestLength = classification.suspensionRestLength;
-				setting.jumpForce = classification.jumpForce;
-				setting.jumpForceDecrease = classification.jumpForceDecrease;
-				setting.jumpForceBoost = classification.jumpForceBoost;
-				setting.jumpForceTurnBack = classification.jumpForceTurnBack;
-				setting.doubleJumpForce = classification.doubleJumpForce;
-				setting.revertForce = classification.revertForce;
-				setting.revertTorque = classification.revertTorque;
-				setting.revertSideForce = classification.revertSideForce;
-				setting.revertSideTorque = classification.revertSideTorque;
-				setting.LinearDamping = classification.LinearDamping;
-				setting.AngularDamping = classification.AngularDamping;
-				setting.JumpLinearDamping = classification.JumpLinearDamping;
-				setting.JumpAngularDamping = classification.JumpAngularDamping;
-				setting.BoostLinearDamping = classification.BoostLinearDamping;
-				setting.BoostAngularDamping = classification.BoostAngularDamping;
-				setting.airMoveRightTorque = classification.airMoveRightTorque;
-				setting.airMoveForwardTorque = classification.airMoveForwardTorque;
-				setting.bicycleMoveForwardTurnForce = classification.bicycleMoveForwardTurnForce;
-				setting.bicycleMoveForwardForce = classification.bicycleMoveForwardForce;
-				setting.bicycleMoveRightTurnForce = classification.bicycleMoveRightTurnForce;
-				setting.bicycleMoveRightForce = classification.bicycleMoveRightForce;
-				setting.bicycleMoveRightAddForce = classification.bicycleMoveRightAddForce;
-				setting.suspensionStiffness = classification.suspensionStiffness;
-				setting.suspensionDamping = classification.suspensionDamping;
-				setting.suspensionCompression = classification.suspensionCompression;
-				setting.rollInfluence = classification.rollInfluence;
-				setting.maxSuspensionTravelCm = classification.maxSuspensionTravelCm;
-				setting.frictionSlip = classification.frictionSlip;
-				setting.maxSuspensionForce = classification.maxSuspensionForce;
-				setting.sideFriction = classification.sideFriction;
-				setting.forceDirection = classification.forceDirection;
-				setting.flyRatio = classification.flyRatio;
-				setting.driftFrontSlip = classification.driftFrontSlip;
-				setting.driftRearSlip = classification.driftRearSlip;
-				setting.gasForce = classification.gasForce;
-				setting.groundBoostForce = classification.groundBoostForce;
-				setting.airBoostForce = classification.airBoostForce;
-				setting.shootAssistAngle = classification.shootAssistAngle;
-				setting.shootAssistLerp = classification.shootAssistLerp;
-				setting.crashMultiplier = classification.crashMultiplier;
-				setting.ballForceMaxValue1 = classification.ballForceMaxValue1;
-				setting.flyRatioFactor1 = classification.flyRatioFactor1;
-				setting.forceDirectionFactor1 = classification.forceDirectionFactor1;
-				setting.ballForceMaxValue2 = classification.ballForceMaxValue2;
-				setting.flyRatioFactor2 = classification.flyRatioFactor2;
-				setting.forceDirectionFactor2 = classification.forceDirectionFactor2;
-				setting.flyRatioFactor3 = classification.flyRatioFactor3;
-				setting.forceDirectionFactor3 = classification.forceDirectionFactor3;
+				foreach (var field in typeof(CarClassificationData).GetFields())
+				{
+					field.SetValue(setting, field.GetValue(classification));
+				}
 
 				m_datas.Add(setting);
 				m_dataMap[setting.id] = setting;

@@ -81,12 +81,12 @@ namespace ELNONEX.UI.Tasks
 
         public override void Pause()
         {
-            Show(false);
+            Visible = false;
         }
 
         public override void Resume()
         {
-            Show(true);
+            Visible = true;
         }
 
         public override void Show(bool show)

@@ -130,9 +130,16 @@ namespace ELNONEX.UI.Views
 			m_teamUis[team].SetAnchorActive(teamSize);
 		}
 
+		/// <summary>
+		/// The screen resets every team value it knows; only those with a panel have one to reset.
+		/// </summary>
 		public void ResetTeam(int team)
 		{
-			m_teamUis[team].Reset();
+			CreateMatchTeamUI teamUi;
+			if (m_teamUis.TryGetValue(team, out teamUi))
+			{
+				teamUi.Reset();
+			}
 		}
 
 		public int GetNumMemberUisPerTeam()

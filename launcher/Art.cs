@@ -1,0 +1,126 @@
+// Unity's part that the art holds and no file of the tree does, played by the host: the prefabs hold their entries (the
+// wager screen's three matches, the settings screen's pages and control choices, the lobby's chest slots, the chest
+// opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the wipe's "WipeIn" clip calls its events on the wipe (the
+// screen covered half-way, the wipe hidden at its end), as the tutorial opening's clip calls its three shots' events.
+// The MainGame scene carries this object.
+using System;
+using System.Linq;
+using System.Reflection;
+using ELNONEX.UI.Views;
+using UnityEngine;
+
+namespace Launcher
+{
+    public class Art : MonoBehaviour
+    {
+        // The WipeIn clip's events: (seconds into the clip, the function called on the wipe).
+        static readonly (float time, string function)[] s_WipeInEvents = { (0.5f, "OnPlayWipeInTransition"), (1f, "OnPlayWipeInFinish") };
+        // The tutorial opening's clip, played when its controller's "Play" trigger is set: its three shots' events on the
+        // OpeningIntroAnimationEvents beside its Animator (the clip's length is the art's: its shots a second apart here).
+        static readonly (float time, string function)[] s_OpeningEvents = { (1f, "OnSecondAnimationPlay"), (2f, "OnThirdAnimationPlay"), (3f, "OnAnimationFinish") };
+
+        public static void RegisterPrefabs()
+        {
+            Host.PrefabContent[typeof(WagerMatchSelectView)] = wager => Entries(wager, "WagerMatchInfo", "WagerMatchInfo1", "WagerMatchInfo2", "WagerMatchInfo3");
+            // The settings screen: its six pages, and the seven control choices (the toggles are told apart by name).
+            Host.PrefabContent[typeof(SettingScreenView)] = settings =>
+            {
+                Entries(settings, "m_togglePages", "Settings", "Controls", "Server", "About", "Help", "Credits");
+                Entries(settings, "m_controlToggles", s_Controls.Select(control => "Toggle_" + control).ToArray());
+                Entries(settings, "m_controlTabBars", s_Controls.Select(control => "TabBar_" + control).ToArray());
+                Entries(settings, "m_controlToggleDevices", s_Controls.Select(control => "Device_" + control).ToArray());
+            };
+            // The create-match screen holds the anchors its invite-friends and share-room popups are placed under.
+            Host.PrefabContent[typeof(ELNONEX.UI.CreateMatchUIElements)] = room =>
+            {
+                new GameObject("AnchorInviteFriends").transform.SetParent(room.transform, false);
+                new GameObject("AnchorShareRoom").transform.SetParent(room.transform, false);
+            };
+            // A room of the room browser holds three player slots a team.
+            Host.PrefabContent[typeof(JoinMatchItemView)] = item =>
+            {
+                Entries(item, "m_playersBlueTeam", "Blue1", "Blue2", "Blue3");
+                Entries(item, "m_playersRedTeam", "Red1", "Red2", "Red3");
+            };
+            // The lobby chest panel holds its four slots and its unlock dialogue; the chest opening its four chests of the
+            // tiers, hidden until the one opened is shown.
+            Host.PrefabContent[typeof(LobbyChestView)] = chests =>
+            {
+                Entries(chests, "m_chestSlotViews", "Slot0", "Slot1", "Slot2", "Slot3");
+                Entries(chests, "m_unlockChestView", "UnlockChest");
+            };
+            Host.PrefabContent[typeof(OpenChestAnimationView)] = opening =>
+            {
+                foreach (GameObject chest in Entries(opening, "m_countdownChests", "Chest0", "Chest1", "Chest2", "Chest3"))
+                {
+                    chest.SetActive(false);
+                }
+            };
+            // The tutorial's opening prefab carries the receiver of its clip's events.
+            Host.NamedPrefabContent["OpeningIntroController"] = opening => opening.AddComponent<OpeningIntroAnimationEvents>();
+            // The car body: four wheel mounts under its wheel root, on each of which the factory puts a wheel (added to
+            // what the match's art gives the car body).
+            Host.PrefabContent.TryGetValue(typeof(BulletVehicle), out Action<Component> carBody);
+            Host.PrefabContent[typeof(BulletVehicle)] = carBody - WheelMounts + WheelMounts;
+        }
+
+        static void WheelMounts(Component carBody)
+        {
+            Transform wheelRoot = carBody.transform.Find(CarStructureName.WHEEL_ROOT);
+            for (int i = wheelRoot.childCount; i < 4; ++i)
+            {
+                new GameObject("Wheel" + (i + 1)).transform.SetParent(wheelRoot, false);
+            }
+        }
+
+        static readonly string[] s_Controls = { "Dpad", "Dpad2", "Joystick", "DpadMoba", "Dpad2Moba", "JoystickMoba", "JoystickEasy" };
+
+        // The prefab's field holds child objects of these names, each the field's type (an array's element type).
+        static Array Entries(Component owner, string field, params string[] names)
+        {
+            FieldInfo array = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Type type = array.FieldType.IsArray ? array.FieldType.GetElementType() : array.FieldType;
+            Array entries = Array.CreateInstance(type, names.Length);
+            for (int i = 0; i < names.Length; ++i)
+            {
+                var entry = new GameObject(names[i]);
+                entry.transform.SetParent(owner.transform, false);
+                entries.SetValue(type == typeof(GameObject) ? entry : entry.AddComponent(type), i);
+            }
+            array.SetValue(owner, array.FieldType.IsArray ? entries : entries.GetValue(0));
+            return entries;
+        }
+
+        void LateUpdate()
+        {
+            foreach (wipeScreen wipe in FindObjectsOfType<wipeScreen>())
+            {
+                AnimatorStateInfo state = wipe.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+                foreach ((float time, string function) clipEvent in s_WipeInEvents)
+                {
+                    if (state.IsName("WipeIn") && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
+                    {
+                        wipe.SendMessage(clipEvent.function);
+                    }
+                }
+            }
+            foreach (OpeningIntroAnimationEvents opening in FindObjectsOfType<OpeningIntroAnimationEvents>())
+            {
+                Animator animator = opening.GetComponent<Animator>();
+                if (animator.GetBool("Play"))
+                {
+                    animator.ResetTrigger("Play");
+                    animator.Play("Opening");
+                }
+                AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+                foreach ((float time, string function) clipEvent in s_OpeningEvents)
+                {
+                    if (state.IsName("Opening") && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
+                    {
+                        opening.SendMessage(clipEvent.function);
+                    }
+                }
+            }
+        }
+    }
+}
