@@ -1,7 +1,8 @@
 // Unity's part that the art holds and no file of the tree does, played by the host: the prefabs hold their entries (the
 // wager screen's three matches, the settings screen's pages and control choices, the lobby's chest slots, the chest
-// opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the wipe's "WipeIn" clip calls its events on the wipe (the
-// screen covered half-way, the wipe hidden at its end), as the tutorial opening's clip calls its three shots' events.
+// opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the
+// clips call their events: the wipe's "WipeIn" on the wipe (the screen covered half-way, the wipe hidden at its end),
+// the tutorial opening's three shots' events, the match loading screen's open and close ends.
 // The MainGame scene carries this object.
 using System;
 using System.Linq;
@@ -19,6 +20,10 @@ namespace Launcher
         // OpeningIntroAnimationEvents beside its Animator (the clip's length is the art's: its shots a second apart here).
         static readonly (float time, string function)[] s_OpeningEvents = { (1f, "OnSecondAnimationPlay"), (2f, "OnThirdAnimationPlay"), (3f, "OnAnimationFinish") };
 
+        // The match loading screen's open and close clips, each ending in its event.
+        static readonly (float time, string function)[] s_MatchMakingOpenEvents = { (1f, "OnOpenFinished") };
+        static readonly (float time, string function)[] s_MatchMakingCloseEvents = { (1f, "OnCloseFinished") };
+
         public static void RegisterPrefabs()
         {
             Host.PrefabContent[typeof(WagerMatchSelectView)] = wager => Entries(wager, "WagerMatchInfo", "WagerMatchInfo1", "WagerMatchInfo2", "WagerMatchInfo3");
@@ -29,6 +34,12 @@ namespace Launcher
                 Entries(settings, "m_controlToggles", s_Controls.Select(control => "Toggle_" + control).ToArray());
                 Entries(settings, "m_controlTabBars", s_Controls.Select(control => "TabBar_" + control).ToArray());
                 Entries(settings, "m_controlToggleDevices", s_Controls.Select(control => "Device_" + control).ToArray());
+            };
+            // The match loading screen's Animator carries the receiver of its clips' events.
+            Host.PrefabContent[typeof(MatchMakingLoadingUI)] = loading =>
+            {
+                var animator = (Animator)typeof(MatchMakingLoadingUI).GetField("m_animatorObj", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading);
+                animator.gameObject.AddComponent<MatchMakingAnimationEvents>();
             };
             // The create-match screen holds the anchors its invite-friends and share-room popups are placed under.
             Host.PrefabContent[typeof(ELNONEX.UI.CreateMatchUIElements)] = room =>
@@ -95,14 +106,7 @@ namespace Launcher
         {
             foreach (wipeScreen wipe in FindObjectsOfType<wipeScreen>())
             {
-                AnimatorStateInfo state = wipe.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
-                foreach ((float time, string function) clipEvent in s_WipeInEvents)
-                {
-                    if (state.IsName("WipeIn") && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
-                    {
-                        wipe.SendMessage(clipEvent.function);
-                    }
-                }
+                PlayClipEvents(wipe, wipe.GetComponent<Animator>(), "WipeIn", s_WipeInEvents);
             }
             foreach (OpeningIntroAnimationEvents opening in FindObjectsOfType<OpeningIntroAnimationEvents>())
             {
@@ -112,13 +116,30 @@ namespace Launcher
                     animator.ResetTrigger("Play");
                     animator.Play("Opening");
                 }
-                AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
-                foreach ((float time, string function) clipEvent in s_OpeningEvents)
+                PlayClipEvents(opening, animator, "Opening", s_OpeningEvents);
+            }
+            foreach (MatchMakingAnimationEvents loading in FindObjectsOfType<MatchMakingAnimationEvents>())
+            {
+                Animator animator = loading.GetComponent<Animator>();
+                // The open clip is the Animator's first state: it plays as the screen shows.
+                if (animator.GetCurrentAnimatorStateInfo(0).IsName(null))
                 {
-                    if (state.IsName("Opening") && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
-                    {
-                        opening.SendMessage(clipEvent.function);
-                    }
+                    animator.Play("MatchMakingOpen");
+                }
+                PlayClipEvents(loading, animator, "MatchMakingOpen", s_MatchMakingOpenEvents);
+                PlayClipEvents(loading, animator, "MatchMakingClose", s_MatchMakingCloseEvents);
+            }
+        }
+
+        // Calls each event of the clip whose time the state passed in this frame, on the receiver beside its Animator.
+        static void PlayClipEvents(Component receiver, Animator animator, string clip, (float time, string function)[] clipEvents)
+        {
+            AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+            foreach ((float time, string function) clipEvent in clipEvents)
+            {
+                if (state.IsName(clip) && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
+                {
+                    receiver.SendMessage(clipEvent.function);
                 }
             }
         }

@@ -112,9 +112,7 @@ namespace Game.Tests
                 // sessions) and sends the player there.
                 int served = gameServer.RequestLog.Count;
                 Services.Get<CreateMatchService>().StartQuickMatch();
-                // The players' loading screen shows on the battle start; its animation's end moves the client on.
-                Assert.True(server.StepUntil(() => Object.FindObjectOfType<MatchMakingLoadingUI>() != null, 3000));
-                Services.Get<EventManager>().SendEvent(EGameEvents.UI_MatchMaking_AllShowFinish);
+                // The players' loading screen shows on the battle start; once it has shown them all the client moves on.
                 Assert.True(server.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 3000));
                 // The server accepted the player's session, gave the empty seat to an AI and began the match with the
                 // game server on its own port.
