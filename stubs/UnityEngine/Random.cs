@@ -3,7 +3,13 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random s_Random = new System.Random();
+        static System.Random s_Random = new System.Random();
+
+        // Unity's seed setter: the same seed gives the same draws (the tests start each game with one).
+        public static void InitState(int seed)
+        {
+            s_Random = new System.Random(seed);
+        }
 
         public static float Range(float min, float max)
         {

@@ -51,6 +51,8 @@ namespace Game.Tests
         public static void StartClient(string deviceId)
         {
             Reset();
+            // Each start draws the same random numbers, so a match plays the same every run.
+            UnityEngine.Random.InitState(1);
             Host.DeviceId = deviceId;
             GameServer.StandInServer server = Server;
             Launcher.Scenes.Register();
