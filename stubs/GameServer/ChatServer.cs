@@ -4,61 +4,34 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Threading;
 
 namespace GameServer
 {
-    public class ChatServer
+    public class ChatServer : LineServer
     {
-        private readonly StandInServer m_server;
-        private TcpListener m_listener;
-        private volatile bool m_running;
-        private readonly List<LineConnection> m_connections = new List<LineConnection>();
         private readonly Dictionary<string, HashSet<LineConnection>> m_channels = new Dictionary<string, HashSet<LineConnection>>();
 
         /// <summary>The name the server gives itself in its own messages (the client tells server
         /// messages by this prefix).</summary>
         public string ServerName { get; set; } = "irc.chat-server.example";
 
-        public int Port { get; private set; }
-
-        public ChatServer(StandInServer server)
+        public ChatServer(StandInServer server) : base(server, "GameServer.Chat")
         {
-            m_server = server;
         }
 
-        public void Start()
+        public override void Stop()
         {
-            m_listener = new TcpListener(IPAddress.Loopback, 0);
-            m_listener.Start();
-            Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
-            m_running = true;
-            var thread = new Thread(Accept) { IsBackground = true, Name = "GameServer.Chat" };
-            thread.Start();
-        }
-
-        public void Stop()
-        {
-            m_running = false;
-            try
-            {
-                m_listener.Stop();
-            }
-            catch (Exception)
-            {
-            }
+            base.Stop();
             lock (m_connections)
             {
-                foreach (var connection in m_connections)
-                {
-                    connection.Close();
-                }
-                m_connections.Clear();
                 m_channels.Clear();
             }
+        }
+
+        protected override void OnAccepted(LineConnection connection)
+        {
+            connection.Send(":" + ServerName + " NOTICE * :*** Found your hostname");
         }
 
         /// <summary>The nicks in a channel (without the leading #).</summary>
@@ -71,35 +44,12 @@ namespace GameServer
             }
         }
 
-        private void Accept()
-        {
-            while (m_running)
-            {
-                TcpClient client;
-                try
-                {
-                    client = m_listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    break;
-                }
-                var connection = new LineConnection(client);
-                lock (m_connections)
-                {
-                    m_connections.Add(connection);
-                }
-                connection.Run(OnLine, OnClosed);
-                connection.Send(":" + ServerName + " NOTICE * :*** Found your hostname");
-            }
-        }
-
         private string Prefix(LineConnection connection)
         {
             return ":" + connection.Name + "!" + connection.Name + "@" + StandInServer.Host;
         }
 
-        private void OnLine(LineConnection connection, string line)
+        protected override void OnLine(LineConnection connection, string line)
         {
             m_server.Log("chat <- " + line);
             string command = line;
@@ -231,7 +181,7 @@ namespace GameServer
             }
         }
 
-        private void OnClosed(LineConnection connection)
+        protected override void OnClosed(LineConnection connection)
         {
             lock (m_connections)
             {

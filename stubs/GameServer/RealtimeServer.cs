@@ -4,58 +4,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Threading;
 
 namespace GameServer
 {
-    public class RealtimeServer
+    public class RealtimeServer : LineServer
     {
-        private readonly StandInServer m_server;
-        private TcpListener m_listener;
-        private volatile bool m_running;
-        private readonly List<LineConnection> m_connections = new List<LineConnection>();
-
         /// <summary>Every message pushed, in order: {userId, category, topic, payload}.</summary>
         public List<JsonObject> Sent { get; } = new List<JsonObject>();
 
-        public int Port { get; private set; }
-
-        public RealtimeServer(StandInServer server)
+        public RealtimeServer(StandInServer server) : base(server, "GameServer.Rta")
         {
-            m_server = server;
-        }
-
-        public void Start()
-        {
-            m_listener = new TcpListener(IPAddress.Loopback, 0);
-            m_listener.Start();
-            Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
-            m_running = true;
-            var thread = new Thread(Accept) { IsBackground = true, Name = "GameServer.Rta" };
-            thread.Start();
-        }
-
-        public void Stop()
-        {
-            m_running = false;
-            try
-            {
-                m_listener.Stop();
-            }
-            catch (Exception)
-            {
-            }
-            lock (m_connections)
-            {
-                foreach (var connection in m_connections)
-                {
-                    connection.Close();
-                }
-                m_connections.Clear();
-            }
         }
 
         public bool IsConnected(long userId)
@@ -111,29 +70,7 @@ namespace GameServer
             }
         }
 
-        private void Accept()
-        {
-            while (m_running)
-            {
-                TcpClient client;
-                try
-                {
-                    client = m_listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    break;
-                }
-                var connection = new LineConnection(client);
-                lock (m_connections)
-                {
-                    m_connections.Add(connection);
-                }
-                connection.Run(OnLine, OnClosed);
-            }
-        }
-
-        private void OnLine(LineConnection connection, string line)
+        protected override void OnLine(LineConnection connection, string line)
         {
             string[] parts = line.Trim().Split(' ');
             string command = parts[0].ToUpperInvariant();
@@ -191,7 +128,7 @@ namespace GameServer
             PushStatus(account, new JsonObject { ["online"] = true });
         }
 
-        private void OnClosed(LineConnection connection)
+        protected override void OnClosed(LineConnection connection)
         {
             lock (m_connections)
             {
@@ -210,7 +147,7 @@ namespace GameServer
                     account.Online = false;
                 }
             }
-            if (account != null && m_running)
+            if (account != null && Running)
             {
                 PushStatus(account, new JsonObject { ["online"] = false });
             }

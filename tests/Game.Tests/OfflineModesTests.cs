@@ -59,17 +59,9 @@ namespace Game.Tests
         {
             try
             {
-                Assert.NotNull(GameRun.StartInLobby("offline-modes-career"));
-                var events = Services.Get<EventManager>();
-                events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
-                GameRun.StepUntil(() => false, 30);
-                events.SendEvent(EGameEvents.UI_Lobby_OnPracticeContinue, null);
-
                 // The first country of the career: the player and three AI cars in free play with AI.
-                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 600));
-                var world = (BulletPhysWorldState)GameRun.ClientState;
-                IGameFlowManager flow = null;
-                Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null && flow.GetCurrentStep() == GameStep.Playing, 600));
+                IGameFlowManager flow = StartCareerMatch("offline-modes-career");
+                var events = Services.Get<EventManager>();
                 Assert.IsType<FreePlayWithAIGameFlowManager>(flow);
                 var data = Services.Get<MainGameDataManager>();
                 BulletVehicle[] cars = System.Array.FindAll(Services.Get<GameVehicleManager>().GetAllBulletVehicles(), car => car != null);
@@ -109,6 +101,21 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        /// <summary>Enters the career's first match from the lobby's play screen and steps until its kick-off.</summary>
+        internal static IGameFlowManager StartCareerMatch(string deviceId)
+        {
+            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            var events = Services.Get<EventManager>();
+            events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
+            GameRun.StepUntil(() => false, 30);
+            events.SendEvent(EGameEvents.UI_Lobby_OnPracticeContinue, null);
+            Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 600));
+            var world = (BulletPhysWorldState)GameRun.ClientState;
+            IGameFlowManager flow = null;
+            Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null && flow.GetCurrentStep() == GameStep.Playing, 600));
+            return flow;
         }
 
         [Fact]

@@ -24,15 +24,9 @@ namespace Game.Tests
         {
             try
             {
-                Assert.NotNull(GameRun.StartInLobby("replay-jobs-1"));
-                var events = Services.Get<EventManager>();
-                events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
-                GameRun.StepUntil(() => false, 30);
-                events.SendEvent(EGameEvents.UI_Lobby_OnPracticeContinue, null);
-                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 600));
+                IGameFlowManager flow = OfflineModesTests.StartCareerMatch("replay-jobs-1");
                 var world = (BulletPhysWorldState)GameRun.ClientState;
-                IGameFlowManager flow = null;
-                Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null && flow.GetCurrentStep() == GameStep.Playing, 600));
+                var events = Services.Get<EventManager>();
 
                 // The replay screen and the manager the replay task drives.
                 var screen = (ReplayScreen)Field(typeof(ReplayUITask), "m_screen").GetValue(world.TaskManager.GetTask<ReplayUITask>());
