@@ -67,6 +67,29 @@ namespace Launcher
                     chest.SetActive(false);
                 }
             };
+            // A tab screen holds its tabs: the rankings screen's three (rank, silver, wins), the social screen's four
+            // (chat, friends, match, system).
+            Host.PrefabContent[typeof(TabScreen)] = tabs =>
+            {
+                int count = tabs.GetComponentInParent<RankingsView>() != null ? 3 : 4;
+                for (int i = 0; i < count; ++i)
+                {
+                    new GameObject("Tab" + i).AddComponent<BaseTab>().transform.SetParent(tabs.transform, false);
+                }
+            };
+            // The lobby's rank strip holds its ten portrait slots.
+            Host.PrefabContent[typeof(MainRankView)] = strip => Entries(strip, "m_profileImageViews", Enumerable.Range(0, 10).Select(i => "Profile" + i).ToArray());
+            // The garage side bar's pages keep their item template hidden.
+            foreach ((Type page, string template) in new[] { (typeof(ELNONEX.UI.GarageTrailsPage), "m_trailsItemTemplate"), (typeof(ELNONEX.UI.GarageWheelsPage), "m_wheelsItemTemplate"), (typeof(ELNONEX.UI.GarageToppersPage), "m_toppersItemTemplate"), (typeof(ELNONEX.UI.GarageExplosionsPage), "m_explosionsItemTemplate") })
+            {
+                Host.PrefabContent[page] = owner => ((Component)page.GetField(template, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).gameObject.SetActive(false);
+            }
+            // The highlights screen holds a goal card and a save card, the templates its further cards are cloned from.
+            Host.PrefabContent[typeof(RecordHighlightUiView)] = highlights =>
+            {
+                Entries(highlights, "m_goalPreviews", "GoalPreview");
+                Entries(highlights, "m_savePreviews", "SavePreview");
+            };
             // The tutorial's opening prefab carries the receiver of its clip's events.
             Host.NamedPrefabContent["OpeningIntroController"] = opening => opening.AddComponent<OpeningIntroAnimationEvents>();
             // The car body: four wheel mounts under its wheel root, on each of which the factory puts a wheel (added to
@@ -86,11 +109,11 @@ namespace Launcher
 
         static readonly string[] s_Controls = { "Dpad", "Dpad2", "Joystick", "DpadMoba", "Dpad2Moba", "JoystickMoba", "JoystickEasy" };
 
-        // The prefab's field holds child objects of these names, each the field's type (an array's element type).
+        // The prefab's field holds child objects of these names, each the field's type (an array's or a list's element type).
         static Array Entries(Component owner, string field, params string[] names)
         {
             FieldInfo array = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Type type = array.FieldType.IsArray ? array.FieldType.GetElementType() : array.FieldType;
+            Type type = array.FieldType.IsArray ? array.FieldType.GetElementType() : array.FieldType.IsGenericType ? array.FieldType.GetGenericArguments()[0] : array.FieldType;
             Array entries = Array.CreateInstance(type, names.Length);
             for (int i = 0; i < names.Length; ++i)
             {
@@ -98,7 +121,7 @@ namespace Launcher
                 entry.transform.SetParent(owner.transform, false);
                 entries.SetValue(type == typeof(GameObject) ? entry : entry.AddComponent(type), i);
             }
-            array.SetValue(owner, array.FieldType.IsArray ? entries : entries.GetValue(0));
+            array.SetValue(owner, array.FieldType.IsArray ? entries : array.FieldType.IsGenericType ? Activator.CreateInstance(array.FieldType, new object[] { entries }) : entries.GetValue(0));
             return entries;
         }
 
@@ -131,13 +154,29 @@ namespace Launcher
             }
         }
 
+        // The time each receiver's clip had at the last frame (the frames' float clock makes "now less this frame's time"
+        // miss an event that falls on a frame's end).
+        static readonly System.Collections.Generic.Dictionary<(Component, string), float> s_ClipTimes = new System.Collections.Generic.Dictionary<(Component, string), float>();
+
         // Calls each event of the clip whose time the state passed in this frame, on the receiver beside its Animator.
         static void PlayClipEvents(Component receiver, Animator animator, string clip, (float time, string function)[] clipEvents)
         {
             AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+            if (!state.IsName(clip))
+            {
+                s_ClipTimes.Remove((receiver, clip));
+                return;
+            }
+            float last;
+            // A clip seen first, or played again from its start, counts from this frame's start.
+            if (!s_ClipTimes.TryGetValue((receiver, clip), out last) || last > state.normalizedTime)
+            {
+                last = state.normalizedTime - Time.deltaTime;
+            }
+            s_ClipTimes[(receiver, clip)] = state.normalizedTime;
             foreach ((float time, string function) clipEvent in clipEvents)
             {
-                if (state.IsName(clip) && state.normalizedTime >= clipEvent.time && state.normalizedTime - Time.deltaTime < clipEvent.time)
+                if (state.normalizedTime >= clipEvent.time && last < clipEvent.time)
                 {
                     receiver.SendMessage(clipEvent.function);
                 }

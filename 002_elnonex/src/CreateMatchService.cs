@@ -142,7 +142,8 @@ public class CreateMatchService
 	}
 
 	/// <summary>
-	/// Brings the room up to date before its screen shows again.
+	/// Brings the room up to date before its screen shows (the screen reads the members as it
+	/// shows, and again when the room read back changes them).
 	/// </summary>
 	public void BeforeShowUI(Action callback)
 	{
@@ -150,7 +151,6 @@ public class CreateMatchService
 		{
 			FindChallenge.Send(m_matchKey);
 		}
-		SendRoomChanged();
 		if (callback != null)
 		{
 			callback();

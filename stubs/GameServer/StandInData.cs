@@ -17,12 +17,13 @@ namespace GameServer
             { "xp_levels_new", """{"levels": [{"xp": 0, "max_energy": 5}, {"xp": 100, "max_energy": 5}, {"xp": 300, "max_energy": 5}]}""" },
             { "xp_levels_reward_new", """{"levels": []}""" },
             { "achievement_settings", """{"datas": []}""" },
-            { "group_match_cost_new", """{"costs": []}""" },
+            { "group_match_cost_new", """{"costs": [{"player_num_red": 1, "player_num_blue": 1, "cost": 0}, {"player_num_red": 2, "player_num_blue": 2, "cost": 0}, {"player_num_red": 3, "player_num_blue": 3, "cost": 0}]}""" },
             { "daily_reward_settings", """{"duration": 86400, "hard_currency": 5, "bill_limit": 0}""" },
             { "analytics_event_whitelist", """{"events": []}""" },
             { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 3, "displayName": "Practice", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}]}""" },
             { "stadium_goal_celebrate", """{"goalCelebrates": [{"sku": "arena2", "assetPath": "Assets/Bundles/GoalCelebrate/GoalCelebrate_arena2.prefab", "assetBundle": "goal_celebrate"}]}""" },
-            { "iap_settings", """{"datas": []}""" },
+            // The shop's daily deals page shows the starter pack (setting 25) as its promotion.
+            { "iap_settings", """{"datas": [{"id": 25, "type": "DailyDeal", "productId": "starter_pack", "androidProductId": "starter_pack", "iosProductId": "starter_pack", "amount": 1, "price": 4.99, "info": "StarterPack", "purchaseType": "Bills", "costType": "Bills", "hard_currency": 100, "soft_currency": 1000, "start_date": "2017-01-01", "end_date": "2099-12-31"}]}""" },
             { "car_res_boostTrail", """{"list": [{"boost_item_id": 2, "id": "trail_default", "sku": "trail_default", "bundleName": "boosttrail", "resPath": "Assets/Bundles/BoostTrail/trail_default.prefab"}]}""" },
             { "car_flip_effect", """{"list": []}""" },
             { "bgm_setting", """{"datas": [{"Index": 1, "AudioName": "BGM 01", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_01.ogg"}, {"Index": 2, "AudioName": "BGM 02", "AudioAuthorLocalization": 0, "AudioNameLocalization": 0, "Path": "Assets/Bundles/Music/SCC_BGM_02.ogg"}]}""" },
@@ -41,7 +42,7 @@ namespace GameServer
             { "card_deck_settings", """{}""" },
             { "shop_item_offer", """{"data": []}""" },
             { "shop_item_promotion", """{"data": []}""" },
-            { "shop_refresh_setting", """{}""" },
+            { "shop_refresh_setting", """{"cost": 10, "time": 86400}""" },
             { "CareerModeSettings", """{"datas": [{"titleID": 1, "subTitleID": 1, "countries": [1], "cities": [1], "matchInfo": [{"stadium": "arena2", "match_time": 1, "roundtimeinsecs": 60, "win_amount_coins": 100, "opponent_can_boost": false, "opponent_max_throttle": 1, "overtime": false, "AI": "default"}]}]}""" },
             { "rate_me", """{"career_level": []}""" },
             { "achievements", """{"datas": [], "achievementGroups": {}, "currentAchievementData": {}}""" },
@@ -106,6 +107,13 @@ namespace GameServer
                     });
                 }
             }
+            // The tutorial match's award, paying gold.
+            state.Achievements.Add(new JsonObject
+            {
+                ["id"] = achievementId++,
+                ["name"] = "hidden_ftue_award_1",
+                ["changes"] = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "hard_currency", ["data"] = "10" } },
+            });
         }
 
         private static JsonObject Part(int id, string sku, string partType)

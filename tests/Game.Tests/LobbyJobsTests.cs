@@ -24,40 +24,11 @@ namespace Game.Tests
         [Fact]
         public void GarageActivatesAnotherCarAndTheProfileHoldsIt()
         {
-            // The stand-in's account owns a second car (car id 2, a sports_A model with its resource setting).
-            string settings = null, classifications = null;
-            GameRun.Server.AddGuest("garage-guest", 2);
-            int unitId = GameRun.Server.Read(s =>
-            {
-                settings = s.AppData["car_res_settings"];
-                classifications = s.AppData["car_res_classification"];
-                s.AppData["car_res_settings"] = """{"datas": [{"id": 2, "classification": "garage_test"}]}""";
-                s.AppData["car_res_classification"] = """{"datas": [{"id": "garage_test"}]}""";
-                var car = (JsonObject)s.FindItem("car_1").DeepClone();
-                car["id"] = 9002;
-                car["sku"] = "car_2";
-                car["data"]["car_id"] = 2;
-                ((JsonArray)car["tags"]).Add(new JsonObject { ["category"] = "car_model", ["tag"] = "sports_A" });
-                s.Catalogue.Add(car);
-                return (int)s.AddUnits(s.FindByDevice("garage-guest"), car, 1)["unitId"];
-            });
+            string[] appData = SetSecondCarAppData();
+            int unitId = AddSecondCar("garage-guest", 0);
             try
             {
-                Assert.NotNull(GameRun.StartInLobby("garage-guest"));
-                Assert.True(Settle());
-                EventManager events = Services.Get<EventManager>();
-                events.SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
-                Assert.Equal(LobbyState.ETask.GARAGE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
-
-                // The player opens the cars tab, taps the sports_A model's icon, then the second car's icon, then the
-                // activate button.
-                events.SendEvent(EGameEvents.UI_Garage_CarsPageTabClick, null);
-                FieldInfo modelName = typeof(GarageCarModelIcon).GetField("m_modelName", BindingFlags.NonPublic | BindingFlags.Instance);
-                GarageCarModelIcon model = Object.FindObjectsOfType<GarageCarModelIcon>().Single(i => (string)modelName.GetValue(i) == "sports_A");
-                Tap(model.GetComponent<Toggle>(), model.OnClick);
-                GarageCarIcon icon = Object.FindObjectsOfType<GarageCarIcon>().Single(i => i.CarUnitID == unitId);
-                Tap(icon.GetComponent<Toggle>(), icon.OnClick);
-                Assert.True(Settle());
+                EventManager events = TapSecondCarInTheGarage("garage-guest", unitId);
                 Assert.NotEqual(unitId, SelectedUnit("garage-guest"));
                 events.SendEvent(EGameEvents.UI_Garage_ActivateCar, null);
 
@@ -66,14 +37,227 @@ namespace Game.Tests
             }
             finally
             {
-                GameRun.Reset();
-                GameRun.Server.Read(s =>
-                {
-                    s.AppData["car_res_settings"] = settings;
-                    s.AppData["car_res_classification"] = classifications;
-                    return s.Catalogue.Remove(s.FindItem("car_2"));
-                });
+                RemoveSecondCar(appData);
             }
+        }
+
+        [Fact]
+        public void CarSoldInTheGarageLeavesTheInventoryAndPaysItsParts()
+        {
+            // The second car sells for 15 parts.
+            string[] appData = SetSecondCarAppData();
+            int unitId = AddSecondCar("sell-guest", 15);
+            try
+            {
+                // The player taps the second car, then the sell button, and confirms the sale.
+                EventManager events = TapSecondCarInTheGarage("sell-guest", unitId);
+                events.SendEvent(EGameEvents.UI_Garage_SellCar, null);
+                Assert.True(GameRun.StepUntil(() => OpenDialogue() != null, 120));
+                OpenDialogue().OnRightButtonClicked();
+
+                Account account = GameRun.Server.Read(s => s.FindByDevice("sell-guest"));
+                Assert.True(GameRun.StepUntil(() => !GameRun.Server.Read(s => account.Inventory.ContainsKey(9002)), 300));
+                Assert.Equal(15, GameRun.Server.Read(s => StandInJson.Int(account.Data["parts_currency"])));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.parts_currency == 15, 120));
+            }
+            finally
+            {
+                RemoveSecondCar(appData);
+            }
+        }
+
+        /// <summary>Gives car id 2 (a sports_A model) its resource setting; returns what the sections were.</summary>
+        static string[] SetSecondCarAppData()
+        {
+            return new[]
+            {
+                SetAppData("car_res_settings", """{"datas": [{"id": 2, "classification": "garage_test"}]}"""),
+                SetAppData("car_res_classification", """{"datas": [{"id": "garage_test"}]}"""),
+            };
+        }
+
+        /// <summary>The stand-in's guest owns a second car (car_2, car id 2, sports_A) selling for the parts given.</summary>
+        static int AddSecondCar(string deviceId, int sellParts)
+        {
+            GameRun.Server.AddGuest(deviceId, 2);
+            return GameRun.Server.Read(s =>
+            {
+                var car = (JsonObject)s.FindItem("car_1").DeepClone();
+                car["id"] = 9002;
+                car["sku"] = "car_2";
+                car["data"]["car_id"] = 2;
+                car["data"]["sell_parts_currency"] = sellParts;
+                ((JsonArray)car["tags"]).Add(new JsonObject { ["category"] = "car_model", ["tag"] = "sports_A" });
+                s.Catalogue.Add(car);
+                return (int)s.AddUnits(s.FindByDevice(deviceId), car, 1)["unitId"];
+            });
+        }
+
+        static void RemoveSecondCar(string[] appData)
+        {
+            GameRun.Reset();
+            SetAppData("car_res_settings", appData[0]);
+            SetAppData("car_res_classification", appData[1]);
+            GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("car_2")));
+        }
+
+        /// <summary>In the lobby, the player opens the garage's cars tab, taps the sports_A model's icon, then the second
+        /// car's icon.</summary>
+        static EventManager TapSecondCarInTheGarage(string deviceId, int unitId)
+        {
+            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            Assert.True(Settle());
+            EventManager events = Services.Get<EventManager>();
+            events.SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
+            Assert.Equal(LobbyState.ETask.GARAGE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+            events.SendEvent(EGameEvents.UI_Garage_CarsPageTabClick, null);
+            FieldInfo modelName = typeof(GarageCarModelIcon).GetField("m_modelName", BindingFlags.NonPublic | BindingFlags.Instance);
+            GarageCarModelIcon model = Object.FindObjectsOfType<GarageCarModelIcon>().Single(i => (string)modelName.GetValue(i) == "sports_A");
+            Tap(model.GetComponent<Toggle>(), model.OnClick);
+            GarageCarIcon icon = Object.FindObjectsOfType<GarageCarIcon>().Single(i => i.CarUnitID == unitId);
+            Tap(icon.GetComponent<Toggle>(), icon.OnClick);
+            Assert.True(Settle());
+            return events;
+        }
+
+        [Fact]
+        public void WheelBoughtOnTheGaragesWheelsPageIsOwnedAndActivatedOnTheProfile()
+        {
+            // The garage sells a gold wheel for 30 coins; the guest holds 50.
+            string wheels = SetAppData("car_wheel_items", GoldWheelItems);
+            GameRun.Server.AddGuest("wheel-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(GoldWheel(s));
+                return s.FindByDevice("wheel-guest").Data["soft_currency"] = 50;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("wheel-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
+
+                // The player opens the wheels tab, taps the gold wheel, buys it, then activates it.
+                events.SendEvent(EGameEvents.UI_Garage_WheelsPageTabClick, null);
+                FieldInfo sku = typeof(GarageLeftSideItem).GetField("m_sku", BindingFlags.NonPublic | BindingFlags.Instance);
+                GarageLeftSideItem item = Object.FindObjectsOfType<GarageLeftSideItem>().Single(i => (string)sku.GetValue(i) == "wheel_gold");
+                Tap(item.GetComponent<Toggle>(), item.OnClick_Wheel);
+                events.SendEvent(EGameEvents.UI_Garage_LeftSideBuyClick, null);
+                Assert.True(Settle());
+                Account account = GameRun.Server.Read(s => s.FindByDevice("wheel-guest"));
+                Assert.Equal(20, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
+                Assert.True(GameRun.Server.Read(s => account.Inventory.ContainsKey(9301)));
+                events.SendEvent(EGameEvents.UI_Garage_LeftSideActivateClick, null);
+
+                Assert.True(Settle());
+                Assert.Equal("wheel_gold", GameRun.Server.Read(s => StandInJson.Str(account.Data["client__selectedWheelSku"], null)));
+            }
+            finally
+            {
+                GameRun.Reset();
+                SetAppData("car_wheel_items", wheels);
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("wheel_gold")));
+            }
+        }
+
+        [Fact]
+        public void GuestWithTheDefaultNameNamesThemselfBeforeTheirRoomIsMade()
+        {
+            // The account's shown name is still its user name: the player never chose one.
+            GameRun.Server.AddGuest("unnamed-guest", 2);
+            GameRun.Server.Read(s => s.FindByDevice("unnamed-guest").Profile["appDisplayName"] = (string)s.FindByDevice("unnamed-guest").Profile["username"]);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("unnamed-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_Lobby_CreateMatchClicked);
+
+                // The name editor comes first; the player types a name and taps OK.
+                EditPlayerNameUI editor = null;
+                Assert.True(GameRun.StepUntil(() => (editor = Object.FindObjectsOfType<EditPlayerNameUI>().SingleOrDefault()) != null, 120));
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                var name = (InputField)typeof(EditPlayerNameUI).GetField("m_inputField", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+                Assert.True(GameRun.StepUntil(() => name.text != string.Empty, 10));
+                name.text = "Racer";
+                editor.OnOkClicked();
+
+                // The name is the account's; the room is then made and its screen shows.
+                Assert.True(GameRun.StepUntil(() => LobbyState.ETask.CREATE_MATCH.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 300));
+                Assert.Equal("Racer", GameRun.Server.Read(s => s.FindByDevice("unnamed-guest").DisplayName));
+                string key = Services.Get<CreateMatchService>().GetMatchKey();
+                Assert.Equal(GameRun.Server.Read(s => s.FindByDevice("unnamed-guest").UserId), GameRun.Server.Read(s => StandInJson.Long(s.Challenges[key]["creator"]["userId"])));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void DailyDealBoughtInTheShopIsInTheInventoryAndItsSlotSoldOut()
+        {
+            // The first daily deal slot offers the gold wheel for 30 coins; the guest holds 50.
+            string offers = SetAppData("shop_item_offer", """{"data": [{"slot": 1, "data": [{"sku": "wheel_gold", "weight": 1}]}]}""");
+            string wheels = SetAppData("car_wheel_items", GoldWheelItems);
+            GameRun.Server.AddGuest("deal-guest", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(GoldWheel(s));
+                return s.FindByDevice("deal-guest").Data["soft_currency"] = 50;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("deal-guest"));
+                Assert.True(Settle());
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_CurrencyCoinPressed, null);
+                events.SendEvent(EGameEvents.UI_Shopping_DailyDealsTabPressed, null);
+
+                // The player taps the first offer's buy button and confirms; the shop tells the purchase succeeded.
+                events.SendEvent(EGameEvents.UI_Shopping_DailyOfferItemBuyClick, 1);
+                Assert.True(GameRun.StepUntil(() => OpenDialogue() != null, 60));
+                DialoguePopup confirm = OpenDialogue();
+                confirm.OnRightButtonClicked();
+                DialoguePopup done = null;
+                Assert.True(GameRun.StepUntil(() => (done = OpenDialogue()) != null && done != confirm && done.GetTitleText() == LocalizationManager.Localize(786), 300));
+
+                Account account = GameRun.Server.Read(s => s.FindByDevice("deal-guest"));
+                Assert.Equal(20, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
+                Assert.True(GameRun.Server.Read(s => account.Inventory.ContainsKey(9301)));
+                // Closing the dialogue shows the offer sold out: its buy button no longer takes a tap.
+                done.OnRightButtonClicked();
+                DailyDealOfferItemView offer = Object.FindObjectsOfType<DailyDealOfferItemView>().Single(v => v.InventoryData != null && v.InventoryData.Sku == "wheel_gold");
+                Assert.False(((Button)typeof(DailyDealOfferItemView).GetField("m_buyButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(offer)).interactable);
+            }
+            finally
+            {
+                GameRun.Reset();
+                // The shop keeps the offers it drew on the device.
+                for (int slot = 1; slot <= 9; ++slot)
+                {
+                    PlayerPrefs.DeleteKey("DAILYDEAL_OFFERITEM_SLOT_" + slot);
+                    PlayerPrefs.DeleteKey("DAILYDEAL_OFFERITEM_SOLDOUT_SLOT_" + slot);
+                }
+                PlayerPrefs.Save();
+                SetAppData("shop_item_offer", offers);
+                SetAppData("car_wheel_items", wheels);
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("wheel_gold")));
+            }
+        }
+
+        /// <summary>The gold wheel's resource entry.</summary>
+        const string GoldWheelItems = """{"data": [{"sku": "wheel_gold", "wheelType": "Sedan", "imageName": "wheel_gold", "imageAtlas": "wheels"}]}""";
+
+        /// <summary>A gold wheel for 30 coins (catalogue id 9301).</summary>
+        static JsonObject GoldWheel(GameServerState s)
+        {
+            var wheel = (JsonObject)s.FindItem("Default").DeepClone();
+            wheel["id"] = 9301;
+            wheel["sku"] = "wheel_gold";
+            wheel["data"]["soft_currency"] = 30;
+            return wheel;
         }
 
         [Fact]

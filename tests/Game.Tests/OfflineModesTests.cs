@@ -4,6 +4,7 @@ using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
 using ELNONEX.Utils;
+using GameServer;
 using UnityEngine;
 using Xunit;
 using static ELNONEX.RB.Enums;
@@ -160,7 +161,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewGuestPlaysTheTutorialMatchFromItsOpeningThroughItsStepsToTheFlipGoal()
+        public void NewGuestPlaysTheTutorialMatchFromItsOpeningToItsAwardAndIsBackInTheLobby()
         {
             try
             {
@@ -212,6 +213,24 @@ namespace Game.Tests
                 });
                 Assert.Equal(1, data.MyBulletCar.m_StatsData.goals + data.MyBulletCar.m_StatsData.ownGoals);
                 Assert.Equal("MovingFlipStep", TutorialStep(flow));
+                // Three rounds: after each countdown the ball rolls across the goal's mouth and the player sends it in.
+                for (int goals = 2; goals <= 4; ++goals)
+                {
+                    Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().x > -1f, 600));
+                    Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().x < -1f, 600));
+                    data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
+                    Assert.True(GameRun.StepUntil(() => data.MyBulletCar.m_StatsData.goals + data.MyBulletCar.m_StatsData.ownGoals == goals, 60));
+                }
+
+                // The award: the tutorial's step is saved and its award unlocked on the server, the reward screen shows
+                // it; the player taps through it and is back in the lobby.
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 600));
+                Assert.Equal("AwardStep", TutorialStep(flow));
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
+                Assert.Equal(1, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["ftue_progress"])));
+                Assert.Equal(10, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["hard_currency"])));
             }
             finally
             {

@@ -33,14 +33,7 @@ namespace Game.Tests
             {
                 Assert.NotNull(GameRun.StartInLobby("rank-guest"));
                 Assert.True(Settle());
-                // The art is not in the tree: the screen's prefab holds its three top tabs under the tab screen.
                 RankingsView view = MainUiManager.Instance.GetView<RankingsView>(ELNONEX.UI.Tasks.RankingsUITask.UI_PREFAB_PATH);
-                TabScreen tabs = (TabScreen)typeof(RankingsView).GetField("m_tabScreenTemplate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-                for (int i = 0; i < 3; ++i)
-                {
-                    tabs.transform.Find("Tab" + i).gameObject.AddComponent<BaseTab>();
-                }
-                typeof(TabScreen).GetMethod("ResetToggles", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tabs, null);
 
                 EventManager events = Services.Get<EventManager>();
                 events.SendEvent(EGameEvents.Lobby_LeaderboardsClicked, null);

@@ -3,7 +3,9 @@
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using ELNONEX;
 using ELNONEX.Event;
+using ELNONEX.Service;
 using ELNONEX.StateManagement;
 using ELNONEX.UI.Views;
 using ELNONEX.Utils;
@@ -71,6 +73,68 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QualityChosenOnTheSettingsScreenIsTheQualityOfTheNextRun()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("quality-guest"));
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_SettingsPressed, null);
+
+                // The player drags the quality slider to a preset other than the one the device was given.
+                QualityService.QualityType target = Services.Get<QualityService>().GameQualityType == QualityService.QualityType.Low ? QualityService.QualityType.Middle : QualityService.QualityType.Low;
+                events.SendEvent(EGameEvents.UI_SETTING_SliderQualityValueChanged, (float)target);
+                Assert.Equal(target, Services.Get<QualityService>().GameQualityType);
+
+                // The player quits; the next run starts with it, and the settings screen shows it.
+                Application.Quit();
+                GameRun.StartInLobby("quality-guest");
+                Assert.Equal(target, Services.Get<QualityService>().GameQualityType);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_SettingsPressed, null);
+                Assert.Equal((float)target, Object.FindObjectOfType<SettingScreenView>().GetSliderQuality());
+            }
+            finally
+            {
+                GameRun.Reset();
+                PlayerPrefs.DeleteKey("QualityService_QualityType");
+                PlayerPrefs.Save();
+            }
+        }
+
+        [Fact]
+        public void PvpServerRegionChosenOnTheSettingsScreenIsTheAccountsMatchmakingRegion()
+        {
+            // The stand-in offers a second matchmaking region beside the guest's "local".
+            var east = new JsonObject { ["name"] = "east", ["label"] = "East", ["ping"] = StandInServer.Host };
+            GameRun.Server.Read(s => { s.Locations.Add(east); return s; });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("region-guest"));
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_SettingsPressed, null);
+                events.SendEvent(EGameEvents.UI_SETTING_ButtonServerPressed, null);
+
+                // The player turns on the East toggle and confirms the change in the warning dialogue.
+                SettingScreenView view = Object.FindObjectOfType<SettingScreenView>();
+                Assert.Equal(2, view.GetPvpServerToggleLength());
+                SettingPvpToggleView toggle = Enumerable.Range(0, 2).Select(view.GetPvpToggleView).Single(t => t.GetPvpServerToggleName() == "east");
+                toggle.SetPvpServerToggleIsOn(true);
+                events.SendEvent(EGameEvents.UI_SETTING_TogglePvpServerValueChanged, true);
+                DialoguePopup warning = null;
+                Assert.True(GameRun.StepUntil(() => (warning = Object.FindObjectsOfType<DialoguePopup>().LastOrDefault(p => p.gameObject.activeInHierarchy && p.name.EndsWith("(Clone)"))) != null, 60));
+                warning.OnRightButtonClicked();
+
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("region-guest").MatchmakingRegion) == "east", 300));
+                Assert.Equal("east", ServiceLocator<GameSettingsService>.Instance.Data.PvpServer);
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.Locations.Remove(east));
+            }
+        }
+
+        [Fact]
         public void SettingsClosedOnTheirScreenAreReportedToTheAnalyticsSdk()
         {
             // The server's analytics whitelist lets the settings event through.
@@ -122,6 +186,60 @@ namespace Game.Tests
             finally
             {
                 GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void NextMusicTappedOnTheLobbyShowsTheNextTracksTitle()
+        {
+            // Two lobby tracks, told apart by their titles' text ids.
+            string tracks = GameRun.Server.Read(s => s.AppData["bgm_setting"]);
+            GameRun.Server.Read(s => s.AppData["bgm_setting"] = """{"datas": [{"Index": 1, "AudioNameLocalization": 151, "Path": "Assets/Bundles/Music/SCC_BGM_01.ogg"}, {"Index": 2, "AudioNameLocalization": 152, "Path": "Assets/Bundles/Music/SCC_BGM_02.ogg"}]}""");
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("music-guest"));
+                MusicWaveView wave = Object.FindObjectOfType<MusicWaveView>();
+                Text title = (Text)typeof(MusicWaveView).GetField("m_textMusicName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wave);
+                Assert.Equal(LocalizationManager.Localize(SoundManager.Instance.BgmData.AudioNameLocalization), title.text);
+
+                // The banner's next button: the other track plays and its title shows.
+                int playing = SoundManager.Instance.BgmData.Index;
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_OnNextMusic, null);
+                Assert.Equal(3 - playing, SoundManager.Instance.BgmData.Index);
+                Assert.Equal(LocalizationManager.Localize(playing == 1 ? 152 : 151), title.text);
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.AppData["bgm_setting"] = tracks);
+            }
+        }
+
+        [Fact]
+        public void RankStripShowsTheRunningEventsTopPlayers()
+        {
+            long now = GameServer.GameServerState.Now();
+            var tournament = new JsonObject { ["id"] = 73, ["starttime"] = now - 60000, ["endtime"] = now + 3600000, ["translated"] = new JsonObject { ["name"] = "Strip Cup" } };
+            GameRun.Server.Read(s => { s.Events.Add(tournament); return s; });
+            try
+            {
+                // Entering the lobby asks the event's boards; the strip lays out a portrait (200 high) for each of the
+                // first ten players and hides the slots left over.
+                int served = GameRun.Server.RequestLog.Count;
+                Assert.NotNull(GameRun.StartInLobby("strip-guest"));
+                MainRankView strip = Object.FindObjectOfType<MainRankView>();
+                var portraits = (ProfileImageView[])typeof(MainRankView).GetField("m_profileImageViews", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(strip);
+                var grid = (RectTransform)typeof(MainRankView).GetField("m_gridLayoutTransform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(strip);
+                int players = System.Math.Min(10, GameRun.Server.Read(s => s.Accounts.Count));
+                Assert.True(GameRun.StepUntil(() => grid.sizeDelta.y == System.Math.Max(1000, 200 * players), 300));
+                Assert.Contains(GameRun.Server.RequestLog.Skip(served), r => r.Path.EndsWith("leaderboards/top/events/73"));
+                Assert.Equal(players, portraits.Count(p => p.gameObject.activeSelf));
+                Assert.All(portraits.Skip(players), p => Assert.False(p.gameObject.activeSelf));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.Events.Remove(tournament));
             }
         }
 

@@ -1,4 +1,4 @@
-// The lobby's social jobs (friends, chat, profiles, news center and announcements, share code), played from the lobby against the game-server stand-in.
+// The lobby's social jobs (friends, chat, profiles, news center and announcements, share code, challenges and room links), played from the lobby against the game-server stand-in.
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -377,6 +377,96 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        [Fact]
+        public void FriendChallengedFromTheSocialScreenIsInvitedAndAcceptingJoinsTheChallengersRoom()
+        {
+            try
+            {
+                long challenger = GameRun.Server.AddGuest("challenge-from", 2);
+                long friend = GameRun.Server.AddGuest("challenge-to", 2);
+                GameRun.Server.Read(s =>
+                {
+                    s.Get(challenger).Friends.Add(friend);
+                    s.Get(friend).Friends.Add(challenger);
+                    s.Get(challenger).Profile["appDisplayName"] = "Challenger";
+                    // The friend plays in the same region (a challenge across regions asks first).
+                    s.Get(friend).MatchmakingRegion = "local";
+                    s.Get(friend).Data["matchmaking_region"] = "local";
+                    return s;
+                });
+                Assert.NotNull(GameRun.StartInLobby("challenge-from"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                // The popup's challenge button, as the prefab binds it, carries the friend's id.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Social_PlayerPopupChallengeClicked, friend);
+                Assert.True(GameRun.StepUntil(() => CurrentTask() == ELNONEX.StateManagement.LobbyState.ETask.CREATE_MATCH, 300));
+                string key = Services.Get<CreateMatchService>().GetMatchKey();
+                JsonObject invitation = null;
+                Assert.True(GameRun.StepUntil(() => (invitation = InvitationTo(friend, key)) != null, 300));
+
+                // The friend's client (another process) is told while in the lobby: the invitation shows, and OK joins.
+                Assert.NotNull(GameRun.StartInLobby("challenge-to"));
+                GameRun.Server.Push(friend, "me", "challenge_invitation", invitation);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<InviteRoomPopup>().Any(p => p.gameObject.activeInHierarchy), 300));
+                InviteRoomPopup popup = Object.FindObjectsOfType<InviteRoomPopup>().Single();
+                Assert.Equal("Challenger", popup.ProfileUserName.text);
+                popup.OnClickOK();
+                Assert.True(GameRun.StepUntil(() => CurrentTask() == ELNONEX.StateManagement.LobbyState.ETask.CREATE_MATCH, 300));
+                Assert.Equal(key, Services.Get<CreateMatchService>().GetMatchKey());
+                Assert.Contains(friend, GameRun.Server.Read(s => ((JsonArray)s.Challenges[key]["invitees"]).Select(i => GameServer.StandInJson.Long(i["userId"])).ToList()));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void RoomLinkMadeByTheOwnerOpensTheRoomScreenOfAnotherGuestWhoJoinsIt()
+        {
+            try
+            {
+                GameRun.Server.AddGuest("link-owner", 2);
+                GameRun.Server.AddGuest("link-joiner", 2);
+                // The room jobs ask for a name of one's own first.
+                GameRun.Server.Read(s => s.FindByDevice("link-owner").Profile["appDisplayName"] = "Owner");
+                GameRun.Server.Read(s => s.FindByDevice("link-joiner").Profile["appDisplayName"] = "Joiner");
+                Assert.NotNull(GameRun.StartInLobby("link-owner"));
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CreateMatchClicked);
+                Assert.True(GameRun.StepUntil(() => CurrentTask() == ELNONEX.StateManagement.LobbyState.ETask.CREATE_MATCH, 300));
+                string key = Services.Get<CreateMatchService>().GetMatchKey();
+                string link = ELNONEX.Common.LaunchUrl.MakeRoomUrl(key);
+
+                // The other guest opens the link: the device hands it to the scene's deep link receiver.
+                Assert.NotNull(GameRun.StartInLobby("link-joiner"));
+                long joiner = GameRun.Server.Read(s => s.FindByDevice("link-joiner").UserId);
+                new GameObject("UnityDeeplinks").AddComponent<UnityDeeplinks>().onDeeplink(link);
+                Assert.True(GameRun.StepUntil(() => CurrentTask() == ELNONEX.StateManagement.LobbyState.ETask.CREATE_MATCH, 300));
+                Assert.Equal(key, Services.Get<CreateMatchService>().GetMatchKey());
+                Assert.Contains(joiner, GameRun.Server.Read(s => ((JsonArray)s.Challenges[key]["invitees"]).Select(i => GameServer.StandInJson.Long(i["userId"])).ToList()));
+                Assert.Null(UnityDeeplinks.LaunchUrl);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        /// <summary>The challenge_invitation the stand-in sent the user for the room, or null.</summary>
+        static JsonObject InvitationTo(long userId, string key)
+        {
+            lock (GameRun.Server.Realtime.Sent)
+            {
+                JsonObject sent = GameRun.Server.Realtime.Sent.LastOrDefault(m => (string)m["topic"] == "challenge_invitation" && GameServer.StandInJson.Long(m["userId"]) == userId && (string)m["payload"]["key"] == key);
+                return sent == null ? null : (JsonObject)sent["payload"].DeepClone();
+            }
+        }
+
+        static ELNONEX.StateManagement.LobbyState.ETask CurrentTask()
+        {
+            return (ELNONEX.StateManagement.LobbyState.ETask)Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState).Response;
         }
     }
 }

@@ -526,6 +526,11 @@ namespace ELNONEX
 				return;
 			}
 			m_pendingRankQueries--;
+			if (m_pendingRankQueries == 0)
+			{
+				// The rank strip and the rankings screen fill their lists on this event.
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotEventsTopRank, null);
+			}
 			if (m_pendingRankQueries == 0 && m_rankQueryCallback != null)
 			{
 				Action callback = m_rankQueryCallback;

@@ -52,6 +52,8 @@ namespace ELNONEX.FTUE
             m_resetTimerOn = false;
             m_resetTimer = 0.0f;
             UpdateRoundLeftRelate();
+            // The game reset lets the goals score again after the last goal; the ball and car are placed after it.
+            Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_GameReset);
             InitBall();
             InitCar();
             InitController();

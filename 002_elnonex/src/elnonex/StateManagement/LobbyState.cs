@@ -1245,11 +1245,11 @@ namespace ELNONEX.StateManagement
 			// "https" is tested before "http", because every https URL also starts with "http".
 			if (launchUrl.StartsWith("https"))
 			{
-				return launchUrl.Replace(string.Format("https://{0}/launch?", "deeplink.example"), string.Empty);
+				return launchUrl.Replace(string.Format("https://{0}/launch?", RB.Consts.AppUrl.DEEPLINK_DOMAIN), string.Empty);
 			}
 			else if (launchUrl.StartsWith("http"))
 			{
-				return launchUrl.Replace(string.Format("http://{0}/launch?", "deeplink.example"), string.Empty);
+				return launchUrl.Replace(string.Format("http://{0}/launch?", RB.Consts.AppUrl.DEEPLINK_DOMAIN), string.Empty);
 			}
 			else if (launchUrl.StartsWith(Application.productName.ToLower()))
 			{

@@ -33,6 +33,11 @@ namespace ELNONEX.StateManagement
         public StateManager StateManager { get; internal set; }
 
         /// <summary>
+        /// Set by the TaskManager while the current task state is one the task is registered on.
+        /// </summary>
+        public bool IsActive { get; internal set; }
+
+        /// <summary>
         /// Setting it shows or hides the task through Show.
         /// </summary>
         public bool Visible
@@ -68,8 +73,8 @@ namespace ELNONEX.StateManagement
         }
 
         /// <summary>
-        /// An immediate callback runs when the event is sent; any other is handed the event at the
-        /// start of the TaskManager's next update.
+        /// An immediate callback runs when the event is sent, active or not; any other gets only the
+        /// events sent while the task is active, at the start of the TaskManager's next update.
         /// </summary>
         public void ListenForEvent(int eventId, EventListener.EventCallback callback, bool isImmediate = true, int priority = 0)
         {
@@ -81,7 +86,10 @@ namespace ELNONEX.StateManagement
 
             m_eventListener.ListenForEvent(eventId, eventData =>
             {
-                m_pendingEvents.Add(new PendingEvent(callback, eventData));
+                if (IsActive)
+                {
+                    m_pendingEvents.Add(new PendingEvent(callback, eventData));
+                }
                 return null;
             }, priority);
         }

@@ -64,7 +64,7 @@ namespace ELNONEX.StateManagement
 
             if ((states & CurrentState) != 0)
             {
-                entry.IsActive = true;
+                entry.IsActive = task.IsActive = true;
                 task.Resume();
             }
         }
@@ -95,7 +95,7 @@ namespace ELNONEX.StateManagement
             {
                 if (entries[i].IsActive && (entries[i].States & newState) == 0)
                 {
-                    entries[i].IsActive = false;
+                    entries[i].IsActive = entries[i].Task.IsActive = false;
                     entries[i].Task.Pause();
                 }
             }
@@ -104,7 +104,7 @@ namespace ELNONEX.StateManagement
             {
                 if (!entries[i].IsActive && (entries[i].States & newState) != 0)
                 {
-                    entries[i].IsActive = true;
+                    entries[i].IsActive = entries[i].Task.IsActive = true;
                     entries[i].Task.Resume();
                 }
             }
