@@ -124,7 +124,6 @@ public class NetworkDataManager
 	{
 		MatchMakingPlayers.Clear();
 		BattleUserId = new long[0];
-		PlayerId = 0;
 		TimeframesMissed = 0;
 	}
 

@@ -84,18 +84,7 @@ namespace Game.Tests
                 GameRun.StartInLobby("debug-robot");
                 long player = server.Read(st => st.FindByDevice("debug-robot").UserId);
                 dedicatedServer = ServerWorld.StartFor(server);
-                MainUiManager.Instance.ShowScDebugUI();
-                SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-                new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
-                Host.Step();
-
-                // The match type list opens on "quick"; choosing it again is picking another option and then "quick".
-                Dropdown matchType = panel.transform.Find("UnitTest_AddRobot/ChangeMatchType").GetComponent<Dropdown>();
-                matchType.value = 1;
-                matchType.value = 0;
-                panel.transform.Find("UnitTest_AddRobot/AddRobot").GetComponent<Button>().onClick.Invoke();
-                RobotClient robot = Object.FindObjectOfType<RobotClient>();
-                Assert.True(dedicatedServer.StepUntil(() => robot.curStep == RobotClient.Step.StartMatch, 300));
+                RobotClient robot = AddRobotForAQuickMatch(dedicatedServer);
                 int served = server.RequestLog.Count;
                 Services.Get<CreateMatchService>().StartQuickMatch();
                 Assert.True(dedicatedServer.StepUntil(() => server.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
@@ -104,7 +93,7 @@ namespace Game.Tests
                 // connected: the server began the match with the robot and the player, no bots.
                 Assert.False(MainUiManager.Instance.GetScDebugUIVisible());
                 Assert.Equal(RobotClient.Step.ConnectToServer, robot.curStep);
-                long robotUser = server.Read(st => st.Accounts.Values.Single(a => a.DeviceId != null && a.DeviceId.StartsWith("RobotTest_")).UserId);
+                long robotUser = server.Read(st => st.Accounts.Values.Last(a => a.DeviceId != null && a.DeviceId.StartsWith("RobotTest_")).UserId);
                 string begin = server.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
                 Assert.Contains("\"userId\":" + robotUser, begin);
                 Assert.Contains("\"userId\":" + player, begin);
@@ -119,6 +108,26 @@ namespace Game.Tests
                 }
                 GameRun.Reset();
             }
+        }
+
+        /// <summary>
+        /// A robot added from the debug panel for a quick match: it signs in and is about to queue for one.
+        /// </summary>
+        internal static RobotClient AddRobotForAQuickMatch(ServerWorld dedicatedServer)
+        {
+            MainUiManager.Instance.ShowScDebugUI();
+            SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
+            new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
+            Host.Step();
+
+            // The match type list opens on "quick"; choosing it again is picking another option and then "quick".
+            Dropdown matchType = panel.transform.Find("UnitTest_AddRobot/ChangeMatchType").GetComponent<Dropdown>();
+            matchType.value = 1;
+            matchType.value = 0;
+            panel.transform.Find("UnitTest_AddRobot/AddRobot").GetComponent<Button>().onClick.Invoke();
+            RobotClient robot = Object.FindObjectOfType<RobotClient>();
+            Assert.True(dedicatedServer.StepUntil(() => robot.curStep == RobotClient.Step.StartMatch, 300));
+            return robot;
         }
 
         [Fact]

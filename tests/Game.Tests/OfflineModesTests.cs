@@ -56,6 +56,85 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShootingDrillFromTheTrainingScreenCountsTheGoalsShotAndTimeOutsUntilItsTenRoundsEnd()
+        {
+            try
+            {
+                // The guest's best goalie drill is higher than any shooting score: it plays no part here.
+                GameRun.Server.AddGuest("offline-modes-shooting", 2);
+                GameRun.Server.Read(s => s.FindByDevice("offline-modes-shooting").Data["client__bestGoalieScore"] = 9);
+                IGameFlowManager flow = StartTraining("offline-modes-shooting", EGameEvents.UI_Training_Shooting);
+                Assert.IsType<ShootingGameFlowManager>(flow);
+                var data = Services.Get<MainGameDataManager>();
+
+                // Five rounds the player shoots the ball into the goal; the other five run out of time.
+                for (int goals = 1; goals <= 5; ++goals)
+                {
+                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
+                    data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
+                    Assert.True(GameRun.StepUntil(() => data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE) == goals, 60));
+                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 300));
+                }
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 3000));
+                Assert.Equal(5, data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
+
+                // Five of ten passes the first shooting drill: its best score and its bronze medal's reward show.
+                var profile = Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data;
+                Assert.True(profile.client__finishedShootingTraining);
+                Assert.Equal(5, profile.client__bestShootingScore);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void GoalieDrillFromTheTrainingScreenCountsEachRoundTheBallStaysOutAsASave()
+        {
+            try
+            {
+                IGameFlowManager flow = StartTraining("offline-modes-goalie", EGameEvents.UI_Training_Goalie);
+                Assert.IsType<GoalieGameFlowManager>(flow);
+                var data = Services.Get<MainGameDataManager>();
+
+                // The first two shots go into the player's goal; every later round runs out with the ball kept out.
+                for (int conceded = 1; conceded <= 2; ++conceded)
+                {
+                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
+                    data.Ball.SetPosition(new Vector3(0f, 1f, 22.5f));
+                    Assert.True(GameRun.StepUntil(() => data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE) == conceded, 60));
+                }
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 3000));
+                Assert.Equal(8, data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE));
+
+                // Eight saves are the player's best; the bronze and silver medals' reward shows.
+                Assert.Equal(8, Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestGoalieScore);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        /// <summary>Enters a practice from the lobby's training screen by its card's event and steps until its flow starts.</summary>
+        static IGameFlowManager StartTraining(string deviceId, EGameEvents card)
+        {
+            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            var events = Services.Get<EventManager>();
+            events.SendEvent(EGameEvents.UI_HUD_TrainingPressed, null);
+            GameRun.StepUntil(() => false, 30);
+            events.SendEvent(card, null);
+            Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 1500));
+            var world = (BulletPhysWorldState)GameRun.ClientState;
+            IGameFlowManager flow = null;
+            Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null, 600));
+            return flow;
+        }
+
+        [Fact]
         public void CareerMatchFromThePlayScreenPlaysAgainstThreeAiCarsUntilItsTimeRunsOut()
         {
             try

@@ -31,17 +31,7 @@ namespace Game.Tests
                 MoveBall(server, 6f, 3f, 9f);
                 Assert.True(server.StepUntil(() => { Vector3 ball = Services.Get<MainGameDataManager>().Ball.GetPosition(); return Mathf.Abs(ball.x - 6f) < 0.5f && Mathf.Abs(ball.z - 9f) < 0.5f; }, 30));
 
-                // The in-match debug panel (its prefab holds the PvP test component) on the popup canvas, a root
-                // canvas of the scene: Blue Win sends the debug win, which the server, in debug mode, plays as
-                // the match's end.
-                MainUiManager.Instance.UiPopupCanvas.SetParent(null, false);
-                PopupManager.Instance.ShowPvpDebugUI();
-                PvpDebugUI panel = null;
-                Assert.True(server.StepUntil(() => (panel = Object.FindObjectOfType<PvpDebugUI>()) != null, 100));
-                new GameObject(typeof(UnitTest_PvpWin).Name).AddComponent<UnitTest_PvpWin>().transform.SetParent(panel.transform, false);
-                Host.Step();
-                panel.transform.Find("UnitTest_PvpWin/BlueWin").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 300));
+                WinAsBlueFromTheDebugPanel(server);
 
                 // Both sides record Blue 99, Red 0; the client shows the end of the match with the player's stats,
                 // and the server ends its game session.
@@ -51,16 +41,33 @@ namespace Game.Tests
                 Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
                 Assert.True(server.StepUntil(() => server.HasStatus("Shutdown"), 600));
 
-                // The winner screen's Continue leads on, once the player's profile is read again, to the match's
-                // highlights (their back button to the result screen).
-                var world = (BulletPhysWorldState)GameRun.ClientState;
-                long highlights = (long)typeof(BulletPhysWorldState).GetField("TASK_RECORD_HIGHLIGHT", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world);
-                UIEventListener continueButton = null;
-                Assert.True(server.StepUntil(() => (continueButton = System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == "ContinueButton" && b.onClick != null && b.gameObject.activeInHierarchy)) != null, 300));
-                Assert.NotEqual(highlights, world.TaskManager.CurrentState);
-                continueButton.OnPointerClick(null);
-                Assert.True(server.StepUntil(() => world.TaskManager.CurrentState == highlights, 300));
+                ContinueToTheHighlights(server);
             });
+        }
+
+        [Fact]
+        public void FriendRequestFromTheResultScreenAfterAMatchWithTheRobotIsHeldForTheRobot()
+        {
+            PlayQuickMatch("online-friend", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
+            {
+                WinAsBlueFromTheDebugPanel(server);
+                BulletPhysWorldState world = ContinueToTheHighlights(server);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_RecordMode_RecordModeBackButtonClicked, null);
+                Assert.True(server.StepUntil(() => world.TaskManager.CurrentState == ResultJobsTests.TaskState(world, "TASK_VICTORY_RESULT"), 300));
+                var view = Object.FindObjectOfType<QuickPlayStreakView>();
+
+                // The robot, the other real player, has a row with the friend request button; the player's own has none.
+                var robot = Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats.Single(p => p.userID != me);
+                Assert.StartsWith("RobotTest_", GameRun.Server.Read(st => st.Get(robot.userID).DeviceId));
+                Assert.Equal(2, view.GetBlueStatsRoot().childCount);
+                RIButtonAction friendRequest = view.GetBlueStatsRoot().GetComponentsInChildren<RIButtonAction>().Single();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_QuickPlayStreak_FriendRequestClicked, friendRequest.EventData);
+                Assert.True(server.StepUntil(() => !friendRequest.GetComponent<UnityEngine.UI.Button>().interactable, 10));
+
+                // The stand-in holds the request for the robot, and the screen tells the player it was sent.
+                Assert.True(server.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(184) && p.GetBodyText() == string.Format(LocalizationManager.Localize(185), robot.name)), 300));
+                Assert.True(GameRun.Server.Read(st => st.FriendRequests.Any(r => (long)r["sender"] == me && (long)r["recipient"] == robot.userID)));
+            }, true);
         }
 
         [Fact]
@@ -94,9 +101,10 @@ namespace Game.Tests
 
         /// <summary>
         /// The player's quick match placed on the dedicated server started in this process (with one app data section
-        /// of the game-server stand-in changed before it starts, as the server reads it then), played to its kick-off.
+        /// of the game-server stand-in changed before it starts, as the server reads it then), played to its kick-off;
+        /// with a robot from the debug panel as the second real player, if asked.
         /// </summary>
-        static void PlayQuickMatch(string deviceId, string appDataSection, string appData, System.Action<ServerWorld, long> play)
+        static void PlayQuickMatch(string deviceId, string appDataSection, string appData, System.Action<ServerWorld, long> play, bool withRobot = false)
         {
             GameServer.StandInServer gameServer = GameRun.Server;
             ServerWorld server = null;
@@ -104,9 +112,14 @@ namespace Game.Tests
             try
             {
                 gameServer.Read(s => s.AppData[appDataSection] = appData);
+                gameServer.PlayersPerMatch = withRobot ? 2 : 1;
                 GameRun.StartInLobby(deviceId);
                 long me = gameServer.Read(st => st.FindByDevice(deviceId).UserId);
                 server = ServerWorld.StartFor(gameServer);
+                if (withRobot)
+                {
+                    DebugToolsTests.AddRobotForAQuickMatch(server);
+                }
 
                 // Matchmaking places the match on the server (the fleet opens a game session with the players'
                 // sessions) and sends the player there.
@@ -114,12 +127,12 @@ namespace Game.Tests
                 Services.Get<CreateMatchService>().StartQuickMatch();
                 // The players' loading screen shows on the battle start; once it has shown them all the client moves on.
                 Assert.True(server.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 3000));
-                // The server accepted the player's session, gave the empty seat to an AI and began the match with the
+                // The server accepted the player's session, gave an empty seat to an AI and began the match with the
                 // game server on its own port.
                 GameServer.ServedRequest begin = gameServer.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start");
                 Assert.Contains("\"port\":" + server.Port, begin.Body);
                 Assert.Contains("\"userId\":" + me, begin.Body);
-                Assert.Contains("\"botsCount\":1", begin.Body);
+                Assert.Contains("\"botsCount\":" + (withRobot ? 0 : 1), begin.Body);
                 // Kick-off: the server's flow counts down and starts play, and the client follows its steps.
                 var world = (BulletPhysWorldState)GameRun.ClientState;
                 Assert.True(server.StepUntil(() => world.GetFlowManager() != null && world.GetFlowManager().GetCurrentStep() == GameStep.Playing, 900));
@@ -128,12 +141,45 @@ namespace Game.Tests
             finally
             {
                 gameServer.Read(s => s.AppData[appDataSection] = kept);
+                gameServer.PlayersPerMatch = 1;
                 if (server != null)
                 {
                     server.Dispose();
                 }
                 GameRun.Reset();
             }
+        }
+
+        /// <summary>
+        /// The in-match debug panel (its prefab holds the PvP test component) on the popup canvas, a root canvas of the
+        /// scene: Blue Win sends the debug win, which the server, in debug mode, plays as the match's end.
+        /// </summary>
+        static void WinAsBlueFromTheDebugPanel(ServerWorld server)
+        {
+            MainUiManager.Instance.UiPopupCanvas.SetParent(null, false);
+            PopupManager.Instance.ShowPvpDebugUI();
+            PvpDebugUI panel = null;
+            Assert.True(server.StepUntil(() => (panel = Object.FindObjectOfType<PvpDebugUI>()) != null, 100));
+            new GameObject(typeof(UnitTest_PvpWin).Name).AddComponent<UnitTest_PvpWin>().transform.SetParent(panel.transform, false);
+            Host.Step();
+            panel.transform.Find("UnitTest_PvpWin/BlueWin").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 300));
+        }
+
+        /// <summary>
+        /// The winner screen's Continue leads on, once the player's profile is read again, to the match's highlights
+        /// (their back button to the result screen).
+        /// </summary>
+        static BulletPhysWorldState ContinueToTheHighlights(ServerWorld server)
+        {
+            var world = (BulletPhysWorldState)GameRun.ClientState;
+            long highlights = ResultJobsTests.TaskState(world, "TASK_RECORD_HIGHLIGHT");
+            UIEventListener continueButton = null;
+            Assert.True(server.StepUntil(() => (continueButton = System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == "ContinueButton" && b.onClick != null && b.gameObject.activeInHierarchy)) != null, 300));
+            Assert.NotEqual(highlights, world.TaskManager.CurrentState);
+            continueButton.OnPointerClick(null);
+            Assert.True(server.StepUntil(() => world.TaskManager.CurrentState == highlights, 300));
+            return world;
         }
 
         static void MoveBall(ServerWorld server, float x, float y, float z)

@@ -91,7 +91,7 @@ namespace Game.Tests
             return world;
         }
 
-        static long TaskState(BulletPhysWorldState world, string name)
+        internal static long TaskState(BulletPhysWorldState world, string name)
         {
             return (long)typeof(BulletPhysWorldState).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world);
         }

@@ -188,9 +188,8 @@ public class ShootingGameFlowManager : IGameFlowManager
         // text.
         int yourScore = Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE);
         LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer();
-        // The previous best is read from the goalie-score field, while the new best is written
-        // through SetBestShootingScore. A value of -1 means no score recorded yet.
-        int prevScore = localPlayer.GetProfile().data.client__bestGoalieScore;
+        // A value of -1 means no score recorded yet.
+        int prevScore = localPlayer.GetProfile().data.client__bestShootingScore;
         
         CheckAchievement(yourScore);
         if (yourScore > prevScore || prevScore == -1)
