@@ -17,7 +17,7 @@ namespace Launcher
             { "MainGame", new[] { "RiEngine: ELNONEX.RiEngine", "Manager#Manager: ELNONEX.MainUiManager PopupManager SoundManager BuildScenes VoiceManager",
                 "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService", "Art: Launcher.Art" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
-            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager" } },
+            { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager", "SDK: GameSettingsService" } },
         };
 
         public static void Register()

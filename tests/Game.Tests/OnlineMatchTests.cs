@@ -76,12 +76,9 @@ namespace Game.Tests
             // A quick match of 3 seconds.
             PlayQuickMatch("online-clock", "all_match_times", "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}", (server, me) =>
             {
-                // A goal for Red, as the door of Red's target sends it; after the replay play goes on until the clock
-                // runs out.
-                object goal = System.Activator.CreateInstance(server.GameType("GameEvents+EventGoalData"));
-                goal.GetType().GetField("GoalTeam").SetValue(goal, System.Enum.Parse(server.GameType("ri.MainGame.TeamType"), "Red"));
-                goal.GetType().GetField("EarnScore").SetValue(goal, 1);
-                server.GameType("ELNONEX.Event.EventManager").GetMethod("SendEvent", new[] { typeof(int), typeof(object), typeof(bool) }).Invoke(server.Service("ELNONEX.Event.EventManager"), new object[] { (int)EGameEvents.MainGame_Goal, goal, false });
+                // The server's ball into the net of Red's target goal (at +z): a goal for Red; after the replay play
+                // goes on until the clock runs out.
+                MoveBall(server, 0f, 1f, 22.5f);
                 Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Red) == 1, 60));
                 var world = (BulletPhysWorldState)GameRun.ClientState;
                 Assert.True(server.StepUntil(() => world.GetFlowManager().GetCurrentStep() == GameStep.Replay, 300));

@@ -74,12 +74,15 @@ namespace Game.Tests
             var world = (BulletPhysWorldState)GameRun.ClientState;
             var events = Services.Get<EventManager>();
             var data = Services.Get<MainGameDataManager>();
-            // The ball into the goal at -z: a goal for Blue, the player's team.
+            // The ball into the goal at -z: a goal for Blue, the player's team; after its replay the ball is held on the
+            // centre spot, so the AI scores no goal before the clock ends the match.
             data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
             Assert.True(GameRun.StepUntil(() =>
             {
                 if (flow.GetCurrentStep() == GameStep.Replay)
                     events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
+                if (flow.GetCurrentStep() == GameStep.Playing && data.GetTeamScore(ri.MainGame.TeamType.Blue) == 1)
+                    data.Ball.SetPosition(new Vector3(0f, 1f, 0f));
                 return flow.GetCurrentStep() == GameStep.GameOver;
             }, 3600));
             Assert.Equal(new[] { 1, 0 }, new[] { data.GetTeamScore(ri.MainGame.TeamType.Blue), data.GetTeamScore(ri.MainGame.TeamType.Red) });

@@ -125,7 +125,7 @@ namespace Game.Tests
                 warning.OnRightButtonClicked();
 
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("region-guest").MatchmakingRegion) == "east", 300));
-                Assert.Equal("east", ServiceLocator<GameSettingsService>.Instance.Data.PvpServer);
+                Assert.True(GameRun.StepUntil(() => ServiceLocator<GameSettingsService>.Instance.Data.PvpServer == "east", 60));
             }
             finally
             {
