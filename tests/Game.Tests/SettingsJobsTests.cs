@@ -110,6 +110,8 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("region-guest"));
+                // The lobby's own profile read (which brings the settings saved on the profile) has landed.
+                Assert.True(GameRun.StepUntil(() => !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
                 EventManager events = Services.Get<EventManager>();
                 events.SendEvent(EGameEvents.UI_HUD_SettingsPressed, null);
                 events.SendEvent(EGameEvents.UI_SETTING_ButtonServerPressed, null);
