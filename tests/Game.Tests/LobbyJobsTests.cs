@@ -124,13 +124,7 @@ namespace Game.Tests
         public void WheelBoughtOnTheGaragesWheelsPageIsOwnedAndActivatedOnTheProfile()
         {
             // The garage sells a gold wheel for 30 coins; the guest holds 50.
-            string wheels = SetAppData("car_wheel_items", GoldWheelItems);
-            GameRun.Server.AddGuest("wheel-guest", 2);
-            GameRun.Server.Read(s =>
-            {
-                s.Catalogue.Add(GoldWheel(s));
-                return s.FindByDevice("wheel-guest").Data["soft_currency"] = 50;
-            });
+            string wheels = OfferGoldWheel("wheel-guest");
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("wheel-guest"));
@@ -145,9 +139,7 @@ namespace Game.Tests
                 Tap(item.GetComponent<Toggle>(), item.OnClick_Wheel);
                 events.SendEvent(EGameEvents.UI_Garage_LeftSideBuyClick, null);
                 Assert.True(Settle());
-                Account account = GameRun.Server.Read(s => s.FindByDevice("wheel-guest"));
-                Assert.Equal(20, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
-                Assert.True(GameRun.Server.Read(s => account.Inventory.ContainsKey(9301)));
+                Account account = AssertPaidForGoldWheel("wheel-guest");
                 events.SendEvent(EGameEvents.UI_Garage_LeftSideActivateClick, null);
 
                 Assert.True(Settle());
@@ -156,8 +148,7 @@ namespace Game.Tests
             finally
             {
                 GameRun.Reset();
-                SetAppData("car_wheel_items", wheels);
-                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("wheel_gold")));
+                WithdrawGoldWheel(wheels);
             }
         }
 
@@ -200,13 +191,7 @@ namespace Game.Tests
         {
             // The first daily deal slot offers the gold wheel for 30 coins; the guest holds 50.
             string offers = SetAppData("shop_item_offer", """{"data": [{"slot": 1, "data": [{"sku": "wheel_gold", "weight": 1}]}]}""");
-            string wheels = SetAppData("car_wheel_items", GoldWheelItems);
-            GameRun.Server.AddGuest("deal-guest", 2);
-            GameRun.Server.Read(s =>
-            {
-                s.Catalogue.Add(GoldWheel(s));
-                return s.FindByDevice("deal-guest").Data["soft_currency"] = 50;
-            });
+            string wheels = OfferGoldWheel("deal-guest");
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("deal-guest"));
@@ -223,9 +208,7 @@ namespace Game.Tests
                 DialoguePopup done = null;
                 Assert.True(GameRun.StepUntil(() => (done = OpenDialogue()) != null && done != confirm && done.GetTitleText() == LocalizationManager.Localize(786), 300));
 
-                Account account = GameRun.Server.Read(s => s.FindByDevice("deal-guest"));
-                Assert.Equal(20, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
-                Assert.True(GameRun.Server.Read(s => account.Inventory.ContainsKey(9301)));
+                AssertPaidForGoldWheel("deal-guest");
                 // Closing the dialogue shows the offer sold out: its buy button no longer takes a tap.
                 done.OnRightButtonClicked();
                 DailyDealOfferItemView offer = Object.FindObjectsOfType<DailyDealOfferItemView>().Single(v => v.InventoryData != null && v.InventoryData.Sku == "wheel_gold");
@@ -242,9 +225,39 @@ namespace Game.Tests
                 }
                 PlayerPrefs.Save();
                 SetAppData("shop_item_offer", offers);
-                SetAppData("car_wheel_items", wheels);
-                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("wheel_gold")));
+                WithdrawGoldWheel(wheels);
             }
+        }
+
+        /// <summary>
+        /// The game sells a gold wheel for 30 coins to a guest holding 50; returns the wheel
+        /// resources it replaced.
+        /// </summary>
+        static string OfferGoldWheel(string deviceId)
+        {
+            string wheels = SetAppData("car_wheel_items", GoldWheelItems);
+            GameRun.Server.AddGuest(deviceId, 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Catalogue.Add(GoldWheel(s));
+                return s.FindByDevice(deviceId).Data["soft_currency"] = 50;
+            });
+            return wheels;
+        }
+
+        static void WithdrawGoldWheel(string wheels)
+        {
+            SetAppData("car_wheel_items", wheels);
+            GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("wheel_gold")));
+        }
+
+        /// <summary>The stand-in holds the guest's 20 coins left and the gold wheel (catalogue id 9301).</summary>
+        static Account AssertPaidForGoldWheel(string deviceId)
+        {
+            Account account = GameRun.Server.Read(s => s.FindByDevice(deviceId));
+            Assert.Equal(20, GameRun.Server.Read(s => StandInJson.Int(account.Data["soft_currency"])));
+            Assert.True(GameRun.Server.Read(s => account.Inventory.ContainsKey(9301)));
+            return account;
         }
 
         /// <summary>The gold wheel's resource entry.</summary>
