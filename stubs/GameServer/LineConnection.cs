@@ -13,11 +13,28 @@ namespace GameServer
         private readonly NetworkStream m_stream;
         private readonly object m_writeLock = new object();
         private volatile bool m_closed;
+        private volatile bool m_reading;
 
         public long UserId { get; set; }
         public string Name { get; set; }
         public object Tag { get; set; }
         public bool IsClosed { get { return m_closed; } }
+
+        /// <summary>Whether a line the peer sent is unread or being answered.</summary>
+        public bool IsServing
+        {
+            get
+            {
+                try
+                {
+                    return m_reading || (!m_closed && m_client.Available > 0);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+        }
 
         public LineConnection(TcpClient client)
         {
@@ -40,6 +57,12 @@ namespace GameServer
                 {
                     while (!m_closed)
                     {
+                        // What the peer sent stays unread (Available) until it is taken, then it is being read.
+                        if (!m_client.Client.Poll(100000, SelectMode.SelectRead))
+                        {
+                            continue;
+                        }
+                        m_reading = true;
                         int read = m_stream.Read(buffer, 0, buffer.Length);
                         if (read <= 0)
                         {
@@ -63,11 +86,13 @@ namespace GameServer
                                 line.Append(c);
                             }
                         }
+                        m_reading = false;
                     }
                 }
                 catch (Exception)
                 {
                 }
+                m_reading = false;
                 Close();
                 onClosed(this);
             });

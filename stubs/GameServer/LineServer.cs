@@ -14,6 +14,7 @@ namespace GameServer
         private readonly string m_threadName;
         private TcpListener m_listener;
         private volatile bool m_running;
+        private volatile bool m_accepting;
         protected readonly List<LineConnection> m_connections = new List<LineConnection>();
 
         public int Port { get; private set; }
@@ -37,6 +38,24 @@ namespace GameServer
             m_running = true;
             var thread = new Thread(Accept) { IsBackground = true, Name = m_threadName };
             thread.Start();
+            // The client's frames wait while a connection or a line it sent is not yet served, as a device's frames
+            // would take their time meanwhile.
+            UnityEngine.EngineRuntime.AddPendingWork(IsServing);
+        }
+
+        private bool IsServing()
+        {
+            try
+            {
+                lock (m_connections)
+                {
+                    return m_running && (m_accepting || m_listener.Pending() || m_connections.Exists(connection => connection.IsServing));
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public virtual void Stop()
@@ -66,10 +85,17 @@ namespace GameServer
                 TcpClient client;
                 try
                 {
+                    // The connection waits in the backlog (Pending) until it is taken, then it is being accepted.
+                    if (!m_listener.Server.Poll(100000, SelectMode.SelectRead))
+                    {
+                        continue;
+                    }
+                    m_accepting = true;
                     client = m_listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
+                    m_accepting = false;
                     break;
                 }
                 var connection = new LineConnection(client);
@@ -79,6 +105,7 @@ namespace GameServer
                 }
                 connection.Run(OnLine, OnClosed);
                 OnAccepted(connection);
+                m_accepting = false;
             }
         }
 

@@ -217,11 +217,20 @@ namespace UnityEngine
             }
         }
 
-        // Work running off the main thread (HTTP); a frame waits a little for it so that it lands in few frames.
+        // Work running off the main thread (HTTP, the lines of a server in this process); a frame waits a little for
+        // it so that it lands in few frames, as a device's frame takes its time while the work goes on.
         internal static void AddPendingTask(Task task)
         {
             lock (s_PendingTasks)
                 s_PendingTasks.Add(task);
+        }
+
+        static readonly List<Func<bool>> s_PendingWork = new List<Func<bool>>();
+
+        internal static void AddPendingWork(Func<bool> busy)
+        {
+            lock (s_PendingWork)
+                s_PendingWork.Add(busy);
         }
 
         static void WaitForPendingTasks()
@@ -232,8 +241,15 @@ namespace UnityEngine
                 s_PendingTasks.RemoveAll(t => t.IsCompleted);
                 tasks = s_PendingTasks.ToArray();
             }
+            int frame = Math.Max(1, (int)(Host.FrameDeltaTime * 1000f));
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             if (tasks.Length > 0)
-                Task.WaitAny(tasks, Math.Max(1, (int)(Host.FrameDeltaTime * 1000f)));
+                Task.WaitAny(tasks, frame);
+            Func<bool>[] work;
+            lock (s_PendingWork)
+                work = s_PendingWork.ToArray();
+            while (clock.ElapsedMilliseconds < frame && Array.Exists(work, busy => busy()))
+                System.Threading.Thread.Sleep(1);
         }
 
         static void ForEachStartedScript(Func<ScriptMethods, System.Reflection.MethodInfo> select)

@@ -15,6 +15,7 @@ namespace UnityEngine
 
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         volatile bool m_Done;
+        int m_StartFrame;
 
         public long ResponseCode;
         public byte[] Data = new byte[0];
@@ -22,13 +23,15 @@ namespace UnityEngine
         public string ReasonPhrase = "";
         public volatile bool UploadDone;
 
+        // As in Unity, a request is not seen done in the frame that started it, however fast the worker is.
         public bool IsDone
         {
-            get { return m_Done; }
+            get { return m_Done && Time.frameCount != m_StartFrame; }
         }
 
         public void Start(string url, string method, byte[] body, string contentType, Dictionary<string, string> headers)
         {
+            m_StartFrame = Time.frameCount;
             Task task = Task.Run(() => Run(url, method, body, contentType, headers));
             EngineRuntime.AddPendingTask(task);
         }

@@ -11,6 +11,12 @@ namespace Game.Tests
     {
         static GameServer.StandInServer s_server;
 
+        // Each run keeps its saved data (player prefs, caches) in a folder of its own, as a fresh device would.
+        static GameRun()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        }
+
         public static GameServer.StandInServer Server
         {
             get

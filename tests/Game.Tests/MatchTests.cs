@@ -156,7 +156,7 @@ namespace Game.Tests
                 var download = new WWW(server.BucketUrl + "/AssetBundles/prod/1.0.0/android/ai");
                 for (int frame = 0; frame < 500 && !download.isDone; ++frame)
                 {
-                    System.Threading.Thread.Sleep(10);
+                    Host.Step();
                 }
                 AssetBundleRequest.allLoadedBundles["ai"] = download.assetBundle;
 

@@ -121,6 +121,9 @@ namespace Game.Tests
             try
             {
                 Assert.NotNull(StartNamedInLobby("room-owner", "Owner"));
+                // The room is made in the region of the owner's settings, and the browser asks for the joiner's region as the
+                // server holds it: a profile read that overtook the start's save of the region is put right by the lobby's own.
+                Assert.True(GameRun.StepUntil(() => ServiceLocator<GameSettingsService>.Instance.Data.PvpServer == GameRun.Server.Read(s => s.FindByDevice("room-owner").MatchmakingRegion), 300));
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CreateMatchClicked);
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
                 string key = Services.Get<CreateMatchService>().GetMatchKey();

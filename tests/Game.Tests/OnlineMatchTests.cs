@@ -76,8 +76,9 @@ namespace Game.Tests
             // A quick match of 3 seconds.
             PlayQuickMatch("online-clock", "all_match_times", "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}", (server, me) =>
             {
-                // The server's ball into the net of Red's target goal (at +z): a goal for Red; after the replay play
-                // goes on until the clock runs out.
+                // Once the clock runs (its first second synced to the client), the server's ball into the net of Red's
+                // target goal (at +z): a goal for Red; after the replay play goes on until the clock runs out.
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetGameTime() == 2, 60));
                 MoveBall(server, 0f, 1f, 22.5f);
                 Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetTeamScore(ri.MainGame.TeamType.Red) == 1, 60));
                 var world = (BulletPhysWorldState)GameRun.ClientState;
@@ -133,6 +134,8 @@ namespace Game.Tests
                 // Kick-off: the server's flow counts down and starts play, and the client follows its steps.
                 var world = (BulletPhysWorldState)GameRun.ClientState;
                 Assert.True(server.StepUntil(() => world.GetFlowManager() != null && world.GetFlowManager().GetCurrentStep() == GameStep.Playing, 900));
+                // The loading screen closed as the match was made and faded out with the count-down.
+                Assert.False(MainUiManager.Instance.IsMatchMakingLoadingUIActive());
                 play(server, me);
             }
             finally
@@ -205,6 +208,8 @@ namespace Game.Tests
 
                 // A one-player match: the matchmaker sends the other team as an empty list.
                 long me = GameRun.Server.Read(st => st.FindByDevice("online-one-player").UserId);
+                // The matchmaker's message reaches the player on his realtime line, once it is up.
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Realtime.IsConnected(me), 300));
                 System.Text.Json.Nodes.JsonNode side = System.Text.Json.Nodes.JsonNode.Parse("{\"userId\": " + me + ", \"data\": {\"SelectCarId\": 1, \"PlayerName\": \"me\", \"SelectedTopperSku\": \"\", \"SelectedWheelSku\": \"\"}}");
                 GameRun.Server.Push(me, "me", "matchmaking_match", new System.Text.Json.Nodes.JsonObject
                 {
