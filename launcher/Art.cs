@@ -77,6 +77,13 @@ namespace Launcher
                     new GameObject("Tab" + i).AddComponent<BaseTab>().transform.SetParent(tabs.transform, false);
                 }
             };
+            // The friends screen's invite page (the search by name), hidden until its button opens it.
+            Host.PrefabContent[typeof(FriendsUIView)] = friends =>
+            {
+                var invitePage = (GameObject)typeof(FriendsUIView).GetField("m_invitePage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(friends);
+                invitePage.AddComponent<ELNONEX.UI.FriendsUiInvitePage>();
+                invitePage.SetActive(false);
+            };
             // The lobby's rank strip holds its ten portrait slots.
             Host.PrefabContent[typeof(MainRankView)] = strip => Entries(strip, "m_profileImageViews", Enumerable.Range(0, 10).Select(i => "Profile" + i).ToArray());
             // The garage side bar's pages keep their item template hidden.

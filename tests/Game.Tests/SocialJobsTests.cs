@@ -65,11 +65,41 @@ namespace Game.Tests
                 Assert.Equal("16", Field<UnityEngine.UI.Text>(profile, "m_textTotalMatches").text);
                 Assert.Equal("75.00%", Field<UnityEngine.UI.Text>(profile, "m_textWinPercentage").text);
                 Assert.Equal("3", Field<UnityEngine.UI.Text>(profile, "m_textLevel").text);
+                // Then the favourite car (the rival's one car), and after it the stats rows.
+                Assert.True(GameRun.StepUntil(() => Field<Transform>(profile, "m_statsUiRoot").childCount > 0, 300));
+                Assert.Equal("Car 1 ", Field<UnityEngine.UI.Text>(profile, "m_textFaveCar").text);
             }
             finally
             {
                 GameRun.Reset();
                 GameRun.Server.Read(s => s.Events.Remove(tournament));
+            }
+        }
+
+        [Fact]
+        public void FriendSearchByNameListsThePlayersFound()
+        {
+            GameRun.Server.AddGuest("blaze-one", 2);
+            GameRun.Server.AddGuest("blaze-two", 2);
+            GameRun.Server.Read(s => s.FindByDevice("blaze-one").Profile["appDisplayName"] = "Blaze");
+            GameRun.Server.Read(s => s.FindByDevice("blaze-two").Profile["appDisplayName"] = "BlazeRunner");
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("blaze-seeker"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Friend_AddFriendClicked);
+                ELNONEX.UI.FriendsUiInvitePage page = Object.FindObjectsOfType<ELNONEX.UI.FriendsUiInvitePage>().Single();
+                // The player types a name and taps search, as the prefab binds the button.
+                Field<UnityEngine.UI.Text>(page, "m_searchInputText").text = "blaze";
+                page.OnSearchBtnClick();
+
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.FriendSearchUnit>().Length == 2, 300));
+                Assert.Equal(new[] { "Blaze", "BlazeRunner" }, Object.FindObjectsOfType<ELNONEX.UI.FriendSearchUnit>().Select(u => Field<UnityEngine.UI.Text>(u, "m_friendName").text).OrderBy(n => n));
+            }
+            finally
+            {
+                GameRun.Reset();
             }
         }
 
