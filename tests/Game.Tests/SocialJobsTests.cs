@@ -104,7 +104,39 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendRequestArrivingInTheLobbyIsShownInTheNewsCenter()
+        public void FriendOnlineOnTheStandInReadsOnlineAndPrivateChatWithThemOpens()
+        {
+            long me = GameRun.Server.AddGuest("online-me", 2);
+            long friend = GameRun.Server.AddGuest("online-friend", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Get(me).Friends.Add(friend);
+                s.Get(friend).Friends.Add(me);
+                // The friend's client (another process) is on its realtime line.
+                s.Get(friend).Online = true;
+                return s;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("online-me"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                Assert.True(GameRun.StepUntil(() => Services.Get<ELNONEX.Service.OnlineStatusChecker>().GetUserStatus(friend) == ELNONEX.Service.OnlineStatusChecker.UserStatus.Online, 300));
+
+                // The friend's chat button, as the prefab binds it: the private room opens.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Friend_JoinChatRoom, friend);
+                var friendsView = MainUiManager.Instance.GetView<ELNONEX.UI.Views.FriendsUIView>(ELNONEX.UI.Tasks.SocialUITask.FRIEND_UI_PREFAB_PATH);
+                Assert.True(GameRun.StepUntil(() => friendsView.GetRoomID() == System.Math.Min(me, friend) + "_" + System.Math.Max(me, friend), 300));
+            }
+            finally
+            {
+                GameRun.Server.Read(s => s.Get(friend).Online = false);
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void FriendRequestArrivingInTheLobbyIsShownInTheNewsCenterAndAcceptingItMakesBothFriends()
         {
             try
             {
@@ -122,6 +154,10 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<NewsCenterFriendRequestUI>().Any(r => r.gameObject.activeInHierarchy && Field<UnityEngine.UI.Text>(r, "m_textName").text != string.Empty), 300));
                 NewsCenterFriendRequestUI request = Object.FindObjectsOfType<NewsCenterFriendRequestUI>().Single();
                 Assert.Equal(senderName, Field<UnityEngine.UI.Text>(request, "m_textName").text);
+
+                // The player taps accept: both are friends on the stand-in.
+                UIEventListener.Get(Field<UnityEngine.UI.Button>(request, "m_buttonAccept").gameObject).OnPointerClick(null);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Friends.Contains(sender) && s.Get(sender).Friends.Contains(me)), 300));
             }
             finally
             {
@@ -374,6 +410,32 @@ namespace Game.Tests
 
                 Assert.NotNull(GameRun.StartInLobby("chat-to"));
                 Assert.True(GameRun.StepUntil(() => { var c = Services.Get<ChatManager>().GetChannel("Live_Public"); return Enumerable.Range(0, c.GetNumMessages()).Any(i => c.GetMessage(i).userId == senderId && c.GetMessage(i).message.Trim() == "hello lobby"); }, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void ChatLineSentByAnotherPlayerWhileTheChatScreenIsOpenAppearsOnIt()
+        {
+            long rival = GameRun.Server.AddGuest("chat-rival", 2);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("chat-watcher"));
+                GiveSocialScreenItsTabs();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_ChatPressed, "Live_Public");
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.Views.NewChatUiView>().Any(v => v.gameObject.activeSelf && v.CurrentChnnelId == "Live_Public"), 120));
+                var chatView = Object.FindObjectsOfType<ELNONEX.UI.Views.NewChatUiView>().Single();
+
+                // The rival's client (another process) joins the channel on the chat line and says a line.
+                using (var rivalLine = new System.Net.Sockets.TcpClient("127.0.0.1", GameRun.Server.ChatPort))
+                {
+                    var writer = new System.IO.StreamWriter(rivalLine.GetStream()) { AutoFlush = true };
+                    writer.Write("NICK USER_" + rival + "\r\nUSER u 0 * :u\r\nJOIN #Live_Public\r\nPRIVMSG #Live_Public :goal of the week\r\n");
+                    Assert.True(GameRun.StepUntil(() => Field<System.Collections.Generic.List<ChatMessageUiView>>(chatView, "m_chatUIList").Any(m => m.SrcMessageData.msg.Trim() == "goal of the week" && m.SrcMessageData.userId == rival), 300));
+                }
             }
             finally
             {
