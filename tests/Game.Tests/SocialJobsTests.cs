@@ -284,6 +284,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FriendReferredWhileThePlayerIsInTheLobbyIsListedOnTheFriendBonusTab()
+        {
+            long referred = GameRun.Server.AddGuest("bonus-referred", 2);
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("bonus-referrer"));
+                long me = GameRun.Server.Read(s => s.FindByDevice("bonus-referrer").UserId);
+                // The friend's client (another process) redeems the player's code: the stand-in gives the player the
+                // new_referral gift, which the game claims as it arrives.
+                GameRun.Server.Read(s =>
+                {
+                    s.Get(referred).Data["referred_by"] = me;
+                    return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred });
+                });
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
+
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_AchievementPressed, null);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_ToggleFriendBonus, null);
+                var view = Object.FindObjectsOfType<ELNONEX.UI.Views.AchievementsView>().Single();
+                Assert.True(GameRun.StepUntil(() => Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem").Count == 1, 300));
+                Assert.Equal(referred, Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem")[0].GetUserID());
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void LatestLinesOfThePublicChannelShowInTheHudMiniChat()
         {
             long rival = GameRun.Server.AddGuest("mini-rival", 2);
