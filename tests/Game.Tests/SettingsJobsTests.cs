@@ -137,6 +137,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ConfirmedAccountResetGoesBackToLoadingAndTheNextLobbyShowsTheWipedAccount()
+        {
+            GameRun.Server.AddGuest("reset-guest", 2);
+            GameRun.Server.Read(s => s.FindByDevice("reset-guest").Data["hard_currency"] = 1234);
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback logged = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            try
+            {
+                LobbyState lobby = GameRun.StartInLobby("reset-guest");
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_HUD_SettingsPressed, null);
+                events.SendEvent(EGameEvents.UI_SETTING_ResetAccountClicked, null);
+                // The player confirms twice: the warning, then the last warning.
+                for (int popup = 0; popup < 2; ++popup)
+                {
+                    DialoguePopup warning = null;
+                    Assert.True(GameRun.StepUntil(() => (warning = Object.FindObjectsOfType<DialoguePopup>().LastOrDefault(p => p.gameObject.activeInHierarchy && p.name.EndsWith("(Clone)"))) != null, 60));
+                    warning.OnRightButtonClicked();
+                }
+                Application.logMessageReceived += logged;
+
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState != lobby && GameRun.ClientState is LobbyState, 1500));
+                Assert.Equal(0, GameRun.Server.Read(s => (int)s.FindByDevice("reset-guest").Data["hard_currency"]));
+                Assert.Equal("0", HudText(Object.FindObjectOfType<MainHudView>(), "m_hardCurrencyText"));
+                // The restart raised from the reset's answer left the request queue whole.
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                Application.logMessageReceived -= logged;
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void SettingsClosedOnTheirScreenAreReportedToTheAnalyticsSdk()
         {
             // The server's analytics whitelist lets the settings event through.

@@ -342,7 +342,8 @@ namespace ELNONEX.HTTPRequests
                 m_InProgressRequests.Add(wr);
             }
 
-            for (int i = m_InProgressRequests.Count - 1; i >= 0; --i)
+            // A callback that restarts the game empties the list (Reset); the walk goes on from what is left.
+            for (int i = m_InProgressRequests.Count - 1; i >= 0; i = Math.Min(i, m_InProgressRequests.Count) - 1)
             {
                 WebRequest wr = m_InProgressRequests[i];
                 if (wr == null)
@@ -398,7 +399,7 @@ namespace ELNONEX.HTTPRequests
                 // Finish runs the request's completion callback, after any error has been
                 // reported.
                 wr.Finish();
-                m_InProgressRequests.RemoveAt(i);
+                m_InProgressRequests.Remove(wr);
             }
             return null;
         }
