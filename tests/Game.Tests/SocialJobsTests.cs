@@ -420,7 +420,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatLineSentOnThePublicChannelReachesTheChannelAndIsReadByTheNextPlayer()
+        public void ChatLineSentOnThePublicChannelReachesTheChannelMaskedAndIsReadByTheNextPlayer()
         {
             try
             {
@@ -431,14 +431,15 @@ namespace Game.Tests
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_ChatPressed, "Live_Public");
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.Views.NewChatUiView>().Any(v => v.gameObject.activeSelf && v.CurrentChnnelId == "Live_Public"), 120));
                 var chatView = Object.FindObjectsOfType<ELNONEX.UI.Views.NewChatUiView>().Single();
-                // Typing raises the field's change event and the send button its own, as the prefab binds them.
-                chatView.m_inputField.text = "hello lobby";
+                // Typing raises the field's change event (which masks a listed word) and the send button its own, as
+                // the prefab binds them.
+                chatView.m_inputField.text = "hello idiot lobby";
                 Services.Get<EventManager>().SendEvent(EGameEvents.ON_MESSAGE_CHANGE);
                 Services.Get<EventManager>().SendEvent(EGameEvents.ON_SEND_BUTTON_CLICKED);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.ChatHistory.ContainsKey("Live_Public") && s.ChatHistory["Live_Public"].Count > 0), 300));
 
                 Assert.NotNull(GameRun.StartInLobby("chat-to"));
-                Assert.True(GameRun.StepUntil(() => { var c = Services.Get<ChatManager>().GetChannel("Live_Public"); return Enumerable.Range(0, c.GetNumMessages()).Any(i => c.GetMessage(i).userId == senderId && c.GetMessage(i).message.Trim() == "hello lobby"); }, 300));
+                Assert.True(GameRun.StepUntil(() => { var c = Services.Get<ChatManager>().GetChannel("Live_Public"); return Enumerable.Range(0, c.GetNumMessages()).Any(i => c.GetMessage(i).userId == senderId && c.GetMessage(i).message.Trim() == "hello ***** lobby"); }, 300));
             }
             finally
             {
