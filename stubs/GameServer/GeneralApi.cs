@@ -707,6 +707,25 @@ namespace GameServer
             return gift;
         }
 
+        /// <summary>Raises an account's level; each level passed whose xp_levels_reward_new row pays the
+        /// referrer gives the account's referrer a referral_levelup gift of those bills.</summary>
+        public static void LevelUp(StandInServer server, Account account, int level)
+        {
+            int from = StandInJson.Int(account.Data["level"], 1);
+            account.Data["level"] = level;
+            Account referrer = server.State.Get(StandInJson.Long(account.Data["referred_by"]));
+            var rewards = JsonNode.Parse(server.State.AppData["xp_levels_reward_new"])["levels"] as JsonArray;
+            foreach (JsonNode row in referrer == null ? new JsonArray() : rewards)
+            {
+                int bills = StandInJson.Int(row["referrer_bills"]);
+                if (StandInJson.Int(row["level"]) > from && StandInJson.Int(row["level"]) <= level && bills > 0)
+                {
+                    var change = new JsonObject { ["kind"] = "add", ["target"] = "hard_currency", ["data"] = bills.ToString(CultureInfo.InvariantCulture) };
+                    GiveGift(server, referrer, "referral_levelup", new JsonArray { change }, new JsonObject { ["user"] = account.UserId });
+                }
+            }
+        }
+
         // ------------------------------------------------------------------ achievements
 
         private JsonNode GetAchievements(ApiRequest request)

@@ -313,6 +313,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReferredFriendsLevelUpGivesTheReferrerAGiftWhoseClaimShowsInTheBalance()
+        {
+            long referred = GameRun.Server.AddGuest("levelup-referred", 2);
+            long me = GameRun.Server.AddGuest("levelup-referrer", 2);
+            GameRun.Server.Read(s =>
+            {
+                s.Get(referred).Data["referred_by"] = me;
+                return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred })["claimed"] = true;
+            });
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("levelup-referrer"));
+                // The friend (another process) plays on to level 2, whose reward row pays the referrer 5 gold.
+                JsonObject gift = GameRun.Server.Read(s =>
+                {
+                    GameServer.GeneralApi.LevelUp(GameRun.Server, s.Get(referred), 2);
+                    return s.Get(me).Gifts.Single(g => (string)g["category"] == "referral_levelup");
+                });
+
+                // The friend-bonus tab offers the gift on the friend's row; its claim button, as the prefab binds it.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_AchievementPressed, null);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_ToggleFriendBonus, null);
+                var view = Object.FindObjectsOfType<ELNONEX.UI.Views.AchievementsView>().Single();
+                var rows = Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem");
+                Assert.True(GameRun.StepUntil(() => rows.Count == 1, 300));
+                object claim = Field<RIButtonAction>(rows[0], "m_claimButton").EventData;
+                Assert.Equal((int)gift["id"], claim);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_FriendBonusClaimClicked, claim);
+
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 5, 300));
+                Assert.Equal(5, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void LatestLinesOfThePublicChannelShowInTheHudMiniChat()
         {
             long rival = GameRun.Server.AddGuest("mini-rival", 2);

@@ -427,9 +427,11 @@ namespace ELNONEX.Tasks
                     int amount = 0;
 
                     // Only the first change entry is read and treated as a premium currency
-                    // amount; if it is not an integer no reward popup is shown.
+                    // amount, credited here as the server did; if it is not an integer no reward
+                    // popup is shown.
                     if (Int32.TryParse(tempData[i].changes[0].data, out amount))
                     {
+                        Services.Get<PlayerManager>().GetLocalPlayer().AddGold(amount);
                         var items = new List<GameInventoryServices.InventoryDataRoot>();
                         GameInventoryServices.InventoryDataRoot inventoryEntry = new GameInventoryServices.InventoryDataRoot();
                         inventoryEntry.InventoryType = GameInventoryServices.InventoryTypeEnum.CURRENCY;
