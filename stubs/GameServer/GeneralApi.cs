@@ -714,8 +714,11 @@ namespace GameServer
             int from = StandInJson.Int(account.Data["level"], 1);
             account.Data["level"] = level;
             Account referrer = server.State.Get(StandInJson.Long(account.Data["referred_by"]));
-            var rewards = JsonNode.Parse(server.State.AppData["xp_levels_reward_new"])["levels"] as JsonArray;
-            foreach (JsonNode row in referrer == null ? new JsonArray() : rewards)
+            if (referrer == null)
+            {
+                return;
+            }
+            foreach (JsonNode row in (JsonArray)JsonNode.Parse(server.State.AppData["xp_levels_reward_new"])["levels"])
             {
                 int bills = StandInJson.Int(row["referrer_bills"]);
                 if (StandInJson.Int(row["level"]) > from && StandInJson.Int(row["level"]) <= level && bills > 0)

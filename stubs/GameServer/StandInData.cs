@@ -15,6 +15,7 @@ namespace GameServer
         public static readonly Dictionary<string, string> AppDataSections = new Dictionary<string, string>
         {
             { "xp_levels_new", """{"levels": [{"xp": 0, "max_energy": 5}, {"xp": 100, "max_energy": 5}, {"xp": 300, "max_energy": 5}]}""" },
+            // Level 2 pays a referrer 5 gold (the referral_levelup gift of the friend-bonus tab).
             { "xp_levels_reward_new", """{"levels": [{"level": 2, "referrer_bills": 5}]}""" },
             { "achievement_settings", """{"datas": []}""" },
             { "group_match_cost_new", """{"costs": [{"player_num_red": 1, "player_num_blue": 1, "cost": 0}, {"player_num_red": 2, "player_num_blue": 2, "cost": 0}, {"player_num_red": 3, "player_num_blue": 3, "cost": 0}]}""" },

@@ -284,7 +284,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendReferredWhileThePlayerIsInTheLobbyIsListedOnTheFriendBonusTab()
+        public void FriendReferredInTheLobbyIsListedOnTheFriendBonusTabAndTheGiftOfTheirLevelUpReachesTheBalance()
         {
             long referred = GameRun.Server.AddGuest("bonus-referred", 2);
             try
@@ -299,45 +299,20 @@ namespace Game.Tests
                     return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred });
                 });
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
-
-                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_AchievementPressed, null);
-                Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_ToggleFriendBonus, null);
-                var view = Object.FindObjectsOfType<ELNONEX.UI.Views.AchievementsView>().Single();
-                Assert.True(GameRun.StepUntil(() => Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem").Count == 1, 300));
-                Assert.Equal(referred, Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem")[0].GetUserID());
-            }
-            finally
-            {
-                GameRun.Reset();
-            }
-        }
-
-        [Fact]
-        public void ReferredFriendsLevelUpGivesTheReferrerAGiftWhoseClaimShowsInTheBalance()
-        {
-            long referred = GameRun.Server.AddGuest("levelup-referred", 2);
-            long me = GameRun.Server.AddGuest("levelup-referrer", 2);
-            GameRun.Server.Read(s =>
-            {
-                s.Get(referred).Data["referred_by"] = me;
-                return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred })["claimed"] = true;
-            });
-            try
-            {
-                Assert.NotNull(GameRun.StartInLobby("levelup-referrer"));
-                // The friend (another process) plays on to level 2, whose reward row pays the referrer 5 gold.
+                // The friend plays on to level 2, whose reward row pays the referrer 5 gold.
                 JsonObject gift = GameRun.Server.Read(s =>
                 {
                     GameServer.GeneralApi.LevelUp(GameRun.Server, s.Get(referred), 2);
                     return s.Get(me).Gifts.Single(g => (string)g["category"] == "referral_levelup");
                 });
 
-                // The friend-bonus tab offers the gift on the friend's row; its claim button, as the prefab binds it.
+                // The friend-bonus tab lists the friend and offers the gift; its claim button, as the prefab binds it.
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_AchievementPressed, null);
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_ToggleFriendBonus, null);
                 var view = Object.FindObjectsOfType<ELNONEX.UI.Views.AchievementsView>().Single();
                 var rows = Field<System.Collections.Generic.List<ELNONEX.UI.SingleFriendBonusView>>(view, "m_friendBonusItem");
                 Assert.True(GameRun.StepUntil(() => rows.Count == 1, 300));
+                Assert.Equal(referred, rows[0].GetUserID());
                 object claim = Field<RIButtonAction>(rows[0], "m_claimButton").EventData;
                 Assert.Equal((int)gift["id"], claim);
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_FriendBonusClaimClicked, claim);
