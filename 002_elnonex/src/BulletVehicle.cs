@@ -925,7 +925,8 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
     public void DestroyObj()
     {
         // DestroyObj also runs from OnDestroy. Each step checks for null, so a second call does no
-        // harm.
+        // harm. The car updates no more until Unity removes it at the frame's end.
+        m_stopUpdate = true;
         Destroy();
         DestroyShadow();
         DestroyCarName();

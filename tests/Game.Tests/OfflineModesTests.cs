@@ -48,6 +48,8 @@ namespace Game.Tests
                 int best = Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestHitBallTimeWithJump;
                 Assert.InRange(best, 5, 7);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                // The player taps through the reward: the drill is left for the lobby.
+                TapThroughReward(events);
             }
             finally
             {
@@ -83,6 +85,7 @@ namespace Game.Tests
                 Assert.True(profile.client__finishedShootingTraining);
                 Assert.Equal(5, profile.client__bestShootingScore);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                TapThroughReward(Services.Get<EventManager>());
             }
             finally
             {
@@ -91,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoalieDrillFromTheTrainingScreenCountsEachRoundTheBallStaysOutAsASave()
+        public void GoalieDrillFromTheTrainingScreenShootsAtThePlayersGoalEachRoundAndCountsEachStoppedShotAsASave()
         {
             try
             {
@@ -99,12 +102,16 @@ namespace Game.Tests
                 Assert.IsType<GoalieGameFlowManager>(flow);
                 var data = Services.Get<MainGameDataManager>();
 
-                // The first two shots go into the player's goal; every later round runs out with the ball kept out.
-                for (int conceded = 1; conceded <= 2; ++conceded)
+                // Each round the ball is shot at the player's goal: the first two go in past the player's car driven
+                // aside; every later one hits the car put in its path, and the round runs out with the ball kept out.
+                for (int round = 1; round <= 10; ++round)
                 {
                     Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
-                    data.Ball.SetPosition(new Vector3(0f, 1f, 22.5f));
-                    Assert.True(GameRun.StepUntil(() => data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE) == conceded, 60));
+                    Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().z > 1f, 10));
+                    Vector3 path = Vector3.Scale(data.Ball.GetVelocity(), new Vector3(1f, 0f, 1f)).normalized;
+                    data.MyBulletCar.SetPosition(round > 2 ? data.Ball.transform.position + path * 2f : new Vector3(15f, 0.05f, -15f));
+                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 600));
+                    Assert.Equal(System.Math.Min(round, 2), data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
                 }
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 3000));
                 Assert.Equal(8, data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE));
@@ -112,11 +119,20 @@ namespace Game.Tests
                 // Eight saves are the player's best; the bronze and silver medals' reward shows.
                 Assert.Equal(8, Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestGoalieScore);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                TapThroughReward(Services.Get<EventManager>());
             }
             finally
             {
                 GameRun.Reset();
             }
+        }
+
+        // The reward screen's tap-through ends the drill: its button's event leaves for the lobby.
+        static void TapThroughReward(EventManager events)
+        {
+            events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+            events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+            Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
         }
 
         /// <summary>Enters a practice from the lobby's training screen by its card's event and steps until its flow starts.</summary>
@@ -232,6 +248,17 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 1200));
                 Assert.True(data.IsGameOver);
                 Assert.Single(data.PlayerStatsResult.blueStats);
+
+                // The winner screen's Continue, once its prize has counted up, leaves for the lobby.
+                UIEventListener continueButton = null;
+                Assert.True(GameRun.StepUntil(() => (continueButton = System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == "ContinueButton" && b.onClick != null && b.gameObject.activeInHierarchy)) != null, 600));
+                var thrown = new System.Collections.Generic.List<string>();
+                Application.LogCallback onLog = (condition, stackTrace, type) => { if (type == LogType.Exception) thrown.Add(condition + stackTrace); };
+                Application.logMessageReceived += onLog;
+                continueButton.OnPointerClick(null);
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
+                Application.logMessageReceived -= onLog;
+                Assert.Empty(thrown);
             }
             finally
             {

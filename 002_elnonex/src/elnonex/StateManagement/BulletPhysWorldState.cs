@@ -266,8 +266,6 @@ namespace ELNONEX.StateManagement
             ListenForEvent(EGameEvents.MainGame_CountDownOver, OnGameBeginOver, 99);
             ListenForEvent(EGameEvents.MainGame_Goal, OnGoal, 0);
             ListenForEvent(EGameEvents.NetworkClient_OnGameOver, OnClientReceiveGameOver, 101);
-            // Offline, the flow's match data is the game over the server would have sent.
-            ListenForEvent(EGameEvents.MainGame_SendMatchData, OnClientReceiveGameOver, 101);
             ListenForEvent(EGameEvents.MainGame_GameOver, OnGameOver, 0);
             ListenForEvent(EGameEvents.MainGame_GameStepChanged, OnGameStepChanged, 0);
             ListenForEvent(EGameEvents.MainGame_BackToLobby, OnBackToLobby, 0);
