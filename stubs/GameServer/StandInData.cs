@@ -43,7 +43,7 @@ namespace GameServer
             { "shop_item_offer", """{"data": []}""" },
             { "shop_item_promotion", """{"data": []}""" },
             { "shop_refresh_setting", """{"cost": 10, "time": 86400}""" },
-            { "CareerModeSettings", """{"datas": [{"titleID": 1, "subTitleID": 1, "countries": [1], "cities": [1], "matchInfo": [{"stadium": "arena2", "match_time": 1, "roundtimeinsecs": 60, "win_amount_coins": 100, "opponent_can_boost": false, "opponent_max_throttle": 1, "overtime": false, "AI": "default"}]}]}""" },
+            { "CareerModeSettings", """{"xp": 50, "datas": [{"titleID": 1, "subTitleID": 1, "countries": [1], "cities": [1], "matchInfo": [{"stadium": "arena2", "match_time": 1, "roundtimeinsecs": 60, "win_amount_coins": 100, "opponent_can_boost": false, "opponent_max_throttle": 1, "overtime": false, "AI": "default"}]}]}""" },
             { "rate_me", """{"career_level": []}""" },
             { "achievements", """{"datas": [], "achievementGroups": {}, "currentAchievementData": {}}""" },
             { "tiers_new", """{"tiers": []}""" },

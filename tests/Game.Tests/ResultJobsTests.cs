@@ -21,8 +21,10 @@ namespace Game.Tests
             {
                 int served = GameRun.Server.RequestLog.Count;
                 WinCareerMatchToItsResultScreen("result-jobs-continue");
-                // The win earns the career's experience; the screen shows the result and a row for each of the four cars.
+                // The win earns the career's experience on the account; the screen shows the result and a row for each
+                // of the four cars.
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.RequestLog.Skip(served).Any(r => r.Method == "POST" && r.Path == "/v1/ftue/career"), 300));
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.FindByDevice("result-jobs-continue").Data["xp"])) == 50, 300));
                 var view = Object.FindObjectOfType<QuickPlayStreakView>();
                 Assert.Equal(LocalizationManager.Localize(816), view.transform.Find("m_titleText").GetComponent<Text>().text);
                 Assert.Equal("1", view.transform.Find("m_blueScoreText").GetComponent<Text>().text);
@@ -43,7 +45,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RecordModeButtonOnTheResultScreenAsksTheShareStatusAndOpensTheHighlights()
+        public void RecordModeButtonOnTheResultScreenAsksTheShareStatusAndOpensTheHighlightsOfTheMatchsGoal()
         {
             try
             {
@@ -53,6 +55,11 @@ namespace Game.Tests
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_QuickPlayStreak_RecordModeButtonClicked, null);
                 Assert.True(GameRun.StepUntil(() => world.TaskManager.CurrentState == TaskState(world, "TASK_RECORD_HIGHLIGHT"), 300));
                 Assert.Contains(GameRun.Server.RequestLog.Skip(served), r => r.Method == "GET" && r.Path == "/v1/players/replays");
+                var highlights = Object.FindObjectOfType<ELNONEX.UI.Views.RecordHighlightUiView>();
+                var goals = (System.Collections.Generic.List<RecordHighlightItemView>)typeof(ELNONEX.UI.Views.RecordHighlightUiView).GetField("m_goalPreviews", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(highlights);
+                // The highlights list the match's goal: its scorer and the score it made.
+                Assert.Equal("BY " + Services.Get<PlayerManager>().GetLocalPlayer().Name, goals[0].TextHitCar.text);
+                Assert.Equal(new[] { "1", "0" }, new[] { goals[0].TextScoreBlue.text, goals[0].TextScoreRed.text });
 
                 // The highlights' back button returns to the result screen.
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_RecordMode_RecordModeBackButtonClicked, null);
