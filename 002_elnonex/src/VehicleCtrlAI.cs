@@ -63,9 +63,9 @@ public class VehicleCtrlAI : ELNONEX.VehicleCtrl
         if (Services.Has<CareerModeService>())
         {
             CareerModeService careerService = Services.Get<CareerModeService>();
-            // Career limits apply only to Blue-team AI. The boost ban and the throttle cap are
+            // Career limits apply only to the opponents' AI. The boost ban and the throttle cap are
             // reapplied on every fixed step, just before physics runs.
-            if (careerService.IsCareerMode() && m_aiData.Team == ri.MainGame.TeamType.Blue)
+            if (careerService.IsCareerMode() && m_aiData.Team == MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE)
             {
                 CareerModeService.CareerMatchInfo matchInfo = careerService.SelectedMatchInfo;
                 if (!matchInfo.opponent_can_boost)

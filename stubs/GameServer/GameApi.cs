@@ -70,6 +70,7 @@ namespace GameServer
             m_server.Map("POST", "economy/purchase", ExchangeCurrency);
             m_server.Map("POST", "economy/arenas/unlock", UnlockArena);
             m_server.Map("POST", "economy/chests/{position}/{action}", ChestAction);
+            m_server.Map("POST", "economy/minigame/{mode}/{action}", MiniGameCoins);
 
             m_server.Map("POST", "cards/decks", ExpandCardDecks);
             m_server.Map("POST", "cards/{sku}", UpgradeCard);
@@ -1087,6 +1088,31 @@ namespace GameServer
             int total = StandInJson.Int(account.Data[product]) + amount;
             account.Data[product] = total;
             return new JsonObject { ["purchased"] = amount, ["total"] = total, ["cost"] = cost, ["balance"] = balance };
+        }
+
+        /// <summary>A coin mini game's entry fee ("entry") or its winner's coins ("win"): both entry fees less the
+        /// system's share, as the mode's MiniGameSettings give them.</summary>
+        private JsonNode MiniGameCoins(ApiRequest request)
+        {
+            Account account = request.RequireAccount();
+            string text;
+            JsonNode setting = null;
+            if (State.AppData.TryGetValue("MiniGameSettings", out text))
+            {
+                setting = (JsonNode.Parse(text)["datas"] as JsonArray ?? new JsonArray()).FirstOrDefault(d => StandInJson.Str(d["ID"]) == request.Value("mode"));
+            }
+            if (setting == null)
+            {
+                throw ApiError.BadRequest("bad_mode", "no such mini game");
+            }
+            int fee = StandInJson.Int(setting["EntryFee"]);
+            if (request.Value("action") == "entry")
+            {
+                return new JsonObject { ["balance"] = StandInJson.Pay(account, "soft_currency", fee) };
+            }
+            int total = StandInJson.Int(account.Data["soft_currency"]) + fee * 2 * (100 - StandInJson.Int(setting["SystemFeePercent"])) / 100;
+            account.Data["soft_currency"] = total;
+            return new JsonObject { ["balance"] = total };
         }
 
         /// <summary>Unlocks the first locked arena whose entry level the player has reached.</summary>

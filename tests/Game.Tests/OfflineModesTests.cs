@@ -166,6 +166,15 @@ namespace Game.Tests
                 Assert.NotNull(data.MyBulletCar);
                 // The AI cars play on their own: from the kick-off each drives over the arena's ground toward the ball.
                 BulletVehicle[] aiCars = System.Array.FindAll(cars, car => !car.isMyCar);
+                // The career's match holds its opponents back from boosting (its data's opponent_can_boost): after each
+                // physics step no opponent boosts, while the player's teammate may.
+                var boosted = new System.Collections.Generic.HashSet<BulletVehicle>();
+                var afterStep = new GameEventListener();
+                afterStep.ListenForEvent(EGameEvents.MainGame_FixedUpdate, step =>
+                {
+                    boosted.UnionWith(System.Array.FindAll(aiCars, car => car.VehicleData.vehicleParams.isBoost));
+                    return null;
+                });
                 float[] kickOff = System.Array.ConvertAll(aiCars, car => Vector3.Distance(car.transform.position, data.Ball.transform.position));
                 float[] closest = (float[])kickOff.Clone();
                 for (int frame = 0; frame < 60; ++frame)
@@ -189,6 +198,9 @@ namespace Game.Tests
                         events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
                     return flow.GetCurrentStep() == GameStep.GameOver;
                 }, 3600));
+                afterStep.Destroy();
+                Assert.DoesNotContain(boosted, car => car.TeamType == MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE);
+                Assert.Contains(boosted, car => car.TeamType == MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE);
                 Assert.True(data.IsGameOver);
                 Assert.Equal(2, data.PlayerStatsResult.blueStats.Length);
                 Assert.Equal(2, data.PlayerStatsResult.redStats.Length);
@@ -219,6 +231,9 @@ namespace Game.Tests
         {
             try
             {
+                // The guest holds 100 coins; the first coin game's entry fee is 50.
+                GameRun.Server.AddGuest("offline-modes-coin", 2);
+                GameRun.Server.Read(s => s.FindByDevice("offline-modes-coin").Data["soft_currency"] = 100);
                 Assert.NotNull(GameRun.StartInLobby("offline-modes-coin"));
                 var events = Services.Get<EventManager>();
                 events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
@@ -237,6 +252,7 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null);
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
                 Assert.IsType<CoinGameClientFlowManager>(flow);
+                Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-coin").Data["soft_currency"])));
 
                 // The player's car runs into the target: the hit scores for the player's team.
                 var data = Services.Get<MainGameDataManager>();
@@ -259,6 +275,9 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
                 Application.logMessageReceived -= onLog;
                 Assert.Empty(thrown);
+                // The winner's prize, both fees less the system's tenth, is on the account, and the lobby reads it back.
+                Assert.Equal(140, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-coin").Data["soft_currency"])));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Coin == 140, 300));
             }
             finally
             {

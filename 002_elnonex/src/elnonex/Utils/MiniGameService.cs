@@ -187,6 +187,7 @@ namespace ELNONEX.Utils
 			}
 
 			localPlayer.AddCoin(-entryFee, "minigame", gameMode.ToString());
+			HTTPRequests.MiniGameCoins.Send(gameMode.ToString(), "entry");
 
 			Services.Get<NetworkDataManager>().GameMode = gameMode;
 			Services.Get<CareerModeService>().ResetCareerData();
@@ -298,20 +299,22 @@ namespace ELNONEX.Utils
 		}
 
 		/// <summary>
-		/// Pays the winner's coins to the local player, then lets the match end.
+		/// Asks the server for the winner's coins, books them to the local player, then lets the match end.
 		/// </summary>
 		public void RequestWinnerCoin(GameMode gameMode, Action<bool> onComplete)
 		{
-			LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer();
-			bool paid = localPlayer != null;
-			if (paid)
+			HTTPRequests.MiniGameCoins.Send(gameMode.ToString(), "win", paid =>
 			{
-				localPlayer.AddCoin(GetWinnerCoin(gameMode), "minigame", gameMode.ToString());
-			}
-			if (onComplete != null)
-			{
-				onComplete(paid);
-			}
+				LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer();
+				if (paid && localPlayer != null)
+				{
+					localPlayer.AddCoin(GetWinnerCoin(gameMode), "minigame", gameMode.ToString());
+				}
+				if (onComplete != null)
+				{
+					onComplete(paid);
+				}
+			});
 		}
 
 		/// <summary>
