@@ -48,6 +48,8 @@ namespace Game.Tests
                 int best = Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestHitBallTimeWithJump;
                 Assert.InRange(best, 5, 7);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                // The player taps through the reward: the drill is left for the lobby.
+                TapThroughReward(events);
             }
             finally
             {
@@ -83,6 +85,7 @@ namespace Game.Tests
                 Assert.True(profile.client__finishedShootingTraining);
                 Assert.Equal(5, profile.client__bestShootingScore);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                TapThroughReward(Services.Get<EventManager>());
             }
             finally
             {
@@ -91,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoalieDrillFromTheTrainingScreenCountsEachRoundTheBallStaysOutAsASave()
+        public void GoalieDrillFromTheTrainingScreenShootsAtThePlayersGoalEachRoundAndCountsEachStoppedShotAsASave()
         {
             try
             {
@@ -99,12 +102,16 @@ namespace Game.Tests
                 Assert.IsType<GoalieGameFlowManager>(flow);
                 var data = Services.Get<MainGameDataManager>();
 
-                // The first two shots go into the player's goal; every later round runs out with the ball kept out.
-                for (int conceded = 1; conceded <= 2; ++conceded)
+                // Each round the ball is shot at the player's goal: the first two go in past the player's car driven
+                // aside; every later one hits the car put in its path, and the round runs out with the ball kept out.
+                for (int round = 1; round <= 10; ++round)
                 {
                     Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
-                    data.Ball.SetPosition(new Vector3(0f, 1f, 22.5f));
-                    Assert.True(GameRun.StepUntil(() => data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE) == conceded, 60));
+                    Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().z > 1f, 10));
+                    Vector3 path = Vector3.Scale(data.Ball.GetVelocity(), new Vector3(1f, 0f, 1f)).normalized;
+                    data.MyBulletCar.SetPosition(round > 2 ? data.Ball.transform.position + path * 2f : new Vector3(15f, 0.05f, -15f));
+                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 600));
+                    Assert.Equal(System.Math.Min(round, 2), data.GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
                 }
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 3000));
                 Assert.Equal(8, data.GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE));
@@ -112,11 +119,20 @@ namespace Game.Tests
                 // Eight saves are the player's best; the bronze and silver medals' reward shows.
                 Assert.Equal(8, Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestGoalieScore);
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                TapThroughReward(Services.Get<EventManager>());
             }
             finally
             {
                 GameRun.Reset();
             }
+        }
+
+        // The reward screen's tap-through ends the drill: its button's event leaves for the lobby.
+        static void TapThroughReward(EventManager events)
+        {
+            events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+            events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+            Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
         }
 
         /// <summary>Enters a practice from the lobby's training screen by its card's event and steps until its flow starts.</summary>
@@ -150,6 +166,15 @@ namespace Game.Tests
                 Assert.NotNull(data.MyBulletCar);
                 // The AI cars play on their own: from the kick-off each drives over the arena's ground toward the ball.
                 BulletVehicle[] aiCars = System.Array.FindAll(cars, car => !car.isMyCar);
+                // The career's match holds its opponents back from boosting (its data's opponent_can_boost): after each
+                // physics step no opponent boosts, while the player's teammate may.
+                var boosted = new System.Collections.Generic.HashSet<BulletVehicle>();
+                var afterStep = new GameEventListener();
+                afterStep.ListenForEvent(EGameEvents.MainGame_FixedUpdate, step =>
+                {
+                    boosted.UnionWith(System.Array.FindAll(aiCars, car => car.VehicleData.vehicleParams.isBoost));
+                    return null;
+                });
                 float[] kickOff = System.Array.ConvertAll(aiCars, car => Vector3.Distance(car.transform.position, data.Ball.transform.position));
                 float[] closest = (float[])kickOff.Clone();
                 for (int frame = 0; frame < 60; ++frame)
@@ -173,6 +198,9 @@ namespace Game.Tests
                         events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
                     return flow.GetCurrentStep() == GameStep.GameOver;
                 }, 3600));
+                afterStep.Destroy();
+                Assert.DoesNotContain(boosted, car => car.TeamType == MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE);
+                Assert.Contains(boosted, car => car.TeamType == MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE);
                 Assert.True(data.IsGameOver);
                 Assert.Equal(2, data.PlayerStatsResult.blueStats.Length);
                 Assert.Equal(2, data.PlayerStatsResult.redStats.Length);
@@ -203,6 +231,9 @@ namespace Game.Tests
         {
             try
             {
+                // The guest holds 100 coins; the first coin game's entry fee is 50.
+                GameRun.Server.AddGuest("offline-modes-coin", 2);
+                GameRun.Server.Read(s => s.FindByDevice("offline-modes-coin").Data["soft_currency"] = 100);
                 Assert.NotNull(GameRun.StartInLobby("offline-modes-coin"));
                 var events = Services.Get<EventManager>();
                 events.SendEvent(EGameEvents.UI_Lobby_PlayClicked, null);
@@ -221,6 +252,7 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.UI_FTUE_MESSAGE_BUTTON_CLICK, null);
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
                 Assert.IsType<CoinGameClientFlowManager>(flow);
+                Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-coin").Data["soft_currency"])));
 
                 // The player's car runs into the target: the hit scores for the player's team.
                 var data = Services.Get<MainGameDataManager>();
@@ -232,6 +264,20 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 1200));
                 Assert.True(data.IsGameOver);
                 Assert.Single(data.PlayerStatsResult.blueStats);
+
+                // The winner screen's Continue, once its prize has counted up, leaves for the lobby.
+                UIEventListener continueButton = null;
+                Assert.True(GameRun.StepUntil(() => (continueButton = System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == "ContinueButton" && b.onClick != null && b.gameObject.activeInHierarchy)) != null, 600));
+                var thrown = new System.Collections.Generic.List<string>();
+                Application.LogCallback onLog = (condition, stackTrace, type) => { if (type == LogType.Exception) thrown.Add(condition + stackTrace); };
+                Application.logMessageReceived += onLog;
+                continueButton.OnPointerClick(null);
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
+                Application.logMessageReceived -= onLog;
+                Assert.Empty(thrown);
+                // The winner's prize, both fees less the system's tenth, is on the account, and the lobby reads it back.
+                Assert.Equal(140, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-coin").Data["soft_currency"])));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Coin == 140, 300));
             }
             finally
             {
