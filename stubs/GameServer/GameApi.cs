@@ -1622,7 +1622,17 @@ namespace GameServer
             }
             account.Data["referred_by"] = referrer.UserId;
             m_server.Push(account.UserId, "me", "used_referral_code", new JsonObject { ["referred_by"] = referrer.UserId });
-            GeneralApi.GiveGift(m_server, referrer, "new_referral", new JsonArray(), new JsonObject { ["user"] = account.UserId });
+            string text;
+            JsonNode reward = State.AppData.TryGetValue("referral_rewards", out text) ? JsonNode.Parse(text)["referrer"] : null;
+            var changes = new JsonArray();
+            foreach (var currency in new[] { ("bills", "hard_currency"), ("coins", "soft_currency") })
+            {
+                if (StandInJson.Int(reward?[currency.Item1]) > 0)
+                {
+                    changes.Add(new JsonObject { ["kind"] = "add", ["target"] = currency.Item2, ["data"] = StandInJson.Int(reward[currency.Item1]).ToString() });
+                }
+            }
+            GeneralApi.GiveGift(m_server, referrer, "new_referral", changes, new JsonObject { ["user"] = account.UserId });
             return new JsonObject { ["displayname"] = referrer.DisplayName, ["userId"] = referrer.UserId };
         }
 

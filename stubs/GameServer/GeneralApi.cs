@@ -743,6 +743,10 @@ namespace GameServer
                 {
                     continue;
                 }
+                if (!RequirementsMet(account, StandInJson.Str(achievement["name"])))
+                {
+                    throw ApiError.BadRequest("requirements_not_met", "achievement " + id);
+                }
                 any = true;
                 account.UnlockedAchievements[(int)id] = GameServerState.NowText();
                 var changes = achievement["changes"] as JsonArray;
@@ -759,6 +763,31 @@ namespace GameServer
                 throw ApiError.BadRequest("already_unlocked");
             }
             return new JsonObject { ["changes"] = applied };
+        }
+
+        /// <summary>The appdata achievement's requirements that the profile holds: counts reached, a rank or tier
+        /// (1 the best) held at or above it.</summary>
+        private bool RequirementsMet(Account account, string name)
+        {
+            string text;
+            JsonArray datas = State.AppData.TryGetValue("achievements", out text) ? JsonNode.Parse(text)["datas"] as JsonArray : null;
+            JsonObject requirements = datas?.OfType<JsonObject>().FirstOrDefault(d => StandInJson.Str(d["achievementname"]) == name)?["requirements"] as JsonObject;
+            var fields = new Dictionary<string, string>
+            {
+                ["matches_won"] = "won", ["win_streak"] = "client__maxWonStreak", ["won_car_count"] = "client__wonCarCount",
+                ["friend_matches_started"] = "client__friendMatchesStarted", ["car_level_up"] = "client__maxCarLevel",
+                ["car_count_level_10"] = "client__Level10CarCount", ["career_level_played"] = "client__careerModePlayedTimes",
+                ["rank"] = "client__tournamentRank", ["tier"] = "client__tournamentTier",
+            };
+            foreach (KeyValuePair<string, JsonNode> requirement in requirements ?? new JsonObject())
+            {
+                int needed = StandInJson.Int(requirement.Value), held = fields.ContainsKey(requirement.Key) ? StandInJson.Int(account.Data[fields[requirement.Key]]) : needed;
+                if (needed != 0 && (requirement.Key == "rank" || requirement.Key == "tier" ? held == 0 || held > needed : held < needed))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         // ------------------------------------------------------------------ chat, iap, push, coupons, daily reward

@@ -49,7 +49,7 @@ namespace GameServer
             { "tiers_new", """{"tiers": []}""" },
             { "share_replay_reward", """{}""" },
             { "invite_reward", """{}""" },
-            { "referral_rewards", """{"referred": {}, "referrer": {}}""" },
+            { "referral_rewards", """{"referred": {}, "referrer": {"bills": 10}}""" },
             { "stadiumPhysics", """{"datas": []}""" },
             { "all_match_times", """{"play": [{"id": 1, "gameTime": 180, "matchMakingTime": 8}, {"id": 2, "gameTime": 180, "matchMakingTime": 8}], "tournament": [], "free_practice": []}""" },
             { "BallPhysics", """{}""" },

@@ -183,7 +183,7 @@ namespace Game.Tests
             var achievement = new JsonObject { ["id"] = 901, ["name"] = "ach_2", ["changes"] = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "hard_currency", ["data"] = "5" } } };
             GameRun.Server.Read(s =>
             {
-                s.AppData["achievements"] = "{\"datas\": [{\"id\": 2, \"g_id\": 1, \"stars\": 1, \"achievementname\": \"ach_2\", \"requirements\": {\"matches_won\": 1}, \"rewards\": {}}]}";
+                s.AppData["achievements"] = "{\"datas\": [{\"id\": 2, \"g_id\": 1, \"stars\": 1, \"achievementname\": \"ach_2\", \"requirements\": {\"matches_won\": 1}, \"rewards\": {\"gold\": 5}}]}";
                 s.Achievements.Add(achievement);
                 return s;
             });
@@ -198,11 +198,17 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.ACHIEVEMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(Services.Get<AchievementService>().CheckAchievementClaimable("ach_2"));
 
+                var loading = new System.Collections.Generic.List<bool>();
+                new EventListener().ListenForEvent(EGameEvents.TopUIView_ShowLoadingPanel, shown => { loading.Add((bool)shown); return null; });
                 events.SendEvent(EGameEvents.UI_ACHIEVEMENTS_ClaimReward, "ach_2");
                 Assert.True(Settle());
                 Assert.True(GameRun.Server.Read(s => s.Get(me).UnlockedAchievements.ContainsKey(901)));
                 Assert.Equal(5, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
                 Assert.True(Services.Get<AchievementService>().IsAchievementClaimed("ach_2"));
+                // The game shows the reward and its new balance, and drops its loading panel.
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                Assert.Equal(5, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                Assert.Equal(new[] { true, false }, loading);
             }
             finally
             {
