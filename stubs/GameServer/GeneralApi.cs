@@ -284,11 +284,16 @@ namespace GameServer
                 throw ApiError.BadRequest("bad_request", "body is missing");
             }
             var data = body["data"] as JsonObject;
+            int booked = StandInJson.Int(account.Data["client__lastCheckinMonth"]) == DateTime.Now.Month ? StandInJson.Int(account.Data["client__lastCheckinCount"]) : 0;
             if (data != null)
             {
                 foreach (var field in data)
                 {
                     account.Data[field.Key] = field.Value == null ? null : field.Value.DeepClone();
+                }
+                if (data["client__lastCheckinCount"] != null)
+                {
+                    CheckIn(account, booked);
                 }
             }
             foreach (string name in new[] { "appDisplayName", "username", "avatar", "email" })
@@ -308,6 +313,27 @@ namespace GameServer
                 }
             }
             return account.Data.DeepClone();
+        }
+
+        /// <summary>A check-in the client books (its count this month rising) on a day not checked in yet: the day's
+        /// calendar rewards are granted and the day is kept as the profile's calendar.</summary>
+        private void CheckIn(Account account, int booked)
+        {
+            int count = StandInJson.Int(account.Data["client__lastCheckinCount"]);
+            DateTime today = DateTime.Today;
+            JsonNode last = account.Data["calendar"]?["lastCheckin"];
+            if (count <= booked || StandInJson.Int(account.Data["client__lastCheckinMonth"]) != today.Month
+                || (last != null && StandInJson.Int(last["year"]) == today.Year && StandInJson.Int(last["month"]) == today.Month && StandInJson.Int(last["day"]) == today.Day))
+            {
+                return;
+            }
+            string text;
+            JsonArray rewards = State.AppData.TryGetValue("calendar_" + today.ToString("MM_yyyy"), out text) ? JsonNode.Parse(text)[count.ToString()] as JsonArray : null;
+            foreach (JsonObject change in rewards?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+            {
+                StandInJson.ApplyChange(State, account, change);
+            }
+            account.Data["calendar"] = new JsonObject { ["lastCheckin"] = new JsonObject { ["year"] = today.Year, ["month"] = today.Month, ["day"] = today.Day }, ["checkinCounter"] = count };
         }
 
         /// <summary>profiles/me/username: the name the player chose becomes the name others see

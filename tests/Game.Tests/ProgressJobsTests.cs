@@ -167,6 +167,15 @@ namespace Game.Tests
                 Assert.Single(Object.FindObjectsOfType<ELNONEX.UI.CalendarUI>(), c => c.gameObject.activeInHierarchy);
                 Assert.Equal(1, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinCount"]));
                 Assert.Equal(System.DateTime.Now.Month, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinMonth"]));
+                Assert.Equal(100, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["soft_currency"]));
+                Assert.Equal(100, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+
+                // A second visit the same day books and pays nothing.
+                MainUiManager.Instance.HideCalendarUI();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CalendarClicked, null);
+                Assert.True(Settle());
+                Assert.Equal(1, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinCount"]));
+                Assert.Equal(100, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
             }
             finally
             {

@@ -8,8 +8,7 @@ namespace ELNONEX
 	/// <summary>
 	/// The monthly check-in calendar: the rewards of each check-in day (calendar_MM_yyyy in app
 	/// data) and the player's check-ins this month, kept in the profile as the month of the last
-	/// check-in and the number of check-ins in that month. At most one check-in is counted for
-	/// each day of the month that has begun.
+	/// check-in and the number of check-ins in that month. At most one check-in is counted a day.
 	/// </summary>
 	public class CalendarService
 	{
@@ -39,11 +38,17 @@ namespace ELNONEX
 		}
 
 		/// <summary>
-		/// True while today's check-in is still to be rewarded.
+		/// True while today's check-in is still to be rewarded: none booked today (the profile's
+		/// calendar keeps the day of the last one).
 		/// </summary>
 		public bool IsGetReward()
 		{
 			if (m_calendarData == null || Services.Get<PlayerManager>().GetLocalPlayer(true) == null)
+			{
+				return false;
+			}
+			CalendarProcessDataRoot calendar = Services.Get<PlayerManager>().GetLocalPlayer(true).GetProfile().data.calendar;
+			if (calendar != null && calendar.lastCheckin != null && new DateTime(calendar.lastCheckin.year, calendar.lastCheckin.month, calendar.lastCheckin.day) == DateTime.Today)
 			{
 				return false;
 			}
@@ -61,7 +66,8 @@ namespace ELNONEX
 		}
 
 		/// <summary>
-		/// Books today's check-in into the profile.
+		/// Books today's check-in into the profile and credits the day's currencies to the balance
+		/// (the server grants the day's rewards as the check-in is booked).
 		/// </summary>
 		public void UpdateCheckInCounter()
 		{
@@ -72,6 +78,22 @@ namespace ELNONEX
 			LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer(true);
 			localPlayer.LatestChickinCount = GetBookedCheckins() + 1;
 			localPlayer.LatestChickinMonth = DateTime.Now.Month;
+			localPlayer.GetProfile().data.calendar = new CalendarProcessDataRoot { lastCheckin = new CalendarProcessData { year = DateTime.Now.Year, month = DateTime.Now.Month, day = DateTime.Now.Day }, checkinCounter = localPlayer.LatestChickinCount };
+			List<GetCalendarDataRequest.CalendarData> rewards;
+			if (m_calendarData.TryGetValue(localPlayer.LatestChickinCount.ToString(), out rewards))
+			{
+				foreach (GetCalendarDataRequest.CalendarData reward in rewards)
+				{
+					if (reward.target == "soft_currency")
+					{
+						localPlayer.AddCoin(reward.data);
+					}
+					else if (reward.target == "hard_currency")
+					{
+						localPlayer.AddGold(reward.data);
+					}
+				}
+			}
 			localPlayer.SendCalendarCheckinData();
 		}
 
