@@ -1447,7 +1447,7 @@ namespace GameServer
                 ["name"] = account.DisplayName,
                 ["rank"] = rank,
                 ["score"] = StandInJson.Int(account.Data["score"]),
-                ["won"] = StandInJson.Int(account.Data["won"]),
+                ["won"] = StandInJson.Int(account.Data[valueField.StartsWith("event_") ? valueField : "won"]),
                 ["lost"] = StandInJson.Int(account.Data["lost"]),
                 ["value"] = StandInJson.Int(account.Data[valueField]),
                 ["tier"] = StandInJson.Str(account.Data["event_tier"], string.Empty),
@@ -1464,10 +1464,10 @@ namespace GameServer
             int myIndex = me == null ? -1 : ranked.IndexOf(me);
             var board = new JsonObject
             {
-                ["me"] = myIndex < 0 ? null : Ranker(me, myIndex + 1, valueField),
-                ["top"] = StandInJson.Array(ranked.Skip(topOffset).Take(topMax).Select((a, i) => (JsonNode)Ranker(a, topOffset + i + 1, valueField))),
-                ["before"] = StandInJson.Array(myIndex < 0 ? new List<JsonNode>() : ranked.Take(myIndex).Skip(Math.Max(0, myIndex - before)).Select(a => (JsonNode)Ranker(a, ranked.IndexOf(a) + 1, valueField)).ToList()),
-                ["after"] = StandInJson.Array(myIndex < 0 ? new List<JsonNode>() : ranked.Skip(myIndex + 1).Take(after).Select(a => (JsonNode)Ranker(a, ranked.IndexOf(a) + 1, valueField)).ToList()),
+                ["me"] = myIndex < 0 ? null : Ranker(me, myIndex, valueField),
+                ["top"] = StandInJson.Array(ranked.Skip(topOffset).Take(topMax).Select((a, i) => (JsonNode)Ranker(a, topOffset + i, valueField))),
+                ["before"] = StandInJson.Array(myIndex < 0 ? new List<JsonNode>() : ranked.Take(myIndex).Skip(Math.Max(0, myIndex - before)).Select(a => (JsonNode)Ranker(a, ranked.IndexOf(a), valueField)).ToList()),
+                ["after"] = StandInJson.Array(myIndex < 0 ? new List<JsonNode>() : ranked.Skip(myIndex + 1).Take(after).Select(a => (JsonNode)Ranker(a, ranked.IndexOf(a), valueField)).ToList()),
                 ["friends"] = new JsonArray(),
             };
             return board;
@@ -1478,13 +1478,19 @@ namespace GameServer
             return name != null && name.Contains("coins") ? "weekly_won_coins" : "weekly_score";
         }
 
+        /// <summary>The board's id as the game counts them: 1 the top winners, 2 the weekly coins.</summary>
+        private static int BoardId(string name)
+        {
+            return ValueField(name) == "weekly_won_coins" ? 2 : 1;
+        }
+
         private JsonNode Leaderboard(ApiRequest request)
         {
             string name = request.Value("name");
             string field = ValueField(name);
             List<Account> ranked = Ranked(State.Accounts.Values, field);
             JsonObject board = Board(ranked, request.Account, field, request.QueryInt("topOffset", 0), request.QueryInt("topMax", 20), request.QueryInt("maxBeforeMe", 10), request.QueryInt("maxAfterMe", 10));
-            board["leaderboard"] = new JsonObject { ["name"] = name };
+            board["leaderboard"] = new JsonObject { ["id"] = BoardId(name), ["name"] = name };
             return board;
         }
 
@@ -1496,7 +1502,7 @@ namespace GameServer
             List<Account> ranked = Ranked(circle, field);
             JsonObject board = Board(ranked, account, field, 0, ranked.Count, 0, 0);
             board["friends"] = board["top"].DeepClone();
-            board["leaderboard"] = new JsonObject { ["name"] = request.Value("name") };
+            board["leaderboard"] = new JsonObject { ["id"] = BoardId(request.Value("name")), ["name"] = request.Value("name") };
             return board;
         }
 
@@ -1530,7 +1536,7 @@ namespace GameServer
                 {
                     ["userid"] = a.UserId,
                     ["tier"] = StandInJson.Str(a.Data["event_tier"], string.Empty),
-                    ["rank"] = ranked.IndexOf(a) + 1,
+                    ["rank"] = ranked.IndexOf(a),
                     ["won"] = StandInJson.Int(a.Data[field]),
                 });
             return new JsonObject { ["players"] = StandInJson.Array(players) };

@@ -16,17 +16,21 @@ namespace Game.Tests
     public class ProgressJobsTests
     {
         [Fact]
-        public void RankingsWinsTabShowsThePlayersTheStandInRanks()
+        public void RankingsTabsShowThePlayersTheStandInRanks()
         {
-            // A rival with more weekly points than the player: the top-winners board puts the rival first.
+            // A rival with more weekly points and event wins than the player, who won more coins this week.
             long rival = GameRun.Server.AddGuest("rank-rival", 2);
             long me = GameRun.Server.AddGuest("rank-guest", 2);
+            JsonObject tournament = AddEvent(73, "Rank Cup", -60000, 3600000);
             GameRun.Server.Read(s =>
             {
                 s.Get(rival).Data["weekly_score"] = 900000;
                 s.Get(rival).Data["won"] = 41;
+                s.Get(rival).Data["event_73_won"] = 5;
+                s.Get(rival).Data["weekly_won_coins"] = 300;
                 s.Get(me).Data["weekly_score"] = 800000;
                 s.Get(me).Data["won"] = 7;
+                s.Get(me).Data["weekly_won_coins"] = 500;
                 return s;
             });
             try
@@ -39,6 +43,17 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.Lobby_LeaderboardsClicked, null);
                 Assert.Equal(LobbyState.ETask.RANKINGS, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(Settle());
+
+                // The screen opens on the tournament tab: the event's players in order, with their event wins, first as 1.
+                Assert.True(view.GetRankingPlayerIndex(rival) < view.GetRankingPlayerIndex(me));
+                Assert.Equal("5", ViewText(view.GetRankerPlayerById(rival), "m_starText"));
+                Assert.Equal("1", ViewText(view.GetRankerPlayerById(rival), "m_rankText"));
+
+                // The coins tab ranks by coins.
+                events.SendEvent(EGameEvents.UI_RANKINGS_SLIVERS_TAB_CLICK, null);
+                Assert.True(Settle());
+                Assert.True(view.GetRankingPlayerIndex(me) < view.GetRankingPlayerIndex(rival));
+                Assert.Equal("500", view.GetRankerPlayerById(me).GetUserValue());
 
                 // The player opens the wins tab: the board is asked of the stand-in and its rows are shown.
                 int served = GameRun.Server.RequestLog.Count;
@@ -61,9 +76,11 @@ namespace Game.Tests
                     {
                         s.Get(userId).Data["weekly_score"] = 0;
                         s.Get(userId).Data["won"] = 0;
+                        s.Get(userId).Data["weekly_won_coins"] = 0;
                     }
                     return s;
                 });
+                RemoveEvent(tournament);
             }
         }
 

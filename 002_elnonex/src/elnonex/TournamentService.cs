@@ -87,6 +87,7 @@ namespace ELNONEX
 
 		private List<PlayerRankData> m_globalRank = new List<PlayerRankData>();
 		private List<PlayerRankData> m_friendRank = new List<PlayerRankData>();
+		private TRD.EventsRankData_Server m_topRankData;
 		private int m_pendingRankQueries;
 		private Action m_rankQueryCallback;
 		private GameEventListener m_eventListener;
@@ -506,6 +507,7 @@ namespace ELNONEX
 		private EventResult OnTopPlayersLoaded(object eventData)
 		{
 			TRD.EventsRankData_Server data = eventData as TRD.EventsRankData_Server;
+			m_topRankData = data;
 			m_globalRank = ToRankList(data != null ? data.top : null);
 			RankQueryAnswered();
 			return null;
@@ -529,7 +531,7 @@ namespace ELNONEX
 			if (m_pendingRankQueries == 0)
 			{
 				// The rank strip and the rankings screen fill their lists on this event.
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotEventsTopRank, null);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotEventsTopRank, m_topRankData);
 			}
 			if (m_pendingRankQueries == 0 && m_rankQueryCallback != null)
 			{
