@@ -77,6 +77,16 @@ namespace Launcher
                     new GameObject("Tab" + i).AddComponent<BaseTab>().transform.SetParent(tabs.transform, false);
                 }
             };
+            // The tournament screen's rank-up panel, hidden until a rank-up plays, holds its five diamonds (each a fill and an
+            // animator) and its tier sprites.
+            Host.PrefabContent[typeof(TournamentView)] = tournament =>
+            {
+                ((GameObject)typeof(TournamentView).GetField("m_rankUpUIGamObject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tournament)).SetActive(false);
+                Entries(tournament, "m_diamondGameObject", Enumerable.Range(0, 5).Select(i => "Diamond" + i).ToArray());
+                Entries(tournament, "m_diamondFillGameObject", Enumerable.Range(0, 5).Select(i => "DiamondFill" + i).ToArray());
+                Entries(tournament, "m_diamondAnimators", Enumerable.Range(0, 5).Select(i => "DiamondAnim" + i).ToArray());
+                Entries(tournament, "m_rankUpSpritesImage", "RankUpSprite0", "RankUpSprite1");
+            };
             // The lobby's rank strip holds its ten portrait slots.
             Host.PrefabContent[typeof(MainRankView)] = strip => Entries(strip, "m_profileImageViews", Enumerable.Range(0, 10).Select(i => "Profile" + i).ToArray());
             // The garage side bar's pages keep their item template hidden.

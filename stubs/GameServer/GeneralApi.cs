@@ -530,7 +530,23 @@ namespace GameServer
             {
                 events = events.Where(e => StandInJson.Long(e["endtime"], long.MaxValue) >= now);
             }
-            return StandInJson.Array(events.Take(max));
+            return StandInJson.Array(events.Take(max).Select(e => Participation((JsonObject)e.DeepClone(), request.Account)));
+        }
+
+        /// <summary>The asking player's standing in the event: tier (the number of event_tier, 10 the lowest) and wins.</summary>
+        private static JsonObject Participation(JsonObject tournament, Account account)
+        {
+            if (account != null)
+            {
+                int tier;
+                string tierName = StandInJson.Str(account.Data["event_tier"], string.Empty);
+                tournament["participationData"] = new JsonObject
+                {
+                    ["tier"] = int.TryParse(new string(tierName.Where(char.IsDigit).ToArray()), out tier) ? tier : 10,
+                    ["wins"] = StandInJson.Int(account.Data["event_" + tournament["id"] + "_won"]),
+                };
+            }
+            return tournament;
         }
 
         // ------------------------------------------------------------------ friends

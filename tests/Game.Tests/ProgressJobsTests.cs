@@ -88,7 +88,11 @@ namespace Game.Tests
         static JsonObject AddEvent(int id, string name, long startOffset, long endOffset)
         {
             long now = GameServer.GameServerState.Now();
-            var tournament = new JsonObject { ["id"] = id, ["starttime"] = now + startOffset, ["endtime"] = now + endOffset, ["translated"] = new JsonObject { ["name"] = name } };
+            var tournament = new JsonObject
+            {
+                ["id"] = id, ["starttime"] = now + startOffset, ["endtime"] = now + endOffset, ["translated"] = new JsonObject { ["name"] = name },
+                ["data"] = new JsonObject { ["tiers"] = new JsonArray { new JsonObject { ["tier"] = 10, ["wins_2_level"] = 5 } } },
+            };
             GameRun.Server.Read(s => { s.Events.Add(tournament); return s; });
             return tournament;
         }
@@ -101,10 +105,14 @@ namespace Game.Tests
         [Fact]
         public void TournamentScreenShowsTheStandInsRunningEventAndReadsItsLeaderboards()
         {
+            // The player has won 3 matches in the event: the lobby is reached with no tier-up shown.
             JsonObject tournament = AddEvent(71, "Spring Cup", -60000, 3600000);
+            long me = GameRun.Server.AddGuest("tour-guest", 2);
+            GameRun.Server.Read(s => s.Get(me).Data["event_71_won"] = 3);
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("tour-guest"));
+                Assert.Equal(3, Services.Get<TournamentService>().PlayerTournamenInfo.StarNum);
                 Assert.True(Settle());
                 EventManager events = Services.Get<EventManager>();
                 int served = GameRun.Server.RequestLog.Count;
@@ -117,6 +125,7 @@ namespace Game.Tests
                 TournamentView view = MainUiManager.Instance.GetUi<TournamentView>("converted/TournamentUi.prefab");
                 Assert.Equal("Spring Cup", ViewText(view, "m_seasonNameText"));
                 Assert.Equal(GameRun.Server.Read(s => s.FindByDevice("tour-guest").DisplayName), ViewText(view, "m_profileUserName"));
+                Assert.False(((GameObject)typeof(TournamentView).GetField("m_rankUpUIGamObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).activeSelf);
             }
             finally
             {

@@ -88,6 +88,7 @@ namespace ELNONEX
 		private List<PlayerRankData> m_globalRank = new List<PlayerRankData>();
 		private List<PlayerRankData> m_friendRank = new List<PlayerRankData>();
 		private TRD.EventsRankData_Server m_topRankData;
+		private bool m_hasPlayerInfo;
 		private int m_pendingRankQueries;
 		private Action m_rankQueryCallback;
 		private GameEventListener m_eventListener;
@@ -155,6 +156,13 @@ namespace ELNONEX
 			{
 				PlayerTournamenInfo.TierNum = LOWEST_TIER;
 				PlayerTournamenInfo.StarNum = 0;
+			}
+			// The first read has nothing earlier to compare with: the standing counts as seen.
+			if (!m_hasPlayerInfo)
+			{
+				m_hasPlayerInfo = true;
+				PlayerTournamenInfo.LastTierNum = PlayerTournamenInfo.TierNum;
+				PlayerTournamenInfo.LastStarNum = PlayerTournamenInfo.StarNum;
 			}
 		}
 
