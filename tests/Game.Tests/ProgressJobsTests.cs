@@ -126,6 +126,21 @@ namespace Game.Tests
                 Assert.Equal("Spring Cup", ViewText(view, "m_seasonNameText"));
                 Assert.Equal(GameRun.Server.Read(s => s.FindByDevice("tour-guest").DisplayName), ViewText(view, "m_profileUserName"));
                 Assert.False(((GameObject)typeof(TournamentView).GetField("m_rankUpUIGamObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).activeSelf);
+
+                // Its leaderboard button opens the rankings, whose back returns to it; the HUD's back and its own back
+                // return to the lobby.
+                events.SendEvent(EGameEvents.UI_Tournament_OnLeaderboardClick, null);
+                Assert.Equal(LobbyState.ETask.RANKINGS, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+                Assert.Equal(LobbyState.ETask.TOURNAMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                events.SendEvent(EGameEvents.UI_Lobby_TournamentClicked, null);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_Tournament_OnBackClick, null);
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
             }
             finally
             {
@@ -171,6 +186,15 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => Services.Get<TournamentService>().PlayerEventFinishReward != null, 300));
                 Assert.Equal(50, Services.Get<TournamentService>().PlayerEventFinishReward.rewardData.PartsRewardNum);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.Get(me).Data["client__tournamentRank"])) == 3, 300));
+
+                // The lobby shows the placement and the parts; Collect claims the gift.
+                ELNONEX.UI.EventsFinishRewardPopup popup = null;
+                Assert.True(GameRun.StepUntil(() => (popup = Object.FindObjectOfType<ELNONEX.UI.EventsFinishRewardPopup>()) != null, 300));
+                Assert.Equal("3RD", TmpText(popup, "m_rankTxt"));
+                Assert.Equal("50", TmpText(popup, "m_goldTxt"));
+                popup.OnClickCollect();
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
+                Assert.True(GameRun.StepUntil(() => Services.Get<TournamentService>().PlayerEventFinishReward == null, 300));
             }
             finally
             {
@@ -280,6 +304,11 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        static string TmpText(object view, string field)
+        {
+            return ((TMPro.TextMeshProUGUI)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text;
         }
 
         static string ViewText(object view, string field)

@@ -432,7 +432,7 @@ namespace ELNONEX
 		}
 
 		/// <summary>
-		/// An ended event leaves its reward as a gift; it is kept for the lobby to show.
+		/// An ended event leaves its reward as a gift; it is kept and shown once.
 		/// </summary>
 		private EventResult OnGiftList(object eventData)
 		{
@@ -447,6 +447,7 @@ namespace ELNONEX
 				{
 					continue;
 				}
+				bool shown = PlayerEventFinishReward != null && PlayerEventFinishReward.giftId == gifts[i].id;
 				EventFinishPlayerReward reward = new EventFinishPlayerReward();
 				reward.giftId = gifts[i].id;
 				reward.PlayerRank = gifts[i].data != null ? gifts[i].data.placement : 0;
@@ -457,16 +458,24 @@ namespace ELNONEX
 				}
 				PlayerEventFinishReward = reward;
 				Services.Get<EventManager>().SendEvent((int)EGameEvents.Tournament_GetEventFinishReward, reward);
+				if (!shown)
+				{
+					ShowEventEndUI();
+				}
 				break;
 			}
 			return null;
 		}
 
+		/// <summary>
+		/// The rank and rewards of the ended event; its Collect claims the gift.
+		/// </summary>
 		public void ShowEventEndUI()
 		{
 			if (PlayerEventFinishReward != null)
 			{
-				PopupManager.Instance.ShowEventsFinishRewardUI(PlayerEventFinishReward);
+				EventFinishPlayerReward reward = PlayerEventFinishReward;
+				PopupManager.Instance.LoadFromResThenShowWindowAsync<ELNONEX.UI.EventsFinishRewardPopup>("Assets/Bundles/UIPrefabs/Popup/EventsFinishRewardPopup.prefab", popup => popup.Init(reward), "ui_tournament");
 			}
 		}
 

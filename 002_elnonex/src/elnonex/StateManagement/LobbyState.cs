@@ -389,6 +389,7 @@ namespace ELNONEX.StateManagement
 
 			ListenForEvent(EGameEvents.MainGame_CheckLaunchURL, OnCheckLaunchUrl);
 			ListenForEvent(EGameEvents.UI_Lobby_TournamentClicked, OnTournamentClick);
+			ListenForEvent(EGameEvents.UI_Tournament_OnAnimationClose, OnLobbyUIClicked);
 			ListenForEvent(EGameEvents.Lobby_ShareCodeClicked, OnShareCodeClicked);
 
 			ListenForEvent(EGameEvents.RTA_MatchMaking_Started, OnMatckMakingStarted);
