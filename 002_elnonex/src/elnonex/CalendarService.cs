@@ -47,8 +47,8 @@ namespace ELNONEX
 			{
 				return false;
 			}
-			CalendarProcessDataRoot calendar = Services.Get<PlayerManager>().GetLocalPlayer(true).GetProfile().data.calendar;
-			if (calendar != null && calendar.lastCheckin != null && new DateTime(calendar.lastCheckin.year, calendar.lastCheckin.month, calendar.lastCheckin.day) == DateTime.Today)
+			CalendarProcessData last = Services.Get<PlayerManager>().GetLocalPlayer(true).GetProfile().data.calendar?.lastCheckin;
+			if (last != null && last.year == DateTime.Now.Year && last.month == DateTime.Now.Month && last.day == DateTime.Now.Day)
 			{
 				return false;
 			}

@@ -579,7 +579,7 @@ namespace ELNONEX
 			{
 				PlayerRankData row = new PlayerRankData();
 				row.userid = -(i + 1);
-				row.rank = start + i + 1;
+				row.rank = start + i;
 				row.name = string.Format("Test {0}", i + 1);
 				row.tier = TierGroup(LOWEST_TIER);
 				m_globalRank.Add(row);
