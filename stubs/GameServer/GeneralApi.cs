@@ -284,11 +284,16 @@ namespace GameServer
                 throw ApiError.BadRequest("bad_request", "body is missing");
             }
             var data = body["data"] as JsonObject;
+            int booked = StandInJson.Int(account.Data["client__lastCheckinMonth"]) == DateTime.Now.Month ? StandInJson.Int(account.Data["client__lastCheckinCount"]) : 0;
             if (data != null)
             {
                 foreach (var field in data)
                 {
                     account.Data[field.Key] = field.Value == null ? null : field.Value.DeepClone();
+                }
+                if (data["client__lastCheckinCount"] != null)
+                {
+                    CheckIn(account, booked);
                 }
             }
             foreach (string name in new[] { "appDisplayName", "username", "avatar", "email" })
@@ -308,6 +313,27 @@ namespace GameServer
                 }
             }
             return account.Data.DeepClone();
+        }
+
+        /// <summary>A check-in the client books (its count this month rising) on a day not checked in yet: the day's
+        /// calendar rewards are granted and the day is kept as the profile's calendar.</summary>
+        private void CheckIn(Account account, int booked)
+        {
+            int count = StandInJson.Int(account.Data["client__lastCheckinCount"]);
+            DateTime today = DateTime.Today;
+            JsonNode last = account.Data["calendar"]?["lastCheckin"];
+            if (count <= booked || StandInJson.Int(account.Data["client__lastCheckinMonth"]) != today.Month
+                || (last != null && StandInJson.Int(last["year"]) == today.Year && StandInJson.Int(last["month"]) == today.Month && StandInJson.Int(last["day"]) == today.Day))
+            {
+                return;
+            }
+            string text;
+            JsonArray rewards = State.AppData.TryGetValue("calendar_" + today.ToString("MM_yyyy"), out text) ? JsonNode.Parse(text)[count.ToString()] as JsonArray : null;
+            foreach (JsonObject change in rewards?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+            {
+                StandInJson.ApplyChange(State, account, change);
+            }
+            account.Data["calendar"] = new JsonObject { ["lastCheckin"] = new JsonObject { ["year"] = today.Year, ["month"] = today.Month, ["day"] = today.Day }, ["checkinCounter"] = count };
         }
 
         /// <summary>profiles/me/username: the name the player chose becomes the name others see
@@ -504,7 +530,23 @@ namespace GameServer
             {
                 events = events.Where(e => StandInJson.Long(e["endtime"], long.MaxValue) >= now);
             }
-            return StandInJson.Array(events.Take(max));
+            return StandInJson.Array(events.Take(max).Select(e => Participation((JsonObject)e.DeepClone(), request.Account)));
+        }
+
+        /// <summary>The asking player's standing in the event: tier (the number of event_tier, 10 the lowest) and wins.</summary>
+        private static JsonObject Participation(JsonObject tournament, Account account)
+        {
+            if (account != null)
+            {
+                int tier;
+                string tierName = StandInJson.Str(account.Data["event_tier"], string.Empty);
+                tournament["participationData"] = new JsonObject
+                {
+                    ["tier"] = int.TryParse(new string(tierName.Where(char.IsDigit).ToArray()), out tier) ? tier : 10,
+                    ["wins"] = StandInJson.Int(account.Data["event_" + tournament["id"] + "_won"]),
+                };
+            }
+            return tournament;
         }
 
         // ------------------------------------------------------------------ friends
@@ -765,6 +807,10 @@ namespace GameServer
                 {
                     continue;
                 }
+                if (!RequirementsMet(account, StandInJson.Str(achievement["name"])))
+                {
+                    throw ApiError.BadRequest("requirements_not_met", "achievement " + id);
+                }
                 any = true;
                 account.UnlockedAchievements[(int)id] = GameServerState.NowText();
                 var changes = achievement["changes"] as JsonArray;
@@ -781,6 +827,31 @@ namespace GameServer
                 throw ApiError.BadRequest("already_unlocked");
             }
             return new JsonObject { ["changes"] = applied };
+        }
+
+        /// <summary>The appdata achievement's requirements that the profile holds: counts reached, a rank or tier
+        /// (1 the best) held at or above it.</summary>
+        private bool RequirementsMet(Account account, string name)
+        {
+            string text;
+            JsonArray datas = State.AppData.TryGetValue("achievements", out text) ? JsonNode.Parse(text)["datas"] as JsonArray : null;
+            JsonObject requirements = datas?.OfType<JsonObject>().FirstOrDefault(d => StandInJson.Str(d["achievementname"]) == name)?["requirements"] as JsonObject;
+            var fields = new Dictionary<string, string>
+            {
+                ["matches_won"] = "won", ["win_streak"] = "client__maxWonStreak", ["won_car_count"] = "client__wonCarCount",
+                ["friend_matches_started"] = "client__friendMatchesStarted", ["car_level_up"] = "client__maxCarLevel",
+                ["car_count_level_10"] = "client__Level10CarCount", ["career_level_played"] = "client__careerModePlayedTimes",
+                ["rank"] = "client__tournamentRank", ["tier"] = "client__tournamentTier",
+            };
+            foreach (KeyValuePair<string, JsonNode> requirement in requirements ?? new JsonObject())
+            {
+                int needed = StandInJson.Int(requirement.Value), held = fields.ContainsKey(requirement.Key) ? StandInJson.Int(account.Data[fields[requirement.Key]]) : needed;
+                if (needed != 0 && (requirement.Key == "rank" || requirement.Key == "tier" ? held == 0 || held > needed : held < needed))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         // ------------------------------------------------------------------ chat, iap, push, coupons, daily reward

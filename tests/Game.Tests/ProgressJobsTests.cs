@@ -16,17 +16,21 @@ namespace Game.Tests
     public class ProgressJobsTests
     {
         [Fact]
-        public void RankingsWinsTabShowsThePlayersTheStandInRanks()
+        public void RankingsTabsShowThePlayersTheStandInRanks()
         {
-            // A rival with more weekly points than the player: the top-winners board puts the rival first.
+            // A rival with more weekly points and event wins than the player, who won more coins this week.
             long rival = GameRun.Server.AddGuest("rank-rival", 2);
             long me = GameRun.Server.AddGuest("rank-guest", 2);
+            JsonObject tournament = AddEvent(73, "Rank Cup", -60000, 3600000);
             GameRun.Server.Read(s =>
             {
                 s.Get(rival).Data["weekly_score"] = 900000;
                 s.Get(rival).Data["won"] = 41;
+                s.Get(rival).Data["event_73_won"] = 5;
+                s.Get(rival).Data["weekly_won_coins"] = 300;
                 s.Get(me).Data["weekly_score"] = 800000;
                 s.Get(me).Data["won"] = 7;
+                s.Get(me).Data["weekly_won_coins"] = 500;
                 return s;
             });
             try
@@ -39,6 +43,17 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.Lobby_LeaderboardsClicked, null);
                 Assert.Equal(LobbyState.ETask.RANKINGS, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(Settle());
+
+                // The screen opens on the tournament tab: the event's players in order, with their event wins, first as 1.
+                Assert.True(view.GetRankingPlayerIndex(rival) < view.GetRankingPlayerIndex(me));
+                Assert.Equal("5", ViewText(view.GetRankerPlayerById(rival), "m_starText"));
+                Assert.Equal("1", ViewText(view.GetRankerPlayerById(rival), "m_rankText"));
+
+                // The coins tab ranks by coins.
+                events.SendEvent(EGameEvents.UI_RANKINGS_SLIVERS_TAB_CLICK, null);
+                Assert.True(Settle());
+                Assert.True(view.GetRankingPlayerIndex(me) < view.GetRankingPlayerIndex(rival));
+                Assert.Equal("500", view.GetRankerPlayerById(me).GetUserValue());
 
                 // The player opens the wins tab: the board is asked of the stand-in and its rows are shown.
                 int served = GameRun.Server.RequestLog.Count;
@@ -61,9 +76,11 @@ namespace Game.Tests
                     {
                         s.Get(userId).Data["weekly_score"] = 0;
                         s.Get(userId).Data["won"] = 0;
+                        s.Get(userId).Data["weekly_won_coins"] = 0;
                     }
                     return s;
                 });
+                RemoveEvent(tournament);
             }
         }
 
@@ -71,7 +88,11 @@ namespace Game.Tests
         static JsonObject AddEvent(int id, string name, long startOffset, long endOffset)
         {
             long now = GameServer.GameServerState.Now();
-            var tournament = new JsonObject { ["id"] = id, ["starttime"] = now + startOffset, ["endtime"] = now + endOffset, ["translated"] = new JsonObject { ["name"] = name } };
+            var tournament = new JsonObject
+            {
+                ["id"] = id, ["starttime"] = now + startOffset, ["endtime"] = now + endOffset, ["translated"] = new JsonObject { ["name"] = name },
+                ["data"] = new JsonObject { ["tiers"] = new JsonArray { new JsonObject { ["tier"] = 10, ["wins_2_level"] = 5 } } },
+            };
             GameRun.Server.Read(s => { s.Events.Add(tournament); return s; });
             return tournament;
         }
@@ -84,10 +105,14 @@ namespace Game.Tests
         [Fact]
         public void TournamentScreenShowsTheStandInsRunningEventAndReadsItsLeaderboards()
         {
+            // The player has won 3 matches in the event: the lobby is reached with no tier-up shown.
             JsonObject tournament = AddEvent(71, "Spring Cup", -60000, 3600000);
+            long me = GameRun.Server.AddGuest("tour-guest", 2);
+            GameRun.Server.Read(s => s.Get(me).Data["event_71_won"] = 3);
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("tour-guest"));
+                Assert.Equal(3, Services.Get<TournamentService>().PlayerTournamenInfo.StarNum);
                 Assert.True(Settle());
                 EventManager events = Services.Get<EventManager>();
                 int served = GameRun.Server.RequestLog.Count;
@@ -100,6 +125,22 @@ namespace Game.Tests
                 TournamentView view = MainUiManager.Instance.GetUi<TournamentView>("converted/TournamentUi.prefab");
                 Assert.Equal("Spring Cup", ViewText(view, "m_seasonNameText"));
                 Assert.Equal(GameRun.Server.Read(s => s.FindByDevice("tour-guest").DisplayName), ViewText(view, "m_profileUserName"));
+                Assert.False(((GameObject)typeof(TournamentView).GetField("m_rankUpUIGamObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).activeSelf);
+
+                // Its leaderboard button opens the rankings, whose back returns to it; the HUD's back and its own back
+                // return to the lobby.
+                events.SendEvent(EGameEvents.UI_Tournament_OnLeaderboardClick, null);
+                Assert.Equal(LobbyState.ETask.RANKINGS, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+                Assert.Equal(LobbyState.ETask.TOURNAMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                events.SendEvent(EGameEvents.UI_Lobby_TournamentClicked, null);
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_Tournament_OnBackClick, null);
+                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
             }
             finally
             {
@@ -145,6 +186,15 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => Services.Get<TournamentService>().PlayerEventFinishReward != null, 300));
                 Assert.Equal(50, Services.Get<TournamentService>().PlayerEventFinishReward.rewardData.PartsRewardNum);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.Get(me).Data["client__tournamentRank"])) == 3, 300));
+
+                // The lobby shows the placement and the parts; Collect claims the gift.
+                ELNONEX.UI.EventsFinishRewardPopup popup = null;
+                Assert.True(GameRun.StepUntil(() => (popup = Object.FindObjectOfType<ELNONEX.UI.EventsFinishRewardPopup>()) != null, 300));
+                Assert.Equal("3RD", TmpText(popup, "m_rankTxt"));
+                Assert.Equal("50", TmpText(popup, "m_goldTxt"));
+                popup.OnClickCollect();
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
+                Assert.True(GameRun.StepUntil(() => Services.Get<TournamentService>().PlayerEventFinishReward == null, 300));
             }
             finally
             {
@@ -167,6 +217,15 @@ namespace Game.Tests
                 Assert.Single(Object.FindObjectsOfType<ELNONEX.UI.CalendarUI>(), c => c.gameObject.activeInHierarchy);
                 Assert.Equal(1, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinCount"]));
                 Assert.Equal(System.DateTime.Now.Month, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinMonth"]));
+                Assert.Equal(100, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["soft_currency"]));
+                Assert.Equal(100, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+
+                // A second visit the same day books and pays nothing.
+                MainUiManager.Instance.HideCalendarUI();
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CalendarClicked, null);
+                Assert.True(Settle());
+                Assert.Equal(1, GameRun.Server.Read(s => (int)s.FindByDevice("calendar-guest").Data["client__lastCheckinCount"]));
+                Assert.Equal(100, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
             }
             finally
             {
@@ -183,7 +242,7 @@ namespace Game.Tests
             var achievement = new JsonObject { ["id"] = 901, ["name"] = "ach_2", ["changes"] = new JsonArray { new JsonObject { ["kind"] = "add", ["target"] = "hard_currency", ["data"] = "5" } } };
             GameRun.Server.Read(s =>
             {
-                s.AppData["achievements"] = "{\"datas\": [{\"id\": 2, \"g_id\": 1, \"stars\": 1, \"achievementname\": \"ach_2\", \"requirements\": {\"matches_won\": 1}, \"rewards\": {}}]}";
+                s.AppData["achievements"] = "{\"datas\": [{\"id\": 2, \"g_id\": 1, \"stars\": 1, \"achievementname\": \"ach_2\", \"requirements\": {\"matches_won\": 1}, \"rewards\": {\"gold\": 5}}]}";
                 s.Achievements.Add(achievement);
                 return s;
             });
@@ -198,11 +257,17 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.ACHIEVEMENT, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(Services.Get<AchievementService>().CheckAchievementClaimable("ach_2"));
 
+                var loading = new System.Collections.Generic.List<bool>();
+                new EventListener().ListenForEvent(EGameEvents.TopUIView_ShowLoadingPanel, shown => { loading.Add((bool)shown); return null; });
                 events.SendEvent(EGameEvents.UI_ACHIEVEMENTS_ClaimReward, "ach_2");
                 Assert.True(Settle());
                 Assert.True(GameRun.Server.Read(s => s.Get(me).UnlockedAchievements.ContainsKey(901)));
                 Assert.Equal(5, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
                 Assert.True(Services.Get<AchievementService>().IsAchievementClaimed("ach_2"));
+                // The game shows the reward and its new balance, and drops its loading panel.
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
+                Assert.Equal(5, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                Assert.Equal(new[] { true, false }, loading);
             }
             finally
             {
@@ -239,6 +304,11 @@ namespace Game.Tests
             {
                 GameRun.Reset();
             }
+        }
+
+        static string TmpText(object view, string field)
+        {
+            return ((TMPro.TextMeshProUGUI)view.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text;
         }
 
         static string ViewText(object view, string field)

@@ -87,6 +87,8 @@ namespace ELNONEX
 
 		private List<PlayerRankData> m_globalRank = new List<PlayerRankData>();
 		private List<PlayerRankData> m_friendRank = new List<PlayerRankData>();
+		private TRD.EventsRankData_Server m_topRankData;
+		private bool m_hasPlayerInfo;
 		private int m_pendingRankQueries;
 		private Action m_rankQueryCallback;
 		private GameEventListener m_eventListener;
@@ -154,6 +156,13 @@ namespace ELNONEX
 			{
 				PlayerTournamenInfo.TierNum = LOWEST_TIER;
 				PlayerTournamenInfo.StarNum = 0;
+			}
+			// The first read has nothing earlier to compare with: the standing counts as seen.
+			if (!m_hasPlayerInfo)
+			{
+				m_hasPlayerInfo = true;
+				PlayerTournamenInfo.LastTierNum = PlayerTournamenInfo.TierNum;
+				PlayerTournamenInfo.LastStarNum = PlayerTournamenInfo.StarNum;
 			}
 		}
 
@@ -423,7 +432,7 @@ namespace ELNONEX
 		}
 
 		/// <summary>
-		/// An ended event leaves its reward as a gift; it is kept for the lobby to show.
+		/// An ended event leaves its reward as a gift; it is kept and shown once.
 		/// </summary>
 		private EventResult OnGiftList(object eventData)
 		{
@@ -438,6 +447,7 @@ namespace ELNONEX
 				{
 					continue;
 				}
+				bool shown = PlayerEventFinishReward != null && PlayerEventFinishReward.giftId == gifts[i].id;
 				EventFinishPlayerReward reward = new EventFinishPlayerReward();
 				reward.giftId = gifts[i].id;
 				reward.PlayerRank = gifts[i].data != null ? gifts[i].data.placement : 0;
@@ -448,16 +458,24 @@ namespace ELNONEX
 				}
 				PlayerEventFinishReward = reward;
 				Services.Get<EventManager>().SendEvent((int)EGameEvents.Tournament_GetEventFinishReward, reward);
+				if (!shown)
+				{
+					ShowEventEndUI();
+				}
 				break;
 			}
 			return null;
 		}
 
+		/// <summary>
+		/// The rank and rewards of the ended event; its Collect claims the gift.
+		/// </summary>
 		public void ShowEventEndUI()
 		{
 			if (PlayerEventFinishReward != null)
 			{
-				PopupManager.Instance.ShowEventsFinishRewardUI(PlayerEventFinishReward);
+				EventFinishPlayerReward reward = PlayerEventFinishReward;
+				PopupManager.Instance.LoadFromResThenShowWindowAsync<ELNONEX.UI.EventsFinishRewardPopup>("Assets/Bundles/UIPrefabs/Popup/EventsFinishRewardPopup.prefab", popup => popup.Init(reward), "ui_tournament");
 			}
 		}
 
@@ -506,6 +524,7 @@ namespace ELNONEX
 		private EventResult OnTopPlayersLoaded(object eventData)
 		{
 			TRD.EventsRankData_Server data = eventData as TRD.EventsRankData_Server;
+			m_topRankData = data;
 			m_globalRank = ToRankList(data != null ? data.top : null);
 			RankQueryAnswered();
 			return null;
@@ -529,7 +548,7 @@ namespace ELNONEX
 			if (m_pendingRankQueries == 0)
 			{
 				// The rank strip and the rankings screen fill their lists on this event.
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotEventsTopRank, null);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotEventsTopRank, m_topRankData);
 			}
 			if (m_pendingRankQueries == 0 && m_rankQueryCallback != null)
 			{
@@ -560,7 +579,7 @@ namespace ELNONEX
 			{
 				PlayerRankData row = new PlayerRankData();
 				row.userid = -(i + 1);
-				row.rank = start + i + 1;
+				row.rank = start + i;
 				row.name = string.Format("Test {0}", i + 1);
 				row.tier = TierGroup(LOWEST_TIER);
 				m_globalRank.Add(row);
