@@ -2598,7 +2598,7 @@ public enum EGameEvents
 	UI_FTUE_END = FTUE_NEXT_STEP,
 	UI_FriendShowTextStatus = Friend_ShowTextStatus,
 	UI_GameResult_Continue = MainGame_BackToLobby,
-	UI_Garage_BottombarClosed = UI_Garage_BottombarClose,
+	UI_Garage_BottombarClosed = UI_Garage_BottombarClose_Platform,
 	UI_Garage_ShowLuckyGacha = UI_SHOW_GACHA_SELECT_UI,
 	UI_NewsCenter_GoToCreateMatch = UI_NewsCenter_GoToCreateMatchClicked,
 	UI_OpenUI = Lobby_ChangeUITask,

@@ -34,6 +34,7 @@ namespace Game.Tests
 
                 Assert.True(GameRun.StepUntil(() => SelectedUnit("garage-guest") == unitId, 300));
                 Assert.Equal(2, Services.Get<PlayerManager>().GetLocalPlayer().GetSelectedCarId());
+                AssertBackToLobbyHome(events);
             }
             finally
             {
@@ -64,6 +65,15 @@ namespace Game.Tests
             {
                 RemoveSecondCar(appData);
             }
+        }
+
+        /// <summary>Once the garage's bar has slid, the back button leaves the garage for the lobby home, which shows again.</summary>
+        static void AssertBackToLobbyHome(EventManager events)
+        {
+            Assert.True(GameRun.StepUntil(() => !Object.FindObjectsOfType<GarageBottomBarView>().Single().IsBarMoving(), 60));
+            events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+            Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+            Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<LobbyView>().Single().gameObject.activeInHierarchy, 60));
         }
 
         /// <summary>Gives car id 2 (a sports_A model) its resource setting; returns what the sections were.</summary>
@@ -144,6 +154,10 @@ namespace Game.Tests
 
                 Assert.True(Settle());
                 Assert.Equal("wheel_gold", GameRun.Server.Read(s => StandInJson.Str(account.Data["client__selectedWheelSku"], null)));
+
+                // The player closes the side bar, then leaves the garage by the back button.
+                events.SendEvent(EGameEvents.UI_Garage_LeftSidebarClose, null);
+                AssertBackToLobbyHome(events);
             }
             finally
             {

@@ -558,8 +558,8 @@ namespace ELNONEX.Tasks
 		{
 			// While a gacha buy case or the main gacha popup is open, closing the sidebar is
 			// ignored and all sidebar state stays as it is.
-			bool isGachaBuyCase = (bool)ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_GachaBuyCase_IsOpen).Response;
-			bool isGachaPopup = (bool)ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.Gacha_IsMainGachaPopupOpen).Response;
+			bool isGachaBuyCase = (bool)(ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.UI_GachaBuyCase_IsOpen)?.Response ?? false);
+			bool isGachaPopup = (bool)(ELNONEX.Utils.Services.Get<EventManager> ().SendEvent (EGameEvents.Gacha_IsMainGachaPopupOpen)?.Response ?? false);
             if (isGachaBuyCase||isGachaPopup)
                return null;			
 			m_leftSideBarOpen = false;//沒有打開sidebar的時候可以進入touchrange吃操作

@@ -272,7 +272,7 @@ namespace ELNONEX.UI.Tasks
         {
             // When the top-bar task reports it owns the screen, the left-sidebar close is left to
             // it and this bar stays hidden.
-            bool isFirstTask = (bool)Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_IsOwnTopBarTask).Response;
+            bool isFirstTask = (bool)(Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_IsOwnTopBarTask)?.Response ?? false);
             if(isFirstTask)
             {   
                 return null;
@@ -290,7 +290,7 @@ namespace ELNONEX.UI.Tasks
         EventResult OnBottomClose(object eventData)
         {
             // Same ownership check as OnLeftSideClose.
-            bool isFirstTask = (bool)Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_IsOwnTopBarTask).Response;
+            bool isFirstTask = (bool)(Services.Get<EventManager> ().SendEvent (EGameEvents.UI_Garage_IsOwnTopBarTask)?.Response ?? false);
             if(isFirstTask)
             {    
                 return null;
