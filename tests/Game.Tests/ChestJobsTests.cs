@@ -175,11 +175,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The guest's first car, with the default trail, stands on the lobby's podium.</summary>
+        /// <summary>The guest's first car stands on the lobby's podium.</summary>
         static void PutCarOnPodium(Account account)
         {
             account.Data["client__selectedCarUnitId"] = account.Inventory[1][0]["unitId"].DeepClone();
-            account.Data["client__selectedBoostItemId"] = 2;
         }
 
         /// <summary>Whether the lobby's chest slot shows the part of the given state alone (one of the slot's parents).</summary>

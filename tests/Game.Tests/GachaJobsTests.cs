@@ -74,8 +74,7 @@ namespace Game.Tests
             GameRun.Server.Read(s =>
             {
                 Account account = s.FindByDevice("gacha-guest");
-                account.Data["client__selectedCarUnitId"] = account.Inventory[1][0]["unitId"].DeepClone();
-                return account.Data["client__selectedBoostItemId"] = 2;
+                return account.Data["client__selectedCarUnitId"] = account.Inventory[1][0]["unitId"].DeepClone();
             });
             try
             {
