@@ -511,7 +511,8 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
     private void OnLoadCarShadowFinish(AssetbundleAssets res, string assetName, object userData)
     {
         GameObject prefab = res.asset as GameObject;
-        if (prefab == null)
+        // A car destroyed while its shadow loaded (the platform's show-effect copy) takes none.
+        if (prefab == null || this == null)
         {
             return;
         }

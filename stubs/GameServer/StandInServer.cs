@@ -75,7 +75,7 @@ namespace GameServer
             "assets/bundles/car/sedan/sedan", "assets/bundles/car/sedan/sedan_wheel", "assets/bundles/car/common/engine_glow",
             "assets/bundles/prefabs/bulletvehicle", "assets/bundles/cubemaps/cubemap_scene",
             "assets/bundles/prefabs/ball", "skybox/skybox_arena2", "goal_celebrate", "ui_matchfinalcountdown", "debug",
-            "ui_ftuedirectionui", "ftue/opening", "assets/bundles/prefabs/boostnode",
+            "ui_ftuedirectionui", "ftue/opening", "assets/bundles/prefabs/boostnode", "boosttrail",
         };
 
         /// <summary>The data files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest

@@ -142,6 +142,8 @@ namespace Game.Tests
                 PutCarOnPodium(account);
                 return account.Data["hard_currency"] = 15;
             });
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("crate-guest"));
@@ -152,7 +154,8 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
 
                 // The player taps the crate's buy button and confirms; the crate's gift is claimed and the podium turns
-                // to it (its clip's rotate-end event sent here), where the silver chest opens.
+                // to it (its clip's rotate-end event sent here), where the silver chest opens, logging no exception.
+                Application.logMessageReceived += onLog;
                 events.SendEvent(EGameEvents.UI_Garage_GachaBuyClick, "chest_silver_9");
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)), 60));
                 Object.FindObjectsOfType<DialoguePopup>().Single(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)).OnRightButtonClicked();
@@ -163,6 +166,7 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
                 GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
                 Assert.Equal(new[] { true, false, false, false }, chests.Select(c => c.activeSelf));
+                Assert.Empty(exceptions);
 
                 Account account = GameRun.Server.Read(s => s.FindByDevice("crate-guest"));
                 Assert.Equal(5, GameRun.Server.Read(s => StandInJson.Int(account.Data["hard_currency"])));
@@ -170,6 +174,7 @@ namespace Game.Tests
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
                 GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_9")));
             }
