@@ -1022,7 +1022,7 @@ namespace GameServer
                 StandInJson.Pay(account, "hard_currency", Price(item, "repair_cost"));
                 unitData["damage"] = 0;
                 unitData.Remove("repair_done");
-                return new JsonObject { ["status"] = "repaired", ["time_remaining"] = 0 };
+                return new JsonObject { ["status"] = "ready", ["time_remaining"] = 0 };
             }
             long done = StandInJson.Long(unitData["repair_done"]);
             if (done == 0)
@@ -1034,7 +1034,7 @@ namespace GameServer
             {
                 unitData["damage"] = 0;
                 unitData.Remove("repair_done");
-                return new JsonObject { ["status"] = "repaired", ["time_remaining"] = 0 };
+                return new JsonObject { ["status"] = "ready", ["time_remaining"] = 0 };
             }
             return new JsonObject { ["status"] = "repairing", ["time_remaining"] = (int)((done - now) / 1000) };
         }

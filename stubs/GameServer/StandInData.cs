@@ -46,7 +46,7 @@ namespace GameServer
             { "CareerModeSettings", """{"datas": [{"titleID": 1, "subTitleID": 1, "countries": [1], "cities": [1], "matchInfo": [{"stadium": "arena2", "match_time": 1, "roundtimeinsecs": 60, "win_amount_coins": 100, "opponent_can_boost": false, "opponent_max_throttle": 1, "overtime": false, "AI": "default"}]}]}""" },
             { "rate_me", """{"career_level": []}""" },
             { "achievements", """{"datas": [], "achievementGroups": {}, "currentAchievementData": {}}""" },
-            { "tiers_new", """{"tiers": []}""" },
+            { "tiers_new", """{"tiers": [{"tier": 0, "repair": {"time": 3600, "cost": 0, "instant_cost": 0}, "levels": []}, {"tier": 1, "repair": {"time": 3600, "cost": 0, "instant_cost": 0}, "levels": []}]}""" },
             { "share_replay_reward", """{}""" },
             { "invite_reward", """{}""" },
             { "referral_rewards", """{"referred": {}, "referrer": {}}""" },

@@ -67,6 +67,28 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void RepairedCarOffersItsActivation()
+        {
+            // The second car's repair has run its time on the stand-in.
+            string[] appData = SetSecondCarAppData();
+            int unitId = AddSecondCar("repair-guest", 0);
+            GameRun.Server.Read(s => s.FindByDevice("repair-guest").Inventory[9002][0]["data"]["repair_done"] = GameServerState.Now() - 1000);
+            try
+            {
+                // The player taps the car's repair button; the repaired-car dialogue offers to activate it, and he does.
+                TapSecondCarInTheGarage("repair-guest", unitId);
+                Object.FindObjectsOfType<GarageCarIcon>().Single(i => i.CarUnitID == unitId).OnRepairBtnClick_Coin();
+                Assert.True(GameRun.StepUntil(() => OpenDialogue() != null && OpenDialogue().GetTitleText() == LocalizationManager.Localize(800), 300));
+                OpenDialogue().OnRightButtonClicked();
+                Assert.True(GameRun.StepUntil(() => SelectedUnit("repair-guest") == unitId, 300));
+            }
+            finally
+            {
+                RemoveSecondCar(appData);
+            }
+        }
+
         /// <summary>Once the garage's bar has slid, the back button leaves the garage for the lobby home, which shows again.</summary>
         static void AssertBackToLobbyHome(EventManager events)
         {
