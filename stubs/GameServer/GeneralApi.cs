@@ -844,7 +844,7 @@ namespace GameServer
         }
 
         /// <summary>The daily reward of the daily_reward_settings section (hard_currency every
-        /// duration seconds); claiming early answers too_early.</summary>
+        /// duration minutes; the claim times in seconds, as the game reads them); claiming early answers too_early.</summary>
         private JsonNode ClaimDailyReward(ApiRequest request)
         {
             Account account = request.RequireAccount();
@@ -855,8 +855,8 @@ namespace GameServer
                 settings = JsonNode.Parse(text) as JsonObject;
             }
             int reward = settings == null ? 0 : StandInJson.Int(settings["hard_currency"]);
-            long duration = (settings == null ? 86400 : StandInJson.Long(settings["duration"], 86400)) * 1000;
-            long now = GameServerState.Now();
+            long duration = (settings == null ? 1440 : StandInJson.Long(settings["duration"], 1440)) * 60;
+            long now = GameServerState.Now() / 1000;
             long last = StandInJson.Long(account.Data["last_reward_claimed"]);
             if (last > 0 && now < last + duration)
             {

@@ -18,7 +18,7 @@ namespace GameServer
             { "xp_levels_reward_new", """{"levels": []}""" },
             { "achievement_settings", """{"datas": []}""" },
             { "group_match_cost_new", """{"costs": [{"player_num_red": 1, "player_num_blue": 1, "cost": 0}, {"player_num_red": 2, "player_num_blue": 2, "cost": 0}, {"player_num_red": 3, "player_num_blue": 3, "cost": 0}]}""" },
-            { "daily_reward_settings", """{"duration": 86400, "hard_currency": 5, "bill_limit": 0}""" },
+            { "daily_reward_settings", """{"duration": 1440, "hard_currency": 5, "bill_limit": 0}""" },
             { "analytics_event_whitelist", """{"events": []}""" },
             { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 3, "displayName": "Practice", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}]}""" },
             { "stadium_goal_celebrate", """{"goalCelebrates": [{"sku": "arena2", "assetPath": "Assets/Bundles/GoalCelebrate/GoalCelebrate_arena2.prefab", "assetBundle": "goal_celebrate"}]}""" },

@@ -441,6 +441,13 @@ namespace Game.Tests
                 Assert.True(Settle());
                 Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.Contains("daily_reward"));
                 Assert.Equal(5, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("bonus-guest").Data["hard_currency"])));
+
+                // A day later (the claim moved a day and a minute back, the profile read again) it is claimed again.
+                GameRun.Server.Read(s => s.FindByDevice("bonus-guest").Data["last_reward_claimed"] = StandInJson.Long(s.FindByDevice("bonus-guest").Data["last_reward_claimed"]) - 86460);
+                ELNONEX.HTTPRequests.GetProfile.Send();
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_DailyBonusPressed, null);
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 10, 300));
             }
             finally
             {
