@@ -1198,7 +1198,7 @@ namespace GameServer
                         JsonNode settings = JsonNode.Parse(text);
                         perMinute = settings["instant_unlock_cost_per_minute"] == null ? 0 : double.Parse(settings["instant_unlock_cost_per_minute"].ToJsonString(), CultureInfo.InvariantCulture);
                     }
-                    StandInJson.Pay(account, "hard_currency", (int)Math.Ceiling(Math.Ceiling(left / 60000.0) * perMinute));
+                    StandInJson.Pay(account, "hard_currency", (int)Math.Floor((long)Math.Ceiling(left / 1000.0) / 60 * perMinute));
                     slot["state"] = "unlocking";
                     slot["unlock_time"] = now;
                     break;

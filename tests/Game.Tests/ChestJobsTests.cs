@@ -20,13 +20,14 @@ namespace Game.Tests
         [Fact]
         public void LobbyChestUnlocksClaimsAndInstantlyUnlocksChestsInTheirSlots()
         {
-            // The guest holds two gold chests (one hour to unlock, 50 soft currency inside): slot 0 locked, slot 1
-            // with its unlock time passed.
+            // The guest holds 100 gold and two gold chests (an hour and half a minute to unlock, 50 soft currency
+            // inside): slot 0 locked, slot 1 with its unlock time passed.
             GameRun.Server.AddGuest("chest-guest", 2);
             GameRun.Server.Read(s =>
             {
-                s.Catalogue.Add(new JsonObject { ["id"] = 9101, ["sku"] = "chest_gold_1", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50 } });
+                s.Catalogue.Add(new JsonObject { ["id"] = 9101, ["sku"] = "chest_gold_1", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3630, ["content_soft_currency"] = 50 } });
                 Account account = s.FindByDevice("chest-guest");
+                account.Data["hard_currency"] = 100;
                 GameApi.GiveChest(s, account, "chest_gold_1");
                 GameApi.GiveChest(s, account, "chest_gold_1");
                 JsonNode slot = GameApi.ChestSlots(s, account)["Chests"][1];
@@ -56,12 +57,15 @@ namespace Game.Tests
                 Assert.Equal("empty", Slot("chest-guest", 1)["state"].GetValue<string>());
                 Assert.Contains(GameRun.Server.Read(s => s.FindByDevice("chest-guest").Gifts.ToList()), g => StandInJson.Str(g["category"]) == "chest_gacha");
 
-                // Slot 0 again: the player unlocks the unlocking chest at once (the stand-in's default settings price it
-                // at nothing); the slot shows it open.
+                // Slot 0 again: the player unlocks the unlocking chest at once for the price shown (60 whole minutes at
+                // 0.6 gold); the slot shows it open.
                 events.SendEvent(EGameEvents.UI_LobbyChest_InstantUnlockChest, 0);
+                IconWithText price = (IconWithText)typeof(UnlockChestView).GetField("m_instantOpenChestIconWithText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view.GetUnlockChestView());
+                Assert.Equal("36", ((UnityEngine.UI.Text)typeof(IconWithText).GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(price)).text);
                 events.SendEvent(EGameEvents.UI_UnlockChestUI_OnInstantUnlockChestButtonClick, 0);
                 Assert.True(GameRun.StepUntil(() => Shows(view, 0, "m_openParent"), 300));
                 Assert.True(StandInJson.Long(Slot("chest-guest", 0)["unlock_time"]) <= GameServerState.Now());
+                Assert.Equal(64, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("chest-guest").Data["hard_currency"])));
             }
             finally
             {

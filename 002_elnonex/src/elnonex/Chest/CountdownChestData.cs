@@ -19,11 +19,11 @@ namespace ELNONEX.Chest
 		public long timestamp;
 
 		/// <summary>
-		/// Seconds left until an unlocking chest opens; 0 once the time has passed.
+		/// Seconds left until an unlocking chest opens, a second begun counting whole; 0 once the time has passed.
 		/// </summary>
 		public long GetRemainingTime()
 		{
-			long remaining = (unlock_time - Timer.EpocTime()) / 1000;
+			long remaining = (unlock_time - Timer.EpocTime() + 999) / 1000;
 			return remaining > 0 ? remaining : 0;
 		}
 	}
