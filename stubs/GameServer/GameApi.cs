@@ -1657,6 +1657,7 @@ namespace GameServer
                 xp = StandInJson.Int(JsonNode.Parse(text)["xp"]);
             }
             account.Data["xp"] = StandInJson.Int(account.Data["xp"]) + xp;
+            StandInJson.RaiseLevel(State, account);
             return true;
         }
 

@@ -14,7 +14,7 @@ namespace GameServer
     {
         public static readonly Dictionary<string, string> AppDataSections = new Dictionary<string, string>
         {
-            { "xp_levels_new", """{"levels": [{"xp": 0, "max_energy": 5}, {"xp": 100, "max_energy": 5}, {"xp": 300, "max_energy": 5}]}""" },
+            { "xp_levels_new", """{"levels": [{"xp": 100, "max_energy": 5}, {"xp": 300, "max_energy": 5}, {"xp": 600, "max_energy": 5}]}""" },
             { "xp_levels_reward_new", """{"levels": []}""" },
             { "achievement_settings", """{"datas": []}""" },
             { "group_match_cost_new", """{"costs": [{"player_num_red": 1, "player_num_blue": 1, "cost": 0}, {"player_num_red": 2, "player_num_blue": 2, "cost": 0}, {"player_num_red": 3, "player_num_blue": 3, "cost": 0}]}""" },

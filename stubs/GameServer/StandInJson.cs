@@ -140,6 +140,10 @@ namespace GameServer
                 int total = Int(account.Data[target]) + amount;
                 account.Data[target] = total;
                 applied["result"] = total.ToString(CultureInfo.InvariantCulture);
+                if (target == "xp")
+                {
+                    RaiseLevel(state, account);
+                }
             }
             else
             {
@@ -157,6 +161,29 @@ namespace GameServer
                 applied["data"] = amount.ToString(CultureInfo.InvariantCulture);
             }
             return applied;
+        }
+
+        /// <summary>
+        /// Raises the account's level while its xp reaches the xp of its level's xp_levels_new entry (entry level-1
+        /// holds the xp that leaves a level, as the game reads it), crediting the coins and bills of each level
+        /// reached from xp_levels_reward_new (entry level-2 pays for reaching a level).
+        /// </summary>
+        public static void RaiseLevel(GameServerState state, Account account)
+        {
+            string text;
+            var levels = state.AppData.TryGetValue("xp_levels_new", out text) ? JsonNode.Parse(text)["levels"] as JsonArray : null;
+            var rewards = state.AppData.TryGetValue("xp_levels_reward_new", out text) ? JsonNode.Parse(text)["levels"] as JsonArray : null;
+            int level = Int(account.Data["level"], 1);
+            while (levels != null && level >= 1 && level <= levels.Count && Int(account.Data["xp"]) >= Int(levels[level - 1]["xp"]))
+            {
+                level++;
+                if (rewards != null && level - 2 < rewards.Count)
+                {
+                    account.Data["soft_currency"] = Int(account.Data["soft_currency"]) + Int(rewards[level - 2]["coins"]);
+                    account.Data["hard_currency"] = Int(account.Data["hard_currency"]) + Int(rewards[level - 2]["bills"]);
+                }
+            }
+            account.Data["level"] = level;
         }
 
         /// <summary>Takes an amount of a currency from the account, or refuses with not_enough_currency.</summary>

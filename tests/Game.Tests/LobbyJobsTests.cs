@@ -550,6 +550,11 @@ namespace Game.Tests
                 }
                 Assert.Equal(new[] { "3", "20" }, shown);
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
+
+                // The lobby comes back, the rewards in the balance of a guest who held none.
+                Assert.True(GameRun.StepUntil(() => LobbyState.ETask.LobbyUI.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 60));
+                Assert.Equal(3, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                Assert.Equal(20, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
             }
             finally
             {
@@ -592,15 +597,16 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A guest in the lobby whom a match has taken to level 2: the game reads the profile again, and the home
-        /// button takes the player back to the lobby, where the level-up screen comes first.
+        /// A guest in the lobby whom a match's award of 100 xp takes to level 2 on the stand-in: the game reads the
+        /// profile again, and the home button takes the player back to the lobby, where the level-up screen comes first.
         /// </summary>
         static EventManager LevelUpInLobby(string deviceId)
         {
             GameRun.Server.AddGuest(deviceId, 2);
             Assert.NotNull(GameRun.StartInLobby(deviceId));
             Assert.True(Settle());
-            GameRun.Server.Read(s => s.FindByDevice(deviceId).Data["level"] = 2);
+            GameRun.Server.Read(s => StandInJson.ApplyChange(s, s.FindByDevice(deviceId), new JsonObject { ["kind"] = "add", ["target"] = "xp", ["data"] = "100" }));
+            Assert.Equal(2, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice(deviceId).Data["level"])));
             ELNONEX.HTTPRequests.GetProfile.Send();
             Assert.True(Settle());
             EventManager events = Services.Get<EventManager>();

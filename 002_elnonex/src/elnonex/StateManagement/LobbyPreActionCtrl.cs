@@ -7,21 +7,24 @@ namespace ELNONEX.StateManagement
     /// <summary>
     /// Runs the lobby screens that must come before the lobby itself, one after another: screens
     /// queued by LobbyState_OnLobbyAbleToProcessTask and, on CheckAction, the level-up screen
-    /// while a level reward is pending. A level-up screen is waited for until it closes; any
-    /// other queued screen is opened and the queue goes on. When the queue is empty it sends
-    /// Lobby_PreTaskFinish and Lobby_PreActionCtrlDone.
+    /// while a level reward is pending. A level-up screen is waited for until it closes (one with
+    /// rewards ends in its reward screen, which sends no close: it is done once the last level
+    /// has caught up); any other queued screen is opened and the queue goes on. When the queue
+    /// is empty it sends Lobby_PreTaskFinish and Lobby_PreActionCtrlDone.
     /// </summary>
     public class LobbyPreActionCtrl
     {
         private Queue<LobbyState.ETask> m_tasks = new Queue<LobbyState.ETask>();
         private EventListener m_listener;
         private bool m_isWaitingLevelUp;
+        private bool m_isWaitingLevelReward;
 
         public LobbyPreActionCtrl()
         {
             m_listener = new EventListener();
             m_listener.ListenForEvent(EGameEvents.LobbyState_OnLobbyAbleToProcessTask, OnLobbyAbleToProcessTask);
             m_listener.ListenForEvent(EGameEvents.UI_LevelUp_Close, OnLevelUpClose);
+            m_listener.ListenForEvent(EGameEvents.MainGame_Update, OnUpdate);
         }
 
         /// <summary>
@@ -67,7 +70,17 @@ namespace ELNONEX.StateManagement
             if (m_isWaitingLevelUp)
             {
                 m_isWaitingLevelUp = false;
+                m_isWaitingLevelReward = false;
                 RunNext();
+            }
+            return null;
+        }
+
+        private EventResult OnUpdate(object eventData)
+        {
+            if (m_isWaitingLevelReward && !Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward())
+            {
+                OnLevelUpClose(null);
             }
             return null;
         }
@@ -82,6 +95,7 @@ namespace ELNONEX.StateManagement
                 if (task == LobbyState.ETask.LEVELUP || task == LobbyState.ETask.TOURNAMENT_LEVEL_UP)
                 {
                     m_isWaitingLevelUp = true;
+                    m_isWaitingLevelReward = task == LobbyState.ETask.LEVELUP;
                     return;
                 }
             }
