@@ -423,6 +423,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GiftWaitingAtStartIsClaimedIntoTheBalance()
+        {
+            // A gift of 25 coins waits for the guest on the stand-in before the game starts.
+            GameRun.Server.AddGuest("gift-guest", 2);
+            JsonObject gift = GameRun.Server.Read(s => GeneralApi.GiveGift(GameRun.Server, s.FindByDevice("gift-guest"), "reward", new JsonArray { new JsonObject { ["kind"] = "profile_inc", ["target"] = "soft_currency", ["data"] = "25" } }));
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("gift-guest"));
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Bool(gift["claimed"])), 300));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Coin == 25, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void DailyBonusClaimFromTheHudCreditsTheRewardOnce()
         {
             try
