@@ -78,11 +78,16 @@ namespace Game.Tests
         public void ClaimedChestPlaysItsOpeningThroughToTheRewardsShown()
         {
             // The guest's car stands on the lobby's podium; the guest's gold chest in slot 0 has unlocked; it holds 50
-            // coins.
+            // coins and a car (car_62, the stand-in's second car model).
             GameRun.Server.AddGuest("opening-guest", 2);
             GameRun.Server.Read(s =>
             {
-                s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50 } });
+                var car = (JsonObject)s.FindItem("car_1").DeepClone();
+                car["id"] = 9062;
+                car["sku"] = "car_62";
+                car["data"]["car_id"] = 62;
+                s.Catalogue.Add(car);
+                s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50, ["content_item"] = new JsonArray { new JsonObject { ["sku"] = "car_62" } } } });
                 Account account = s.FindByDevice("opening-guest");
                 PutCarOnPodium(account);
                 GameApi.GiveChest(s, account, "chest_gold_2");
@@ -116,20 +121,26 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 60));
                 UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
 
+                // The car rises on the podium (its clips' rising-end and car-ready events sent here) and shows its name.
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<BulletVehicle>().Any(v => v.CarID == 62 && v.gameObject.activeInHierarchy), 300));
+                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformRisingEnd, null);
+                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformCarReady, null);
+
                 // The result screen lists the reward; its confirm button ends the opening back in the lobby.
                 ChestResultView result = null;
                 Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 60));
                 Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
                 FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.Equal(new[] { "+50" }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
+                Assert.Equal(new[] { "+50", string.Empty }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
                 result.OnPopupClosed();
                 Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("opening-guest").Data["soft_currency"])));
+                Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().GetCarInfoBySku("car_62").owner_data.Length == 1, 300));
             }
             finally
             {
                 GameRun.Reset();
-                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_2")));
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_2")) && s.Catalogue.Remove(s.FindItem("car_62")));
             }
         }
 
