@@ -1023,7 +1023,7 @@ namespace GameServer
                 StandInJson.Pay(account, "hard_currency", Price(item, "repair_cost"));
                 unitData["damage"] = 0;
                 unitData.Remove("repair_done");
-                return new JsonObject { ["status"] = "repaired", ["time_remaining"] = 0 };
+                return new JsonObject { ["status"] = "ready", ["time_remaining"] = 0 };
             }
             long done = StandInJson.Long(unitData["repair_done"]);
             if (done == 0)
@@ -1035,7 +1035,7 @@ namespace GameServer
             {
                 unitData["damage"] = 0;
                 unitData.Remove("repair_done");
-                return new JsonObject { ["status"] = "repaired", ["time_remaining"] = 0 };
+                return new JsonObject { ["status"] = "ready", ["time_remaining"] = 0 };
             }
             return new JsonObject { ["status"] = "repairing", ["time_remaining"] = (int)((done - now) / 1000) };
         }
@@ -1224,7 +1224,7 @@ namespace GameServer
                         JsonNode settings = JsonNode.Parse(text);
                         perMinute = settings["instant_unlock_cost_per_minute"] == null ? 0 : double.Parse(settings["instant_unlock_cost_per_minute"].ToJsonString(), CultureInfo.InvariantCulture);
                     }
-                    StandInJson.Pay(account, "hard_currency", (int)Math.Ceiling(Math.Ceiling(left / 60000.0) * perMinute));
+                    StandInJson.Pay(account, "hard_currency", (int)Math.Floor((long)Math.Ceiling(left / 1000.0) / 60 * perMinute));
                     slot["state"] = "unlocking";
                     slot["unlock_time"] = now;
                     break;
@@ -1699,6 +1699,7 @@ namespace GameServer
                 xp = StandInJson.Int(JsonNode.Parse(text)["xp"]);
             }
             account.Data["xp"] = StandInJson.Int(account.Data["xp"]) + xp;
+            StandInJson.RaiseLevel(State, account);
             return true;
         }
 

@@ -90,6 +90,10 @@ namespace GameServer
         [JsonIgnore]
         public object SyncRoot { get; } = new object();
 
+        /// <summary>Raises an account's level to the one given, with what the level-up gives others (set by the server).</summary>
+        [JsonIgnore]
+        public Action<Account, int> LevelRaised { get; set; }
+
         public long NewId()
         {
             return ++NextId;

@@ -20,13 +20,14 @@ namespace Game.Tests
         [Fact]
         public void LobbyChestUnlocksClaimsAndInstantlyUnlocksChestsInTheirSlots()
         {
-            // The guest holds two gold chests (one hour to unlock, 50 soft currency inside): slot 0 locked, slot 1
-            // with its unlock time passed.
+            // The guest holds 100 gold and two gold chests (an hour and half a minute to unlock, 50 soft currency
+            // inside): slot 0 locked, slot 1 with its unlock time passed.
             GameRun.Server.AddGuest("chest-guest", 2);
             GameRun.Server.Read(s =>
             {
-                s.Catalogue.Add(new JsonObject { ["id"] = 9101, ["sku"] = "chest_gold_1", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50 } });
+                s.Catalogue.Add(new JsonObject { ["id"] = 9101, ["sku"] = "chest_gold_1", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3630, ["content_soft_currency"] = 50 } });
                 Account account = s.FindByDevice("chest-guest");
+                account.Data["hard_currency"] = 100;
                 GameApi.GiveChest(s, account, "chest_gold_1");
                 GameApi.GiveChest(s, account, "chest_gold_1");
                 JsonNode slot = GameApi.ChestSlots(s, account)["Chests"][1];
@@ -56,12 +57,15 @@ namespace Game.Tests
                 Assert.Equal("empty", Slot("chest-guest", 1)["state"].GetValue<string>());
                 Assert.Contains(GameRun.Server.Read(s => s.FindByDevice("chest-guest").Gifts.ToList()), g => StandInJson.Str(g["category"]) == "chest_gacha");
 
-                // Slot 0 again: the player unlocks the unlocking chest at once (the stand-in's default settings price it
-                // at nothing); the slot shows it open.
+                // Slot 0 again: the player unlocks the unlocking chest at once for the price shown (60 whole minutes at
+                // 0.6 gold); the slot shows it open.
                 events.SendEvent(EGameEvents.UI_LobbyChest_InstantUnlockChest, 0);
+                IconWithText price = (IconWithText)typeof(UnlockChestView).GetField("m_instantOpenChestIconWithText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view.GetUnlockChestView());
+                Assert.Equal("36", ((UnityEngine.UI.Text)typeof(IconWithText).GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(price)).text);
                 events.SendEvent(EGameEvents.UI_UnlockChestUI_OnInstantUnlockChestButtonClick, 0);
                 Assert.True(GameRun.StepUntil(() => Shows(view, 0, "m_openParent"), 300));
                 Assert.True(StandInJson.Long(Slot("chest-guest", 0)["unlock_time"]) <= GameServerState.Now());
+                Assert.Equal(64, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("chest-guest").Data["hard_currency"])));
             }
             finally
             {
@@ -74,11 +78,16 @@ namespace Game.Tests
         public void ClaimedChestPlaysItsOpeningThroughToTheRewardsShown()
         {
             // The guest's car stands on the lobby's podium; the guest's gold chest in slot 0 has unlocked; it holds 50
-            // coins.
+            // coins and a car (car_62, the stand-in's second car model).
             GameRun.Server.AddGuest("opening-guest", 2);
             GameRun.Server.Read(s =>
             {
-                s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50 } });
+                var car = (JsonObject)s.FindItem("car_1").DeepClone();
+                car["id"] = 9062;
+                car["sku"] = "car_62";
+                car["data"]["car_id"] = 62;
+                s.Catalogue.Add(car);
+                s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50, ["content_item"] = new JsonArray { new JsonObject { ["sku"] = "car_62" } } } });
                 Account account = s.FindByDevice("opening-guest");
                 PutCarOnPodium(account);
                 GameApi.GiveChest(s, account, "chest_gold_2");
@@ -112,20 +121,26 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 60));
                 UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
 
+                // The car rises on the podium (its clips' rising-end and car-ready events sent here) and shows its name.
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<BulletVehicle>().Any(v => v.CarID == 62 && v.gameObject.activeInHierarchy), 300));
+                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformRisingEnd, null);
+                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformCarReady, null);
+
                 // The result screen lists the reward; its confirm button ends the opening back in the lobby.
                 ChestResultView result = null;
                 Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 60));
                 Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
                 FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.Equal(new[] { "+50" }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
+                Assert.Equal(new[] { "+50", string.Empty }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
                 result.OnPopupClosed();
                 Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("opening-guest").Data["soft_currency"])));
+                Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().GetCarInfoBySku("car_62").owner_data.Length == 1, 300));
             }
             finally
             {
                 GameRun.Reset();
-                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_2")));
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_gold_2")) && s.Catalogue.Remove(s.FindItem("car_62")));
             }
         }
 
@@ -142,6 +157,8 @@ namespace Game.Tests
                 PutCarOnPodium(account);
                 return account.Data["hard_currency"] = 15;
             });
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("crate-guest"));
@@ -152,7 +169,8 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
 
                 // The player taps the crate's buy button and confirms; the crate's gift is claimed and the podium turns
-                // to it (its clip's rotate-end event sent here), where the silver chest opens.
+                // to it (its clip's rotate-end event sent here), where the silver chest opens, logging no exception.
+                Application.logMessageReceived += onLog;
                 events.SendEvent(EGameEvents.UI_Garage_GachaBuyClick, "chest_silver_9");
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)), 60));
                 Object.FindObjectsOfType<DialoguePopup>().Single(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)).OnRightButtonClicked();
@@ -163,6 +181,7 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
                 GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
                 Assert.Equal(new[] { true, false, false, false }, chests.Select(c => c.activeSelf));
+                Assert.Empty(exceptions);
 
                 Account account = GameRun.Server.Read(s => s.FindByDevice("crate-guest"));
                 Assert.Equal(5, GameRun.Server.Read(s => StandInJson.Int(account.Data["hard_currency"])));
@@ -170,16 +189,16 @@ namespace Game.Tests
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
                 GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_9")));
             }
         }
 
-        /// <summary>The guest's first car, with the default trail, stands on the lobby's podium.</summary>
+        /// <summary>The guest's first car stands on the lobby's podium.</summary>
         static void PutCarOnPodium(Account account)
         {
             account.Data["client__selectedCarUnitId"] = account.Inventory[1][0]["unitId"].DeepClone();
-            account.Data["client__selectedBoostItemId"] = 2;
         }
 
         /// <summary>Whether the lobby's chest slot shows the part of the given state alone (one of the slot's parents).</summary>

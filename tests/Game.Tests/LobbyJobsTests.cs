@@ -34,6 +34,7 @@ namespace Game.Tests
 
                 Assert.True(GameRun.StepUntil(() => SelectedUnit("garage-guest") == unitId, 300));
                 Assert.Equal(2, Services.Get<PlayerManager>().GetLocalPlayer().GetSelectedCarId());
+                AssertBackToLobbyHome(events);
             }
             finally
             {
@@ -64,6 +65,37 @@ namespace Game.Tests
             {
                 RemoveSecondCar(appData);
             }
+        }
+
+        [Fact]
+        public void RepairedCarOffersItsActivation()
+        {
+            // The second car's repair has run its time on the stand-in.
+            string[] appData = SetSecondCarAppData();
+            int unitId = AddSecondCar("repair-guest", 0);
+            GameRun.Server.Read(s => s.FindByDevice("repair-guest").Inventory[9002][0]["data"]["repair_done"] = GameServerState.Now() - 1000);
+            try
+            {
+                // The player taps the car's repair button; the repaired-car dialogue offers to activate it, and he does.
+                TapSecondCarInTheGarage("repair-guest", unitId);
+                Object.FindObjectsOfType<GarageCarIcon>().Single(i => i.CarUnitID == unitId).OnRepairBtnClick_Coin();
+                Assert.True(GameRun.StepUntil(() => OpenDialogue() != null && OpenDialogue().GetTitleText() == LocalizationManager.Localize(800), 300));
+                OpenDialogue().OnRightButtonClicked();
+                Assert.True(GameRun.StepUntil(() => SelectedUnit("repair-guest") == unitId, 300));
+            }
+            finally
+            {
+                RemoveSecondCar(appData);
+            }
+        }
+
+        /// <summary>Once the garage's bar has slid, the back button leaves the garage for the lobby home, which shows again.</summary>
+        static void AssertBackToLobbyHome(EventManager events)
+        {
+            Assert.True(GameRun.StepUntil(() => !Object.FindObjectsOfType<GarageBottomBarView>().Single().IsBarMoving(), 60));
+            events.SendEvent(EGameEvents.UI_HUD_BackPressed, null);
+            Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+            Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<LobbyView>().Single().gameObject.activeInHierarchy, 60));
         }
 
         /// <summary>Gives car id 2 (a sports_A model) its resource setting; returns what the sections were.</summary>
@@ -144,6 +176,10 @@ namespace Game.Tests
 
                 Assert.True(Settle());
                 Assert.Equal("wheel_gold", GameRun.Server.Read(s => StandInJson.Str(account.Data["client__selectedWheelSku"], null)));
+
+                // The player closes the side bar, then leaves the garage by the back button.
+                events.SendEvent(EGameEvents.UI_Garage_LeftSidebarClose, null);
+                AssertBackToLobbyHome(events);
             }
             finally
             {
@@ -387,6 +423,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GiftWaitingAtStartIsClaimedIntoTheBalance()
+        {
+            // A gift of 25 coins waits for the guest on the stand-in before the game starts.
+            GameRun.Server.AddGuest("gift-guest", 2);
+            JsonObject gift = GameRun.Server.Read(s => GeneralApi.GiveGift(GameRun.Server, s.FindByDevice("gift-guest"), "reward", new JsonArray { new JsonObject { ["kind"] = "profile_inc", ["target"] = "soft_currency", ["data"] = "25" } }));
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("gift-guest"));
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Bool(gift["claimed"])), 300));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Coin == 25, 300));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void DailyBonusClaimFromTheHudCreditsTheRewardOnce()
         {
             try
@@ -405,6 +459,13 @@ namespace Game.Tests
                 Assert.True(Settle());
                 Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.Contains("daily_reward"));
                 Assert.Equal(5, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("bonus-guest").Data["hard_currency"])));
+
+                // A day later (the claim moved a day and a minute back, the profile read again) it is claimed again.
+                GameRun.Server.Read(s => s.FindByDevice("bonus-guest").Data["last_reward_claimed"] = StandInJson.Long(s.FindByDevice("bonus-guest").Data["last_reward_claimed"]) - 86460);
+                ELNONEX.HTTPRequests.GetProfile.Send();
+                Assert.True(Settle());
+                events.SendEvent(EGameEvents.UI_HUD_DailyBonusPressed, null);
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 10, 300));
             }
             finally
             {
@@ -507,6 +568,11 @@ namespace Game.Tests
                 }
                 Assert.Equal(new[] { "3", "20" }, shown);
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
+
+                // The lobby comes back, the rewards in the balance of a guest who held none.
+                Assert.True(GameRun.StepUntil(() => LobbyState.ETask.LobbyUI.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 60));
+                Assert.Equal(3, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                Assert.Equal(20, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
             }
             finally
             {
@@ -549,15 +615,16 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A guest in the lobby whom a match has taken to level 2: the game reads the profile again, and the home
-        /// button takes the player back to the lobby, where the level-up screen comes first.
+        /// A guest in the lobby whom a match's award of 100 xp takes to level 2 on the stand-in: the game reads the
+        /// profile again, and the home button takes the player back to the lobby, where the level-up screen comes first.
         /// </summary>
         static EventManager LevelUpInLobby(string deviceId)
         {
             GameRun.Server.AddGuest(deviceId, 2);
             Assert.NotNull(GameRun.StartInLobby(deviceId));
             Assert.True(Settle());
-            GameRun.Server.Read(s => s.FindByDevice(deviceId).Data["level"] = 2);
+            GameRun.Server.Read(s => StandInJson.ApplyChange(s, s.FindByDevice(deviceId), new JsonObject { ["kind"] = "add", ["target"] = "xp", ["data"] = "100" }));
+            Assert.Equal(2, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice(deviceId).Data["level"])));
             ELNONEX.HTTPRequests.GetProfile.Send();
             Assert.True(Settle());
             EventManager events = Services.Get<EventManager>();
