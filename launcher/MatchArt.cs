@@ -2,7 +2,7 @@
 // tagged "Ball" and carries the ball's collision callback, and each car body prefab is tagged "Car" and carries the
 // car's collision callback, so Bullet's contacts reach Ball and BulletVehicle. The car body holds its four wheel mounts
 // (WheelRoot/WheelTrans*) at the corners of its hit box, and the arena (the object its ArenaController sits on) holds
-// its ground, the two goals, each team's start positions and the boost node spots. Played by the host as the prefabs load.
+// its ground, walls and roof, the two goals, each team's start positions and the boost node spots. Played by the host as the prefabs load.
 using System.Reflection;
 using BulletUnity;
 using ELNONEX;
@@ -30,10 +30,10 @@ namespace Launcher
                 // radius and suspension.
                 typeof(BRigidBody).GetField("_mass", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component.GetComponent<BRigidBody>(), 100f);
                 var car = (BulletVehicle)component;
-                car.frontLeftWheel = WheelMount(car, CarStructureName.WHEEL_FL_TRANS, new Vector3(-0.6f, -0.3f, 0.35f));
-                car.frontRightWheel = WheelMount(car, CarStructureName.WHEEL_FR_TRANS, new Vector3(0.6f, -0.3f, 0.35f));
-                car.rearLeftWheel = WheelMount(car, CarStructureName.WHEEL_RL_TRANS, new Vector3(-0.6f, -0.3f, -0.35f));
-                car.rearRightWheel = WheelMount(car, CarStructureName.WHEEL_RR_TRANS, new Vector3(0.6f, -0.3f, -0.35f));
+                car.frontLeftWheel = WheelMount(car, CarStructureName.WHEEL_FL_TRANS, new Vector3(-0.6f, 0.15f, 0.35f));
+                car.frontRightWheel = WheelMount(car, CarStructureName.WHEEL_FR_TRANS, new Vector3(0.6f, 0.15f, 0.35f));
+                car.rearLeftWheel = WheelMount(car, CarStructureName.WHEEL_RL_TRANS, new Vector3(-0.6f, 0.15f, -0.35f));
+                car.rearRightWheel = WheelMount(car, CarStructureName.WHEEL_RR_TRANS, new Vector3(0.6f, 0.15f, -0.35f));
             };
             // The arena prefab holds its ArenaController from the start: the match reads its start positions before it
             // asks for the controller.
@@ -45,6 +45,12 @@ namespace Launcher
                 ground.tag = "Ground";
                 ground.layer = LayerMask.NameToLayer("ArenaCollider");
                 ground.AddComponent<BCollisionObject>();
+                // The walls and the roof round the field, at the bounds the ball is kept in (x 17, z 24, y 13).
+                Wall(arena.transform, "WallLeft", new Vector3(-17.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
+                Wall(arena.transform, "WallRight", new Vector3(17.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
+                Wall(arena.transform, "WallBlue", new Vector3(0f, 6.5f, 24.5f), new Vector3(36f, 13f, 1f));
+                Wall(arena.transform, "WallRed", new Vector3(0f, 6.5f, -24.5f), new Vector3(36f, 13f, 1f));
+                Wall(arena.transform, "Roof", new Vector3(0f, 13.5f, 0f), new Vector3(36f, 1f, 50f));
                 // The goals 40 apart (DoorManager's distance), each door's trigger in the net behind its goal line. Red
                 // starts at -z facing +z and blue at +z facing -z (PreloadMainGameState), and the AI's zones put the
                 // red goal at -z: so the door at +z is red's target (a ball in it scores for red), the one at -z blue's.
@@ -59,13 +65,13 @@ namespace Launcher
                 }
                 // The twelve boost node spots (Node1..Node12 under "BoostNodes", the object the controller hands on): the
                 // tutorial puts Node8 at the centre and Node12 ahead of its start (0, 0, -6.5, facing +z); the others are
-                // plain spots spread over both halves.
+                // plain spots spread over both halves, inside the field.
                 GameObject boostNodes = ((ArenaController)arena).GetBoostNodes();
                 boostNodes.name = "BoostNodes";
                 Vector3[] nodes =
                 {
-                    new Vector3(-20f, 0f, -14f), new Vector3(0f, 0f, -14f), new Vector3(20f, 0f, -14f), new Vector3(-10f, 0f, -3f),
-                    new Vector3(10f, 0f, -3f), new Vector3(-20f, 0f, 0f), new Vector3(20f, 0f, 0f), Vector3.zero,
+                    new Vector3(-15f, 0f, -14f), new Vector3(0f, 0f, -14f), new Vector3(15f, 0f, -14f), new Vector3(-10f, 0f, -3f),
+                    new Vector3(10f, 0f, -3f), new Vector3(-15f, 0f, 0f), new Vector3(15f, 0f, 0f), Vector3.zero,
                     new Vector3(-10f, 0f, 3f), new Vector3(10f, 0f, 3f), new Vector3(0f, 0f, 14f), new Vector3(0f, 0f, -3f),
                 };
                 for (int i = 0; i < nodes.Length; ++i)
@@ -93,6 +99,14 @@ namespace Launcher
             door.layer = LayerMask.NameToLayer("ArenaColliderDoor");
             Door trigger = door.AddComponent<Door>();
             typeof(Door).GetField("m_targetType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trigger, target);
+        }
+
+        static void Wall(Transform arena, string name, Vector3 position, Vector3 size)
+        {
+            GameObject wall = Box(arena, name, position, size);
+            wall.tag = TagContainer.WALL_TAG;
+            wall.layer = LayerMask.NameToLayer("ArenaCollider");
+            wall.AddComponent<BCollisionObject>();
         }
 
         static void TeamPosition(Transform arena, string name, Vector3 position)

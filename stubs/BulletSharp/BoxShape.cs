@@ -1,5 +1,5 @@
 // Stand-in for BulletSharp.BoxShape (Bullet physics, native underneath): a box of half extents,
-// scaled by LocalScaling.
+// scaled by LocalScaling, centred on its origin or off it.
 using BulletSharp.Math;
 
 namespace BulletSharp
@@ -7,6 +7,10 @@ namespace BulletSharp
     public class BoxShape : CollisionShape
     {
         readonly Vector3 m_halfExtents;
+
+        /// <summary>Where the box's centre lies from the shape's origin, before scaling (a mesh's hull stands over
+        /// its pivot).</summary>
+        internal Vector3 m_centre;
 
         public BoxShape(Vector3 boxHalfExtents)
         {
@@ -16,6 +20,11 @@ namespace BulletSharp
         public Vector3 HalfExtentsWithMargin
         {
             get { return new Vector3(m_halfExtents.X * LocalScaling.X, m_halfExtents.Y * LocalScaling.Y, m_halfExtents.Z * LocalScaling.Z); }
+        }
+
+        internal Vector3 Centre
+        {
+            get { return new Vector3(m_centre.X * LocalScaling.X, m_centre.Y * LocalScaling.Y, m_centre.Z * LocalScaling.Z); }
         }
 
         internal override float BoundingRadius

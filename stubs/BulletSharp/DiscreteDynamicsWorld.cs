@@ -1,6 +1,6 @@
 // Stand-in for BulletSharp.DiscreteDynamicsWorld (Bullet physics, native underneath): steps its
 // rigid bodies in fixed sub-steps: velocities and poses from gravity and forces, then the contacts,
-// which push overlapping bodies apart and bounce and rub their velocities (linear only), then the
+// which push overlapping bodies apart and bounce and rub them at the contact point, then the
 // poses go to the bodies' motion states and the tick callback runs.
 using System;
 using System.Collections.Generic;
@@ -145,32 +145,43 @@ namespace BulletSharp
                 bodyB.Translate(-normal * (depth * inverseMassB / totalInverseMass));
             }
 
-            Vector3 velocityA = bodyA != null ? bodyA.LinearVelocity : Vector3.Zero;
-            Vector3 velocityB = bodyB != null ? bodyB.LinearVelocity : Vector3.Zero;
+            // The impulses act at the contact point, so a contact off a body's centre also turns it (a car's corner
+            // touching the ground tips it back onto its wheels).
+            Vector3 offsetA = bodyA != null ? point.PositionWorldOnA - bodyA.CenterOfMassPosition : Vector3.Zero;
+            Vector3 offsetB = bodyB != null ? point.PositionWorldOnB - bodyB.CenterOfMassPosition : Vector3.Zero;
+            Vector3 velocityA = bodyA != null ? bodyA.GetVelocityInLocalPoint(offsetA) : Vector3.Zero;
+            Vector3 velocityB = bodyB != null ? bodyB.GetVelocityInLocalPoint(offsetB) : Vector3.Zero;
             Vector3 relative = velocityA - velocityB;
             float closing = Vector3.Dot(relative, normal);
             if (closing >= 0f)
             {
                 return;
             }
-            float impulse = -(1f + a.Restitution * b.Restitution) * closing / totalInverseMass;
+            float impulse = -(1f + a.Restitution * b.Restitution) * closing / Denominator(bodyA, point.PositionWorldOnA, bodyB, point.PositionWorldOnB, normal);
             Vector3 tangent = relative - normal * closing;
             float sliding = tangent.Length;
             Vector3 change = normal * impulse;
             if (sliding > 1e-6f)
             {
-                float friction = System.Math.Min(sliding / totalInverseMass, a.Friction * b.Friction * impulse);
-                change -= tangent / sliding * friction;
+                tangent /= sliding;
+                float friction = System.Math.Min(sliding / Denominator(bodyA, point.PositionWorldOnA, bodyB, point.PositionWorldOnB, tangent), a.Friction * b.Friction * impulse);
+                change -= tangent * friction;
             }
             if (bodyA != null)
             {
-                bodyA.LinearVelocity += change * inverseMassA;
+                bodyA.ApplyImpulse(change, offsetA);
             }
             if (bodyB != null)
             {
-                bodyB.LinearVelocity -= change * inverseMassB;
+                bodyB.ApplyImpulse(-change, offsetB);
             }
             point.AppliedImpulse = impulse;
+        }
+
+        // How hard the two bodies are to push apart at their contact points along a direction.
+        static float Denominator(RigidBody bodyA, Vector3 pointA, RigidBody bodyB, Vector3 pointB, Vector3 direction)
+        {
+            return (bodyA != null ? bodyA.ComputeImpulseDenominator(pointA, direction) : 0f) + (bodyB != null ? bodyB.ComputeImpulseDenominator(pointB, direction) : 0f);
         }
     }
 }

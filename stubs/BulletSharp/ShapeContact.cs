@@ -21,8 +21,8 @@ namespace BulletSharp
             {
                 return false;
             }
-            Matrix transformA = a.m_worldTransform;
-            Matrix transformB = b.m_worldTransform;
+            Matrix transformA = Placed(a);
+            Matrix transformB = Placed(b);
             if ((transformA.Origin - transformB.Origin).Length > shapeA.BoundingRadius + shapeB.BoundingRadius)
             {
                 return false;
@@ -50,6 +50,18 @@ namespace BulletSharp
                 return BoxBox(transformA, boxA.HalfExtentsWithMargin, transformB, boxB.HalfExtentsWithMargin, out pointOnA, out pointOnB, out normalOnB, out depth);
             }
             return false;
+        }
+
+        // The object's pose, moved to its box's centre.
+        static Matrix Placed(CollisionObject target)
+        {
+            Matrix transform = target.m_worldTransform;
+            BoxShape box = target.CollisionShape as BoxShape;
+            if (box != null)
+            {
+                transform.Origin = transform.Origin + Vector3.TransformCoordinate(box.Centre, transform.Basis);
+            }
+            return transform;
         }
 
         static bool SphereSphere(Vector3 centreA, float radiusA, Vector3 centreB, float radiusB, out Vector3 pointOnA, out Vector3 pointOnB, out Vector3 normalOnB, out float depth)
@@ -168,7 +180,7 @@ namespace BulletSharp
         {
             distance = 0f;
             normal = Vector3.Zero;
-            Matrix transform = target.m_worldTransform;
+            Matrix transform = Placed(target);
             SphereShape sphere = target.CollisionShape as SphereShape;
             if (sphere != null)
             {

@@ -35,7 +35,7 @@ namespace GameServer
             { "car_res_wheelMaterial", """{"datas": []}""" },
             { "car_res_lightType", """{"datas": []}""" },
             { "car_res_pipeFlame", """{"datas": []}""" },
-            { "car_res_Images", """{"datas": []}""" },
+            { "car_res_Images", """{"datas": [{"id": 1, "car2Dimage": "car_icon_1", "car2DimagesAtlas": "CarIconAtlas"}, {"id": 62, "car2Dimage": "car_icon_62", "car2DimagesAtlas": "CarIconAtlas"}]}""" },
             { "car_wheel_items", """{"data": []}""" },
             { "car_topper_items", """{"data": []}""" },
             { "cards_all_data", """{"card_turn_in": {"data": []}, "card_side_flip": {"data": []}, "card_forward_flip": {"data": []}, "card_recover": {"data": []}, "card_jump_height": {"data": []}, "card_do_damage": {"data": []}, "card_respawn": {"data": []}, "card_air_boost": {"data": []}, "card_acceleration": {"data": []}, "card_ground_boost": {"data": []}, "card_top_speed": {"data": []}}""" },
@@ -60,7 +60,8 @@ namespace GameServer
             { "announcement_check_frequency", """{"frequency": 300}""" },
             { "MiniGameSettings", """{"datas": [{"ID": "CoinGame_1", "GameNameLocalID": 0, "EntryFee": 0, "SystemFeePercent": 10, "GameTime": 30, "HitBallScore": 100, "HitNodeScore": 10, "ResetBoostNodeTime": 5, "ResetBallTime": 10, "AI_minLevel": 0, "AI_maxLevel": 0, "BonusResetBallTime": 5, "BonusTime": 10, "BonusScore": 200}, {"ID": "CoinGame_2", "GameNameLocalID": 0, "EntryFee": 0, "SystemFeePercent": 10, "GameTime": 30, "HitBallScore": 100, "HitNodeScore": 10, "ResetBoostNodeTime": 5, "ResetBallTime": 10, "AI_minLevel": 0, "AI_maxLevel": 0, "BonusResetBallTime": 5, "BonusTime": 10, "BonusScore": 200}, {"ID": "CoinGame_3", "GameNameLocalID": 0, "EntryFee": 0, "SystemFeePercent": 10, "GameTime": 30, "HitBallScore": 100, "HitNodeScore": 10, "ResetBoostNodeTime": 5, "ResetBallTime": 10, "AI_minLevel": 0, "AI_maxLevel": 0, "BonusResetBallTime": 5, "BonusTime": 10, "BonusScore": 200}]}""" },
             { "locked_chests_settings", """{}""" },
-            { "vehicleModelPhysics", """{"datas": []}""" },
+            // The server's handling of the cars' model (their car_model tag), as their classification has it.
+            { "vehicleModelPhysics", """{"datas": [{"name": "sports_A", "forceDirection": 1.7, "flyRatio": 0.4, "driftFrontSlip": 0.3, "driftRearSlip": 0.2, "gasForce": 1.5, "groundBoost": 20, "airBoost": 20, "shootAssistAngle": 20, "shootAssistLerp": 0.6, "bicycleMoveForwardForce": 7, "bicycleMoveRightForce": 6, "bicycleMoveRightTurnForce": 0.51, "crashMultiplier": 1, "ballForceMaxValue1": 4, "flyRatioFactor1": 0.8, "forceDirectionFactor1": 0.8, "ballForceMaxValue2": 6, "flyRatioFactor2": 0.8, "forceDirectionFactor2": 0.8, "flyRatioFactor3": 0.5, "forceDirectionFactor3": 1, "respawnTime": 3}]}""" },
             { "garage_slot_prices_new", """{"prices": [{"count": 3, "price": 50, "currency": "hard_currency"}, {"count": 4, "price": 100, "currency": "hard_currency"}]}""" },
             { "economy_conversions", """{"hard_currency": {"soft_currency": [{"startAmount": 0, "multiplyBy": 1, "divideBy": 100}], "energy": [{"startAmount": 0, "multiplyBy": 1, "divideBy": 1}]}, "soft_currency": {"hard_currency": [{"startAmount": 0, "multiplyBy": 100, "divideBy": 1}]}}""" },
             { "economy_conversion_rules", """{}""" },
@@ -77,16 +78,20 @@ namespace GameServer
             state.Arenas.Add(Arena(1, "FTUE"));
             state.Arenas.Add(Arena(2, "Arena2"));
             state.Arenas.Add(Arena(3, "Practice", "practice"));
-            state.Catalogue.Add(new JsonObject
+            // The starter car, and the robot's and the AI's other car (62).
+            foreach (int carId in new[] { 1, 62 })
             {
-                ["id"] = 1,
-                ["sku"] = "car_1",
-                ["timestamp"] = "2017-01-01T00:00:00.000Z",
-                ["language"] = "en",
-                ["data"] = new JsonObject { ["car_id"] = 1, ["tier"] = 1, ["level"] = 1, ["soft_currency"] = 0, ["selling_price"] = 0 },
-                ["translated"] = new JsonObject { ["display_name"] = "Car 1", ["sub_name"] = string.Empty },
-                ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Vehicle" } },
-            });
+                state.Catalogue.Add(new JsonObject
+                {
+                    ["id"] = carId,
+                    ["sku"] = "car_" + carId,
+                    ["timestamp"] = "2017-01-01T00:00:00.000Z",
+                    ["language"] = "en",
+                    ["data"] = new JsonObject { ["car_id"] = carId, ["tier"] = 1, ["level"] = 1, ["soft_currency"] = 0, ["selling_price"] = 0 },
+                    ["translated"] = new JsonObject { ["display_name"] = "Car " + carId, ["sub_name"] = string.Empty },
+                    ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Vehicle" }, new JsonObject { ["category"] = "car_model", ["tag"] = "sports_A" } },
+                });
+            }
             state.StarterSkus.Add("car_1");
             // The default trail, topper, wheel and explosion, one of each part type the garage loads.
             state.Catalogue.Add(Part(2, "trail_default", "Trail"));

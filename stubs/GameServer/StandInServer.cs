@@ -76,13 +76,20 @@ namespace GameServer
             "assets/bundles/prefabs/bulletvehicle", "assets/bundles/cubemaps/cubemap_scene",
             "assets/bundles/prefabs/ball", "skybox/skybox_arena2", "goal_celebrate", "ui_matchfinalcountdown", "debug",
             "ui_ftuedirectionui", "ftue/opening", "assets/bundles/prefabs/boostnode",
+            "ui_suddendeath", "ui_endcardui", "ui_replayscreen", "ui_recordhighlight", "ui_qrcode", "ui_rateme",
+            "ui_victoryresult", "ui_tournamenttierup", "ui_statusnotifmessage", "ui_red_team_wins", "ui_blue_team_wins",
+            "ui_groupchannel", "ui_invitefb", "ui_playerprofile", "arena2_hard", "arena2_medium",
+            "assets/bundles/car/dusteffect/wheel_dust", "assets/bundles/cubemaps/simplecubemap",
         };
 
-        /// <summary>The data files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest
-        /// working form: the AI definitions (no characters).</summary>
+        /// <summary>The files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest
+        /// working form: the AI definitions (no characters), the arena's skybox material, and the car icon atlas
+        /// (its sprites' names, a line each).</summary>
         public Dictionary<string, Dictionary<string, string>> BundleAssets { get; } = new Dictionary<string, Dictionary<string, string>>
         {
             { "ai", new Dictionary<string, string> { { "Assets/Bundles/ai/ai.yaml", "version: 1\n" } } },
+            { "skybox/skybox_arena2", new Dictionary<string, string> { { "Assets/Bundles/Skybox/skybox_arena2.mat", string.Empty } } },
+            { "atlas", new Dictionary<string, string> { { "Assets/Bundles/UIAtlas/CarIconAtlas.png", "car_icon_1\ncar_icon_62\n" } } },
         };
 
         /// <summary>Bundle catalogue text served at .../catalog.txt; when not set, the bucket's Bundles,

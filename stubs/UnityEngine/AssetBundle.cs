@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.AssetBundle, AssetBundleRequest and Caching: a
-// bundle holds no art here; what is asked of it is a blank placeholder of the asked type. A bundle file that is a zip
-// archive holds text assets (data files) under their asset paths. Nothing is cached.
+// bundle holds no art here; what is asked of it is a blank placeholder of the asked type (or of its file's type). A bundle
+// file that is a zip archive holds text assets (data files) under their asset paths. Nothing is cached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,10 +56,19 @@ namespace UnityEngine
                 return asset;
             if (name != null && m_Files.TryGetValue(name, out byte[] file) && type.IsAssignableFrom(typeof(TextAsset)))
                 return m_Assets[key] = new TextAsset(file) { name = Path.GetFileNameWithoutExtension(name) };
-            asset = Placeholders.Create(type == typeof(Object) ? AssetType(name) : type, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
+            asset = Placeholders.Create(type == typeof(Object) ? AssetType(FilePath(name)) : type, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
             if ((object)asset != null)
                 m_Assets[key] = asset;
             return asset;
+        }
+
+        // An asset asked for by its short name is the bundle's file of that name.
+        string FilePath(string name)
+        {
+            foreach (string file in m_Files.Keys)
+                if (string.Equals(Path.GetFileNameWithoutExtension(file), name, StringComparison.OrdinalIgnoreCase))
+                    return file;
+            return name;
         }
 
         // Asked for as Object, an asset comes as the type its file imports as.
@@ -70,7 +79,7 @@ namespace UnityEngine
                 case ".ogg": case ".wav": case ".mp3": return typeof(AudioClip);
                 case ".png": case ".jpg": case ".tga": case ".psd": return typeof(Texture2D);
                 case ".mat": return typeof(Material);
-                case ".cubemap": return typeof(Cubemap);
+                case ".cubemap": case ".hdr": return typeof(Cubemap);
                 case ".txt": case ".bytes": case ".json": case ".yaml": case ".xml": case ".csv": return typeof(TextAsset);
                 default: return typeof(GameObject);
             }
@@ -92,9 +101,16 @@ namespace UnityEngine
             return new AssetBundleRequest(asset, (object)asset == null ? new Object[0] : new[] { asset });
         }
 
+        // A texture's sub-assets are its sprites, named a line each in the bundle's file of it.
         public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name)
         {
-            return LoadAssetAsync(name, typeof(Object));
+            AssetBundleRequest request = LoadAssetAsync(name, typeof(Object));
+            if (!(request.asset is Texture2D) || name == null || !m_Files.TryGetValue(name, out byte[] file))
+                return request;
+            var assets = new List<Object> { request.asset };
+            foreach (string sprite in System.Text.Encoding.UTF8.GetString(file).Split('\n', StringSplitOptions.RemoveEmptyEntries))
+                assets.Add(Placeholders.Create(typeof(Sprite), sprite.Trim(), null, 0));
+            return new AssetBundleRequest(request.asset, assets.ToArray());
         }
 
         public Object[] LoadAllAssets()

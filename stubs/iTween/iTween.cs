@@ -422,7 +422,7 @@ public class iTween : MonoBehaviour
 			}
 			else
 			{
-				target.SendMessage((string)callback, value, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage((string)callback, ValueFor(target, (string)callback, value), SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else if (callback is Delegate)
@@ -437,6 +437,28 @@ public class iTween : MonoBehaviour
 				method.DynamicInvoke(value);
 			}
 		}
+	}
+
+	/// <summary>
+	/// A number tweened for a receiver that takes whole numbers is handed rounded, as an int.
+	/// </summary>
+	private static object ValueFor(GameObject target, string method, object value)
+	{
+		if (!(value is float))
+		{
+			return value;
+		}
+		foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
+		{
+			foreach (System.Reflection.MethodInfo handler in script.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			{
+				if (handler.Name == method && handler.GetParameters().Length == 1 && handler.GetParameters()[0].ParameterType == typeof(int))
+				{
+					return Mathf.RoundToInt((float)value);
+				}
+			}
+		}
+		return value;
 	}
 
 	/// <summary>

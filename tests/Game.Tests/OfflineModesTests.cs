@@ -287,16 +287,18 @@ namespace Game.Tests
                 PlayTutorialStep(flow, "FlipStep", () =>
                 {
                     hitBall();
-                    GameRun.StepUntil(() => false, 3);
+                    Assert.True(GameRun.StepUntil(() => data.Ball.m_lastCollideVehicle == data.MyBulletCar, 60));
                     data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
                 });
                 Assert.Equal(1, data.MyBulletCar.m_StatsData.goals + data.MyBulletCar.m_StatsData.ownGoals);
                 Assert.Equal("MovingFlipStep", TutorialStep(flow));
-                // Three rounds: after each countdown the ball rolls across the goal's mouth and the player sends it in.
+                // Three rounds: after each countdown the ball rolls across the goal's mouth and the player hits it in.
                 for (int goals = 2; goals <= 4; ++goals)
                 {
                     Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().x > -1f, 600));
                     Assert.True(GameRun.StepUntil(() => data.Ball.GetVelocity().x < -1f, 600));
+                    hitBall();
+                    Assert.True(GameRun.StepUntil(() => data.Ball.m_lastCollideVehicle == data.MyBulletCar, 60));
                     data.Ball.SetPosition(new Vector3(0f, 1f, -22.5f));
                     Assert.True(GameRun.StepUntil(() => data.MyBulletCar.m_StatsData.goals + data.MyBulletCar.m_StatsData.ownGoals == goals, 60));
                 }

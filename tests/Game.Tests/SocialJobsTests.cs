@@ -236,39 +236,18 @@ namespace Game.Tests
                 s.ChatHistory["Live_Public"].AddRange(lines);
                 return s;
             });
-            // The art is not in the tree: the HUD's prefab holds its two mini chat lines, each a name and a message text.
-            var views = new System.Collections.Generic.List<ELNONEX.UI.Views.MiniChatMessageView>();
-            System.Action<Component> hudPrefab = hud =>
-            {
-                var slots = new ELNONEX.UI.Views.MiniChatMessageView[2];
-                for (int i = 0; i < slots.Length; ++i)
-                {
-                    var line = new GameObject("MiniChatMessage" + i, typeof(RectTransform));
-                    line.transform.SetParent(hud.transform, false);
-                    slots[i] = line.AddComponent<ELNONEX.UI.Views.MiniChatMessageView>();
-                    foreach (string text in new[] { "m_nameText", "m_messageText" })
-                    {
-                        var label = new GameObject(text, typeof(RectTransform));
-                        label.transform.SetParent(line.transform, false);
-                        typeof(ELNONEX.UI.Views.MiniChatMessageView).GetField(text, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slots[i], label.AddComponent<InlieText>());
-                    }
-                }
-                typeof(ELNONEX.UI.Views.MainHudView).GetField("m_miniChatMessageViews", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hud, slots);
-                views.AddRange(slots);
-            };
-            Host.PrefabContent[typeof(ELNONEX.UI.Views.MainHudView)] = hudPrefab;
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("mini-reader"));
-                Assert.True(GameRun.StepUntil(() => views.Count > 0 && views[views.Count - 1].GetText() == "see you on the pitch", 300));
-                var hudLines = views.Skip(views.Count - 2).ToList();
+                // The HUD's two mini chat lines (the launcher's art).
+                var hudLines = Object.FindObjectsOfType<ELNONEX.UI.Views.MainHudView>().Single().MiniChatMessageViews;
+                Assert.True(GameRun.StepUntil(() => hudLines[1].GetText() == "see you on the pitch", 300));
                 Assert.Equal("kick-off soon", hudLines[0].GetText());
                 Assert.Equal(GameRun.Server.Read(s => s.Get(rival).DisplayName) + ": ", hudLines[1].GetName());
                 Assert.Equal(rival, hudLines[1].GetUserId());
             }
             finally
             {
-                Host.PrefabContent.Remove(typeof(ELNONEX.UI.Views.MainHudView));
                 GameRun.Reset();
                 GameRun.Server.Read(s => s.ChatHistory["Live_Public"].RemoveAll(lines.Contains));
             }
