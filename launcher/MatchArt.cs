@@ -45,12 +45,24 @@ namespace Launcher
                 ground.tag = "Ground";
                 ground.layer = LayerMask.NameToLayer("ArenaCollider");
                 ground.AddComponent<BCollisionObject>();
-                // The walls and the roof round the field, at the bounds the ball is kept in (x 17, z 24, y 13).
-                Wall(arena.transform, "WallLeft", new Vector3(-17.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
-                Wall(arena.transform, "WallRight", new Vector3(17.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
-                Wall(arena.transform, "WallBlue", new Vector3(0f, 6.5f, 24.5f), new Vector3(36f, 13f, 1f));
-                Wall(arena.transform, "WallRed", new Vector3(0f, 6.5f, -24.5f), new Vector3(36f, 13f, 1f));
-                Wall(arena.transform, "Roof", new Vector3(0f, 13.5f, 0f), new Vector3(36f, 1f, 50f));
+                // The walls and the roof round the field the ball's zones cover (x 15, z 21, under the ball's ceiling at
+                // y 13); each end wall is open at its goal's mouth (9 wide, 4 high), whose net ends at z 24.
+                Wall(arena.transform, "WallLeft", new Vector3(-15.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
+                Wall(arena.transform, "WallRight", new Vector3(15.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
+                Wall(arena.transform, "Roof", new Vector3(0f, 13.5f, 0f), new Vector3(32f, 1f, 50f));
+                foreach (float end in new[] { -1f, 1f })
+                {
+                    Wall(arena.transform, "WallEnd", new Vector3(-10f, 6.5f, end * 21.5f), new Vector3(11f, 13f, 1f));
+                    Wall(arena.transform, "WallEnd", new Vector3(10f, 6.5f, end * 21.5f), new Vector3(11f, 13f, 1f));
+                    Wall(arena.transform, "WallEnd", new Vector3(0f, 8.5f, end * 21.5f), new Vector3(9f, 9f, 1f));
+                    Wall(arena.transform, "Net", new Vector3(0f, 6.5f, end * 24.5f), new Vector3(32f, 13f, 1f));
+                    // Curves (45 degree slopes) where the walls meet the ground beside the goal and in the corners.
+                    Wall(arena.transform, "Curve", new Vector3(-10f, 0f, end * 21f), new Vector3(11f, 2f, 2f)).transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
+                    Wall(arena.transform, "Curve", new Vector3(10f, 0f, end * 21f), new Vector3(11f, 2f, 2f)).transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
+                    Wall(arena.transform, "Curve", new Vector3(-15f, 6.5f, end * 21f), new Vector3(3f, 13f, 3f)).transform.localRotation = Quaternion.Euler(0f, 45f, 0f);
+                    Wall(arena.transform, "Curve", new Vector3(15f, 6.5f, end * 21f), new Vector3(3f, 13f, 3f)).transform.localRotation = Quaternion.Euler(0f, 45f, 0f);
+                    Wall(arena.transform, "Curve", new Vector3(end * 15f, 0f, 0f), new Vector3(2f, 2f, 50f)).transform.localRotation = Quaternion.Euler(0f, 0f, 45f);
+                }
                 // The goals 40 apart (DoorManager's distance), each door's trigger in the net behind its goal line. Red
                 // starts at -z facing +z and blue at +z facing -z (PreloadMainGameState), and the AI's zones put the
                 // red goal at -z: so the door at +z is red's target (a ball in it scores for red), the one at -z blue's.
@@ -70,8 +82,8 @@ namespace Launcher
                 boostNodes.name = "BoostNodes";
                 Vector3[] nodes =
                 {
-                    new Vector3(-15f, 0f, -14f), new Vector3(0f, 0f, -14f), new Vector3(15f, 0f, -14f), new Vector3(-10f, 0f, -3f),
-                    new Vector3(10f, 0f, -3f), new Vector3(-15f, 0f, 0f), new Vector3(15f, 0f, 0f), Vector3.zero,
+                    new Vector3(-12f, 0f, -14f), new Vector3(0f, 0f, -14f), new Vector3(12f, 0f, -14f), new Vector3(-10f, 0f, -3f),
+                    new Vector3(10f, 0f, -3f), new Vector3(-12f, 0f, 0f), new Vector3(12f, 0f, 0f), Vector3.zero,
                     new Vector3(-10f, 0f, 3f), new Vector3(10f, 0f, 3f), new Vector3(0f, 0f, 14f), new Vector3(0f, 0f, -3f),
                 };
                 for (int i = 0; i < nodes.Length; ++i)
@@ -101,12 +113,13 @@ namespace Launcher
             typeof(Door).GetField("m_targetType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trigger, target);
         }
 
-        static void Wall(Transform arena, string name, Vector3 position, Vector3 size)
+        static GameObject Wall(Transform arena, string name, Vector3 position, Vector3 size)
         {
             GameObject wall = Box(arena, name, position, size);
             wall.tag = TagContainer.WALL_TAG;
             wall.layer = LayerMask.NameToLayer("ArenaCollider");
             wall.AddComponent<BCollisionObject>();
+            return wall;
         }
 
         static void TeamPosition(Transform arena, string name, Vector3 position)
