@@ -54,9 +54,10 @@ namespace UnityEngine
             string key = type.FullName + ":" + name;
             if (m_Assets.TryGetValue(key, out Object asset) && asset)
                 return asset;
-            if (name != null && m_Files.TryGetValue(name, out byte[] file) && type.IsAssignableFrom(typeof(TextAsset)))
+            Type asked = type == typeof(Object) ? AssetType(FilePath(name)) : type;
+            if (name != null && m_Files.TryGetValue(name, out byte[] file) && asked == typeof(TextAsset))
                 return m_Assets[key] = new TextAsset(file) { name = Path.GetFileNameWithoutExtension(name) };
-            asset = Placeholders.Create(type == typeof(Object) ? AssetType(FilePath(name)) : type, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
+            asset = Placeholders.Create(asked, Path.GetFileNameWithoutExtension(name ?? ""), null, 0);
             if ((object)asset != null)
                 m_Assets[key] = asset;
             return asset;

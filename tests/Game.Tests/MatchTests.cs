@@ -1,6 +1,7 @@
 // Match play: the AI's behaviour trees as the parser builds them and the tree runs them, the AI data the game
 // ships, and a game flow from kick-off to its end.
 using System.Collections.Generic;
+using System.Linq;
 using ELNONEX;
 using ELNONEX.AI;
 using ELNONEX.AI.Core;
@@ -174,6 +175,70 @@ namespace Game.Tests
                 AssetBundleRequest.allLoadedBundles.Remove("ai");
                 listener.Destroy();
                 Host.Reset();
+            }
+        }
+
+        [Fact]
+        public void CareerCarsDriveOnTheirWheelsAndStayWithTheBallInsideTheArenaUnderItsSkyboxToTheEnd()
+        {
+            int served = GameRun.Server.RequestLog.Count;
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                IGameFlowManager flow = OfflineModesTests.StartCareerMatch("match-arena");
+                var data = Services.Get<MainGameDataManager>();
+                var events = Services.Get<EventManager>();
+                // The player holds the gas: the car speeds off on its wheels.
+                events.SendEvent(EGameEvents.VirtualJoystick_Forward, true);
+                GameRun.StepUntil(() => false, 60);
+                events.SendEvent(EGameEvents.VirtualJoystick_Forward, false);
+                Assert.True(data.MyBulletCar.transform.up.y > 0.9f);
+                Assert.True(data.MyBulletCar.GetVelocity().magnitude > 3f);
+                // To the match's end no car nor the ball leaves the walled arena.
+                System.Func<Vector3, bool> inside = p => Mathf.Abs(p.x) < 16f && Mathf.Abs(p.z) < 25f && p.y > -0.5f && p.y < 14f;
+                Assert.True(GameRun.StepUntil(() =>
+                {
+                    Assert.All(Services.Get<GameVehicleManager>().GetAllBulletVehicles(), car => Assert.True(car == null || inside(car.transform.position)));
+                    Assert.True(inside(data.Ball.transform.position));
+                    if (flow.GetCurrentStep() == GameStep.Replay)
+                        events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
+                    return flow.GetCurrentStep() == GameStep.GameOver;
+                }, 3600));
+                // The arena's skybox and the cars' server physics were found, and every bundle the match asked for.
+                Assert.Equal("skybox_arena2", RenderSettings.skybox.name);
+                Assert.DoesNotContain(errors, e => e.Contains("server physics setting") || e.Contains("fkybox"));
+                Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.StartsWith("/cdn/") && r.Status == 404);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void WagerLoadingScreenCountsTheStakesDownIntoThePot()
+        {
+            try
+            {
+                Assert.NotNull(GameRun.StartInLobby("match-wager-loading"));
+                // The match's loading screen as the matchmaker's start opens it for a wager of 30 a player, 54 to win.
+                var players = new List<MatchMakingLoadingPlayerData> { new MatchMakingLoadingPlayerData(1, "me", 1, "", "", ri.MainGame.TeamType.Blue) };
+                MainUiManager.Instance.ShowMatchMakingLoadingUI(players, ELNONEX.RB.Consts.Currency.Soft, 30, 54);
+                MatchMakingLoadingUI loading = null;
+                Assert.True(GameRun.StepUntil(() => (loading = Object.FindObjectOfType<MatchMakingLoadingUI>()) != null, 300));
+                const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var total = (UnityEngine.UI.Text)typeof(MatchMakingLoadingUI).GetField("m_totalCoinText", hidden).GetValue(loading);
+                var blue = (UnityEngine.UI.Text)typeof(MatchMakingLoadingUI).GetField("m_blueCoinText", hidden).GetValue(loading);
+                // Each side's stake counts down to 0 and the pot up to 54, in whole coins.
+                Assert.True(GameRun.StepUntil(() => total.text == "54", 600));
+                Assert.Equal("0", blue.text);
+            }
+            finally
+            {
+                GameRun.Reset();
             }
         }
 

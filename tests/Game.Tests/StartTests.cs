@@ -61,6 +61,8 @@ namespace Game.Tests
         {
             try
             {
+                int served = GameRun.Server.RequestLog.Count;
+                RenderSettings.customReflection = null;
                 GameRun.StartInLobby("lobby-guest");
 
                 var lobby = Assert.IsType<LobbyState>(GameRun.ClientState);
@@ -68,6 +70,20 @@ namespace Game.Tests
                 Assert.NotNull(lobby.TaskManager.GetTask<ELNONEX.UI.Tasks.MainHudTask>());
                 EventResult current = Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState);
                 Assert.Equal(LobbyState.ETask.LobbyUI, current.Response);
+                // The lobby's reflections are the garage cubemap, from its bundle.
+                Assert.True(GameRun.StepUntil(() => RenderSettings.customReflection != null, 120));
+                Assert.Equal("SimpleCubeMap", RenderSettings.customReflection.name);
+                // The garage's cars page shows the car's icon from the icon atlas.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_GaragePressed, null);
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Garage_CarsPageTabClick, null);
+                const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+                FieldInfo carIcon = typeof(ELNONEX.UI.GarageCarIcon).GetField("m_carIcon", hidden);
+                var model = Object.FindObjectsOfType<ELNONEX.UI.GarageCarModelIcon>().First(m => m.gameObject.activeInHierarchy && (string)typeof(ELNONEX.UI.GarageCarModelIcon).GetField("m_modelName", hidden).GetValue(m) == "sports_A");
+                model.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+                model.OnClick(model.GetComponent<UnityEngine.UI.Toggle>());
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.GarageCarIcon>().Any(i => ((UnityEngine.UI.Image)carIcon.GetValue(i))?.sprite?.name == "car_icon_1"), 120));
+                // Every bundle asked of the bucket on the way was there.
+                Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.StartsWith("/cdn/") && r.Status == 404);
             }
             finally
             {
