@@ -1,5 +1,5 @@
 // Unity's part that the art holds and no file of the tree does, played by the host: the prefabs hold their entries (the
-// wager screen's three matches, the HUD's mini chat lines, the settings screen's pages and control choices, the lobby's chest slots, the chest
+// wager screen's three matches, the settings screen's pages and control choices, the lobby's chest slots, the chest
 // opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the
 // clips call their events: the wipe's "WipeIn" on the wipe (the screen covered half-way, the wipe hidden at its end),
 // the tutorial opening's three shots' events, the match loading screen's open and close ends.

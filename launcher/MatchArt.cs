@@ -2,7 +2,8 @@
 // tagged "Ball" and carries the ball's collision callback, and each car body prefab is tagged "Car" and carries the
 // car's collision callback, so Bullet's contacts reach Ball and BulletVehicle. The car body holds its four wheel mounts
 // (WheelRoot/WheelTrans*) at the corners of its hit box, and the arena (the object its ArenaController sits on) holds
-// its ground, walls and roof, the two goals, each team's start positions and the boost node spots. Played by the host as the prefabs load.
+// its ground, walls and roof, the two goals, each team's start positions and the boost node spots. Played by the host
+// as the prefabs load.
 using System.Reflection;
 using BulletUnity;
 using ELNONEX;
@@ -26,8 +27,8 @@ namespace Launcher
             {
                 component.gameObject.tag = TagContainer.CAR_TAG;
                 component.gameObject.AddComponent<BulletVehicleCollisionCb>();
-                // The body's mass, and the wheel mounts, forward being +z; car_res_classification gives the wheels'
-                // radius and suspension.
+                // The body's mass, and the wheel mounts, forward being +z, a little above the body's pivot (its centre
+                // of mass, on which its hull stands); car_res_classification gives the wheels' radius and suspension.
                 typeof(BRigidBody).GetField("_mass", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component.GetComponent<BRigidBody>(), 100f);
                 var car = (BulletVehicle)component;
                 car.frontLeftWheel = WheelMount(car, CarStructureName.WHEEL_FL_TRANS, new Vector3(-0.6f, 0.15f, 0.35f));
