@@ -79,7 +79,7 @@ namespace GameServer
             "ui_suddendeath", "ui_endcardui", "ui_replayscreen", "ui_recordhighlight", "ui_qrcode", "ui_rateme",
             "ui_victoryresult", "ui_tournamenttierup", "ui_statusnotifmessage", "ui_red_team_wins", "ui_blue_team_wins",
             "ui_groupchannel", "ui_invitefb", "ui_playerprofile", "arena2_hard", "arena2_medium",
-            "assets/bundles/car/dusteffect/wheel_dust", "assets/bundles/cubemaps/simplecubemap",
+            "assets/bundles/car/dusteffect/wheel_dust", "assets/bundles/cubemaps/simplecubemap", "boosttrail",
         };
 
         /// <summary>The files the bundles hold (bundle name -&gt; asset path -&gt; text), in their plainest
