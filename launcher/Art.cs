@@ -94,6 +94,14 @@ namespace Launcher
                 Entries(tournament, "m_diamondAnimators", Enumerable.Range(0, 5).Select(i => "DiamondAnim" + i).ToArray());
                 Entries(tournament, "m_rankUpSpritesImage", "RankUpSprite0", "RankUpSprite1");
             };
+            // The HUD holds its two mini chat lines (the older one first), each sized by its rect.
+            Host.PrefabContent[typeof(MainHudView)] = hud =>
+            {
+                foreach (Component line in Entries(hud, "m_miniChatMessageViews", "MiniChatMessage0", "MiniChatMessage1"))
+                {
+                    line.gameObject.AddComponent<RectTransform>();
+                }
+            };
             // The lobby's rank strip holds its ten portrait slots.
             Host.PrefabContent[typeof(MainRankView)] = strip => Entries(strip, "m_profileImageViews", Enumerable.Range(0, 10).Select(i => "Profile" + i).ToArray());
             // The garage side bar's pages keep their item template hidden.
