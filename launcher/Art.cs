@@ -2,7 +2,8 @@
 // wager screen's three matches, the settings screen's pages and control choices, the lobby's chest slots, the chest
 // opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the
 // clips call their events: the wipe's "WipeIn" on the wipe (the screen covered half-way, the wipe hidden at its end),
-// the tutorial opening's three shots' events, the match loading screen's open and close ends.
+// the tutorial opening's three shots' events, the match loading screen's open and close ends. The load-test panel
+// holds its fields and buttons.
 // The MainGame scene carries this object.
 using System;
 using System.Linq;
@@ -90,6 +91,25 @@ namespace Launcher
                 Entries(highlights, "m_goalPreviews", "GoalPreview");
                 Entries(highlights, "m_savePreviews", "SavePreview");
             };
+            // The load-test panel: the robot count's field, the log, the two server toggles, the start and dump buttons.
+            Host.PrefabContent[typeof(RobotClientControlPanelUI)] = panel =>
+            {
+                foreach ((string path, Type component) in s_RobotPanel)
+                {
+                    Transform parent = panel.transform;
+                    foreach (string name in path.Split('/'))
+                    {
+                        Transform child = parent.Find(name);
+                        if (child == null)
+                        {
+                            child = new GameObject(name).transform;
+                            child.SetParent(parent, false);
+                        }
+                        parent = child;
+                    }
+                    parent.gameObject.AddComponent(component);
+                }
+            };
             // The tutorial's opening prefab carries the receiver of its clip's events.
             Host.NamedPrefabContent["OpeningIntroController"] = opening => opening.AddComponent<OpeningIntroAnimationEvents>();
             // The car body: four wheel mounts under its wheel root, on each of which the factory puts a wheel (added to
@@ -106,6 +126,9 @@ namespace Launcher
                 new GameObject("Wheel" + (i + 1)).transform.SetParent(wheelRoot, false);
             }
         }
+
+        static readonly (string path, Type component)[] s_RobotPanel = { ("TextNumClients/InputField", typeof(UnityEngine.UI.InputField)), ("Logs/Mask/Text", typeof(TMPro.TextMeshProUGUI)), ("Logs/Mask/Text", typeof(ChatViewSizeHelper)),
+            ("Servers/Toggles/NA", typeof(UnityEngine.UI.Toggle)), ("Servers/Toggles/KR", typeof(UnityEngine.UI.Toggle)), ("ButtonStart", typeof(UnityEngine.UI.Button)), ("ButtonDump", typeof(UnityEngine.UI.Button)) };
 
         static readonly string[] s_Controls = { "Dpad", "Dpad2", "Joystick", "DpadMoba", "Dpad2Moba", "JoystickMoba", "JoystickEasy" };
 

@@ -1,4 +1,5 @@
 // dotnet run --project launcher -- client [frames] [tutorial step] [quick]   |   dotnet run --project launcher -- server [frames] [-startPort N -endPort N ...]
+// dotnet run --project launcher -- robots [count] [frames]: the load test's robots, matched together.
 // The server reads its own flags from the process command line, as it does under Unity. The client runs against
 // the game-server stand-in (stubs/GameServer), started here on 127.0.0.1; a tutorial step given makes this device a
 // guest at that step (2: the tutorial finished, so the start goes to the lobby), and "quick" starts a quick match
@@ -31,6 +32,22 @@ namespace Launcher
                 });
                 gameServer.Stop();
             }
+            else if (mode == "robots")
+            {
+                // The load test (RobotClientContoller and its panel): the robots sign in on the stand-in, are matched
+                // together and, with GAMELIFT_FLEET_PORT set, placed on the server of the other shell.
+                int robots = args.Length > 1 ? int.Parse(args[1]) : 2;
+                var server = GameServer.StandInServer.Start();
+                server.ApplyClientSettings();
+                server.PlayersPerMatch = robots;
+                if (Aws.GameLift.Server.FleetChannel.Port != 0)
+                {
+                    server.PlaceGameSession = (gameSession, playerSessions) => server.DedicatedServerPort = Aws.GameLift.Server.FleetChannel.PlaceGameSession(playerSessions);
+                }
+                bool started = false;
+                Scenes.Play("Robots", args.Length > 2 ? int.Parse(args[2]) : 3000, () => started = started || StartRobots(robots));
+                server.Stop();
+            }
             else
             {
                 // The game's own servers can't be had: the client talks to the stand-in on 127.0.0.1, which keeps
@@ -60,6 +77,20 @@ namespace Launcher
                 server.Stop();
             }
             return 0;
+        }
+
+        /// <summary>What the load test's user does once its panel shows: types the number of robots and presses Start.</summary>
+        public static bool StartRobots(int count)
+        {
+            RobotClientControlPanelUI panel = UnityEngine.Object.FindObjectOfType<RobotClientControlPanelUI>();
+            UIEventListener start = panel == null ? null : panel.transform.Find("ButtonStart").GetComponent<UIEventListener>();
+            if (start == null || start.onClick == null)
+            {
+                return false;
+            }
+            panel.transform.Find("TextNumClients/InputField").GetComponent<UnityEngine.UI.InputField>().text = count.ToString();
+            start.onClick();
+            return true;
         }
 
         /// <summary>Starts the server as the host starts its process: the boot scene, ServerPortBench, with no

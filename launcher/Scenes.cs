@@ -10,7 +10,8 @@ namespace Launcher
     {
         // scene name -> its objects: "name[#tag]: the components on it" (the game's classes, and the engine's where the
         // code finds a scene object by name), as Unity's scene file names them. ManagerComponent<T>.Instance finds the
-        // managers on the object tagged "Manager". "Art" plays what the art holds (Art.cs).
+        // managers on the object tagged "Manager". "Art" plays what the art holds (Art.cs), as does a scene component's
+        // prefab content (the load-test panel's entries).
         public static readonly Dictionary<string, string[]> Content = new Dictionary<string, string[]>
         {
             { "InitScene", new[] { "InitScene: InitScene" } },
@@ -18,6 +19,7 @@ namespace Launcher
                 "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService", "Art: Launcher.Art" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
             { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager", "SDK: GameSettingsService" } },
+            { "Robots", new[] { "RobotClientContoller: RobotClientContoller", "Manager#Manager: ELNONEX.MainUiManager", "SDK: GameSettingsService", "SC_DebugUI: ELNONEX.SCDebugUI", "RobotClientControlPanel: RobotClientControlPanelUI" } },
         };
 
         public static void Register()
@@ -41,6 +43,8 @@ namespace Launcher
                             Type type = FindGameType(name);
                             if (type == null)
                                 Console.WriteLine("launcher: " + name + " is not in the build yet");
+                            else if (Host.PrefabContent.TryGetValue(type, out Action<Component> fillAsPrefab))
+                                fillAsPrefab(sceneObject.AddComponent(type));
                             else
                                 sceneObject.AddComponent(type);
                         }
@@ -54,8 +58,8 @@ namespace Launcher
             return System.Reflection.Assembly.Load("Game").GetType(name) ?? typeof(GameObject).Assembly.GetType(name) ?? Type.GetType(name);
         }
 
-        // Plays the client's scenes (InitScene, which loads MainGame) or the server's (ServerPortBench, which loads
-        // DedicatedServer) and steps frames until Application.Quit or maxFrames; eachFrame, when given, is the host's
+        // Plays the client's scenes (InitScene, which loads MainGame), the server's (ServerPortBench, which loads
+        // DedicatedServer) or the load test's (Robots) and steps frames until Application.Quit or maxFrames; eachFrame, when given, is the host's
         // part before each frame.
         public static int Play(string firstScene, int maxFrames, Action eachFrame = null)
         {

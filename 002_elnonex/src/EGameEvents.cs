@@ -2561,7 +2561,7 @@ public enum EGameEvents
 	PROFILE_DATA_RETURNED = Network_GotProfile,
 	PROFILE_GET = GetProfileReady,
 	Player_GotProfile = GetProfileReady,
-	PostRenderFix = MainGame_LateUpdate,
+	PostRenderFix = MainGame_Update,
 	PreloadLobbyFinish = Preload_Lobby_Finished,
 	QUICK_PLAY_MATCHMAKING_MATCH_CANCELED = RTA_MatchMaking_Canceled,
 	QUICK_PLAY_MATCHMAKING_MATCH_PENDING = RTA_MatchMaking_Pending,

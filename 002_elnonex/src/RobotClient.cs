@@ -33,6 +33,7 @@ public class RobotClient : MonoBehaviour
     }
 
     private RobotClientNetLayer m_netlayer;
+    private RobotRTAService m_rtaService;
 
     private const int SELECT_CAR_ID = 62;
     private GameEventListener m_eventListener;
@@ -44,6 +45,7 @@ public class RobotClient : MonoBehaviour
     private byte m_playerId;
     private long m_userId;
     private int m_wagerId;
+    private string m_location;
 
     private MatchmakingMatchReady m_matchReadyData;
     private MatchmakingPending m_matchPendingData;
@@ -82,15 +84,20 @@ public class RobotClient : MonoBehaviour
         {
             m_netlayer.Update();
         }
+        if (m_rtaService != null)
+        {
+            m_rtaService.OnUpdate();
+        }
     }
 
     /// <summary>
     /// The device id is built from id alone, so robots given the same id log in as the same device.
     /// </summary>
-    public void Init(int id, int wagerId = 0)
+    public void Init(int id, int wagerId = 0, string location = "")
     {
         m_id = id;
         m_wagerId = wagerId;
+        m_location = location;
         // For example, id 3 gives device "RobotTest_3".
         m_deviceId = string.Format("RobotTest_{0}", id);
         Connect();
@@ -187,7 +194,7 @@ public class RobotClient : MonoBehaviour
                     playerData.PlayerName = m_deviceId;
                     playerData.SelectedTopperSku = string.Empty;
                     playerData.SelectedWheelSku = string.Empty;
-                    robotSendMatchMakingStart.Send(m_requestMgr,Services.Get<ScDebugDataManager>().RobotMatchType, playerData, new long[0], string.Empty, Services.Get<ScDebugDataManager>().PlayerTeamSize, m_wagerId, OnStartMatchFinish);
+                    robotSendMatchMakingStart.Send(m_requestMgr,Services.Get<ScDebugDataManager>().RobotMatchType, playerData, new long[0], m_location, Services.Get<ScDebugDataManager>().PlayerTeamSize, m_wagerId, OnStartMatchFinish);
                     // The ready listener is registered right after the start request is sent and
                     // is removed again in OnMatchReady, so a robot takes at most one ready event.
                     m_eventListener.ListenForEvent(EGameEvents.RTA_MatchMaking_MatchReady, OnMatchReady);
@@ -256,6 +263,7 @@ public class RobotClient : MonoBehaviour
     {
         RiDebug.LogError("[ RobotClient] OnMatchReady start");
         m_eventListener.StopListeningForEvent(EGameEvents.RTA_MatchMaking_MatchReady);
+        m_rtaService.OnMatchmakingMatchReadyCb = null;
         m_matchReadyData = (MatchmakingMatchReady)eventData;
         // The team check waits three seconds; a robot with no team (NONE) destroys itself instead
         // of connecting.
@@ -277,6 +285,7 @@ public class RobotClient : MonoBehaviour
     private EventResult OnMatchPending(object eventData)
     {
         m_eventListener.StopListeningForEvent(EGameEvents.RTA_MatchMaking_Pending);
+        m_rtaService.OnMatchmakingMatchPendingCb = null;
         m_matchPendingData = (MatchmakingPending)eventData;
         SetCurStep(Step.ReadyMatch);
         return null;
@@ -302,6 +311,10 @@ public class RobotClient : MonoBehaviour
             m_requestMgr.SetUserId(sessionData.userId);
             m_requestMgr.SetSession(sessionData.sessionToken);
             m_requestMgr.StopListenAuth();
+            // The robot's own realtime line brings the matchmaking messages addressed to it.
+            m_rtaService = new RobotRTAService(sessionData.sessionToken);
+            m_rtaService.OnMatchmakingMatchPendingCb = pending => OnMatchPending(pending);
+            m_rtaService.OnMatchmakingMatchReadyCb = ready => OnMatchReady(ready);
             // long.Parse throws if the user id is not numeric.
             m_userId = long.Parse(sessionData.userId);
             SetCurStep(Step.GetMatchInfo);

@@ -34,6 +34,8 @@ public class RobotClientContoller : MonoBehaviour
         Services.Set<ri.StadiumDataService>(new ri.StadiumDataService());
         Services.Set<ELNONEX.HTTPRequests.HttpRequestManager>(new ELNONEX.HTTPRequests.HttpRequestManager());
         Services.Set<ELNONEX.Service.CountlyService>(new ELNONEX.Service.CountlyService());
+        Services.Set<TimerManager>(new TimerManager());
+        Services.Set<CreateMatchService>(new CreateMatchService());
     }
 
     void Start()
@@ -72,9 +74,9 @@ public class RobotClientContoller : MonoBehaviour
             // ids 1,1,2,2. A value of zero throws on division.
             currentId = i / m_gamePlayerNum + 1;
 
-            // serverAddr is received but not passed on; robots take the game server address from
-            // match-ready data.
-            robotClient.Init( currentId);
+            // serverAddr is the panel's server region, where the robots queue; they take the game
+            // server address from match-ready data.
+            robotClient.Init( currentId, 0, serverAddr);
             m_robotClients.Add(robotClient);
         }
     }

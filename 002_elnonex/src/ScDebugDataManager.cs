@@ -1,11 +1,12 @@
 /// <summary>
 /// Values set from the debug panel's test components for the code that reads them (robot clients,
-/// match set-up). Registered by SCDebugUI when the panel is first created; every value starts at its
-/// type's default, and a PlayerTeamSize of 0 means unset.
+/// match set-up). Registered by SCDebugUI when the panel is first created; the robots' match type
+/// starts at quick (the first choice of UnitTest_AddRobot's list), every other value at its type's
+/// default, and a PlayerTeamSize of 0 means unset.
 /// </summary>
 public class ScDebugDataManager
 {
-    private NetworkDataManager.MatchMakingType m_robotMatchType;
+    private NetworkDataManager.MatchMakingType m_robotMatchType = NetworkDataManager.MatchMakingType.QUICK;
     private int m_robotTeamCount;
     private int m_playerTeamSize;
     private int m_practiceAiNumber;

@@ -163,7 +163,8 @@ public class ServerPortBench : MonoBehaviour
         ELNONEX.HTTPRequests.HttpRequestManager.SERVER_PVP_PORT = port;
         if (m_gameLiftSetting != null)
         {
-            ELNONEX.HTTPRequests.HttpRequestManager.SERVER_HOST_NAME = m_gameLiftSetting.CONF_PVP_HOSTNAME;
+            // Without -hostName the server is reached at this machine's name.
+            ELNONEX.HTTPRequests.HttpRequestManager.SERVER_HOST_NAME = m_gameLiftSetting.CONF_PVP_HOSTNAME ?? Dns.GetHostName();
             // The server's own requests go to the APIs it was started with.
             if (!string.IsNullOrEmpty(m_gameLiftSetting.CONF_GENERAL_API_URL))
             {

@@ -1670,6 +1670,12 @@ namespace GameServer
             match["id"] = id;
             match["startedAt"] = GameServerState.Now();
             State.Matches.Add(match);
+            // A wager arena's entry fee (in gold when it has a gold fee, as StadiumDataService reads it) is taken from
+            // each player as the match begins.
+            JsonObject wager = State.Arenas.FirstOrDefault(a => StandInJson.Int(a["id"]) == StandInJson.Int(match["arenaId"]) && StandInJson.Str(a["category"]) == "wager");
+            int hardFee = wager == null ? 0 : StandInJson.Int(wager["data"]["hard_currency_fee"]);
+            string currency = hardFee > 0 ? "hard_currency" : "soft_currency";
+            int fee = hardFee > 0 ? hardFee : wager == null ? 0 : StandInJson.Int(wager["data"]["entry_fee"]);
             foreach (string team in new[] { "team1", "team2" })
             {
                 var players = match[team] == null ? null : match[team]["players"] as JsonArray;
@@ -1683,6 +1689,7 @@ namespace GameServer
                     if (account != null)
                     {
                         account.InMatch = true;
+                        account.Data[currency] = StandInJson.Int(account.Data[currency]) - fee;
                     }
                 }
             }

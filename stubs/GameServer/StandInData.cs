@@ -2,7 +2,8 @@
 // plainest working form: each app data section the client reads (a sound-effect entry for each sound the
 // game plays, one car with its body, wheels and handling, a career of one country, the three coin games, empty lists
 // where the game's own tables would be, a tutorial stadium named "FTUE", one other and a free practice one),
-// one local matchmaking location, the arenas, the training medals, and one starter car and a default part of
+// one local matchmaking location, the arenas (the play menu's three wager arenas with their fees), a match time for
+// each arena, the training medals, and one starter car and a default part of
 // each type in the item catalogue.
 // Tests and the launcher may change StandInServer.State before the client asks.
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ namespace GameServer
             { "group_match_cost_new", """{"costs": [{"player_num_red": 1, "player_num_blue": 1, "cost": 0}, {"player_num_red": 2, "player_num_blue": 2, "cost": 0}, {"player_num_red": 3, "player_num_blue": 3, "cost": 0}]}""" },
             { "daily_reward_settings", """{"duration": 86400, "hard_currency": 5, "bill_limit": 0}""" },
             { "analytics_event_whitelist", """{"events": []}""" },
-            { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 3, "displayName": "Practice", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}]}""" },
+            { "stadium_res_settings", """{"stadiums": [{"id": 1, "displayName": "FTUE", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 2, "displayName": "Arena2", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 3, "displayName": "Practice", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 29, "displayName": "Wager29", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 30, "displayName": "Wager30", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}, {"id": 31, "displayName": "Wager31", "arenaName": "Assets/Bundles/Arena/Arena2", "arenaShortName": "arena2", "skybox": "skybox_arena2", "aiLevel": 1}]}""" },
             { "stadium_goal_celebrate", """{"goalCelebrates": [{"sku": "arena2", "assetPath": "Assets/Bundles/GoalCelebrate/GoalCelebrate_arena2.prefab", "assetBundle": "goal_celebrate"}]}""" },
             // The shop's daily deals page shows the starter pack (setting 25) as its promotion.
             { "iap_settings", """{"datas": [{"id": 25, "type": "DailyDeal", "productId": "starter_pack", "androidProductId": "starter_pack", "iosProductId": "starter_pack", "amount": 1, "price": 4.99, "info": "StarterPack", "purchaseType": "Bills", "costType": "Bills", "hard_currency": 100, "soft_currency": 1000, "start_date": "2017-01-01", "end_date": "2099-12-31"}]}""" },
@@ -51,7 +52,7 @@ namespace GameServer
             { "invite_reward", """{}""" },
             { "referral_rewards", """{"referred": {}, "referrer": {}}""" },
             { "stadiumPhysics", """{"datas": []}""" },
-            { "all_match_times", """{"play": [{"id": 1, "gameTime": 180, "matchMakingTime": 8}, {"id": 2, "gameTime": 180, "matchMakingTime": 8}], "tournament": [], "free_practice": []}""" },
+            { "all_match_times", """{"play": [{"id": 1, "gameTime": 180, "matchMakingTime": 8}, {"id": 2, "gameTime": 180, "matchMakingTime": 8}, {"id": 3, "gameTime": 180, "matchMakingTime": 8}, {"id": 29, "gameTime": 180, "matchMakingTime": 8}, {"id": 30, "gameTime": 180, "matchMakingTime": 8}, {"id": 31, "gameTime": 180, "matchMakingTime": 8}], "tournament": [], "free_practice": []}""" },
             { "BallPhysics", """{}""" },
             { "events_config", """{"unlock_playerLevel": 1, "max_tickets": 5, "refill_seconds": 3600}""" },
             { "pvp_server_setting", """{"DebugMode": false, "RetryCount": 3}""" },
@@ -77,6 +78,10 @@ namespace GameServer
             state.Arenas.Add(Arena(1, "FTUE"));
             state.Arenas.Add(Arena(2, "Arena2"));
             state.Arenas.Add(Arena(3, "Practice", "practice"));
+            // The play menu's three wager matches (WagerMatchSelectUiTask's 29, 30 and 31), each with its soft-currency entry fee.
+            state.Arenas.Add(Arena(29, "Wager29", "wager", 100));
+            state.Arenas.Add(Arena(30, "Wager30", "wager", 500));
+            state.Arenas.Add(Arena(31, "Wager31", "wager", 1000));
             state.Catalogue.Add(new JsonObject
             {
                 ["id"] = 1,
@@ -134,7 +139,7 @@ namespace GameServer
             };
         }
 
-        private static JsonObject Arena(int id, string name, string category = "arena")
+        private static JsonObject Arena(int id, string name, string category = "arena", int entryFee = 0)
         {
             return new JsonObject
             {
@@ -142,7 +147,7 @@ namespace GameServer
                 ["name"] = name,
                 ["category"] = category,
                 ["permissions"] = new JsonArray { "play" },
-                ["data"] = new JsonObject { ["entry_fee"] = 0, ["hard_currency_fee"] = 0, ["winning_cut_percent"] = 0, ["humans_only"] = 0 },
+                ["data"] = new JsonObject { ["entry_fee"] = entryFee, ["hard_currency_fee"] = 0, ["winning_cut_percent"] = entryFee > 0 ? 10 : 0, ["humans_only"] = 0 },
                 ["translated"] = new JsonObject(),
             };
         }

@@ -45,7 +45,6 @@ namespace Game.Tests
             {
                 GameRun.Server.PlayersPerMatch = 1;
                 GameRun.Reset();
-                RemoveWagerArenas();
             }
         }
 
@@ -65,7 +64,6 @@ namespace Game.Tests
             {
                 GameRun.Server.PlayersPerMatch = 1;
                 GameRun.Reset();
-                RemoveWagerArenas();
             }
         }
 
@@ -74,7 +72,7 @@ namespace Game.Tests
         {
             try
             {
-                AddWagerArena(29, 500);
+                // A new guest has no coins for the stand-in's wagers.
                 Assert.NotNull(GameRun.StartInLobby("mm-unpaid"));
                 EventManager events = Services.Get<EventManager>();
                 events.SendEvent(EGameEvents.UI_Lobby_PlayClicked);
@@ -87,7 +85,6 @@ namespace Game.Tests
             finally
             {
                 GameRun.Reset();
-                RemoveWagerArenas();
             }
         }
 
@@ -157,18 +154,20 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Quick play from the play menu as a guest presses it: the first wager match (a free one here), then the room's
-        /// start; returns the stand-in's queue entry once the search screen shows.
+        /// Quick play from the play menu as a guest who has the coins for it presses it: the first of the wager matches
+        /// listed, then the room's start; returns the stand-in's queue entry once the search screen shows.
         /// </summary>
         static JsonObject QueueFromThePlayMenu(string deviceId)
         {
-            AddWagerArena(29, 0);
+            GameRun.Server.AddGuest(deviceId, 2);
+            GameRun.Server.Read(s => s.FindByDevice(deviceId).Data["soft_currency"] = 100);
             Assert.NotNull(GameRun.StartInLobby(deviceId));
             long me = UserId(deviceId);
             EventManager events = Services.Get<EventManager>();
             events.SendEvent(EGameEvents.UI_Lobby_PlayClicked);
             events.SendEvent(EGameEvents.UI_Lobby_QuickPlayClicked);
             Assert.Equal(LobbyState.ETask.WAGER_MATCH_SELECT_UI, CurrentTask());
+            Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<WagerMatchInfo>().Count(w => w.gameObject.activeSelf) == 3, 300));
             events.SendEvent(EGameEvents.UI_WAGER_OnMatchT1ButtonClick);
             Assert.Equal(LobbyState.ETask.CREATE_MATCH, CurrentTask());
             events.SendEvent(EGameEvents.UI_CreateMatch_OnStartClicked);
@@ -184,42 +183,6 @@ namespace Game.Tests
         static LobbyState.ETask CurrentTask()
         {
             return (LobbyState.ETask)Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState).Response;
-        }
-
-        /// <summary>A wager arena of the given id and soft-currency entry fee, in the app data and the server's arena list.</summary>
-        static void AddWagerArena(int id, int entryFee)
-        {
-            GameRun.Server.Read(s =>
-            {
-                JsonNode stadiums = JsonNode.Parse(s.AppData["stadium_res_settings"]);
-                ((JsonArray)stadiums["stadiums"]).Add(new JsonObject { ["id"] = id, ["displayName"] = "Wager" + id, ["arenaName"] = "Assets/Bundles/Arena/Arena2", ["arenaShortName"] = "arena2", ["skybox"] = "skybox_arena2", ["aiLevel"] = 1 });
-                s.AppData["stadium_res_settings"] = stadiums.ToJsonString();
-                s.Arenas.Add(new JsonObject
-                {
-                    ["id"] = id,
-                    ["name"] = "Wager" + id,
-                    ["category"] = "wager",
-                    ["permissions"] = new JsonArray { "play" },
-                    ["data"] = new JsonObject { ["entry_fee"] = entryFee, ["hard_currency_fee"] = 0, ["winning_cut_percent"] = 10, ["humans_only"] = 0 },
-                    ["translated"] = new JsonObject(),
-                });
-                return s;
-            });
-        }
-
-        static void RemoveWagerArenas()
-        {
-            GameRun.Server.Read(s =>
-            {
-                JsonNode stadiums = JsonNode.Parse(s.AppData["stadium_res_settings"]);
-                var list = (JsonArray)stadiums["stadiums"];
-                foreach (JsonNode stadium in list.Where(x => StandInJson.Int(x["id"]) >= 29).ToList())
-                {
-                    list.Remove(stadium);
-                }
-                s.AppData["stadium_res_settings"] = stadiums.ToJsonString();
-                return s.Arenas.RemoveAll(a => StandInJson.Str(a["category"]) == "wager");
-            });
         }
     }
 }

@@ -97,12 +97,70 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void WagerMatchFromThePlayMenuTakesItsFeeAsItBegins()
+        {
+            // A guest with the coins for the first wager match (100) starts it from the play menu.
+            GameRun.Server.AddGuest("online-wager", 2);
+            GameRun.Server.Read(st => st.FindByDevice("online-wager").Data["soft_currency"] = 100);
+            System.Action fromThePlayMenu = () =>
+            {
+                EventManager events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.UI_Lobby_PlayClicked);
+                events.SendEvent(EGameEvents.UI_Lobby_QuickPlayClicked);
+                events.SendEvent(EGameEvents.UI_WAGER_OnMatchT1ButtonClick);
+                events.SendEvent(EGameEvents.UI_CreateMatch_OnStartClicked);
+            };
+            PlayQuickMatch("online-wager", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
+            {
+                Assert.Equal(0, GameRun.Server.Read(st => GameServer.StandInJson.Int(st.Get(me).Data["soft_currency"])));
+                // The client reads it with the player's profile after the match.
+                Assert.Equal(100, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+                WinAsBlueFromTheDebugPanel(server);
+                ContinueToTheHighlights(server);
+                Assert.Equal(0, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+            }, start: fromThePlayMenu);
+        }
+
+        [Fact]
+        public void RobotsOfTheLoadTestSignInAndJoinOneMatchOnTheDedicatedServer()
+        {
+            GameServer.StandInServer gameServer = GameRun.Server;
+            ServerWorld server = null;
+            try
+            {
+                GameRun.Reset();
+                gameServer.PlayersPerMatch = 2;
+                server = ServerWorld.StartFor(gameServer);
+                int served = gameServer.RequestLog.Count;
+                // The load test's scene, as `launcher -- robots 2` plays it: two robots started from its panel.
+                Launcher.Scenes.Register();
+                Host.LoadScene("Robots");
+                Assert.True(server.StepUntil(() => Launcher.Program.StartRobots(2), 30));
+                Assert.True(server.StepUntil(() => gameServer.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
+                string begin = gameServer.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
+                foreach (string robot in new[] { "RobotTest_1", "RobotTest_2" })
+                {
+                    Assert.Contains("\"userId\":" + gameServer.Read(st => st.FindByDevice(robot).UserId), begin);
+                }
+            }
+            finally
+            {
+                gameServer.PlayersPerMatch = 1;
+                if (server != null)
+                {
+                    server.Dispose();
+                }
+                GameRun.Reset();
+            }
+        }
+
         /// <summary>
         /// The player's quick match placed on the dedicated server started in this process (with one app data section
         /// of the game-server stand-in changed before it starts, as the server reads it then), played to its kick-off;
-        /// with a robot from the debug panel as the second real player, if asked.
+        /// with a robot from the debug panel as the second real player, if asked; started as given (else quick play).
         /// </summary>
-        static void PlayQuickMatch(string deviceId, string appDataSection, string appData, System.Action<ServerWorld, long> play, bool withRobot = false)
+        static void PlayQuickMatch(string deviceId, string appDataSection, string appData, System.Action<ServerWorld, long> play, bool withRobot = false, System.Action start = null)
         {
             GameServer.StandInServer gameServer = GameRun.Server;
             ServerWorld server = null;
@@ -122,13 +180,14 @@ namespace Game.Tests
                 // Matchmaking places the match on the server (the fleet opens a game session with the players'
                 // sessions) and sends the player there.
                 int served = gameServer.RequestLog.Count;
-                Services.Get<CreateMatchService>().StartQuickMatch();
+                (start ?? Services.Get<CreateMatchService>().StartQuickMatch)();
                 // The players' loading screen shows on the battle start; once it has shown them all the client moves on.
                 Assert.True(server.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 3000));
                 // The server accepted the player's session, gave an empty seat to an AI and began the match with the
                 // game server on its own port.
                 GameServer.ServedRequest begin = gameServer.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start");
                 Assert.Contains("\"port\":" + server.Port, begin.Body);
+                Assert.Contains("\"hostname\":\"" + System.Net.Dns.GetHostName() + "\"", begin.Body);
                 Assert.Contains("\"userId\":" + me, begin.Body);
                 Assert.Contains("\"botsCount\":" + (withRobot ? 0 : 1), begin.Body);
                 // Kick-off: the server's flow counts down and starts play, and the client follows its steps.
