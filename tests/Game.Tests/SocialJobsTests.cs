@@ -397,6 +397,7 @@ namespace Game.Tests
                     return s;
                 });
                 Assert.NotNull(GameRun.StartInLobby("challenge-from"));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.matchmaking_region == "local", 300));
                 GiveSocialScreenItsTabs();
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
                 // The popup's challenge button, as the prefab binds it, carries the friend's id.

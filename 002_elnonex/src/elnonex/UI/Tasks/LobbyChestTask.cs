@@ -264,8 +264,9 @@ namespace ELNONEX.UI.Tasks
                 ShowCantOpenChestPopup();
             }
 
-            // The unlocking id is cleared even when the claim is refused during matchmaking.
+            // The unlocking chest is cleared even when the claim is refused during matchmaking.
             m_unlockingChestId = -1;            
+            m_unlockingChestData = null;
 
             return null;
         }
