@@ -19,7 +19,7 @@ namespace Launcher
                 "Directional Light: UnityEngine.Light", "CameraCanvas: UnityEngine.Camera", "SDK: ELNONEX.SDK.FaceBookManager ELNONEX.SDK.TenjinSDKManager GameSettingsService", "Art: Launcher.Art" } },
             { "ServerPortBench", new[] { "ServerPortBench: ServerPortBench" } },
             { "DedicatedServer", new[] { "ServerStartup: ELNONEX.ServerStartup", "Manager#Manager: BuildScenes PopupManager SoundManager", "SDK: GameSettingsService" } },
-            { "Robots", new[] { "RobotClientContoller: RobotClientContoller", "Manager#Manager: ELNONEX.MainUiManager", "SDK: GameSettingsService", "SC_DebugUI: ELNONEX.SCDebugUI", "RobotClientControlPanel: RobotClientControlPanelUI" } },
+            { "Robots", new[] { "RobotClientContoller: RobotClientContoller", "Manager#Manager: ELNONEX.MainUiManager", "SC_DebugUI: ELNONEX.SCDebugUI", "RobotClientControlPanel: RobotClientControlPanelUI" } },
         };
 
         public static void Register()
