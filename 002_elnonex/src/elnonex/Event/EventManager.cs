@@ -6,8 +6,9 @@ namespace ELNONEX.Event
     /// <summary>
     /// Sends events by integer id to the callbacks that EventListeners registered for that id.
     /// Callbacks run highest priority first (equal priorities in the order they were added); a
-    /// result that was eaten stops the event there. While the button-action gate is locked, events
-    /// sent with waitUnit wait and are sent when it unlocks.
+    /// result that was eaten stops the event there; an exception in a callback is logged and the next
+    /// callback runs. While the button-action gate is locked, events sent with waitUnit wait and are
+    /// sent when it unlocks.
     /// </summary>
     public class EventManager
     {
@@ -69,7 +70,18 @@ namespace ELNONEX.Event
                     continue;
                 }
 
-                EventResult callbackResult = current[i].Callback(eventData);
+                EventResult callbackResult;
+                try
+                {
+                    callbackResult = current[i].Callback(eventData);
+                }
+                catch (Exception e)
+                {
+                    // As the engine does with a callback of its own: the exception is logged and the
+                    // other callbacks (and the sender) go on.
+                    RiDebug.LogException(e);
+                    continue;
+                }
                 if (callbackResult != null)
                 {
                     result = callbackResult;
