@@ -623,7 +623,7 @@ namespace GameServer
                 ["key"] = key,
                 ["arenaId"] = StandInJson.Int(request.BodyValue("arenaId")),
                 ["location"] = StandInJson.Str(request.BodyValue("location"), account.MatchmakingRegion ?? string.Empty),
-                ["creator"] = ChallengePlayer(account, StandInJson.Str(request.BodyValue("team"), "0")),
+                ["creator"] = ChallengePlayer(account, StandInJson.Str(request.BodyValue("team"), "2")),
                 ["created"] = GameServerState.Now(),
                 ["started"] = 0,
                 ["canceled"] = 0,
@@ -672,7 +672,7 @@ namespace GameServer
                 data["matchDuration"] = StandInJson.Int(body["matchDuration"]);
                 update["match_duration"] = StandInJson.Int(body["matchDuration"]);
             }
-            if (body["team1Bots"] != null && body["team2Bots"] != null && (body["teamSize"] != null || body.Count > 2))
+            if (body["team1Bots"] != null && body["team2Bots"] != null && StandInJson.Int(body["teamSize"]) > 0)
             {
                 data["team1Bots"] = StandInJson.Int(body["team1Bots"]);
                 data["team2Bots"] = StandInJson.Int(body["team2Bots"]);
@@ -779,9 +779,9 @@ namespace GameServer
                 }
                 if (team == null)
                 {
-                    int blue = invitees.Count(i => StandInJson.Str(i["team"]) == "1");
-                    int red = invitees.Count(i => StandInJson.Str(i["team"]) != "1") + 1;
-                    team = blue < red ? "1" : "0";
+                    int red = invitees.Count(i => StandInJson.Str(i["team"]) == "1");
+                    int blue = invitees.Count(i => StandInJson.Str(i["team"]) != "1") + 1;
+                    team = blue <= red ? "2" : "1";
                 }
                 invitees.Add(ChallengePlayer(account, team));
             }

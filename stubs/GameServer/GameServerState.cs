@@ -142,7 +142,7 @@ namespace GameServer
             account.AccessTime = Now();
             account.Profile = new JsonObject
             {
-                ["username"] = "guest" + userId,
+                ["username"] = "Guest" + userId,
                 ["email"] = string.Empty,
                 ["avatar"] = string.Empty,
                 ["appDisplayName"] = "Guest" + userId,

@@ -155,9 +155,7 @@ namespace Game.Tests
         [Fact]
         public void GuestWithTheDefaultNameNamesThemselfBeforeTheirRoomIsMade()
         {
-            // The account's shown name is still its user name: the player never chose one.
             GameRun.Server.AddGuest("unnamed-guest", 2);
-            GameRun.Server.Read(s => s.FindByDevice("unnamed-guest").Profile["appDisplayName"] = (string)s.FindByDevice("unnamed-guest").Profile["username"]);
             try
             {
                 Assert.NotNull(GameRun.StartInLobby("unnamed-guest"));

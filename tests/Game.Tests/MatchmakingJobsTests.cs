@@ -108,6 +108,11 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.UI_CreateMatch_OnAddAIClicked, (int)ri.MainGame.TeamType.Red);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["team1Bots"])) == 1, 300));
                 Assert.Equal(1, Services.Get<CreateMatchService>().GetNumRedAIs());
+
+                // A duration change keeps the room's AI seat.
+                Services.Get<CreateMatchService>().SetOptionDurationIndex(0);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["matchDuration"])) == 60, 300));
+                Assert.Equal(1, GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["team1Bots"])));
             }
             finally
             {
@@ -135,6 +140,8 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.JOINMATCH, CurrentTask());
                 System.Func<JoinMatchItemView> listed = () => Object.FindObjectsOfType<JoinMatchItemView>().FirstOrDefault(i => i.gameObject.activeSelf && i.GetRoomCode() == key);
                 Assert.True(GameRun.StepUntil(() => listed() != null, 300));
+                // The owner sits in the room's first blue slot.
+                Assert.Equal("Owner", listed().transform.Find("Blue1").GetComponent<JoinMatchPlayer>().PlayerNameText.text);
 
                 events.SendEvent(EGameEvents.UI_JOINMATCH_OnItemButtonGoClick, listed().GetRoomCode());
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
@@ -163,7 +170,7 @@ namespace Game.Tests
         static JsonObject QueueFromThePlayMenu(string deviceId)
         {
             AddWagerArena(29, 0);
-            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            Assert.NotNull(StartNamedInLobby(deviceId, "Quick"));
             long me = UserId(deviceId);
             EventManager events = Services.Get<EventManager>();
             events.SendEvent(EGameEvents.UI_Lobby_PlayClicked);
