@@ -53,6 +53,24 @@ namespace Launcher
                 Entries(item, "m_playersBlueTeam", "Blue1", "Blue2", "Blue3");
                 Entries(item, "m_playersRedTeam", "Red1", "Red2", "Red3");
             };
+            // The friends screen holds its three tab buttons and their pages (friend list, requests received, blocked players),
+            // hidden until their tab is chosen.
+            Host.PrefabContent[typeof(FriendsUIView)] = friends =>
+            {
+                foreach (UnityEngine.UI.Button tab in Entries(friends, "m_tabs", "TabFriends", "TabRequests", "TabBlocked"))
+                {
+                    tab.gameObject.AddComponent<RIButtonAction>().UIEvent.EventName = "UI_Friend_OnTabsClicked";
+                }
+                Entries(friends, "m_toggleOffs", "OffFriends", "OffRequests", "OffBlocked");
+                Entries(friends, "m_texts", "TextFriends", "TextRequests", "TextBlocked");
+                var pages = (GameObject[])Entries(friends, "m_pages", "FriendList", "Requests", "Blocked");
+                Type[] pageTypes = { typeof(ELNONEX.UI.FriendsUiListPage), typeof(ELNONEX.UI.FriendRequest), typeof(ELNONEX.UI.FriendsUIBlockedPage) };
+                for (int i = 0; i < pages.Length; ++i)
+                {
+                    pages[i].SetActive(false);
+                    pages[i].AddComponent(pageTypes[i]);
+                }
+            };
             // The lobby chest panel holds its four slots and its unlock dialogue; the chest opening its four chests of the
             // tiers, hidden until the one opened is shown.
             Host.PrefabContent[typeof(LobbyChestView)] = chests =>

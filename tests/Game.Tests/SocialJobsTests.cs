@@ -303,6 +303,8 @@ namespace Game.Tests
         [Fact]
         public void FriendRequestSentFromTheSocialScreenIsListedForTheOtherGuest()
         {
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (condition, stackTrace, type) => logged.Add(type + ": " + condition);
             try
             {
                 long otherId = GameRun.Server.AddGuest("friend-to", 2);
@@ -315,11 +317,25 @@ namespace Game.Tests
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_Social_PlayerPopupAddFriendClicked, otherId);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FriendRequests.Count(r => (long)r["sender"] == senderId && (long)r["recipient"] == otherId)) == 1, 300));
 
+                Application.logMessageReceived += onLog;
                 Assert.NotNull(GameRun.StartInLobby("friend-to"));
                 Assert.True(GameRun.StepUntil(() => Services.Get<FriendsService>().GetReceivedFriendRequest().Any(r => r.sender.userId == senderId), 300));
+                Assert.True(GameRun.StepUntil(() => !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
+
+                // With no event running (the rank data is answered with defaults), the requests tab lists the sender;
+                // entering the lobby and opening the tab log no exception.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                Host.Step();
+                int opened = logged.Count;
+                Object.FindObjectsOfType<RIButtonAction>().Single(b => b.name == "TabRequests").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                string senderName = GameRun.Server.Read(s => s.Get(senderId).DisplayName);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.FriendRequestUnit>().Any(u => u.gameObject.activeInHierarchy && Field<UnityEngine.UI.Text>(u, "m_requestName").text == senderName), 300));
+                Assert.True(GameRun.StepUntil(() => logged.Skip(opened).Any(line => line.Contains("Illegal Event id = 0")), 300));
+                Assert.DoesNotContain(logged, line => line.StartsWith("Exception"));
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
             }
         }

@@ -487,7 +487,7 @@ namespace ELNONEX
                         rankedPlayerData.rank = -1;
                         rankedPlayerData.tier = "tier_7";
                         rankedPlayerData.won = 0;
-                        for (int i = 0; i < item.Value.Count; i++)
+                        for (int i = 0, count = item.Value.Count; i < count; i++)
                         {
                             item.Value[i](rankedPlayerData);
                         }

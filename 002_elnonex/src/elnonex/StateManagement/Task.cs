@@ -99,6 +99,20 @@ namespace ELNONEX.StateManagement
             ListenForEvent(eventId, callback, true, priority);
         }
 
+        /// <summary>
+        /// A callback given without the immediate flag runs only while the task is active (a task that no
+        /// TaskManager runs is driven by its owner, and counts as active).
+        /// </summary>
+        public void ListenForEvent(int eventId, EventListener.EventCallback callback)
+        {
+            m_eventListener.ListenForEvent(eventId, eventData => IsActive || StateManager == null ? callback(eventData) : null);
+        }
+
+        public void ListenForEvent(Enum eventId, EventListener.EventCallback callback)
+        {
+            ListenForEvent(Convert.ToInt32(eventId), callback);
+        }
+
         public void ListenForEvent(Enum eventId, EventListener.EventCallback callback, bool isImmediate = true, int priority = 0)
         {
             ListenForEvent(Convert.ToInt32(eventId), callback, isImmediate, priority);
