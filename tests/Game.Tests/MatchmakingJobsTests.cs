@@ -123,6 +123,8 @@ namespace Game.Tests
         [Fact]
         public void RoomMadeByOneGuestIsListedInTheRoomBrowserOfAnotherWhoJoinsIt()
         {
+            var logged = new System.Collections.Generic.List<LogType>();
+            Application.LogCallback onLog = (condition, stackTrace, type) => logged.Add(type);
             try
             {
                 Assert.NotNull(StartNamedInLobby("room-owner", "Owner"));
@@ -133,15 +135,23 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
                 string key = Services.Get<CreateMatchService>().GetMatchKey();
 
+                // A second room the owner left open (a crash) lists the owner twice.
+                GameRun.Server.Read(s => s.Challenges[key + "b"] = (JsonObject)s.Challenges[key].DeepClone());
+
                 Assert.NotNull(StartNamedInLobby("room-joiner", "Joiner"));
                 long joiner = UserId("room-joiner");
                 EventManager events = Services.Get<EventManager>();
+                Application.logMessageReceived += onLog;
+                Assert.True(GameRun.StepUntil(() => !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
                 events.SendEvent(EGameEvents.UI_Lobby_JoinRoomClicked);
                 Assert.Equal(LobbyState.ETask.JOINMATCH, CurrentTask());
                 System.Func<JoinMatchItemView> listed = () => Object.FindObjectsOfType<JoinMatchItemView>().FirstOrDefault(i => i.gameObject.activeSelf && i.GetRoomCode() == key);
                 Assert.True(GameRun.StepUntil(() => listed() != null, 300));
-                // The owner sits in the room's first blue slot.
-                Assert.Equal("Owner", listed().transform.Find("Blue1").GetComponent<JoinMatchPlayer>().PlayerNameText.text);
+                // The owner sits in the room's first blue slot; the level follows once the profiles are read.
+                JoinMatchPlayer ownerSlot = listed().transform.Find("Blue1").GetComponent<JoinMatchPlayer>();
+                Assert.Equal("Owner", ownerSlot.PlayerNameText.text);
+                Assert.True(GameRun.StepUntil(() => ownerSlot.LevelText.text != string.Empty, 300));
+                Assert.DoesNotContain(LogType.Exception, logged);
 
                 events.SendEvent(EGameEvents.UI_JOINMATCH_OnItemButtonGoClick, listed().GetRoomCode());
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
@@ -151,6 +161,7 @@ namespace Game.Tests
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
             }
         }

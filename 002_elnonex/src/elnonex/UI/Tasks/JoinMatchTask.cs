@@ -184,9 +184,8 @@ namespace ELNONEX.UI.Tasks
                 profile = Services.Get<PlayerManager>().GetProfile(userId);
                 if (profile != null && profile.data != null)
                 {
-                    // Dictionary.Add throws on a duplicate key, and m_userList can hold the same
-                    // user twice if they appear in more than one room.
-                    levelData.Add(userId, profile.data.level);
+                    // m_userList can hold the same user twice if they appear in more than one room.
+                    levelData[userId] = profile.data.level;
                 }
             }
 
