@@ -262,10 +262,13 @@ public class CreateMatchService
 		return m_members.IsMember(userId);
 	}
 
+	/// <summary>
+	/// A member's team; a user not in the room has none, and the local player defaults to the player's team.
+	/// </summary>
 	public TeamType GetPlayerTeamType(long userId)
 	{
 		TeamType team;
-		return m_members.Get(userId, out team) != null ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
+		return m_members.Get(userId, out team) != null || userId != LocalUserId ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
 	}
 
 	/// <summary>
@@ -1058,6 +1061,15 @@ public class CreateMatchService
 			return null;
 		}
 		m_pendingDomain = string.Empty;
+		// The match's sides seat its players: the local player's side on Blue, the other on Red.
+		for (int side = 0; ready.sides != null && side < ready.sides.Length; side++)
+		{
+			bool mine = Array.Exists(ready.sides[side], player => player.userId == LocalUserId);
+			foreach (sidesData player in ready.sides[side])
+			{
+				m_members.Add(mine ? TeamType.Blue : TeamType.Red, player.userId);
+			}
+		}
 		StartLoadingMatch(ready.host, ready.port);
 		return null;
 	}

@@ -90,13 +90,14 @@ namespace Game.Tests
                 Assert.True(dedicatedServer.StepUntil(() => server.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
 
                 // The robot signed up by its own device id, queued for a quick match, confirmed the match found and
-                // connected: the server began the match with the robot and the player, no bots.
+                // connected: the server began the match with the robot on Red (team1) and the player on Blue (team2), no bots.
                 Assert.False(MainUiManager.Instance.GetScDebugUIVisible());
                 Assert.Equal(RobotClient.Step.ConnectToServer, robot.curStep);
                 long robotUser = server.Read(st => st.Accounts.Values.Last(a => a.DeviceId != null && a.DeviceId.StartsWith("RobotTest_")).UserId);
                 string begin = server.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
-                Assert.Contains("\"userId\":" + robotUser, begin);
-                Assert.Contains("\"userId\":" + player, begin);
+                System.Text.Json.Nodes.JsonNode teams = System.Text.Json.Nodes.JsonNode.Parse(begin);
+                Assert.Equal(new[] { robotUser }, ((System.Text.Json.Nodes.JsonArray)teams["team1"]["players"]).Select(p => (long)p["userId"]));
+                Assert.Equal(new[] { player }, ((System.Text.Json.Nodes.JsonArray)teams["team2"]["players"]).Select(p => (long)p["userId"]));
                 Assert.DoesNotContain("\"botsCount\":1", begin);
             }
             finally

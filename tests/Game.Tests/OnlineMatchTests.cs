@@ -56,11 +56,11 @@ namespace Game.Tests
                 Assert.True(server.StepUntil(() => world.TaskManager.CurrentState == ResultJobsTests.TaskState(world, "TASK_VICTORY_RESULT"), 300));
                 var view = Object.FindObjectOfType<QuickPlayStreakView>();
 
-                // The robot, the other real player, has a row with the friend request button; the player's own has none.
-                var robot = Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats.Single(p => p.userID != me);
+                // The robot, the other real player (on the other team), has a row with the friend request button; the player's own has none.
+                var robot = Services.Get<MainGameDataManager>().PlayerStatsResult.redStats.Single();
                 Assert.StartsWith("RobotTest_", GameRun.Server.Read(st => st.Get(robot.userID).DeviceId));
-                Assert.Equal(2, view.GetBlueStatsRoot().childCount);
-                RIButtonAction friendRequest = view.GetBlueStatsRoot().GetComponentsInChildren<RIButtonAction>().Single();
+                Assert.Empty(view.GetBlueStatsRoot().GetComponentsInChildren<RIButtonAction>());
+                RIButtonAction friendRequest = view.GetRedStatsRoot().GetComponentsInChildren<RIButtonAction>().Single();
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_QuickPlayStreak_FriendRequestClicked, friendRequest.EventData);
                 Assert.True(server.StepUntil(() => !friendRequest.GetComponent<UnityEngine.UI.Button>().interactable, 10));
 
