@@ -71,6 +71,16 @@ namespace Launcher
                     pages[i].AddComponent(pageTypes[i]);
                 }
             };
+            // The main-menu debug panel holds its test components, each on an object of its name; the in-match panel's (those
+            // that close Pvp_DebugUI) are not among them.
+            Host.PrefabContent[typeof(ELNONEX.SCDebugUI)] = panel =>
+            {
+                foreach (Type test in typeof(ELNONEX.SCDebugUI).Assembly.GetTypes().Where(t => t.Name.StartsWith("UnitTest_") && t.IsSubclassOf(typeof(SimpleUnitTesting.BaseUnitTesting))
+                    && t != typeof(UnitTest_PvpWin) && t != typeof(UnitTest_CarCrash)).OrderBy(t => t.Name))
+                {
+                    new GameObject(test.Name).AddComponent(test).transform.SetParent(panel.transform, false);
+                }
+            };
             // The lobby chest panel holds its four slots and its unlock dialogue; the chest opening its four chests of the
             // tiers, hidden until the one opened is shown.
             Host.PrefabContent[typeof(LobbyChestView)] = chests =>

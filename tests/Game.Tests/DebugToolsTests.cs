@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             try
             {
-                SCDebugUI panel = StartClientAndOpenPanelWith<UnitTest_UnlockAllCar>("debug-panel");
+                SCDebugUI panel = StartClientAndOpenPanel("debug-panel");
                 var sent = new List<object>();
                 var listener = new ELNONEX.Event.EventListener();
                 listener.ListenForEvent(EGameEvents.DEBUG_UNLOCK_ALL_CAR, eventData => { sent.Add(eventData); return null; });
@@ -118,7 +118,6 @@ namespace Game.Tests
         {
             MainUiManager.Instance.ShowScDebugUI();
             SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-            new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
             Host.Step();
 
             // The match type list opens on "quick"; choosing it again is picking another option and then "quick".
@@ -140,7 +139,6 @@ namespace Game.Tests
                 GameRun.StartInLobby("debug-mm-stats");
                 MainUiManager.Instance.ShowScDebugUI();
                 SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-                new GameObject(typeof(UnitTest_MatchmakingStats).Name).AddComponent<UnitTest_MatchmakingStats>().transform.SetParent(panel.transform, false);
                 Host.Step();
 
                 int served = server.RequestLog.Count;
@@ -153,16 +151,38 @@ namespace Game.Tests
             }
         }
 
-        // Plays the client start until MainUiManager is up, then opens the debug panel as MainUiManager does, holding
-        // one test component as its prefab would (before the panel's Start lists it).
-        static SCDebugUI StartClientAndOpenPanelWith<T>(string deviceId) where T : Component
+        [Fact]
+        public void TeamSizeFromTheDebugPanelInTheLobbyChangesTheRoomsTeamSizeBeforeTheRoomScreenShows()
+        {
+            var logged = new List<LogType>();
+            Application.LogCallback onLog = (condition, stackTrace, type) => logged.Add(type);
+            try
+            {
+                GameRun.StartInLobby("debug-team-size");
+                MainUiManager.Instance.ShowScDebugUI();
+                Host.Step();
+                Application.logMessageReceived += onLog;
+                MainUiManager.Instance.ScDebugUI.transform.Find("UnitTest_CreateMatchTeamSize/CreateMatchTeamSize").GetComponent<Slider>().value = 3;
+                Host.Step();
+                Assert.Equal(3, Services.Get<CreateMatchService>().GetTeamSize());
+                Assert.DoesNotContain(LogType.Exception, logged);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                GameRun.Reset();
+                // The panel's data outlives a start (the robot tests read its team size).
+                Services.Reset<ScDebugDataManager>();
+            }
+        }
+
+        // Plays the client start until MainUiManager is up, then opens the debug panel as MainUiManager does.
+        static SCDebugUI StartClientAndOpenPanel(string deviceId)
         {
             GameRun.StartClient(deviceId);
             GameRun.StepUntil(() => GameRun.ClientState != null && MainUiManager.Instance != null, 120);
             MainUiManager.Instance.ShowScDebugUI();
-            SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-            new GameObject(typeof(T).Name).AddComponent<T>().transform.SetParent(panel.transform, false);
-            return panel;
+            return MainUiManager.Instance.ScDebugUI;
         }
     }
 }
