@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             try
             {
-                SCDebugUI panel = StartClientAndOpenPanelWith<UnitTest_UnlockAllCar>("debug-panel");
+                SCDebugUI panel = StartClientAndOpenPanel("debug-panel");
                 var sent = new List<object>();
                 var listener = new ELNONEX.Event.EventListener();
                 listener.ListenForEvent(EGameEvents.DEBUG_UNLOCK_ALL_CAR, eventData => { sent.Add(eventData); return null; });
@@ -90,13 +90,14 @@ namespace Game.Tests
                 Assert.True(dedicatedServer.StepUntil(() => server.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
 
                 // The robot signed up by its own device id, queued for a quick match, confirmed the match found and
-                // connected: the server began the match with the robot and the player, no bots.
+                // connected: the server began the match with the robot on Red (team1) and the player on Blue (team2), no bots.
                 Assert.False(MainUiManager.Instance.GetScDebugUIVisible());
                 Assert.Equal(RobotClient.Step.ConnectToServer, robot.curStep);
                 long robotUser = server.Read(st => st.Accounts.Values.Last(a => a.DeviceId != null && a.DeviceId.StartsWith("RobotTest_")).UserId);
                 string begin = server.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
-                Assert.Contains("\"userId\":" + robotUser, begin);
-                Assert.Contains("\"userId\":" + player, begin);
+                System.Text.Json.Nodes.JsonNode teams = System.Text.Json.Nodes.JsonNode.Parse(begin);
+                Assert.Equal(new[] { robotUser }, ((System.Text.Json.Nodes.JsonArray)teams["team1"]["players"]).Select(p => (long)p["userId"]));
+                Assert.Equal(new[] { player }, ((System.Text.Json.Nodes.JsonArray)teams["team2"]["players"]).Select(p => (long)p["userId"]));
                 Assert.DoesNotContain("\"botsCount\":1", begin);
             }
             finally
@@ -117,7 +118,6 @@ namespace Game.Tests
         {
             MainUiManager.Instance.ShowScDebugUI();
             SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-            new GameObject(typeof(UnitTest_AddRobot).Name).AddComponent<UnitTest_AddRobot>().transform.SetParent(panel.transform, false);
             Host.Step();
 
             // The match type list opens on "quick"; choosing it again is picking another option and then "quick".
@@ -139,7 +139,6 @@ namespace Game.Tests
                 GameRun.StartInLobby("debug-mm-stats");
                 MainUiManager.Instance.ShowScDebugUI();
                 SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-                new GameObject(typeof(UnitTest_MatchmakingStats).Name).AddComponent<UnitTest_MatchmakingStats>().transform.SetParent(panel.transform, false);
                 Host.Step();
 
                 int served = server.RequestLog.Count;
@@ -152,16 +151,38 @@ namespace Game.Tests
             }
         }
 
-        // Plays the client start until MainUiManager is up, then opens the debug panel as MainUiManager does, holding
-        // one test component as its prefab would (before the panel's Start lists it).
-        static SCDebugUI StartClientAndOpenPanelWith<T>(string deviceId) where T : Component
+        [Fact]
+        public void TeamSizeFromTheDebugPanelInTheLobbyChangesTheRoomsTeamSizeBeforeTheRoomScreenShows()
+        {
+            var logged = new List<LogType>();
+            Application.LogCallback onLog = (condition, stackTrace, type) => logged.Add(type);
+            try
+            {
+                GameRun.StartInLobby("debug-team-size");
+                MainUiManager.Instance.ShowScDebugUI();
+                Host.Step();
+                Application.logMessageReceived += onLog;
+                MainUiManager.Instance.ScDebugUI.transform.Find("UnitTest_CreateMatchTeamSize/CreateMatchTeamSize").GetComponent<Slider>().value = 3;
+                Host.Step();
+                Assert.Equal(3, Services.Get<CreateMatchService>().GetTeamSize());
+                Assert.DoesNotContain(LogType.Exception, logged);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                GameRun.Reset();
+                // The panel's data outlives a start (the robot tests read its team size).
+                Services.Reset<ScDebugDataManager>();
+            }
+        }
+
+        // Plays the client start until MainUiManager is up, then opens the debug panel as MainUiManager does.
+        static SCDebugUI StartClientAndOpenPanel(string deviceId)
         {
             GameRun.StartClient(deviceId);
             GameRun.StepUntil(() => GameRun.ClientState != null && MainUiManager.Instance != null, 120);
             MainUiManager.Instance.ShowScDebugUI();
-            SCDebugUI panel = MainUiManager.Instance.ScDebugUI;
-            new GameObject(typeof(T).Name).AddComponent<T>().transform.SetParent(panel.transform, false);
-            return panel;
+            return MainUiManager.Instance.ScDebugUI;
         }
     }
 }

@@ -105,6 +105,11 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.UI_CreateMatch_OnAddAIClicked, (int)ri.MainGame.TeamType.Red);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["team1Bots"])) == 1, 300));
                 Assert.Equal(1, Services.Get<CreateMatchService>().GetNumRedAIs());
+
+                // A duration change keeps the room's AI seat.
+                Services.Get<CreateMatchService>().SetOptionDurationIndex(0);
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["matchDuration"])) == 60, 300));
+                Assert.Equal(1, GameRun.Server.Read(s => StandInJson.Int(s.Challenges[key]["data"]["team1Bots"])));
             }
             finally
             {
@@ -115,6 +120,8 @@ namespace Game.Tests
         [Fact]
         public void RoomMadeByOneGuestIsListedInTheRoomBrowserOfAnotherWhoJoinsIt()
         {
+            var logged = new System.Collections.Generic.List<LogType>();
+            Application.LogCallback onLog = (condition, stackTrace, type) => logged.Add(type);
             try
             {
                 Assert.NotNull(StartNamedInLobby("room-owner", "Owner"));
@@ -125,13 +132,23 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
                 string key = Services.Get<CreateMatchService>().GetMatchKey();
 
+                // A second room the owner left open (a crash) lists the owner twice.
+                GameRun.Server.Read(s => s.Challenges[key + "b"] = (JsonObject)s.Challenges[key].DeepClone());
+
                 Assert.NotNull(StartNamedInLobby("room-joiner", "Joiner"));
                 long joiner = UserId("room-joiner");
                 EventManager events = Services.Get<EventManager>();
+                Application.logMessageReceived += onLog;
+                Assert.True(GameRun.StepUntil(() => !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
                 events.SendEvent(EGameEvents.UI_Lobby_JoinRoomClicked);
                 Assert.Equal(LobbyState.ETask.JOINMATCH, CurrentTask());
                 System.Func<JoinMatchItemView> listed = () => Object.FindObjectsOfType<JoinMatchItemView>().FirstOrDefault(i => i.gameObject.activeSelf && i.GetRoomCode() == key);
                 Assert.True(GameRun.StepUntil(() => listed() != null, 300));
+                // The owner sits in the room's first blue slot; the level follows once the profiles are read.
+                JoinMatchPlayer ownerSlot = listed().transform.Find("Blue1").GetComponent<JoinMatchPlayer>();
+                Assert.Equal("Owner", ownerSlot.PlayerNameText.text);
+                Assert.True(GameRun.StepUntil(() => ownerSlot.LevelText.text != string.Empty, 300));
+                Assert.DoesNotContain(LogType.Exception, logged);
 
                 events.SendEvent(EGameEvents.UI_JOINMATCH_OnItemButtonGoClick, listed().GetRoomCode());
                 Assert.True(GameRun.StepUntil(() => CurrentTask() == LobbyState.ETask.CREATE_MATCH, 300));
@@ -141,6 +158,7 @@ namespace Game.Tests
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
             }
         }
@@ -161,7 +179,7 @@ namespace Game.Tests
         {
             GameRun.Server.AddGuest(deviceId, 2);
             GameRun.Server.Read(s => s.FindByDevice(deviceId).Data["soft_currency"] = 100);
-            Assert.NotNull(GameRun.StartInLobby(deviceId));
+            Assert.NotNull(StartNamedInLobby(deviceId, "Quick"));
             long me = UserId(deviceId);
             EventManager events = Services.Get<EventManager>();
             events.SendEvent(EGameEvents.UI_Lobby_PlayClicked);
