@@ -55,7 +55,7 @@ namespace Launcher
                 Entries(item, "m_playersRedTeam", "Red1", "Red2", "Red3");
             };
             // The friends screen holds its three tab buttons and their pages (friend list, requests received, blocked players),
-            // hidden until their tab is chosen.
+            // hidden until their tab is chosen, and its invite page (the search by name), hidden until its button opens it.
             Host.PrefabContent[typeof(FriendsUIView)] = friends =>
             {
                 foreach (UnityEngine.UI.Button tab in Entries(friends, "m_tabs", "TabFriends", "TabRequests", "TabBlocked"))
@@ -71,6 +71,9 @@ namespace Launcher
                     pages[i].SetActive(false);
                     pages[i].AddComponent(pageTypes[i]);
                 }
+                var invitePage = (GameObject)typeof(FriendsUIView).GetField("m_invitePage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(friends);
+                invitePage.AddComponent<ELNONEX.UI.FriendsUiInvitePage>();
+                invitePage.SetActive(false);
             };
             // The main-menu debug panel holds its test components, each on an object of its name; the in-match panel's (those
             // that close Pvp_DebugUI) are not among them.
@@ -105,13 +108,6 @@ namespace Launcher
                 {
                     new GameObject("Tab" + i).AddComponent<BaseTab>().transform.SetParent(tabs.transform, false);
                 }
-            };
-            // The friends screen's invite page (the search by name), hidden until its button opens it.
-            Host.PrefabContent[typeof(FriendsUIView)] = friends =>
-            {
-                var invitePage = (GameObject)typeof(FriendsUIView).GetField("m_invitePage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(friends);
-                invitePage.AddComponent<ELNONEX.UI.FriendsUiInvitePage>();
-                invitePage.SetActive(false);
             };
             // The tournament screen's rank-up panel, hidden until a rank-up plays, holds its five diamonds (each a fill and an
             // animator) and its tier sprites.
