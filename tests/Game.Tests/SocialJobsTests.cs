@@ -107,7 +107,7 @@ namespace Game.Tests
         public void FriendOnlineOnTheStandInReadsOnlineAndPrivateChatWithThemOpens()
         {
             long me = GameRun.Server.AddGuest("online-me", 2);
-            long friend = GameRun.Server.AddGuest("online-friend", 2);
+            long friend = GameRun.Server.AddGuest("online-buddy", 2);
             GameRun.Server.Read(s =>
             {
                 s.Get(me).Friends.Add(friend);
