@@ -21,6 +21,7 @@ public class GarageService
 		m_eventListener.ListenForEvent(EGameEvents.Network_GotGacha, OnGotGatcha, 0);
 		m_eventListener.ListenForEvent(EGameEvents.Network_GotInventory, OnGotInventory);
 		m_eventListener.ListenForEvent(EGameEvents.GarageService_GotGiftList, OnGotGiftList);
+		m_eventListener.ListenForEvent(EGameEvents.Network_GotClaimGift, OnClaimedGift);
 		m_eventListener.ListenForEvent(EGameEvents.GarageService_DiscardGiftList, OnDiscardGiftList);
 		m_eventListener.ListenForEvent(EGameEvents.GarageService_GotAllTrailInventory, OnGotAllTrailInventory);
 		m_eventListener.ListenForEvent(EGameEvents.GarageService_GotAllTrailInventoryDone, OnGotAllTrailInventoryDone);
@@ -963,8 +964,44 @@ public class GarageService
 
 		if (claimGiftList.Count > 0)
 		{
+			m_claimingGiftIds.AddRange(claimGiftList);
 			ELNONEX.HTTPRequests.ClaimGift.Send(claimGiftList);
 		}
+	}
+
+	private List<int> m_claimingGiftIds = new List<int>();
+	// The gifts claimed above credit their currencies to the game's balance, as the server did.
+	private EventResult OnClaimedGift(object evtData)
+	{
+		foreach (GiftData gift in (GiftData[])evtData)
+		{
+			if (!m_claimingGiftIds.Remove(gift.id) || gift.changes == null)
+			{
+				continue;
+			}
+			foreach (var change in gift.changes)
+			{
+				int amount;
+				if (change.kind != "profile_inc" || !int.TryParse(change.data, out amount))
+				{
+					continue;
+				}
+				var player = Services.Get<PlayerManager>().GetLocalPlayer(false);
+				if (change.target == "soft_currency")
+				{
+					player.AddCoin(amount, "gift");
+				}
+				else if (change.target == "hard_currency")
+				{
+					player.AddGold(amount, "gift");
+				}
+				else if (change.target == "parts_currency")
+				{
+					player.AddPart(amount, "gift", string.Empty);
+				}
+			}
+		}
+		return null;
 	}
 
 	public static int          MAX_REQUEST_ITEMS       = 40;

@@ -107,10 +107,9 @@ namespace ELNONEX.HTTPRequests
 
 			GiftData[] gifts = (resultData.data != null && resultData.data.gifts != null) ? resultData.data.gifts : new GiftData[0];
 			Services.Get<EventManager>().SendEvent((int)EGameEvents.Network_GotClaimGift, gifts);
-			// The claimed items are in the inventory and the claimed currencies in the profile now;
-			// listeners of Network_GotClaimGift wait for the inventory refresh before reading it.
+			// The claimed items are in the inventory now; listeners of Network_GotClaimGift wait
+			// for this refresh before reading it.
 			GetInventory.Send();
-			GetProfile.Send();
 		}
 
 		private static void OnErrorHandled(object userData)
