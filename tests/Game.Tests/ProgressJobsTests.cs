@@ -283,7 +283,7 @@ namespace Game.Tests
         [Fact]
         public void GachaGiftWithTwoCarsIsClaimedOnEnteringTheLobbyAndCountsOneWonCar()
         {
-            long me = GameRun.Server.AddGuest("gift-guest", 2);
+            long me = GameRun.Server.AddGuest("gacha-gift-guest", 2);
             var cars = new JsonArray
             {
                 new JsonObject { ["kind"] = "inventory_own", ["target"] = "car_1", ["data"] = "1" },
@@ -292,7 +292,7 @@ namespace Game.Tests
             JsonObject gift = GameRun.Server.Read(s => GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "gacha", cars));
             try
             {
-                Assert.NotNull(GameRun.StartInLobby("gift-guest"));
+                Assert.NotNull(GameRun.StartInLobby("gacha-gift-guest"));
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => (bool)gift["claimed"]), 300));
                 Assert.True(Settle());
                 Assert.Equal(3, GameRun.Server.Read(s => s.Get(me).Inventory[1].Sum(u => (int)u["amount"])));
