@@ -47,7 +47,8 @@ namespace Launcher
                 ground.layer = LayerMask.NameToLayer("ArenaCollider");
                 ground.AddComponent<BCollisionObject>();
                 // The walls and the roof round the field the ball's zones cover (x 15, z 21, under the ball's ceiling at
-                // y 13); each end wall is open at its goal's mouth (9 wide, 4 high), whose net ends at z 24.
+                // y 13); each end wall is open at its goal's mouth (9 wide, 4 high), whose net, as wide, ends at z 23
+                // with the goal's zone.
                 Wall(arena.transform, "WallLeft", new Vector3(-15.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
                 Wall(arena.transform, "WallRight", new Vector3(15.5f, 6.5f, 0f), new Vector3(1f, 13f, 50f));
                 Wall(arena.transform, "Roof", new Vector3(0f, 13.5f, 0f), new Vector3(32f, 1f, 50f));
@@ -56,7 +57,9 @@ namespace Launcher
                     Wall(arena.transform, "WallEnd", new Vector3(-10f, 6.5f, end * 21.5f), new Vector3(11f, 13f, 1f));
                     Wall(arena.transform, "WallEnd", new Vector3(10f, 6.5f, end * 21.5f), new Vector3(11f, 13f, 1f));
                     Wall(arena.transform, "WallEnd", new Vector3(0f, 8.5f, end * 21.5f), new Vector3(9f, 9f, 1f));
-                    Wall(arena.transform, "Net", new Vector3(0f, 6.5f, end * 24.5f), new Vector3(32f, 13f, 1f));
+                    Wall(arena.transform, "Net", new Vector3(0f, 6.5f, end * 23.5f), new Vector3(32f, 13f, 1f));
+                    Wall(arena.transform, "Net", new Vector3(-5f, 6.5f, end * 22.5f), new Vector3(1f, 13f, 1f));
+                    Wall(arena.transform, "Net", new Vector3(5f, 6.5f, end * 22.5f), new Vector3(1f, 13f, 1f));
                     // Curves (45 degree slopes) where the walls meet the ground beside the goal and in the corners.
                     Wall(arena.transform, "Curve", new Vector3(-10f, 0f, end * 21f), new Vector3(11f, 2f, 2f)).transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
                     Wall(arena.transform, "Curve", new Vector3(10f, 0f, end * 21f), new Vector3(11f, 2f, 2f)).transform.localRotation = Quaternion.Euler(45f, 0f, 0f);

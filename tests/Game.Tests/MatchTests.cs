@@ -183,7 +183,7 @@ namespace Game.Tests
         {
             int served = GameRun.Server.RequestLog.Count;
             var errors = new List<string>();
-            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error || text.StartsWith("Could not find role")) errors.Add(text); };
             Application.logMessageReceived += onLog;
             try
             {
@@ -196,6 +196,9 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.VirtualJoystick_Forward, false);
                 Assert.True(data.MyBulletCar.transform.up.y > 0.9f);
                 Assert.True(data.MyBulletCar.GetVelocity().magnitude > 3f);
+                // The ball in a corner by a goal: the AI cars still find their roles.
+                data.Ball.SetPosition(new Vector3(12f, 1f, 20f));
+                GameRun.StepUntil(() => false, 2);
                 // To the match's end no car nor the ball leaves the walled arena.
                 System.Func<Vector3, bool> inside = p => Mathf.Abs(p.x) < 16f && Mathf.Abs(p.z) < 25f && p.y > -0.5f && p.y < 14f;
                 Assert.True(GameRun.StepUntil(() =>
@@ -208,7 +211,7 @@ namespace Game.Tests
                 }, 3600));
                 // The arena's skybox and the cars' server physics were found, and every bundle the match asked for.
                 Assert.Equal("skybox_arena2", RenderSettings.skybox.name);
-                Assert.DoesNotContain(errors, e => e.Contains("server physics setting") || e.Contains("fkybox"));
+                Assert.DoesNotContain(errors, e => e.Contains("server physics setting") || e.Contains("fkybox") || e.StartsWith("Could not find role"));
                 Assert.DoesNotContain(GameRun.Server.RequestLog.Skip(served), r => r.Path.StartsWith("/cdn/") && r.Status == 404);
             }
             finally

@@ -288,6 +288,10 @@ namespace Game.Tests
         [Fact]
         public void NewGuestPlaysTheTutorialMatchFromItsOpeningToItsAwardAndIsBackInTheLobby()
         {
+            // The AI finds its role wherever the ball is, in the field or in a goal's net.
+            int roleless = 0;
+            Application.LogCallback onLog = (text, stack, type) => { if (text.StartsWith("Could not find role")) ++roleless; };
+            Application.logMessageReceived += onLog;
             try
             {
                 GameRun.StartClient("offline-modes-tutorial");
@@ -358,9 +362,11 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
                 Assert.Equal(1, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["ftue_progress"])));
                 Assert.Equal(10, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["hard_currency"])));
+                Assert.Equal(0, roleless);
             }
             finally
             {
+                Application.logMessageReceived -= onLog;
                 GameRun.Reset();
             }
         }

@@ -32,10 +32,10 @@ namespace ELNONEX
 		{
 			new Bounds(new Vector3(0, 0, -20.5f), new Vector3(9, 100, 5)),
 			new Bounds(new Vector3(0, 0, 20.5f), new Vector3(9, 100, 5)),
-			new Bounds(new Vector3(0, 0, -13.5f), new Vector3(30, 100, 9)),
+			new Bounds(new Vector3(0, 0, -15f), new Vector3(40, 100, 12)),
 			new Bounds(new Vector3(0, 0, -4.5f), new Vector3(30, 100, 9)),
 			new Bounds(new Vector3(0, 0, 4.5f), new Vector3(30, 100, 9)),
-			new Bounds(new Vector3(0, 0, 13.5f), new Vector3(30, 100, 9)),
+			new Bounds(new Vector3(0, 0, 15f), new Vector3(40, 100, 12)),
 		};
 		private const int SHOOTING_BUCKETS = 10;
 
