@@ -262,13 +262,10 @@ public class CreateMatchService
 		return m_members.IsMember(userId);
 	}
 
-	/// <summary>
-	/// A member's team; a user not in the room has none, and the local player defaults to the player's team.
-	/// </summary>
 	public TeamType GetPlayerTeamType(long userId)
 	{
 		TeamType team;
-		return m_members.Get(userId, out team) != null || userId != LocalUserId ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
+		return m_members.Get(userId, out team) != null ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
 	}
 
 	/// <summary>

@@ -100,9 +100,10 @@ namespace Game.Tests
         [Fact]
         public void WagerMatchFromThePlayMenuTakesItsFeeAsItBegins()
         {
-            // A guest with the coins for the first wager match (100) starts it from the play menu.
+            // A named guest with the coins for the first wager match (100) starts it from the play menu.
             GameRun.Server.AddGuest("online-wager", 2);
             GameRun.Server.Read(st => st.FindByDevice("online-wager").Data["soft_currency"] = 100);
+            GameRun.Server.Read(st => st.FindByDevice("online-wager").Profile["appDisplayName"] = "Wager");
             System.Action fromThePlayMenu = () =>
             {
                 EventManager events = Services.Get<EventManager>();
