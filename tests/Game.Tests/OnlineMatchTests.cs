@@ -70,11 +70,14 @@ namespace Game.Tests
             }, true);
         }
 
+        /// <summary>Quick matches of 3 seconds.</summary>
+        const string ThreeSecondMatches = "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}";
+
         [Fact]
         public void QuickMatchEndsByItsClockOnceTheBallLandsAndTheServerWaitsIdleAgain()
         {
             // A quick match of 3 seconds.
-            PlayQuickMatch("online-clock", "all_match_times", "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}", (server, me) =>
+            PlayQuickMatch("online-clock", "all_match_times", ThreeSecondMatches, (server, me) =>
             {
                 // Once the clock runs (its first second synced to the client), the server's ball into the net of Red's
                 // target goal (at +z): a goal for Red; after the replay play goes on until the clock runs out.
@@ -93,6 +96,22 @@ namespace Game.Tests
                 Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
                 // The server ends its game session and process, and, started anew by its host, waits idle.
                 Assert.True(server.StepUntil(() => server.HasStatus("Shutdown"), 600));
+                Assert.True(server.StepUntil(() => server.HasStatus("Ready"), 3000));
+            });
+        }
+
+        [Fact]
+        public void TiedQuickMatchGoesOnInSuddenDeathUntilTheAIScoresAndTheServerWaitsIdleAgain()
+        {
+            // As the two-shell run plays it, untouched: nobody scores in 3 seconds, so the clock runs out level.
+            PlayQuickMatch("online-sudden", "all_match_times", ThreeSecondMatches, (server, me) =>
+            {
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetGameTime() <= 0, 300));
+                Assert.Equal(new[] { 0, 0 }, Scores(server));
+                // Sudden death: play goes on until the server's AI car (Red) scores, which ends the match.
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 9000));
+                Assert.Equal(new[] { 0, 1 }, Scores(server));
+                Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
                 Assert.True(server.StepUntil(() => server.HasStatus("Ready"), 3000));
             });
         }
