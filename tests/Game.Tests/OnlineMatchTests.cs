@@ -48,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void FriendRequestFromTheResultScreenAfterAMatchWithTheRobotIsHeldForTheRobot()
         {
-            PlayQuickMatch("online-friend", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
+            PlayQuickMatch("online-robot-friend", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
             {
                 WinAsBlueFromTheDebugPanel(server);
                 BulletPhysWorldState world = ContinueToTheHighlights(server);
