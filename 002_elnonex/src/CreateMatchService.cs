@@ -262,10 +262,14 @@ public class CreateMatchService
 		return m_members.IsMember(userId);
 	}
 
+	/// <summary>
+	/// A member's team; a user not in the room has none, and with no room (the load test's robots) or for the
+	/// local player the team is the player's.
+	/// </summary>
 	public TeamType GetPlayerTeamType(long userId)
 	{
 		TeamType team;
-		return m_members.Get(userId, out team) != null ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
+		return m_members.Get(userId, out team) != null || userId != LocalUserId && m_members.GetNumMembers() > 0 ? team : MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE;
 	}
 
 	/// <summary>
