@@ -48,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void FriendRequestFromTheResultScreenAfterAMatchWithTheRobotIsHeldForTheRobot()
         {
-            PlayQuickMatch("online-friend", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
+            PlayQuickMatch("online-robot-friend", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
             {
                 WinAsBlueFromTheDebugPanel(server);
                 BulletPhysWorldState world = ContinueToTheHighlights(server);
@@ -70,11 +70,14 @@ namespace Game.Tests
             }, true);
         }
 
+        /// <summary>Quick matches of 3 seconds.</summary>
+        const string ThreeSecondMatches = "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}";
+
         [Fact]
         public void QuickMatchEndsByItsClockOnceTheBallLandsAndTheServerWaitsIdleAgain()
         {
             // A quick match of 3 seconds.
-            PlayQuickMatch("online-clock", "all_match_times", "{\"play\": [{\"id\": 1, \"gameTime\": 3, \"matchMakingTime\": 8}, {\"id\": 2, \"gameTime\": 3, \"matchMakingTime\": 8}], \"tournament\": [], \"free_practice\": []}", (server, me) =>
+            PlayQuickMatch("online-clock", "all_match_times", ThreeSecondMatches, (server, me) =>
             {
                 // Once the clock runs (its first second synced to the client), the server's ball into the net of Red's
                 // target goal (at +z): a goal for Red; after the replay play goes on until the clock runs out.
@@ -98,11 +101,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TiedQuickMatchGoesOnInSuddenDeathUntilTheAIScoresAndTheServerWaitsIdleAgain()
+        {
+            // As the two-shell run plays it, untouched: nobody scores in 3 seconds, so the clock runs out level.
+            PlayQuickMatch("online-sudden", "all_match_times", ThreeSecondMatches, (server, me) =>
+            {
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().GetGameTime() <= 0, 300));
+                Assert.Equal(new[] { 0, 0 }, Scores(server));
+                // Sudden death: play goes on until the server's AI car (Red) scores, which ends the match.
+                Assert.True(server.StepUntil(() => Services.Get<MainGameDataManager>().PlayerStatsResult.blueStats != null, 9000));
+                Assert.Equal(new[] { 0, 1 }, Scores(server));
+                Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
+                Assert.True(server.StepUntil(() => server.HasStatus("Ready"), 3000));
+            });
+        }
+
+        [Fact]
         public void WagerMatchFromThePlayMenuTakesItsFeeAsItBegins()
         {
-            // A guest with the coins for the first wager match (100) starts it from the play menu.
+            // A named guest with the coins for the first wager match (100) starts it from the play menu.
             GameRun.Server.AddGuest("online-wager", 2);
             GameRun.Server.Read(st => st.FindByDevice("online-wager").Data["soft_currency"] = 100);
+            GameRun.Server.Read(st => st.FindByDevice("online-wager").Profile["appDisplayName"] = "Wager");
             System.Action fromThePlayMenu = () =>
             {
                 EventManager events = Services.Get<EventManager>();
