@@ -299,10 +299,10 @@ namespace Game.Tests
                     return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred });
                 });
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
-                // The friend plays on to level 2, whose reward row pays the referrer 5 gold.
+                // The friend plays on: 100 xp take them to level 2, whose reward row pays the referrer 5 gold.
                 JsonObject gift = GameRun.Server.Read(s =>
                 {
-                    GameServer.GeneralApi.LevelUp(GameRun.Server, s.Get(referred), 2);
+                    GameServer.StandInJson.ApplyChange(s, s.Get(referred), new JsonObject { ["target"] = "xp", ["data"] = "100" });
                     return s.Get(me).Gifts.Single(g => (string)g["category"] == "referral_levelup");
                 });
 
