@@ -55,7 +55,8 @@ namespace Launcher
                 Entries(item, "m_playersRedTeam", "Red1", "Red2", "Red3");
             };
             // The friends screen holds its three tab buttons and their pages (friend list, requests received, blocked players),
-            // hidden until their tab is chosen, and its invite page (the search by name), hidden until its button opens it.
+            // the friend list shown first and the others hidden until their tab is chosen, and its invite page (the search by
+            // name), hidden until its button opens it.
             Host.PrefabContent[typeof(FriendsUIView)] = friends =>
             {
                 foreach (UnityEngine.UI.Button tab in Entries(friends, "m_tabs", "TabFriends", "TabRequests", "TabBlocked"))
@@ -68,7 +69,7 @@ namespace Launcher
                 Type[] pageTypes = { typeof(ELNONEX.UI.FriendsUiListPage), typeof(ELNONEX.UI.FriendRequest), typeof(ELNONEX.UI.FriendsUIBlockedPage) };
                 for (int i = 0; i < pages.Length; ++i)
                 {
-                    pages[i].SetActive(false);
+                    pages[i].SetActive(i == ELNONEX.UI.Tasks.FriendsUITask.FRIEND_LIST_INDEX);
                     pages[i].AddComponent(pageTypes[i]);
                 }
                 var invitePage = (GameObject)typeof(FriendsUIView).GetField("m_invitePage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(friends);

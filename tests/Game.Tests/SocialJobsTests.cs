@@ -158,6 +158,10 @@ namespace Game.Tests
                 // The player taps accept: both are friends on the stand-in.
                 UIEventListener.Get(Field<UnityEngine.UI.Button>(request, "m_buttonAccept").gameObject).OnPointerClick(null);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Friends.Contains(sender) && s.Get(sender).Friends.Contains(me)), 300));
+
+                // The player opens the friends screen: its friend list, the page it shows first, has the new friend's row.
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<ELNONEX.UI.FriendUnit>().Any(u => u.gameObject.activeInHierarchy && Field<UnityEngine.UI.Text>(u, "m_friendName").text == senderName), 300));
             }
             finally
             {
