@@ -25,6 +25,16 @@ namespace Launcher
         static readonly (float time, string function)[] s_MatchMakingOpenEvents = { (1f, "OnOpenFinished") };
         static readonly (float time, string function)[] s_MatchMakingCloseEvents = { (1f, "OnCloseFinished") };
 
+        // The podium's clips, each ending in its event on the OnEndEvent beside its Animator: its turn to the chest, the
+        // car's rise and the car standing ready (the clips' lengths are the art's: a second each here).
+        static readonly (float time, string function)[] s_PodiumRotateEvents = { (1f, "AnimationEvent_PodiumRotateEnd") };
+        static readonly (float time, string function)[] s_PodiumRisingEvents = { (1f, "OnPodiumRisingEnd") };
+        static readonly (float time, string function)[] s_PodiumEndEvents = { (1f, "OnPodiumCarReady") };
+        // The chest opening's legacy Animation: its opening clip, which ends by playing the chest-open clip, whose middle
+        // starts the chests' Animators and whose end hands over to the cards (a second each here).
+        static readonly (float time, string function)[] s_ChestOpeningEvents = { (1f, "AnimationEvent_OpeningFinish") };
+        static readonly (float time, string function)[] s_ChestOpenEvents = { (0.5f, "AnimationEvent_ChestOpen"), (1f, "AnimationEvent_ChestOpenFinish") };
+
         public static void RegisterPrefabs()
         {
             Host.PrefabContent[typeof(WagerMatchSelectView)] = wager => Entries(wager, "WagerMatchInfo", "WagerMatchInfo1", "WagerMatchInfo2", "WagerMatchInfo3");
@@ -98,7 +108,13 @@ namespace Launcher
                 {
                     chest.SetActive(false);
                 }
+                // Its Animation's default clip, the opening, plays as it shows.
+                var animation = (Animation)typeof(OpenChestAnimationView).GetField("m_animation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(opening);
+                animation.clip = new AnimationClip { name = "OpenChestAnimation_Opening" };
+                animation.Play();
             };
+            // The lobby podium's Animator carries the receiver of its clips' events.
+            Host.PrefabContent[typeof(LobbyPodium)] = podium => ((LobbyPodium)podium).PlatformAnim.gameObject.AddComponent<OnEndEvent>();
             // A tab screen holds its tabs: the rankings screen's three (rank, silver, wins), the social screen's four
             // (chat, friends, match, system).
             Host.PrefabContent[typeof(TabScreen)] = tabs =>
@@ -224,6 +240,19 @@ namespace Launcher
                 PlayClipEvents(loading, animator, "MatchMakingOpen", s_MatchMakingOpenEvents);
                 PlayClipEvents(loading, animator, "MatchMakingClose", s_MatchMakingCloseEvents);
             }
+            foreach (OnEndEvent podium in FindObjectsOfType<OnEndEvent>())
+            {
+                Animator animator = podium.GetComponent<Animator>();
+                PlayClipEvents(podium, animator, "Podium_Rotate", s_PodiumRotateEvents);
+                PlayClipEvents(podium, animator, "Podium_Rising", s_PodiumRisingEvents);
+                PlayClipEvents(podium, animator, "Podium_End", s_PodiumEndEvents);
+            }
+            foreach (OpenChestAnimationView opening in FindObjectsOfType<OpenChestAnimationView>())
+            {
+                var animation = (Animation)typeof(OpenChestAnimationView).GetField("m_animation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(opening);
+                PlayClipEvents(opening, animation, "OpenChestAnimation_Opening", s_ChestOpeningEvents);
+                PlayClipEvents(opening, animation, "OpenChestAnimation_ChestOpen", s_ChestOpenEvents);
+            }
         }
 
         // The time each receiver's clip had at the last frame (the frames' float clock makes "now less this frame's time"
@@ -234,21 +263,33 @@ namespace Launcher
         static void PlayClipEvents(Component receiver, Animator animator, string clip, (float time, string function)[] clipEvents)
         {
             AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
-            if (!state.IsName(clip))
+            PlayClipEvents(receiver, clip, state.IsName(clip), state.normalizedTime, clipEvents);
+        }
+
+        // The same for a legacy Animation's clip, which plays from its Play until another clip is played.
+        static void PlayClipEvents(Component receiver, Animation animation, string clip, (float time, string function)[] clipEvents)
+        {
+            AnimationState state = animation[clip];
+            PlayClipEvents(receiver, clip, state.enabled, state.time, clipEvents);
+        }
+
+        static void PlayClipEvents(Component receiver, string clip, bool playing, float now, (float time, string function)[] clipEvents)
+        {
+            if (!playing)
             {
                 s_ClipTimes.Remove((receiver, clip));
                 return;
             }
             float last;
             // A clip seen first, or played again from its start, counts from this frame's start.
-            if (!s_ClipTimes.TryGetValue((receiver, clip), out last) || last > state.normalizedTime)
+            if (!s_ClipTimes.TryGetValue((receiver, clip), out last) || last > now)
             {
-                last = state.normalizedTime - Time.deltaTime;
+                last = now - Time.deltaTime;
             }
-            s_ClipTimes[(receiver, clip)] = state.normalizedTime;
+            s_ClipTimes[(receiver, clip)] = now;
             foreach ((float time, string function) clipEvent in clipEvents)
             {
-                if (state.normalizedTime >= clipEvent.time && last < clipEvent.time)
+                if (now >= clipEvent.time && last < clipEvent.time)
                 {
                     receiver.SendMessage(clipEvent.function);
                 }

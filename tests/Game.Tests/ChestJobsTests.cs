@@ -103,32 +103,26 @@ namespace Game.Tests
                 EventManager events = Services.Get<EventManager>();
                 Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().CurrentPreviewCarId == 1, 300));
 
-                // The player claims the chest; its gift is claimed and the podium turns to the chest (the podium's
-                // clip ends with its rotate-end event, sent here).
+                // The player claims the chest; its gift is claimed and the podium turns to the chest, whose opening
+                // follows the turn.
                 events.SendEvent(EGameEvents.UI_LobbyChest_ClaimChest, 0);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("opening-guest").Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
-                Assert.True(Settle());
-                events.SendEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, null);
-                Assert.Equal(LobbyState.ETask.CHEST_OPENING, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                Assert.True(GameRun.StepUntil(() => LobbyState.ETask.CHEST_OPENING.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 300));
 
-                // The gold chest opens; its clip's open-finish event shows the coins' card, which the player closes.
+                // The gold chest opens; at its clip's end the coins' card shows, which the player closes.
                 OpenChestAnimationView opening = null;
                 Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
                 GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
                 Assert.Equal(new[] { false, true, false, false }, chests.Select(c => c.activeSelf));
-                opening.AnimationEvent_ChestOpenFinish();
                 CardAnimationView card = null;
-                Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 60));
+                Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 300));
                 UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
 
-                // The car rises on the podium (its clips' rising-end and car-ready events sent here) and shows its name.
+                // The car rises on the podium, then the result screen lists the reward; its confirm button ends the
+                // opening back in the lobby.
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<BulletVehicle>().Any(v => v.CarID == 62 && v.gameObject.activeInHierarchy), 300));
-                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformRisingEnd, null);
-                events.SendEvent(EGameEvents.VehiclePlatform_OnPlatformCarReady, null);
-
-                // The result screen lists the reward; its confirm button ends the opening back in the lobby.
                 ChestResultView result = null;
-                Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 60));
+                Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 300));
                 Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
                 FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
                 Assert.Equal(new[] { "+50", string.Empty }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
