@@ -24,6 +24,12 @@ namespace Launcher
         // The match loading screen's open and close clips, each ending in its event.
         static readonly (float time, string function)[] s_MatchMakingOpenEvents = { (1f, "OnOpenFinished") };
         static readonly (float time, string function)[] s_MatchMakingCloseEvents = { (1f, "OnCloseFinished") };
+        // The level-up screen's open clip and the reward screen's clips of a currency, a skill card and a car end in the
+        // RIUIOpenEndAction's event, the level-up screen's closing clip in the RIUICloseEndAction's (the clips' lengths are
+        // the art's: a second here).
+        static readonly string[] s_OpenEndClips = { "LevelUpUI", "ReceieveRewardUI_Currency", "ReceieveRewardUI_Skill", "ReceieveRewardUI_Skin" };
+        static readonly (float time, string function)[] s_OpenEndEvents = { (1f, "OnOpenEndEvent") };
+        static readonly (float time, string function)[] s_CloseEndEvents = { (1f, "OnCloseEndEvent") };
 
         public static void RegisterPrefabs()
         {
@@ -41,6 +47,22 @@ namespace Launcher
             {
                 var animator = (Animator)typeof(MatchMakingLoadingUI).GetField("m_animatorObj", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading);
                 animator.gameObject.AddComponent<MatchMakingAnimationEvents>();
+            };
+            // The level-up screen's Animator carries the receivers of its open and closing clips' ends, each reward
+            // Animator of the reward screen the receiver of its open clip's end.
+            Host.PrefabContent[typeof(LevelUpUIView)] = levelUp =>
+            {
+                GameObject animator = ((Animator)typeof(LevelUpUIView).GetField("m_animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(levelUp)).gameObject;
+                animator.AddComponent<RIUIOpenEndAction>().OpenEvent.EventName = "UI_LevelUpReward_OnOpenEnd";
+                animator.AddComponent<RIUICloseEndAction>().CloseEvent.EventName = "UI_LevelUpReward_OnCloseEnd";
+            };
+            Host.PrefabContent[typeof(global::RewardUI)] = reward =>
+            {
+                foreach (string field in new[] { "m_reward_Currency_Animator", "m_reward_Skill_Animator", "m_reward_Skin_Animator" })
+                {
+                    var animator = (Animator)typeof(global::RewardUI).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reward);
+                    animator.gameObject.AddComponent<RIUIOpenEndAction>().OpenEvent.EventName = "UI_LevelUpReward_OnOpenEnd";
+                }
             };
             // The create-match screen holds the anchors its invite-friends and share-room popups are placed under.
             Host.PrefabContent[typeof(ELNONEX.UI.CreateMatchUIElements)] = room =>
@@ -223,6 +245,17 @@ namespace Launcher
                 }
                 PlayClipEvents(loading, animator, "MatchMakingOpen", s_MatchMakingOpenEvents);
                 PlayClipEvents(loading, animator, "MatchMakingClose", s_MatchMakingCloseEvents);
+            }
+            foreach (RIUIOpenEndAction open in FindObjectsOfType<RIUIOpenEndAction>())
+            {
+                foreach (string clip in s_OpenEndClips)
+                {
+                    PlayClipEvents(open, open.GetComponent<Animator>(), clip, s_OpenEndEvents);
+                }
+            }
+            foreach (RIUICloseEndAction close in FindObjectsOfType<RIUICloseEndAction>())
+            {
+                PlayClipEvents(close, close.GetComponent<Animator>(), "BackWard", s_CloseEndEvents);
             }
         }
 

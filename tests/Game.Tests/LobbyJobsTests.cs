@@ -548,21 +548,19 @@ namespace Game.Tests
                 LevelUpUIView levelUp = Object.FindObjectsOfType<LevelUpUIView>().Single();
                 Assert.Equal("2", ((Text)typeof(LevelUpUIView).GetField("m_textLevelNow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(levelUp)).text);
 
-                // The screen's clip opens it, the player taps OK, its closing clip ends: the rewards show one by one,
-                // the player taps through them.
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnCloseEnd, null);
+                // The screen's clip opens it and shows its OK, the player taps it, its closing clip ends: the rewards
+                // show one by one, each clip showing the OK the player taps.
+                TapOk(events, (GameObject)typeof(LevelUpUIView).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(levelUp));
                 RewardUI reward = null;
                 Assert.True(GameRun.StepUntil(() => (reward = Object.FindObjectsOfType<RewardUI>().SingleOrDefault()) != null, 60));
                 FieldInfo card = typeof(RewardUI).GetField("m_reward_Currency_Card", BindingFlags.NonPublic | BindingFlags.Instance);
                 FieldInfo number = typeof(SkillCard).GetField("m_currencyNumberText", BindingFlags.NonPublic | BindingFlags.Instance);
+                var ok = (GameObject)typeof(RewardUI).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(reward);
                 var shown = new System.Collections.Generic.List<string>();
                 for (int i = 0; i < 2; ++i)
                 {
                     shown.Add(((Text)number.GetValue(card.GetValue(reward))).text);
-                    events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
-                    events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
+                    TapOk(events, ok);
                 }
                 Assert.Equal(new[] { "3", "20" }, shown);
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
@@ -587,9 +585,7 @@ namespace Game.Tests
             {
                 // OK on the level-up screen closes it; no reward screen comes, and the lobby's queue goes on.
                 EventManager events = LevelUpInLobby("plain-levelup-guest");
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnCloseEnd, null);
+                TapOk(events, (GameObject)typeof(LevelUpUIView).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectsOfType<LevelUpUIView>().Single()));
                 Assert.True(GameRun.StepUntil(() => LobbyState.ETask.LobbyUI.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 60));
                 Assert.Empty(Object.FindObjectsOfType<RewardUI>());
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
@@ -599,6 +595,13 @@ namespace Game.Tests
                 GameRun.Reset();
                 SetAppData("xp_levels_reward_new", rewards);
             }
+        }
+
+        /// <summary>Steps until the screen's open clip has shown its OK, then taps it (its button's event).</summary>
+        static void TapOk(EventManager events, GameObject ok)
+        {
+            Assert.True(GameRun.StepUntil(() => ok.activeSelf, 120));
+            events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
         }
 
         /// <summary>Sets a section of the stand-in's app data; returns what it was.</summary>

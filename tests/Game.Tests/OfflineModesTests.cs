@@ -1,5 +1,6 @@
 // Offline modes, each entered from the lobby as its screen's button starts it and played to its result: a training
 // drill, a career match against AI cars and a coin mini-game; and the tutorial match a new guest is sent to.
+using System.Linq;
 using ELNONEX;
 using ELNONEX.Event;
 using ELNONEX.StateManagement;
@@ -127,10 +128,11 @@ namespace Game.Tests
             }
         }
 
-        // The reward screen's tap-through ends the drill: its button's event leaves for the lobby.
+        // The reward screen's tap-through ends the drill: its clip shows its OK, whose button's event leaves for the lobby.
         static void TapThroughReward(EventManager events)
         {
-            events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+            var ok = (GameObject)typeof(global::RewardUI).GetField("m_okButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectsOfType<global::RewardUI>().Single());
+            Assert.True(GameRun.StepUntil(() => ok.activeSelf, 120));
             events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
             Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
         }
@@ -357,9 +359,7 @@ namespace Game.Tests
                 // it; the player taps through it and is back in the lobby.
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 600));
                 Assert.Equal("AwardStep", TutorialStep(flow));
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
-                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
+                TapThroughReward(events);
                 Assert.Equal(1, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["ftue_progress"])));
                 Assert.Equal(10, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("offline-modes-tutorial").Data["hard_currency"])));
                 Assert.Equal(0, roleless);
