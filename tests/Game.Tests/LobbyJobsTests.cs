@@ -565,10 +565,11 @@ namespace Game.Tests
                 Assert.Equal(new[] { "3", "20" }, shown);
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
 
-                // The lobby comes back, the rewards in the balance of a guest who held none.
+                // The lobby comes back, the rewards in the balance of a guest who held none, on the server as in the game.
                 Assert.True(GameRun.StepUntil(() => LobbyState.ETask.LobbyUI.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 60));
                 Assert.Equal(3, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
                 Assert.Equal(20, Services.Get<PlayerManager>().GetLocalPlayer().Coin);
+                Assert.Equal((3, 20), GameRun.Server.Read(s => (StandInJson.Int(s.FindByDevice("levelup-guest").Data["hard_currency"]), StandInJson.Int(s.FindByDevice("levelup-guest").Data["soft_currency"]))));
             }
             finally
             {
