@@ -557,12 +557,17 @@ namespace Game.Tests
                 FieldInfo number = typeof(SkillCard).GetField("m_currencyNumberText", BindingFlags.NonPublic | BindingFlags.Instance);
                 var ok = (GameObject)typeof(RewardUI).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(reward);
                 var shown = new System.Collections.Generic.List<string>();
+                var hudShown = new System.Collections.Generic.List<(string, string)>();
                 for (int i = 0; i < 2; ++i)
                 {
                     shown.Add(((Text)number.GetValue(card.GetValue(reward))).text);
+                    hudShown.Add(HudBalance());
                     TapOk(events, ok);
                 }
                 Assert.Equal(new[] { "3", "20" }, shown);
+                // The HUD shows the balance less the rewards still to come, each reward adding to it as it is handed out.
+                hudShown.Add(HudBalance());
+                Assert.Equal(new[] { ("0", "0"), ("3", "0"), ("3", "20") }, hudShown);
                 Assert.False(Services.Get<PlayerManager>().GetLocalPlayer().IsShowLevelReward());
 
                 // The lobby comes back, the rewards in the balance of a guest who held none, on the server as in the game.
@@ -596,6 +601,13 @@ namespace Game.Tests
                 GameRun.Reset();
                 SetAppData("xp_levels_reward_new", rewards);
             }
+        }
+
+        /// <summary>The gold and coins the HUD shows.</summary>
+        static (string, string) HudBalance()
+        {
+            MainHudView hud = Object.FindObjectsOfType<MainHudView>().Single();
+            return (((Text)typeof(MainHudView).GetField("m_hardCurrencyText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hud)).text, ((Text)typeof(MainHudView).GetField("m_softCurrencyText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hud)).text);
         }
 
         /// <summary>Steps until the screen's open clip has shown its OK, then taps it (its button's event).</summary>
