@@ -2,8 +2,9 @@
 // tagged "Ball" and carries the ball's collision callback, and each car body prefab is tagged "Car" and carries the
 // car's collision callback, so Bullet's contacts reach Ball and BulletVehicle. The car body holds its four wheel mounts
 // (WheelRoot/WheelTrans*) at the corners of its hit box, and the arena (the object its ArenaController sits on) holds
-// its ground, walls and roof, the two goals, each team's start positions and the boost node spots. Played by the host
-// as the prefabs load.
+// its ground, walls and roof, the two goals, each team's start positions and the boost node spots. The wheel tracks hold
+// a marker a wheel, and the match's button screen its emoji picker, buttons and feed slots. Played by the host as the
+// prefabs load.
 using System.Reflection;
 using BulletUnity;
 using ELNONEX;
@@ -35,6 +36,35 @@ namespace Launcher
                 car.frontRightWheel = WheelMount(car, CarStructureName.WHEEL_FR_TRANS, new Vector3(0.6f, 0.15f, 0.35f));
                 car.rearLeftWheel = WheelMount(car, CarStructureName.WHEEL_RL_TRANS, new Vector3(-0.6f, 0.15f, -0.35f));
                 car.rearRightWheel = WheelMount(car, CarStructureName.WHEEL_RR_TRANS, new Vector3(0.6f, 0.15f, -0.35f));
+            };
+            // The match's button screen holds its emoji quick chat: the picker's open and close buttons, the picker with its
+            // four emoji and six text buttons, and the feed with its three message slots, each an EmojiView.
+            Host.NamedPrefabContent["MainGameButtonScreen"] = screen =>
+            {
+                Child(screen.transform, "GroupEmoji");
+                Child(screen.transform, "Button_EmojiOn");
+                Child(screen.transform, "Button_EmojiOff");
+                Transform picker = Child(screen.transform, "GroupEmojiButton");
+                foreach (string button in new[] { "ButtonLike", "ButtonAngry", "ButtonCry", "ButtonHappy", "ButtonText1", "ButtonText2", "ButtonText3", "ButtonText4", "ButtonText5", "ButtonText6" })
+                {
+                    Child(picker, button);
+                }
+                Transform feed = Child(screen.transform, "GroupEmojiContents");
+                for (int i = 0; i < 3; ++i)
+                {
+                    Child(feed, "Emoji" + i).gameObject.AddComponent<EmojiView>();
+                }
+            };
+            // The wheel tracks' prefab holds a track marker for each wheel, in the order of the car's wheels (front right,
+            // front left, rear right, rear left), which follows its wheel while the car drifts.
+            Host.PrefabContent[typeof(WheelTracks)] = component =>
+            {
+                var tracks = (WheelTracks)component;
+                string[] wheels = { "FR", "FL", "RR", "RL" };
+                for (int i = 0; i < wheels.Length; ++i)
+                {
+                    tracks.wheelTrack[i] = Child(tracks.transform, "Track" + wheels[i]);
+                }
             };
             // The arena prefab holds its ArenaController from the start: the match reads its start positions before it
             // asks for the controller.
@@ -104,6 +134,13 @@ namespace Launcher
             Transform mount = car.transform.Find(path);
             mount.localPosition = position;
             return mount;
+        }
+
+        static Transform Child(Transform parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent, false);
+            return child.transform;
         }
 
         static void Goal(Transform arena, string name, float z, TeamType target)

@@ -183,7 +183,7 @@ namespace Game.Tests
         {
             int served = GameRun.Server.RequestLog.Count;
             var errors = new List<string>();
-            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error || text.StartsWith("Could not find role")) errors.Add(text); };
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception || text.StartsWith("Could not find role")) errors.Add(text); };
             Application.logMessageReceived += onLog;
             try
             {
@@ -196,6 +196,17 @@ namespace Game.Tests
                 events.SendEvent(EGameEvents.VirtualJoystick_Forward, false);
                 Assert.True(data.MyBulletCar.transform.up.y > 0.9f);
                 Assert.True(data.MyBulletCar.GetVelocity().magnitude > 3f);
+                // Still rolling forward, the player reverses with the stick turned (the stick sends where it stands each
+                // frame): the car drifts, its wheel tracks drawn, and nothing is thrown.
+                events.SendEvent(EGameEvents.VirtualJoystick_Backward, true);
+                Assert.True(GameRun.StepUntil(() =>
+                {
+                    events.SendEvent(EGameEvents.VirtualJoystick_Move, new GameEvents.EventJoyStickMoveData { DeltaMove = Vector2.right });
+                    WheelTracks tracks = Object.FindObjectOfType<WheelTracks>();
+                    return tracks != null && tracks.m_DrawTrack;
+                }, 30));
+                events.SendEvent(EGameEvents.VirtualJoystick_Backward, false);
+                Assert.DoesNotContain(errors, e => e.Contains("Exception: "));
                 // The ball in a corner by a goal: the AI cars still find their roles.
                 data.Ball.SetPosition(new Vector3(12f, 1f, 20f));
                 GameRun.StepUntil(() => false, 2);

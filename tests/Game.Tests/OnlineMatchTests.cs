@@ -31,6 +31,16 @@ namespace Game.Tests
                 MoveBall(server, 6f, 3f, 9f);
                 Assert.True(server.StepUntil(() => { Vector3 ball = Services.Get<MainGameDataManager>().Ball.GetPosition(); return Mathf.Abs(ball.x - 6f) < 0.5f && Mathf.Abs(ball.z - 9f) < 0.5f; }, 30));
 
+                // The player opens the emoji picker and taps the like: the server sends it back to the match's players,
+                // and the feed shows it with the player's name in Blue's colour.
+                foreach (string button in new[] { "Button_EmojiOff", "ButtonLike" })
+                {
+                    System.Array.Find(Object.FindObjectsOfType<UIEventListener>(), b => b.name == button && b.gameObject.activeInHierarchy).OnPointerClick(null);
+                }
+                EmojiView shown = null;
+                Assert.True(server.StepUntil(() => (shown = System.Array.Find(Object.FindObjectsOfType<EmojiView>(), e => e.gameObject.activeInHierarchy)) != null, 60));
+                Assert.Equal("<color=#4FA4FEFF>" + Services.Get<PlayerManager>().GetLocalPlayerName() + ":</color>  <quad name=503 />", shown.GetComponentInChildren<UnityEngine.UI.Text>().text);
+
                 WinAsBlueFromTheDebugPanel(server);
 
                 // Both sides record Blue 99, Red 0; the client shows the end of the match with the player's stats,
