@@ -21,10 +21,13 @@ namespace Game.Tests
             {
                 int served = GameRun.Server.RequestLog.Count;
                 WinCareerMatchToItsResultScreen("result-jobs-continue");
-                // The win earns the career's experience on the account; the screen shows the result and a row for each
-                // of the four cars.
+                // The win earns the career's experience on the account and, once the client's posts and the profile read
+                // after it are done, counts one career win there; the screen shows the result and a row for each of the
+                // four cars.
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.RequestLog.Skip(served).Any(r => r.Method == "POST" && r.Path == "/v1/ftue/career"), 300));
-                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.FindByDevice("result-jobs-continue").Data["xp"])) == 50, 300));
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => GameServer.StandInJson.Int(s.FindByDevice("result-jobs-continue").Data["xp"])) == 50
+                    && !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
+                Assert.Equal(1, GameRun.Server.Read(s => GameServer.StandInJson.Int(s.FindByDevice("result-jobs-continue").Data["client__careerWins"])));
                 var view = Object.FindObjectOfType<QuickPlayStreakView>();
                 Assert.Equal(LocalizationManager.Localize(816), view.transform.Find("m_titleText").GetComponent<Text>().text);
                 Assert.Equal("1", view.transform.Find("m_blueScoreText").GetComponent<Text>().text);

@@ -123,7 +123,6 @@ namespace ELNONEX.UI.Tasks
             if (Services.Get<CareerModeService>().IsCareerMode())
             {
                 Services.Get<PlayerManager>().GetLocalPlayer().CareerModePlayedTimes++;
-                Services.Get<PlayerManager>().GetLocalPlayer().SendStats();
                 // Career win only when the own team strictly outscores the other; a draw is a loss
                 // here.
                 if ((blueScore > redScore && myTeam == TeamType.Blue) || (redScore > blueScore && myTeam == TeamType.Red))
@@ -135,6 +134,7 @@ namespace ELNONEX.UI.Tasks
                 }
                 else
                 {
+                    Services.Get<PlayerManager>().GetLocalPlayer().SendStats();
                     return false;
                 }
             }
