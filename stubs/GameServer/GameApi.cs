@@ -1527,7 +1527,6 @@ namespace GameServer
             var circle = account.Friends.Select(State.Get).Where(a => a != null).Concat(new[] { account });
             List<Account> ranked = Ranked(circle, field);
             JsonObject board = Board(ranked, account, field, 0, ranked.Count, 0, 0);
-            board["friends"] = board["top"].DeepClone();
             board["leaderboard"] = new JsonObject { ["id"] = BoardId(request.Value("name")), ["name"] = request.Value("name") };
             return board;
         }

@@ -18,7 +18,7 @@ namespace Game.Tests
         [Fact]
         public void RankingsTabsShowThePlayersTheStandInRanks()
         {
-            // A rival with more weekly points and event wins than the player, who won more coins this week.
+            // A rival friend with more weekly points and event wins than the player, who won more coins this week.
             long rival = GameRun.Server.AddGuest("rank-rival", 2);
             long me = GameRun.Server.AddGuest("rank-guest", 2);
             JsonObject tournament = AddEvent(73, "Rank Cup", -60000, 3600000);
@@ -31,6 +31,8 @@ namespace Game.Tests
                 s.Get(me).Data["weekly_score"] = 800000;
                 s.Get(me).Data["won"] = 7;
                 s.Get(me).Data["weekly_won_coins"] = 500;
+                s.Get(rival).Friends.Add(me);
+                s.Get(me).Friends.Add(rival);
                 return s;
             });
             try
@@ -54,6 +56,11 @@ namespace Game.Tests
                 Assert.True(Settle());
                 Assert.True(view.GetRankingPlayerIndex(me) < view.GetRankingPlayerIndex(rival));
                 Assert.Equal("500", view.GetRankerPlayerById(me).GetUserValue());
+                // Its friends sub tab lists the player and the friend once each.
+                events.SendEvent(EGameEvents.UI_RANKINGS_SubTabsPressed, (int)ELNONEX.UI.Tasks.RankingsUITask.SubRankMode.SliverWinFriendsSubRank);
+                Assert.True(Settle());
+                Assert.Equal(2, view.GetRankingSinglePlayerCount());
+                Assert.True(view.GetRankingPlayerIndex(me) < view.GetRankingPlayerIndex(rival));
 
                 // The player opens the wins tab: the board is asked of the stand-in and its rows are shown.
                 int served = GameRun.Server.RequestLog.Count;
@@ -77,6 +84,7 @@ namespace Game.Tests
                         s.Get(userId).Data["weekly_score"] = 0;
                         s.Get(userId).Data["won"] = 0;
                         s.Get(userId).Data["weekly_won_coins"] = 0;
+                        s.Get(userId).Friends.Clear();
                     }
                     return s;
                 });
