@@ -1660,7 +1660,7 @@ namespace GameServer
             {
                 if (StandInJson.Int(reward?[currency.Item1]) > 0)
                 {
-                    changes.Add(new JsonObject { ["kind"] = "add", ["target"] = currency.Item2, ["data"] = StandInJson.Int(reward[currency.Item1]).ToString() });
+                    changes.Add(new JsonObject { ["kind"] = "profile_inc", ["target"] = currency.Item2, ["data"] = StandInJson.Int(reward[currency.Item1]).ToString() });
                 }
             }
             GeneralApi.GiveGift(m_server, referrer, "new_referral", changes, new JsonObject { ["user"] = account.UserId });

@@ -289,16 +289,21 @@ namespace Game.Tests
             long referred = GameRun.Server.AddGuest("bonus-referred", 2);
             try
             {
+                int served = GameRun.Server.RequestLog.Count;
                 Assert.NotNull(GameRun.StartInLobby("bonus-referrer"));
                 long me = GameRun.Server.Read(s => s.FindByDevice("bonus-referrer").UserId);
-                // The friend's client (another process) redeems the player's code: the stand-in gives the player the
-                // new_referral gift, which the game claims as it arrives.
+                Assert.True(GameRun.StepUntil(() => GameRun.Server.RequestLog.Skip(served).Any(r => r.Path.Contains("gifts/list")) && !Services.Get<ELNONEX.HTTPRequests.HttpRequestManager>().IsProcessingRequests(), 300));
+                // When the gifts waiting at start are in, the friend's client (another process) redeems the player's code: the
+                // stand-in gives the player the new_referral gift of referral_rewards' 10 bills, which the game claims as it
+                // arrives, into its balance.
                 GameRun.Server.Read(s =>
                 {
                     s.Get(referred).Data["referred_by"] = me;
-                    return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", new JsonArray(), new JsonObject { ["user"] = referred });
+                    var bills = new JsonArray { new JsonObject { ["kind"] = "profile_inc", ["target"] = "hard_currency", ["data"] = "10" } };
+                    return GameServer.GeneralApi.GiveGift(GameRun.Server, s.Get(me), "new_referral", bills, new JsonObject { ["user"] = referred });
                 });
-                Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])), 300));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 10, 300));
+                Assert.True(GameRun.Server.Read(s => s.Get(me).Gifts.All(g => (bool)g["claimed"])));
                 // The friend plays on: 100 xp take them to level 2, whose reward row pays the referrer 5 gold.
                 JsonObject gift = GameRun.Server.Read(s =>
                 {
@@ -317,8 +322,8 @@ namespace Game.Tests
                 Assert.Equal((int)gift["id"], claim);
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_ACHIEVEMENTS_FriendBonusClaimClicked, claim);
 
-                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 5, 300));
-                Assert.Equal(5, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
+                Assert.True(GameRun.StepUntil(() => Services.Get<PlayerManager>().GetLocalPlayer().Gold == 15, 300));
+                Assert.Equal(15, GameRun.Server.Read(s => (int)s.Get(me).Data["hard_currency"]));
             }
             finally
             {

@@ -610,16 +610,17 @@ namespace ELNONEX.Networking.Realtime
 					Dictionary<string, object> dict = (Dictionary<string, object> )msg.Payload;
 					if ( dict != null && dict.ContainsKey("category"))
 					{
-						// Gifts of both referral categories are claimed as soon as they arrive;
+						// Gifts of both referral categories are claimed as soon as they arrive, as the gifts
+						// at start are, so their currencies reach the balance;
 						// the id must be an int here, as the cast is unchecked.
 						string category = (string)dict["category"];
 						if ( category == "used_referral_code")
 						{
-							ClaimGift.Send((int)dict["id"]);
+							Services.Get<GarageService>().CheckAndClaimGift(new List<ClaimGift.GiftData> { new ClaimGift.GiftData { id = (int)dict["id"], category = category } });
 						}
 						else if ( category == "new_referral")
 						{
-							ClaimGift.Send((int)dict["id"]);
+							Services.Get<GarageService>().CheckAndClaimGift(new List<ClaimGift.GiftData> { new ClaimGift.GiftData { id = (int)dict["id"], category = category } });
 
 							if ( dict.ContainsKey("gift_data"))
 							{
