@@ -1527,7 +1527,6 @@ namespace GameServer
             var circle = account.Friends.Select(State.Get).Where(a => a != null).Concat(new[] { account });
             List<Account> ranked = Ranked(circle, field);
             JsonObject board = Board(ranked, account, field, 0, ranked.Count, 0, 0);
-            board["friends"] = board["top"].DeepClone();
             board["leaderboard"] = new JsonObject { ["id"] = BoardId(request.Value("name")), ["name"] = request.Value("name") };
             return board;
         }
@@ -1661,7 +1660,7 @@ namespace GameServer
             {
                 if (StandInJson.Int(reward?[currency.Item1]) > 0)
                 {
-                    changes.Add(new JsonObject { ["kind"] = "add", ["target"] = currency.Item2, ["data"] = StandInJson.Int(reward[currency.Item1]).ToString() });
+                    changes.Add(new JsonObject { ["kind"] = "profile_inc", ["target"] = currency.Item2, ["data"] = StandInJson.Int(reward[currency.Item1]).ToString() });
                 }
             }
             GeneralApi.GiveGift(m_server, referrer, "new_referral", changes, new JsonObject { ["user"] = account.UserId });
