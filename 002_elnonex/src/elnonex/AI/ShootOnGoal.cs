@@ -81,8 +81,8 @@ namespace ELNONEX.AI
 			float distance = Vector3.Distance(pos, ballPos);
 			Vector3 backOfGoal = vehicleData.GetBackOfGoal(false);
 
-			// if player is past the ball
-			if (Mathf.Abs(pos.z) > Mathf.Abs(ballPos.z))
+			// if player is past the ball, along the attack towards the back of the goal it shoots at
+			if ((pos.z - ballPos.z) * backOfGoal.z > 0)
 			{
 				return NodeResult.Success;
 			}
