@@ -191,9 +191,21 @@ namespace Game.Tests
                 }
 
                 // The match's minute runs out (the player taps through the replay of any goal the AI scores): the flow
-                // ends it and hands its match data to the result screens.
+                // ends it and hands its match data to the result screens. While the ball is in play an AI car in the
+                // shooter's role keeps playing it, wherever it is from the ball: it never stands still 2 s.
+                Vector3[] lastAt = System.Array.ConvertAll(aiCars, car => car.transform.position);
+                float[] stillSince = System.Array.ConvertAll(aiCars, car => Time.time);
                 Assert.True(GameRun.StepUntil(() =>
                 {
+                    for (int i = 0; i < aiCars.Length; ++i)
+                    {
+                        Vector3 at = aiCars[i].transform.position;
+                        bool still = flow.GetCurrentStep() == GameStep.Playing && ((VehicleCtrlAI)aiCars[i].CtrlObj).GetRole() == (int)ELNONEX.AI.Role.OffenseShooter
+                            && aiCars[i].VehicleData.vehicleParams.throttle == 0 && Vector3.Distance(at, lastAt[i]) < 0.01f;
+                        stillSince[i] = still ? stillSince[i] : Time.time;
+                        Assert.True(Time.time - stillSince[i] < 2f, "AI shooter " + i + " stood still at " + at + " by the ball at " + data.Ball.transform.position);
+                        lastAt[i] = at;
+                    }
                     if (flow.GetCurrentStep() == GameStep.Replay)
                         events.SendEvent(EGameEvents.MainGame_ReplayTouchScreen);
                     return flow.GetCurrentStep() == GameStep.GameOver;
