@@ -2,8 +2,9 @@
 // wager screen's three matches, the settings screen's pages and control choices, the lobby's chest slots, the chest
 // opening's chests, the create-match screen's anchors, a room's player slots, the car body's wheel mounts), and the
 // clips call their events: the wipe's "WipeIn" on the wipe (the screen covered half-way, the wipe hidden at its end),
-// the tutorial opening's three shots' events, the match loading screen's open and close ends. The load-test panel
-// holds its fields and buttons.
+// the tutorial opening's three shots' events, the match loading screen's open and close ends, the lobby podium's turn,
+// rise and car-ready ends, the chest opening's open and chest-open clips, the level-up and reward screens' open and
+// close ends. The load-test panel holds its fields and buttons.
 // The MainGame scene carries this object.
 using System;
 using System.Linq;
