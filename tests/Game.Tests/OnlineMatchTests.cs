@@ -96,6 +96,9 @@ namespace Game.Tests
                 Assert.True(Services.Get<MainGameDataManager>().IsGameOver);
                 // The server ends its game session and process, and, started anew by its host, waits idle.
                 Assert.True(server.StepUntil(() => server.HasStatus("Shutdown"), 600));
+                // The server reported the match's end to the game server, where the player's account counts the loss.
+                Assert.True(server.StepUntil(() => GameRun.Server.Read(st => GameServer.StandInJson.Int(st.Get(me).Data["lost"])) == 1, 600));
+                Assert.Equal(0, GameRun.Server.Read(st => GameServer.StandInJson.Int(st.Get(me).Data["won"])));
                 Assert.True(server.StepUntil(() => server.HasStatus("Ready"), 3000));
             });
         }
