@@ -631,7 +631,7 @@ namespace ELNONEX.StateManagement
             {
                 return;
             }
-            HTTPRequests.EndMatch.Send(m_userPlayDurations, m_dedicatedServer.StartBattleData.roundTimeInSec, Services.Get<NetworkDataManager>().CustomMatch.eventId);
+            HTTPRequests.EndMatch.Send(m_userPlayDurations, m_flowMgr.TimePassed(), Services.Get<NetworkDataManager>().CustomMatch.eventId);
         }
 
         private GameEventResult ChangeGameStep(object data)
