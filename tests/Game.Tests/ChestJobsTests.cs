@@ -82,11 +82,7 @@ namespace Game.Tests
             GameRun.Server.AddGuest("opening-guest", 2);
             GameRun.Server.Read(s =>
             {
-                var car = (JsonObject)s.FindItem("car_1").DeepClone();
-                car["id"] = 9062;
-                car["sku"] = "car_62";
-                car["data"]["car_id"] = 62;
-                s.Catalogue.Add(car);
+                AddCar62(s);
                 s.Catalogue.Add(new JsonObject { ["id"] = 9102, ["sku"] = "chest_gold_2", ["tags"] = new JsonArray(), ["data"] = new JsonObject { ["time_to_unlock_sec"] = 3600, ["content_soft_currency"] = 50, ["content_item"] = new JsonArray { new JsonObject { ["sku"] = "car_62" } } } });
                 Account account = s.FindByDevice("opening-guest");
                 PutCarOnPodium(account);
@@ -109,25 +105,8 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("opening-guest").Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
                 Assert.True(GameRun.StepUntil(() => LobbyState.ETask.CHEST_OPENING.Equals(events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response), 300));
 
-                // The gold chest opens; at its clip's end the coins' card shows, which the player closes.
-                OpenChestAnimationView opening = null;
-                Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
-                GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
-                Assert.Equal(new[] { false, true, false, false }, chests.Select(c => c.activeSelf));
-                CardAnimationView card = null;
-                Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault()) != null, 300));
-                UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
-
-                // The car rises on the podium, then the result screen lists the reward; its confirm button ends the
-                // opening back in the lobby.
-                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<BulletVehicle>().Any(v => v.CarID == 62 && v.gameObject.activeInHierarchy), 300));
-                ChestResultView result = null;
-                Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 300));
-                Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
-                FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.Equal(new[] { "+50", string.Empty }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
-                result.OnPopupClosed();
-                Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
+                // The gold chest opens through its coins and car to the result screen.
+                OpensThroughTheCarRisingToTheResult(events, new[] { false, true, false, false }, "+50");
                 Assert.Equal(50, GameRun.Server.Read(s => StandInJson.Int(s.FindByDevice("opening-guest").Data["soft_currency"])));
                 Assert.True(GameRun.StepUntil(() => Services.Get<GarageService>().GetCarInfoBySku("car_62").owner_data.Length == 1, 300));
             }
@@ -141,12 +120,13 @@ namespace Game.Tests
         [Fact]
         public void ShopCrateBoughtWithGoldOpensLikeAChest()
         {
-            // The shop sells a silver crate for 10 gold holding 30 coins; the guest holds 15 gold and a car on the
-            // podium.
+            // The shop sells a silver crate for 10 gold holding 30 coins and a car (car_62); the guest holds 15 gold
+            // and a car on the podium.
             GameRun.Server.AddGuest("crate-guest", 2);
             GameRun.Server.Read(s =>
             {
-                s.Catalogue.Add(new JsonObject { ["id"] = 9103, ["sku"] = "chest_silver_9", ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Chest" } }, ["data"] = new JsonObject { ["hard_currency"] = 10, ["content_soft_currency"] = 30, ["card_amounts"] = new JsonArray(), ["content_cards"] = new JsonArray(), ["shop_display"] = 1, ["start_date"] = "2000-01-01", ["end_date"] = "2999-01-01" } });
+                AddCar62(s);
+                s.Catalogue.Add(new JsonObject { ["id"] = 9103, ["sku"] = "chest_silver_9", ["tags"] = new JsonArray { new JsonObject { ["category"] = "Category", ["tag"] = "Chest" } }, ["data"] = new JsonObject { ["hard_currency"] = 10, ["content_soft_currency"] = 30, ["content_item"] = new JsonArray { new JsonObject { ["sku"] = "car_62" } }, ["card_amounts"] = new JsonArray(), ["content_cards"] = new JsonArray(), ["shop_display"] = 1, ["start_date"] = "2000-01-01", ["end_date"] = "2999-01-01" } });
                 Account account = s.FindByDevice("crate-guest");
                 PutCarOnPodium(account);
                 return account.Data["hard_currency"] = 15;
@@ -163,18 +143,14 @@ namespace Game.Tests
                 Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
 
                 // The player taps the crate's buy button and confirms; the crate's gift is claimed and the podium turns
-                // to it (its clip's rotate-end event sent here), where the silver chest opens, logging no exception.
+                // to it, where the silver chest opens through its coins and car to the result screen, logging no
+                // exception.
                 Application.logMessageReceived += onLog;
                 events.SendEvent(EGameEvents.UI_Garage_GachaBuyClick, "chest_silver_9");
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)), 60));
                 Object.FindObjectsOfType<DialoguePopup>().Single(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(143)).OnRightButtonClicked();
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => s.FindByDevice("crate-guest").Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
-                Assert.True(Settle());
-                events.SendEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, null);
-                OpenChestAnimationView opening = null;
-                Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 60));
-                GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
-                Assert.Equal(new[] { true, false, false, false }, chests.Select(c => c.activeSelf));
+                OpensThroughTheCarRisingToTheResult(events, new[] { true, false, false, false }, "+30");
                 Assert.Empty(exceptions);
 
                 Account account = GameRun.Server.Read(s => s.FindByDevice("crate-guest"));
@@ -185,8 +161,42 @@ namespace Game.Tests
             {
                 Application.logMessageReceived -= onLog;
                 GameRun.Reset();
-                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_9")));
+                GameRun.Server.Read(s => s.Catalogue.Remove(s.FindItem("chest_silver_9")) && s.Catalogue.Remove(s.FindItem("car_62")));
             }
+        }
+
+        /// <summary>The stand-in's second car model, car_62, is sold.</summary>
+        static void AddCar62(GameServerState s)
+        {
+            var car = (JsonObject)s.FindItem("car_1").DeepClone();
+            car["id"] = 9062;
+            car["sku"] = "car_62";
+            car["data"]["car_id"] = 62;
+            s.Catalogue.Add(car);
+        }
+
+        /// <summary>The chest of the given kind opens; at its clip's end the coins' card shows, which the player
+        /// closes; car_62 rises on the podium, then the result screen lists the coins and the car; its confirm button
+        /// ends the opening back in the lobby.</summary>
+        static void OpensThroughTheCarRisingToTheResult(EventManager events, bool[] chestShown, string coins)
+        {
+            OpenChestAnimationView opening = null;
+            Assert.True(GameRun.StepUntil(() => (opening = Object.FindObjectsOfType<OpenChestAnimationView>().SingleOrDefault()) != null, 300));
+            GameObject[] chests = (GameObject[])typeof(OpenChestAnimationView).GetField("m_countdownChests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opening);
+            Assert.Equal(chestShown, chests.Select(c => c.activeSelf));
+            // (The shop, moved aside while the chest opens, holds cards of its own.)
+            CardAnimationView card = null;
+            Assert.True(GameRun.StepUntil(() => (card = Object.FindObjectsOfType<CardAnimationView>().SingleOrDefault(c => c.GetComponentInParent<ShoppingView>() == null)) != null, 300));
+            UIEventListener.Get((GameObject)typeof(CardAnimationView).GetField("m_closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).OnPointerClick(null);
+
+            Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<BulletVehicle>().Any(v => v.CarID == 62 && v.gameObject.activeInHierarchy), 300));
+            ChestResultView result = null;
+            Assert.True(GameRun.StepUntil(() => (result = Object.FindObjectsOfType<ChestResultView>().SingleOrDefault()) != null, 300));
+            Transform grid = (Transform)typeof(ChestResultView).GetField("m_grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(result);
+            FieldInfo amount = typeof(ResultCardView).GetField("m_awardAmountText", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(new[] { coins, string.Empty }, grid.GetComponentsInChildren<ResultCardView>().Select(c => ((UnityEngine.UI.Text)amount.GetValue(c)).text));
+            result.OnPopupClosed();
+            Assert.Equal(LobbyState.ETask.LobbyUI, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
         }
 
         /// <summary>The guest's first car stands on the lobby's podium.</summary>

@@ -155,8 +155,8 @@ namespace ELNONEX.Tasks
 			ListenForEvent(EGameEvents.Network_PurchaseFulfilled, OnPurchaseFulfilled);
 
 			//Chest Animation combined
-			ListenForEvent(EGameEvents.ChestAnimation_PodiumRotateStart, OnPodiumRotateStart);
-			ListenForEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, OnPodiumRotateEnd);
+			ListenForEvent(EGameEvents.ChestAnimation_PodiumRotateStart, OnPodiumRotateStart, true);
+			ListenForEvent(EGameEvents.ChestAnimation_PodiumRotateEnd, OnPodiumRotateEnd, true);
 			ListenForEvent(EGameEvents.ChestAnimation_Start, OnChestAnimationStart);
 			ListenForEvent(EGameEvents.ChestAnimation_ChestOpenStart, OnChestOpenStart);
 			ListenForEvent(EGameEvents.ChestAnimation_OpenResultScreen, OnOpenChestResultScreen);
@@ -1078,6 +1078,8 @@ namespace ELNONEX.Tasks
 			m_currentCar.transform.localPosition = Vector3.zero;
 
 			//開始旋轉平台
+			// A crate bought in the shop turns the podium too: the podium, hidden there, shows to turn.
+			m_platformView.SetLobbyPodiumActive(true);
 			m_platformView.PlayPodiumRotateAnimation();
 
 			return null;
