@@ -45,9 +45,10 @@ namespace Game.Tests
                 Assert.True(GameRun.Server.Read(s => account.UnlockedAchievements.ContainsKey(901)));
                 Assert.True(((UnityEngine.UI.Image)Field(reward, "m_reward_GotchaImage")).gameObject.activeSelf);
 
-                // Its open clip ends and the player taps OK: the crates shop opens and the crate is drawn; its gift is
-                // claimed.
-                events.SendEvent(EGameEvents.UI_LevelUpReward_OnOpenEnd, null);
+                // Its open clip shows its OK, which the player taps: the crates shop opens and the crate is drawn; its
+                // gift is claimed.
+                GameObject ok = (GameObject)Field(reward, "m_okButton");
+                Assert.True(GameRun.StepUntil(() => ok.activeSelf, 120));
                 events.SendEvent(EGameEvents.UI_LevelUpReward_OnNextStep, null);
                 Assert.Equal(LobbyState.ETask.STORE, events.SendEvent(EGameEvents.Lobby_GetCurrentState).Response);
                 Assert.True(GameRun.StepUntil(() => GameRun.Server.Read(s => account.Gifts.Any(g => StandInJson.Bool(g["claimed"]))), 300));
