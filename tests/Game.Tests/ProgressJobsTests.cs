@@ -275,6 +275,9 @@ namespace Game.Tests
                 // The game shows the reward and its new balance, and drops its loading panel.
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
                 Assert.Equal(5, Services.Get<PlayerManager>().GetLocalPlayer().Gold);
+                // Its open clip ends in the OK the player taps.
+                var ok = (GameObject)typeof(global::RewardUI).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectsOfType<global::RewardUI>().Single());
+                Assert.True(GameRun.StepUntil(() => ok.activeSelf, 120));
                 Assert.Equal(new[] { true, false }, loading);
             }
             finally
