@@ -67,7 +67,9 @@ namespace Launcher
                 bool quick = args.Length > 3 && args[3] == "quick";
                 Scenes.Play("InitScene", frames, () =>
                 {
-                    if (quick && ELNONEX.RiEngine.Instance != null && ELNONEX.RiEngine.Instance.StateMgr != null && ELNONEX.RiEngine.Instance.StateMgr.CurrentState is ELNONEX.StateManagement.LobbyState)
+                    // With a fleet, the quick match waits for the other shell's server to take placements.
+                    if (quick && ELNONEX.RiEngine.Instance != null && ELNONEX.RiEngine.Instance.StateMgr != null && ELNONEX.RiEngine.Instance.StateMgr.CurrentState is ELNONEX.StateManagement.LobbyState
+                        && (Aws.GameLift.Server.FleetChannel.Port == 0 || Aws.GameLift.Server.FleetChannel.Open()))
                     {
                         // What the room's Start does for a quick match.
                         quick = false;

@@ -44,7 +44,13 @@ namespace Aws.GameLift.Server
                     using (StreamReader reader = new StreamReader(placement.GetStream()))
                     using (StreamWriter writer = new StreamWriter(placement.GetStream()))
                     {
-                        string[] playerSessionIds = reader.ReadLine().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        string line = reader.ReadLine();
+                        // A look whether the channel is open (Open) brings no line.
+                        if (line == null)
+                        {
+                            continue;
+                        }
+                        string[] playerSessionIds = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         int port = readyPort();
                         if (port != 0)
                         {
@@ -56,6 +62,23 @@ namespace Aws.GameLift.Server
             });
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        /// <summary>In the backend's process: whether a server process takes placements now.</summary>
+        public static bool Open()
+        {
+            using (TcpClient probe = new TcpClient())
+            {
+                try
+                {
+                    probe.Connect(IPAddress.Loopback, Port);
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
         }
 
         /// <summary>In the backend's process: places a game session for these players on the fleet's server process

@@ -253,7 +253,9 @@ namespace GameServer
         {
             for (int attempt = 0; ; attempt++)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
+                // GAME_SERVER_HTTP_PORT, when set, is the port taken (so the server of another shell can be pointed here).
+                string port = Environment.GetEnvironmentVariable("GAME_SERVER_HTTP_PORT");
+                var probe = new TcpListener(IPAddress.Loopback, port == null ? 0 : int.Parse(port));
                 probe.Start();
                 HttpPort = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
