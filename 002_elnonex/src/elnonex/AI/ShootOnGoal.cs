@@ -8,7 +8,7 @@ namespace ELNONEX.AI
 {
 	/// <summary>
 	/// Behaviour-tree step that steers the car onto the ball and tries to strike it towards goal.
-	/// It succeeds once this car hits the ball or gets past it.
+	/// It succeeds once this car hits the ball and fails once it gets past it.
 	/// </summary>
 	public class ShootOnGoal : Node
 	{
@@ -81,10 +81,11 @@ namespace ELNONEX.AI
 			float distance = Vector3.Distance(pos, ballPos);
 			Vector3 backOfGoal = vehicleData.GetBackOfGoal(false);
 
-			// if player is past the ball, along the attack towards the back of the goal it shoots at
+			// if player is past the ball, along the attack towards the back of the goal it shoots at:
+			// it fails, so the tree's next step gets it back behind the ball
 			if ((pos.z - ballPos.z) * backOfGoal.z > 0)
 			{
-				return NodeResult.Success;
+				return NodeResult.Failure;
 			}
 
 		    // The strike point is one unit ahead of the car. For example, facing +z from (0,0,0)
