@@ -263,8 +263,8 @@ public class CreateMatchService
 	}
 
 	/// <summary>
-	/// A member's team; a user not in the room has none, and with no room (the load test's robots) or for the
-	/// local player the team is the player's.
+	/// A member's team; a user not in the room has none, and with no room or for the local player the team is the
+	/// player's.
 	/// </summary>
 	public TeamType GetPlayerTeamType(long userId)
 	{
@@ -1062,17 +1062,25 @@ public class CreateMatchService
 			return null;
 		}
 		m_pendingDomain = string.Empty;
-		// The match's sides seat its players: the local player's side on Blue, the other on Red.
-		for (int side = 0; ready.sides != null && side < ready.sides.Length; side++)
-		{
-			bool mine = Array.Exists(ready.sides[side], player => player.userId == LocalUserId);
-			foreach (sidesData player in ready.sides[side])
-			{
-				m_members.Add(mine ? TeamType.Blue : TeamType.Red, player.userId);
-			}
-		}
+		SeatMatchSides(ready);
 		StartLoadingMatch(ready.host, ready.port);
 		return null;
+	}
+
+	/// <summary>
+	/// The match's sides seat its players: the local player's side on Blue, the other on Red; where the local player
+	/// plays on neither (the load test's robots), the first side on Blue.
+	/// </summary>
+	public void SeatMatchSides(MatchmakingMatchReady ready)
+	{
+		int blue = ready.sides == null ? 0 : Math.Max(0, Array.FindIndex(ready.sides, side => Array.Exists(side, player => player.userId == LocalUserId)));
+		for (int side = 0; ready.sides != null && side < ready.sides.Length; side++)
+		{
+			foreach (sidesData player in ready.sides[side])
+			{
+				m_members.Add(side == blue ? TeamType.Blue : TeamType.Red, player.userId);
+			}
+		}
 	}
 
 	/// <summary>

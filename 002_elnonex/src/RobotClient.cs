@@ -265,6 +265,7 @@ public class RobotClient : MonoBehaviour
         m_eventListener.StopListeningForEvent(EGameEvents.RTA_MatchMaking_MatchReady);
         m_rtaService.OnMatchmakingMatchReadyCb = null;
         m_matchReadyData = (MatchmakingMatchReady)eventData;
+        Services.Get<CreateMatchService>().SeatMatchSides(m_matchReadyData);
         // The team check waits three seconds; a robot with no team (NONE) destroys itself instead
         // of connecting.
         Services.Get<TimerManager>().Schedule(3f, (timer) =>

@@ -128,6 +128,10 @@ namespace ELNONEX.Networking.Realtime
                         {
                             mmMatchReady.port = Convert.ToInt32(data["port"]);
                         }
+                        if (data.ContainsKey("sides"))
+                        {
+                            mmMatchReady.sides = Array.ConvertAll((object[][])data["sides"], side => Array.ConvertAll(side, player => new sidesData { userId = Convert.ToInt32(((Dictionary<string, object>)player)["userId"]) }));
+                        }
                         if (OnMatchmakingMatchReadyCb != null)
                         {
                             OnMatchmakingMatchReadyCb(mmMatchReady);
