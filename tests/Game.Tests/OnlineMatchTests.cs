@@ -172,10 +172,11 @@ namespace Game.Tests
                 Assert.True(server.StepUntil(() => Launcher.Program.StartRobots(2), 30));
                 Assert.True(server.StepUntil(() => gameServer.RequestLog.Skip(served).Any(r => r.Path == "/v1/server/matches/start"), 900));
                 string begin = gameServer.RequestLog.Skip(served).Single(r => r.Path == "/v1/server/matches/start").Body;
-                foreach (string robot in new[] { "RobotTest_1", "RobotTest_2" })
-                {
-                    Assert.Contains("\"userId\":" + gameServer.Read(st => st.FindByDevice(robot).UserId), begin);
-                }
+                // One robot on each team: team1 (Red) and team2 (Blue) hold one player each, the two robots.
+                System.Text.Json.Nodes.JsonNode teams = System.Text.Json.Nodes.JsonNode.Parse(begin);
+                long[] robots = new[] { "RobotTest_1", "RobotTest_2" }.Select(robot => gameServer.Read(st => st.FindByDevice(robot).UserId)).ToArray();
+                long[] seated = new[] { "team1", "team2" }.Select(team => Assert.Single(((System.Text.Json.Nodes.JsonArray)teams[team]["players"]).Select(p => (long)p["userId"]))).ToArray();
+                Assert.Equal(robots.OrderBy(u => u), seated.OrderBy(u => u));
             }
             finally
             {
