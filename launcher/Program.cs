@@ -91,6 +91,11 @@ namespace Launcher
                 return false;
             }
             panel.transform.Find("TextNumClients/InputField").GetComponent<UnityEngine.UI.InputField>().text = count.ToString();
+            // More than two robots play one match: its team size as the debug panel's team-size slider sets it.
+            if (count > 2)
+            {
+                ELNONEX.Utils.Services.Get<ScDebugDataManager>().PlayerTeamSize = count / 2;
+            }
             start.onClick();
             return true;
         }

@@ -265,7 +265,11 @@ public class RobotClient : MonoBehaviour
         m_eventListener.StopListeningForEvent(EGameEvents.RTA_MatchMaking_MatchReady);
         m_rtaService.OnMatchmakingMatchReadyCb = null;
         m_matchReadyData = (MatchmakingMatchReady)eventData;
-        Services.Get<CreateMatchService>().SeatMatchSides(m_matchReadyData);
+        // With no local player (the load test), the robot seats its match's sides; a player's process seats them on its own ready.
+        if (Services.Get<PlayerManager>().GetLocalPlayer() == null)
+        {
+            Services.Get<CreateMatchService>().SeatMatchSides(m_matchReadyData);
+        }
         // The team check waits three seconds; a robot with no team (NONE) destroys itself instead
         // of connecting.
         Services.Get<TimerManager>().Schedule(3f, (timer) =>
