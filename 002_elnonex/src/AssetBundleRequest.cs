@@ -342,7 +342,7 @@ public class AssetBundleRequest
                 var stepId = TryStartLoading(bundleHash);
                 if (stepId < 0) yield break;
 
-                while (!Connection.isDone)
+                while (Connection != null && !Connection.isDone)
                 {
                     // On error a new request replaces the connection and the loop waits on that
                     // one.
@@ -376,7 +376,11 @@ public class AssetBundleRequest
             }
 
             else
+            {
                 RiDebug.LogWarning("AssetBundles: bundle is already loading.");
+                while (Connection != null && !Connection.isDone)
+                    yield return 0f;
+            }
 
             if (Connection == null)
             {
