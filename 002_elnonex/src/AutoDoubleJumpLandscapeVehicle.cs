@@ -51,7 +51,7 @@ public class AutoDoubleJumpLandscapeVehicle : TestVehicle
 
     IEnumerator OnJumpCoroutine()
     {
-        yield return new WaitForSeconds(m_jumpDuration);
+        yield return new WaitForSecondsRealtime(m_jumpDuration);
 
         _vehicleSimulationData.ResetPositionX();
 
@@ -65,7 +65,7 @@ public class AutoDoubleJumpLandscapeVehicle : TestVehicle
 
     IEnumerator OnDoubleJumpCoroutine()
     {
-        yield return new WaitForSeconds(m_doubleJumpDuration);
+        yield return new WaitForSecondsRealtime(m_doubleJumpDuration);
 
         _simulateCount++;
 
