@@ -377,9 +377,9 @@ public class Ball : BulletGameObject
         if (Services.Get<MainGameDataManager>().CanPlaySfx() && myCar != null) {
             EventResult reponse = Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_IsBoosting);
             bool isBoosting = (bool)reponse.Response;
-            // While boosting the method returns here. That skips the hit sound and also every step
-            // below, so no force, assist or hit event is applied.
-            if (isBoosting) return;
+            // While boosting the hit sound is skipped. The steps below still run, so force,
+            // assist and hit event are applied.
+            if (!isBoosting) {
 
             float dis = Vector3.Distance(myCar.transform.position, this.transform.position);
             // Volume falls off linearly with distance from the local car and reaches zero at 30
@@ -389,6 +389,7 @@ public class Ball : BulletGameObject
 
             if (vol > 0.05f) {
                 SoundManager.Instance.PlaySfx(SoundManager.SFX_DEFINE.SFX_BALL_HIT_2, false, false, 0, vol);
+            }
             }
         }
 
