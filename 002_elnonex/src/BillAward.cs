@@ -32,6 +32,15 @@ public class BillAward : MonoBehaviour
 		m_transform.Rotate(Vector3.up * m_rotateSpeed * Time.deltaTime);
 	}
 
+	void OnDestroy()
+	{
+		if(m_eventListener != null)
+		{
+			m_eventListener.Destroy();
+			m_eventListener = null;
+		}
+	}
+
 	EventResult OnBillFlyUp(object eventData)
 	{
 		// Guards against repeat events, so only one collect popup and one tween run per bill.
