@@ -244,6 +244,7 @@ public class BuildScenes : MonoBehaviour
             {
                 //Bundle loaded already
                 BundleLoaded(asset);
+                return;
             }
             else
             {
@@ -504,12 +505,11 @@ public class BuildScenes : MonoBehaviour
                 www.Dispose();
                 www = null;
 
-                // Despite its name, this flag ends retrying: DNS, 403 and 404 errors stop the
-                // loop, and www is null so no catalogue is applied.
+                // DNS, 403 and 404 errors go straight on to the next attempt.
                 if (retryImmediately)
                 {
-                    // Give up and load the build-in scenes
-                    break;
+                    // Retry right away
+                    continue;
                 }
             }
             else if ( www.isDone )
