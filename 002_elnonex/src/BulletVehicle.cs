@@ -80,6 +80,8 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
     }
 
     private CarNameTag m_playerNameTag = null;
+    private bool m_carNameLoading = false;
+    private Action m_onCarNameLoaded = null;
 
     public ELNONEX.ControllerType CtrlType = ELNONEX.ControllerType.None;
 
@@ -413,15 +415,17 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
     //--------------------------------------------------------------------------
     private void CreateCarName()
     {
-        if (m_playerNameObj != null)
+        if (m_playerNameObj != null || m_carNameLoading)
         {
             return;
         }
+        m_carNameLoading = true;
         Services.Get<ResourceManager>().LoadBundleAssetAsync(string.Format(BUNDLE_PATH, "CarName3d"), BUNDLE_NAME, OnLoadCarName3DFinish);
     }
 
     private void OnLoadCarName3DFinish(AssetbundleAssets res, string assetName, object userData)
     {
+        m_carNameLoading = false;
         GameObject prefab = res.asset as GameObject;
         if (prefab == null)
         {
@@ -430,6 +434,12 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
         GameObject playerNameObj = (GameObject)GameObject.Instantiate(prefab);
         m_playerNameObj = playerNameObj.GetComponent<CarName3D>();
         m_playerNameObj.gameObject.SetActive(false);
+        if (m_onCarNameLoaded != null)
+        {
+            Action onLoaded = m_onCarNameLoaded;
+            m_onCarNameLoaded = null;
+            onLoaded();
+        }
     }
 
     public void CreateCarName(TeamType type, string playerName, float scale, float playerNameOffset, Transform lookAtTarget = null, BulletVehicle followTarget = null)
@@ -437,6 +447,14 @@ public class BulletVehicle : BulletGameObject, ELNONEX.IBulletVehicle
         CreateCarName();
         SetPlayerName(type, playerName, scale, playerNameOffset, lookAtTarget, followTarget);
         ShowCarName(true);
+        if (m_playerNameObj == null)
+        {
+            m_onCarNameLoaded = () =>
+            {
+                SetPlayerName(type, playerName, scale, playerNameOffset, lookAtTarget, followTarget);
+                ShowCarName(true);
+            };
+        }
     }
 
     //----------------------------------------------------------------------------------
