@@ -60,7 +60,7 @@ public class BulletVehicleOfflineSimulate : MonoBehaviour
 
                 var shape = bRigidBody.GetComponent<BCollisionShape>();
 
-                // Only sphere and box shapes are copied; any other shape is passed on as null.
+                // Sphere and box shapes are copied directly; any other shape uses its own copy.
                 CollisionShape objCollideShape = null;
                 if (shape is BSphereShape)
                 {
@@ -69,6 +69,10 @@ public class BulletVehicleOfflineSimulate : MonoBehaviour
                 else if (shape is BBoxShape)
                 {
                     objCollideShape = (shape as BBoxShape).CopyCollisionShape();
+                }
+                else if (shape != null)
+                {
+                    objCollideShape = shape.CopyCollisionShape();
                 }
 
                 RigidBody bulletObj = null;
