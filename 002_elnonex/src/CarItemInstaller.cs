@@ -244,6 +244,7 @@ public class CarItemInstaller  : MonoBehaviour
 
 	public void RemoveTopper()
 	{
+        m_currentTopperSku = null;
         if (null != m_installedTopperGo)
         {
             GameObject.Destroy(m_installedTopperGo);
