@@ -181,15 +181,15 @@ public class CardAnimationView : MonoBehaviour
         // Adjust the size of card to make it inside while it over ratio in 656 : 1000.
         float ratio = sprite.rect.width / sprite.rect.height;
         Vector3 scale = Vector3.one;
-        // Target aspect is 656:1000 = 0.65625. A sprite with width/height 1.0 gets x scale 0.65625
-        // with y at 1; a 0.5 sprite gets y scale 0.328 with x at 1.
+        // Target aspect is 656:1000 = 0.65625. A sprite with width/height 1.0 gets y scale 0.65625
+        // with x at 1; a 0.5 sprite gets x scale 0.762 with y at 1.
         if (ratio > 0.65625f)
         {
-            scale.x = ratio * 0.65625f;
+            scale.y = 0.65625f / ratio;
         }
         else
         {
-            scale.y = ratio * 0.65625f;
+            scale.x = ratio / 0.65625f;
         }
         // The card art uses ratioSize 0.75, so it draws smaller than the rarity frame at 1.0.
         renderer.transform.localScale = scale * ratioSize;
