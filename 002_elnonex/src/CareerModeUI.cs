@@ -155,6 +155,7 @@ public class CareerModeUI : MonoBehaviour
 			
 		// dont allow setting same button
 		if (selectedCountry == index) {
+			m_GOButton.SetActive (index == currentCountry && !allUnlocked);
 			return;
 		}
 
