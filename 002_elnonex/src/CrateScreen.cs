@@ -94,8 +94,7 @@ public class CrateScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Unity does not call a method named Destroy by itself, so this runs only when something calls
-    /// it directly.
+    /// Removes the tutorial purchase listener; OnDestroy calls it.
     /// </summary>
     private void Destroy()
     {
@@ -104,6 +103,11 @@ public class CrateScreen : MonoBehaviour
             eventListener.Destroy();
             eventListener = null;
         }
+    }
+
+    private void OnDestroy()
+    {
+        Destroy();
     }
     #endregion
 
