@@ -54,9 +54,8 @@ public class DebugLogSaveManager : MonoBehaviour
 
     void HandleLog(string logString, string stackTrace, LogType type)
     {
-        // The stack trace is taken at the point of capture, and the one Unity passes in is
-        // ignored.
-        m_debugDatas.Add(new DebugData(logString, StackTraceUtility.ExtractStackTrace(), type));
+        // The stack trace is the one Unity passes in with the message.
+        m_debugDatas.Add(new DebugData(logString, stackTrace, type));
     }
 
     /// <summary>
