@@ -138,6 +138,11 @@ public class DialoguePopup : MonoBehaviour , IPopupClosed
         SetTitleText(string.Empty);
         SetBodyText(string.Empty);
         ShowLoadingSpinner(false);
+        if (null != m_errorText)
+        {
+            m_errorText.text = string.Empty;
+            m_errorText.gameObject.SetActive(false);
+        }
         SetClosable(true);
         SetLeftButtonText(LocalizationManager.Localize(3));
         SetRightButtonText(LocalizationManager.Localize(16));
