@@ -128,8 +128,8 @@ public class FlipEffectInstaller : MonoBehaviour
         {
             for (int i = 0; i < m_trailL.Length; ++i)
             {
-                // Only the trail time at this call is applied; the fades change m_trailTime but
-                // are not copied to the trails each frame.
+                // The current trail time is applied here; the fades then copy m_trailTime to the
+                // trails each frame.
                 m_trailL[i].time = m_trailTime;
             }
         }
@@ -181,10 +181,12 @@ public class FlipEffectInstaller : MonoBehaviour
 
             // At a fade speed of 2.5 a full fade from 0 to 0.5 takes 0.2 s.
             m_trailTime += Time.deltaTime * m_fadeSpeed;
+            ApplyTrailTime();
             yield return null;
         }
 
         m_trailTime = 0.5f;
+        ApplyTrailTime();
     }
 
     private IEnumerator FadeOutTrail()
@@ -193,9 +195,30 @@ public class FlipEffectInstaller : MonoBehaviour
         {
 
             m_trailTime -= Time.deltaTime * m_fadeSpeed;
+            ApplyTrailTime();
             yield return null;
         }
 
         m_trailTime = 0f;
+        ApplyTrailTime();
+    }
+
+    private void ApplyTrailTime()
+    {
+        float time = Mathf.Clamp(m_trailTime, 0f, 0.5f);
+        if (null != m_trailL)
+        {
+            for (int i = 0; i < m_trailL.Length; ++i)
+            {
+                m_trailL[i].time = time;
+            }
+        }
+        if (null != m_trailR)
+        {
+            for (int i = 0; i < m_trailR.Length; ++i)
+            {
+                m_trailR[i].time = time;
+            }
+        }
     }
 }
