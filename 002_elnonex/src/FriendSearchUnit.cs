@@ -63,6 +63,7 @@ public class FriendSearchUnit : MonoBehaviour
         m_userName = userName;
         m_friendName.text = userName;
         m_playButton.interactable = true;
+        m_FriendRequestButton.interactable = true;
 
         parent = _parent;
 
