@@ -204,8 +204,8 @@ public class FriendsUiInvitePage : MonoBehaviour
 
     private void OnSendSmsOkClick(string p_str)
     {
-        // The SMS body is not escaped, unlike the e-mail fields.
-        string body = LocalizationManager.Localize(Localize.INVITE_EMAIL_TITLE) + " https://goo.gl/Z0BNCr";
+        // The SMS body is escaped, like the e-mail fields.
+        string body = SettingScreen.MyEscapeURL(LocalizationManager.Localize(Localize.INVITE_EMAIL_TITLE) + " https://goo.gl/Z0BNCr");
         Application.OpenURL("sms:" + p_str + "?body=" + body);
     }
 
@@ -216,9 +216,9 @@ public class FriendsUiInvitePage : MonoBehaviour
         {
             m_searchBtnEffect.RegisterCb(() => { 
                 // Whitespace-only input sends no query, and the result view stays as it was.
-                if (m_searchInputText.text.Trim().Length > 0)
+                if (m_searchInputText.text.Replace("\u200B", string.Empty).Trim().Length > 0)
                 {
-                    QueryPlayers.Send(m_searchInputText.text.Trim());
+                    QueryPlayers.Send(m_searchInputText.text.Replace("\u200B", string.Empty).Trim());
                 }
             }
             );
