@@ -36,12 +36,17 @@ public class GameObjShake : MonoBehaviour {
     }
 
     /// <summary>
-    /// The loop runs to the end inside one frame, so only the final angle q is applied, and that
-    /// only once.
+    /// The loop applies the angle q once per frame until time runs out, then restores the
+    /// rotation the camera had before the shake.
     /// </summary>
     private IEnumerator _shake() {
         m_isShaking = true;
         Quaternion q = Quaternion.identity;
+
+        if (null == m_camTrans) {
+            m_camTrans = Services.Get<CameraService>().MainCamera.transform;
+        }
+		var curLocalRotation = m_camTrans.localRotation;
 
         // The scale grows with duration up to a cap: a 0.25 s shake gives 0.5, 0.5 s or longer
         // gives 1.
@@ -56,18 +61,15 @@ public class GameObjShake : MonoBehaviour {
             float y = Mathf.Sin(p * 20.0f + 3.1426f) * 4.0f * scale * m_amount.y;
             float z = Mathf.Sin(p * 23.0f) * 4.0f * scale * m_amount.z;
             q = Quaternion.Euler(x, y, z);
+            m_camTrans.localRotation = curLocalRotation * q;
 
             m_time -= Time.deltaTime;
+            yield return null;
         }
         while (m_time > 0.0f);
 
-        if (null == m_camTrans) {
-            m_camTrans = Services.Get<CameraService>().MainCamera.transform;
-        }
-		var curLocalRotation = m_camTrans.localRotation;
-        // The offset is multiplied onto the current rotation and never undone, so repeated shakes
-        // add up.
-        m_camTrans.localRotation = curLocalRotation * q;
+        // The offset is undone by restoring the rotation held before the shake.
+        m_camTrans.localRotation = curLocalRotation;
         m_isShaking = false;
 
         yield return null;
