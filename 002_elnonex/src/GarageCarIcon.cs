@@ -176,7 +176,7 @@ public class GarageCarIcon : MonoBehaviour
                     }
                     else
                     {
-                        m_sellBtn.SetActive(true);
+                        m_sellBtn.SetActive(m_setting.owned);
                     }
                 }
             }
