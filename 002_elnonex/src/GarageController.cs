@@ -149,9 +149,11 @@ public class GarageController : MonoBehaviour {
 	public void SetGlobalLightIntensity( float value )
 	{
 		if( m_globalDirectionalLight == null ){
-			// Uses its own cache separate from globalDirectionalLight, and throws if no object
+			// Reuses the object cached in globalDirectionalLight when set, and throws if no object
 			// named "Directional Light" exists.
-			m_globalDirectionalLight = GameObject.Find("Directional Light").GetComponent<Light>();
+			if( globalDirectionalLight == null )
+				globalDirectionalLight = GameObject.Find("Directional Light");
+			m_globalDirectionalLight = globalDirectionalLight.GetComponent<Light>();
 		}
 		m_globalDirectionalLight.intensity = value;
 	}
