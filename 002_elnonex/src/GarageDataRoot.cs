@@ -62,7 +62,14 @@ public class SingleCarDataRoot
 
         if (m_Categories.ContainsKey("car_model"))
         {
-            type = (SkillCardService.CarModelType)System.Enum.Parse(typeof(SkillCardService.CarModelType), m_Categories["car_model"], true);
+            try
+            {
+                type = (SkillCardService.CarModelType)System.Enum.Parse(typeof(SkillCardService.CarModelType), m_Categories["car_model"], true);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.ToString());
+            }
         }
 
         return type;
