@@ -768,9 +768,9 @@ public class GarageService
 
 	public SingleCarDataRoot GetTrailInfoBySku(string sku)
 	{
-		if (m_garageData == null)
+		if (m_trailData == null)
 		{
-			RiDebug.LogError("Missing car data");
+			RiDebug.LogError("Missing trail data");
 			return null;
 		}
 		return m_trailData.GetItemBySku(sku);
@@ -778,9 +778,9 @@ public class GarageService
 
 	public SingleCarDataRoot GetWheelInfoBySku(string sku)
 	{
-		if (m_garageData == null)
+		if (m_wheelData == null)
 		{
-			RiDebug.LogError("Missing car data");
+			RiDebug.LogError("Missing wheel data");
 			return null;
 		}
 		return m_wheelData.GetItemBySku(sku);
@@ -788,18 +788,18 @@ public class GarageService
 
 	public SingleCarDataRoot GetTopperInfoBySku(string sku)
 	{
-		if (m_garageData == null)
+		if (m_topperData == null)
 		{
-			RiDebug.LogError("Missing car data");
+			RiDebug.LogError("Missing topper data");
 			return null;
 		}
 		return m_topperData.GetItemBySku(sku);
 	}
 	public SingleCarDataRoot GetExplosionInfoBySku(string sku)
 	{
-		if (m_garageData == null)
+		if (m_explosionData == null)
 		{
-			RiDebug.LogError("Missing car data");
+			RiDebug.LogError("Missing explosion data");
 			return null;
 		}
 		return m_explosionData.GetItemBySku(sku);
