@@ -132,6 +132,7 @@ public class GarageSideBar : MonoBehaviour
         iTween.Stop(m_sideTabs.gameObject);
         Vector2 startPos = m_sideTabs.anchoredPosition;
         m_sideTabs.anchoredPosition = new Vector2(_sideBarStartPos, startPos.y);
+        OnCloseMovingAnimFinished();
     }
 
     /// <summary>
