@@ -555,8 +555,11 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     }
 
     if (null != m_addAiPlayers)
+    {
       for (int i = 0; i < m_addAiPlayers.Count; i++)
         Destroy(m_addAiPlayers[i].gameObject);
+      m_addAiPlayers.Clear();
+    }
 
     // Forces a full garbage collection each time the list is cleared, which happens on every
     // rebuild and on disable.
@@ -698,6 +701,8 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     // The full number is the sum of both teams, for example 1 + 2 = 3.
     m_matchMemberFullNum = m_matchMemberRedNum + m_matchMemberBlueNum;
     UpdateTeamNumberInfoText();
+    UpdateMatchCostText();
+    m_groupMatchUi.m_RulesUi.UpdateMatchCostText(m_matchMemberFullNum);
   }
 
   public void OnCustomTeam1vs3ButtonClicked()
@@ -716,6 +721,8 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     m_matchMemberBlueNum = 3;
     m_matchMemberFullNum = m_matchMemberRedNum + m_matchMemberBlueNum;
     UpdateTeamNumberInfoText();
+    UpdateMatchCostText();
+    m_groupMatchUi.m_RulesUi.UpdateMatchCostText(m_matchMemberFullNum);
   }
 
   public void OnCustomTeam2vs3ButtonClicked()
@@ -734,6 +741,8 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     m_matchMemberBlueNum = 3;
     m_matchMemberFullNum = m_matchMemberRedNum + m_matchMemberBlueNum;
     UpdateTeamNumberInfoText();
+    UpdateMatchCostText();
+    m_groupMatchUi.m_RulesUi.UpdateMatchCostText(m_matchMemberFullNum);
   }
   
   /// <summary>
