@@ -15,15 +15,19 @@ public class HeadIconUI : MonoBehaviour
 
     private const float DURATION_TRIGGER_PRESSED = 1.0f;
     private long m_userId = -1;
+    private ELNONEX.Timer m_pressTimer;
 
     private void Awake()
     {
         UIEventListener.Get (this.gameObject).onDown = ()=>{
-            // Fires 1 second after the press starts; m_userId is read when the timer fires, not
-            // when it was scheduled.
-            Services.Get<ELNONEX.TimerManager>().Schedule(DURATION_TRIGGER_PRESSED, (ELNONEX.Timer timer) => {
+            // Fires 1 second after the press starts unless it is released first; m_userId is read
+            // when the timer fires, not when it was scheduled.
+            m_pressTimer = Services.Get<ELNONEX.TimerManager>().Schedule(DURATION_TRIGGER_PRESSED, (ELNONEX.Timer timer) => {
                 Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.EGE_SHOW_PLAYER_INFO_SHOW, m_userId);
             });
+        };
+        UIEventListener.Get (this.gameObject).onUp = ()=>{
+            Services.Get<ELNONEX.TimerManager>().Remove(m_pressTimer);
         };
     }
 
