@@ -51,13 +51,15 @@ public class InitLoadingState : ELNONEX.StateManagement.GameState {
         Services.Get<CountlyService>().SendFtue1();
         Services.Get<CountlyService>().SendLoadTime();
 
-        // Progress 0 means the tutorial was never started; if no stadium is named "FTUE", nothing
-        // changes state and no music starts.
+        // Progress 0 means the tutorial was never started; if no stadium is named "FTUE", the
+        // player goes to the lobby instead.
         if(FtueStatus.GetProgress() == 0) {
             // if find FTUE stadium, start FTUE battle
             StadiumResData ftueResData = GetFtueStadiumResData();
 
             if (ftueResData == null) {
+                StateManager.ChangeState(new PreloadLobbyState(StateManager));
+                SoundManager.Instance.PlayRandomBgm(true, 0.5f, 1.0f, false);
                 return null;
             }
             ResetGameData();
