@@ -48,6 +48,7 @@ public class InitLoadingTask : ELNONEX.StateManagement.Task {
 
 		// Clears tasks from an earlier run so Resume after Pause does not queue the chain twice.
 		m_startupManager.Clear();
+		m_isLoadingFinish = false;
 		// Each task takes the task it depends on: bundles, then Facebook, then auth, then app
 		// data, then profile.
 		HUD.StartupTask cdnStartupTask	= new HUD.AssetBundleStartupTask((HUD.StartupTask)null);
