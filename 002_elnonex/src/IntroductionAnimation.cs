@@ -221,7 +221,7 @@ public class IntroductionAnimation : MonoBehaviour
     {
         Hashtable args = new Hashtable();
         args.Add("from", 0.0f);
-        args.Add("to", 1);
+        args.Add("to", 1.0f);
         args.Add("time", m_durationOuterHexagon);
         args.Add("onupdate", "OnRevealOuterHexgonUpdate");
         // The outer hexagon's completion goes to the method named by the caller. The default is
