@@ -424,6 +424,11 @@ public class InviteRewardService
     /// </summary>
     public int GetGiftId(long userId)
     {
+        if (m_referralLevelUpData == null)
+        {
+            return 0;
+        }
+
         for (int i = 0; i < m_referralLevelUpData.Length; i++)
         {
             if (userId.ToString() == m_referralLevelUpData[i].data.user.ToString())
