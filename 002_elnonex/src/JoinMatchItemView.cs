@@ -133,10 +133,13 @@ public class JoinMatchItemView : MonoBehaviour
             return;
         }
 
-        // A count of 3 marks slots 0 to 2, 2 marks slots 1 to 2, and 1 marks slot 2 only. Any
-        // other count starts at 0 and marks all three.
+        // A count of 3 marks slots 0 to 2, 2 marks slots 1 to 2, 1 marks slot 2 only, and 0 marks
+        // none. Any other count starts at 0 and marks all three.
         switch (waittingNumbers)
         {
+            case 0:
+                startIndex = MaxTeamIndex + 1;
+                break;
             case 3:
                 startIndex = 0;
                 break;
