@@ -497,12 +497,13 @@ public class MatchMakingLoadingUI : MonoBehaviour
     private void OnCarLoaded(GameObject tempObj, object data)
     {
         MatchMakingLoadingPlayerData playerData = (MatchMakingLoadingPlayerData)data;
-        // Counted before the null check, but a failed load returns early, so if the last callback
-        // fails neither the coin step nor the load-finish event fires.
+        // Counted before the null check, so a failed load still counts toward finishing the
+        // sequence.
         m_carLoadingCount++;
         if (null == tempObj)
         {
             RiDebug.LogError("Unable to create car id : " + playerData.SelectCarId);
+            OnCarLoadingCounted();
             return;
         }
 
@@ -598,7 +599,12 @@ public class MatchMakingLoadingUI : MonoBehaviour
 
         AddDust(tempObj);
 
-        // Only the last load callback gets here; with no wager the coin step is skipped and
+        OnCarLoadingCounted();
+    }
+
+    private void OnCarLoadingCounted()
+    {
+        // Goes on once the last load callback is counted; with no wager the coin step is skipped and
         // loading ends at once.
         if (m_carLoadingCount >= m_allCarLoadCount)
         {
