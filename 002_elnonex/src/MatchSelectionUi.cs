@@ -447,7 +447,7 @@ public class MatchSelectionUi : MonoBehaviour
 	/// </summary>
 	public void RefreshAllSingleMatchItem()
 	{
-		var siItems = m_grid.GetComponents<SingleMatchItem>();
+		var siItems = m_grid.GetComponentsInChildren<SingleMatchItem>();
 		if (siItems != null)
 		{
 			for (int i = 0; i < siItems.Length; i++)
