@@ -1049,9 +1049,7 @@ public class PopupManager : MonoBehaviour
 
     /// <summary>
     /// A managed window takes precedence over popups. After a popup closes, the current popup
-    /// becomes the one named at the head of m_popupsQueue. Names are only enqueued in this class,
-    /// so the head stays the oldest recorded name, and the lookup returns null if that popup is
-    /// gone.
+    /// becomes the most recently added popup still tracked in m_popups, or null if none remain.
     /// </summary>
     public void CloseCurrentPopup()
     {
@@ -1062,10 +1060,7 @@ public class PopupManager : MonoBehaviour
         else if (null != m_currentPopup)
         {
             ClosePopup(m_currentPopup);
-            if (m_popupsQueue.Count > 0)
-            {
-                m_currentPopup = GetPopupGoByName(m_popupsQueue.Peek().ToString());
-            }
+            m_currentPopup = m_popups.Count > 0 ? m_popups[m_popups.Count - 1] : null;
         }
     }
     public void ClosePopupByName(string p_name)
