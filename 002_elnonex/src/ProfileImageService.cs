@@ -31,6 +31,7 @@ public class ProfileImageService
     /// </summary>
     private Dictionary<string, Action<Texture2D>> _loadingProfile;
     private Dictionary<string, Texture2D> _avatarToFacebookProfileImages;
+    private Dictionary<ProfileImageView, long> _viewToUserId = new Dictionary<ProfileImageView, long>();
 
     EventListener m_listener;
     #endregion
@@ -148,6 +149,7 @@ public class ProfileImageService
             // Profiles that no one here asked for are ignored.
             if (_loadingAvatar.TryGetValue(profile.userId, out onTextureReady))
             {
+                _loadingAvatar.Remove(profile.userId);
                 UpdateUserIdToAvatar(profile.userId, profile.avatar);
                 LoadFacebookProfileImageWithAvatar(_userIdToAvatar[profile.userId], onTextureReady);
             }
@@ -162,13 +164,19 @@ public class ProfileImageService
         // while the new image loads. A null texture leaves it hidden.
         view.SetProfileImage(null);
         view.SetProfileImageActive(false);
+        _viewToUserId[view] = userId;
 
         LoadFacebookProfileImageWithUserId(userId, (obj) =>
         {
-            if (null != obj)
+            long latestUserId;
+            if (_viewToUserId.TryGetValue(view, out latestUserId) && latestUserId == userId)
             {
-                view.SetProfileImage(obj);
-                view.SetProfileImageActive(true);
+                _viewToUserId.Remove(view);
+                if (null != obj)
+                {
+                    view.SetProfileImage(obj);
+                    view.SetProfileImageActive(true);
+                }
             }
         });
     }
@@ -178,8 +186,8 @@ public class ProfileImageService
         DownloadTextureRequest.Send(string.Format(FACEBOOK_PROFILE_IMAGE_URL, facebookID),
             (texture) =>
             {
-                // Add throws if this id is already cached.
-                _avatarToFacebookProfileImages.Add(facebookID, texture);
+                // Replaces any image already cached under this id.
+                _avatarToFacebookProfileImages[facebookID] = texture;
                 if (_loadingProfile[avatar] == null)
                 {
                     _loadingProfile.Remove(avatar);
