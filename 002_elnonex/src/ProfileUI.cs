@@ -83,9 +83,11 @@ public class ProfileUI : MonoBehaviour, IPopupClosed
                 m_gameEventListener.Destroy();
                 m_gameEventListener = null;
             }
+        }
 
-            // Runs even when no user was set, in which case it unsubscribes user 0.
-            Services.Get<OnlineStatusChecker>().UnsubscribeFromUser(m_profileUserID);
+        void OnDestroy()
+        {
+            Destroy();
         }
 
         #endregion
