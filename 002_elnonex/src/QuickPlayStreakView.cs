@@ -33,6 +33,7 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
 		MainUiManager.Instance.ShowUI(this.transform);
 
 		// prevent RenderTexture.NULL
+		m_isShown = true;
 		Services.Get<TimerManager> ().Schedule (0.2f, InitRenderTexture);
 
 		// The recap block starts hidden on every entry and is only shown again by other code.
@@ -46,6 +47,7 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
 
 		// Gives the car camera back its normal output; if it kept rendering into the preview
 		// texture, the game view would stay blank after leaving.
+		m_isShown = false;
 		RemoveRenderTexture ();
 
 		if (callback != null) callback();
@@ -234,6 +236,7 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
     [SerializeField]
     private UnityEngine.UI.RawImage m_previewRawImage;
     private Camera m_recordCamera;
+    private bool m_isShown;
 
     /// <summary>
     /// Runs from a timer 0.2 s after TransitionIn, so that the preview image already holds its
@@ -241,6 +244,10 @@ public class QuickPlayStreakView : MonoBehaviour, IView {
     /// </summary>
     private void InitRenderTexture(Timer p_timer)
     {
+        if (!m_isShown)
+        {
+            return;
+        }
         if (null == m_recordCamera)
         {
             // The camera is cached on first use; later calls reuse it even if the car camera has
