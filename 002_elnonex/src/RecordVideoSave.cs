@@ -189,14 +189,15 @@ public class RecordVideoSave : MonoBehaviour {
     }
 
     /// <summary>
-    /// StopCoroutine with a new enumerator instance does not stop the running coroutines, so they
-    /// may still run after this. The state is reset the same way as in End.
+    /// StopAllCoroutines stops the running coroutines, so they do not run after this. The state is
+    /// reset the same way as in End.
     /// </summary>
     public void StopProgress()
     {
         IsProgress = false;
         StopCoroutine(InitialAllProperties());
         StopCoroutine(takeScreenshot());
+        StopAllCoroutines();
         videoConverter.DisplayProgress("Converting", "Processing");
         Destroy(imageOverview);
         videoConverter.ConvertImagesFinished();
