@@ -271,9 +271,9 @@ public class ReplayCamera : IUpdatable
 
             }
         }
-        BulletVehicle m_lastHitBulletVehicle = m_lastHitCar.LastHitCar.GetComponent<BulletVehicle>();
-        // When focus and hit car are on the same team, the replay treats them as one car.
-        if (LastFocusCarBulletVehicle.TeamType == m_lastHitBulletVehicle.TeamType)
+        BulletVehicle m_lastHitBulletVehicle = m_lastHitCar.LastHitCar != null ? m_lastHitCar.LastHitCar.GetComponent<BulletVehicle>() : null;
+        // When focus and hit car are on the same team, or the hit car is gone, the replay treats them as one car.
+        if (m_lastHitBulletVehicle == null || LastFocusCarBulletVehicle.TeamType == m_lastHitBulletVehicle.TeamType)
         {
             m_lastHitCar = m_lastFocusCar;
         }
@@ -303,7 +303,9 @@ public class ReplayCamera : IUpdatable
         BulletVehicle focusCar = Services.Get<GameVehicleManager>().GetBulletVehicle(lastFocusCar.PlayerId);
         BulletVehicle hitCar = Services.Get<GameVehicleManager>().GetBulletVehicle(lastHitCar.PlayerId);
         // This needs objects left by an earlier SetReplayTime. If both fields refer to one object,
-        // the second ReBuild wins.
+        // the hit car gets its own object first.
+        if (ReferenceEquals(m_lastHitCar, m_lastFocusCar))
+            m_lastHitCar = new LastHitData(hitCar.transform, AchievementSettings.AchievementType.NONE);
         m_lastFocusCar.ReBuild(focusCar.transform, lastFocusCar.LastHitTime, lastFocusCar.HitType);
         m_lastHitCar.ReBuild(hitCar.transform, lastHitCar.LastHitTime, lastHitCar.HitType);
         m_curTime = curTime;
