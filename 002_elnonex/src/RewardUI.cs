@@ -423,10 +423,10 @@ public class RewardUI : MonoBehaviour , IPopupClosed
                 StartDisplaySkinReward();
                 break;
             case InventoryTypeEnum.TOPPER:
-                break;
             case InventoryTypeEnum.TRAIL:
-                break;
             case InventoryTypeEnum.WHEEL:
+                m_okButton.SetActive(true);
+                m_isPlayAnim = false;
                 break;
             case InventoryTypeEnum.GACHA:
                 StartDisplayGotchaReward();
