@@ -47,7 +47,7 @@ public class ServerPortBench : MonoBehaviour
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                     // One minute for fetching revocation lists during the rebuild.
                     chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
                     bool chainIsValid = chain.Build((X509Certificate2)certificate);
                     if (!chainIsValid)
                     {
