@@ -44,8 +44,7 @@ public class SlotSpinCtrl
     }
     
     /// <summary>
-    /// Re-arms itself after every tick and never cancels, so ticks keep coming after m_isStop is
-    /// set. Spin then returns early on each of them.
+    /// Re-arms itself after every tick until m_isStop is set, and then schedules no further ticks.
     /// </summary>
     private void StartTimer()
 	{
@@ -53,7 +52,8 @@ public class SlotSpinCtrl
 			(ELNONEX.Timer timer)=>
 		{
             Update();
-            StartTimer();
+            if( m_isStop == false)
+                StartTimer();
 		}), null, false);
 	}
 
