@@ -230,12 +230,15 @@ public class SoundManager : MonoBehaviour
             return;
 
         BGMSettings.BGMData data = null;
-        // Repeats until the pick differs from the current track, so it only ends if the settings
-        // hold a second track; with a single track whose index is current it never ends.
-        do
+        // When the random pick is the current track, the next track in the settings is taken
+        // instead, if there is one.
+        data = m_bgmSetting.GetRandomData();
+        if (data != null && data.Index == (int)m_currentBgmIndex)
         {
-            data = m_bgmSetting.GetRandomData();
-        } while(data.Index == (int)m_currentBgmIndex);
+            BGMSettings.BGMData next = m_bgmSetting.GetNextData(m_currentBgmIndex);
+            if (next != null)
+                data = next;
+        }
 
         PlayBgm(data, loop, volume, pitch, forceOverride);
     }
@@ -444,6 +447,7 @@ public class SoundManager : MonoBehaviour
         {
             iTween.StopByName(gameObject, "PlaySfxVolumeFade");
             iTween.StopByName(gameObject, "PlaySfxVolumeFadeInOut");
+            m_isPlayFadeInOut = false;
         }
 
         float fromValue = from;
@@ -494,7 +498,7 @@ public class SoundManager : MonoBehaviour
     {
         // Only one fade-in-out runs at a time, and its state is kept in fields for the fade-out
         // stage. A call made while one is running is dropped; the flag is cleared when the
-        // fade-out completes or by StopAllSfx.
+        // fade-out completes, when a plain sfx fade cancels it, or by StopAllSfx.
         if (m_isPlayFadeInOut == true)
             return;
 
