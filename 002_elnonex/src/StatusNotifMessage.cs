@@ -47,6 +47,10 @@ public class StatusNotifMessage : MonoBehaviour , IPopupClosed
 
     void OnCloseScreen(ELNONEX.Timer timer)
     {
+        if (this == null)
+        {
+            return;
+        }
         new RiLinearTweener(1, 0, 0.5f, 0, (value) =>
         {
             background.color = new Color(1, 1, 1, value);
