@@ -146,8 +146,8 @@ public struct TransformData : ISerializable
     {
         //posValue
         info.AddValue("PositionX", Position.x);
-        info.AddValue("PositionY", Position.z);
-        info.AddValue("PositionZ", Position.y);
+        info.AddValue("PositionY", Position.y);
+        info.AddValue("PositionZ", Position.z);
 
         //rotation Value
         info.AddValue("RotationX", Rotation.x);
