@@ -30,6 +30,7 @@ public class UiTweenAlpha : MonoBehaviour
         hashMap.Add("from", fromAlpha);
         hashMap.Add("to", toAlpha);
         hashMap.Add("delay", delay);
+        hashMap.Add("name", "ValueTo");
         hashMap.Add("onupdate", "OnAlphaUpdate");
         // Update and complete targets point at this object so iTween calls its private methods by
         // name.
@@ -50,6 +51,7 @@ public class UiTweenAlpha : MonoBehaviour
     /// </summary>
     public void Close()
     {
+        _callback = null;
         iTween.StopByName(gameObject, "ValueTo");
     }
 
