@@ -101,10 +101,10 @@ namespace UnityEngine.UI.Extension
 
         public void StartUpdateScrollRectSnap()
         {
-            // Stopping by name only stops coroutines started by name, so one started from an
-            // IEnumerator here may keep running alongside the new one.
+            // Stopping by name only stops coroutines started by name, so it is started by name
+            // here as well.
             StopCoroutine("UpdateScrollRectSnap");
-            StartCoroutine(UpdateScrollRectSnap());
+            StartCoroutine("UpdateScrollRectSnap");
         }
 
         System.Collections.IEnumerator UpdateScrollRectSnap()
@@ -129,31 +129,27 @@ namespace UnityEngine.UI.Extension
             // With 3 active pages, cell width 500, spacing 20 and padding 40, the content width
             // becomes 3*520+40 = 1600.
             _contentTrans.sizeDelta = new Vector2(_maxPage * (_gridLayoutGroup.cellSize.x + _gridLayoutGroup.spacing.x) + _padding, _contentTrans.sizeDelta.y);
+            float firstPosition = (null != _positions && _positions.Length > 0) ? _positions[0] : _contentTrans.anchoredPosition.x;
             _positions = new float[_maxPage];
 
             for (int i = 0; i < _maxPage; i++)
             {
-                // Each page is one cell plus spacing further left of the current anchored x, so
-                // that x has to be the first page's position when this runs.
-                _positions[i] = _contentTrans.anchoredPosition.x - (_gridLayoutGroup.cellSize.x + _gridLayoutGroup.spacing.x) * i;
+                // Each page is one cell plus spacing further left of the first page's x, taken
+                // from the last build or else from the current anchored x.
+                _positions[i] = firstPosition - (_gridLayoutGroup.cellSize.x + _gridLayoutGroup.spacing.x) * i;
             }
 
             if (null != _rightButton)
             {
-                // Listeners are added on every rebuild, so after several rebuilds one click fires
-                // the handler several times.
-                _rightButton.onClick.AddListener(() =>
-                {
-                    OnRightButtonClicked();
-                });
+                // The listener is removed before being added, so rebuilds keep a single one.
+                _rightButton.onClick.RemoveListener(OnRightButtonClicked);
+                _rightButton.onClick.AddListener(OnRightButtonClicked);
             }
 
             if (null != _leftButton)
             {
-                _leftButton.onClick.AddListener(() =>
-                {
-                    OnLeftButtonClicked();
-                });
+                _leftButton.onClick.RemoveListener(OnLeftButtonClicked);
+                _leftButton.onClick.AddListener(OnLeftButtonClicked);
             }
 
             if (null != _dotRoot && null != _dotTemplate)
