@@ -102,6 +102,11 @@ public class UserProfileUI : ToggleScreenBase
         m_gameEventListener.ListenForEvent(EGameEvents.ChatChannel_ShowMessageGo, OnShowMineGo);
     }
 
+    private void OnDestroy()
+    {
+        Destroy();
+    }
+
     private void Destroy()
     {
         if (m_gameEventListener != null)
@@ -327,7 +332,13 @@ public class UserProfileUI : ToggleScreenBase
         UpdatePlayerRawImage(profileData.userId);
         UpdatePlayerInfo();
 
-        GetScAchievement.Send(profileData.userId, UpdatePlayerAchievementsInfo);
+        long requestedUserId = profileData.userId;
+        GetScAchievement.Send(requestedUserId, p_data =>
+        {
+            // Only the reply for the profile currently displayed is used.
+            if (SrcData != null && SrcData.userId == requestedUserId)
+                UpdatePlayerAchievementsInfo(p_data);
+        });
     }
 
     private void UpdatePlayerAchievementsInfo(GetScAchievement.ScAchievementData p_data)
