@@ -72,8 +72,8 @@ public class VehicleCtrlAI : ELNONEX.VehicleCtrl
                 {
                     m_vehicleSimulateData.vehicleParams.isBoost = false;
                 }
-                m_vehicleSimulateData.vehicleParams.throttle *= matchInfo.opponent_max_throttle;
-                m_vehicleParams.throttle *= matchInfo.opponent_max_throttle;
+                m_vehicleSimulateData.vehicleParams.throttle = Mathf.Clamp(m_vehicleSimulateData.vehicleParams.throttle, -matchInfo.opponent_max_throttle, matchInfo.opponent_max_throttle);
+                m_vehicleParams.throttle = Mathf.Clamp(m_vehicleParams.throttle, -matchInfo.opponent_max_throttle, matchInfo.opponent_max_throttle);
             }
         }
         
