@@ -307,12 +307,14 @@ public class VehiclePlayer : VehicleBase
 
 		AdjustAxisBySensitive ();
 
+		m_axisCurrent = joystickAxis.x;
+
 		if (m_bAssistDrive) {
 			float distToball = Vector3.Distance (m_trBall.position, CarTrans.position);
 			float dir = Vector3.Dot (CarTrans.forward.normalized, (m_vGoal - CarTrans.position).normalized);
 			// Near the ball and facing the target goal, steering is pulled toward an offset aim
 			// point. Away from it, assistance applies only when the player is not steering.
-			// Otherwise m_axisCurrent keeps its last value.
+			// Otherwise m_axisCurrent keeps the stick's steering.
 			if (distToball <= m_fAssistDriveRange && dir > 0) {
 				m_axisCurrent = Assist_Drive (CarAxis.x, m_fAssistDriveRangeSensitive, true);
 			} else if (Mathf.Abs (joystickAxis.x) == 0) {
@@ -320,8 +322,8 @@ public class VehiclePlayer : VehicleBase
 			}
 		}
 
-		// Even when assistance is off, the steering that is used comes from m_axisCurrent and not
-		// from the stick's x.
+		// The steering that is used comes from m_axisCurrent, which holds the stick's x unless
+		// assistance replaced it.
 		joystickAxis.x = m_axisCurrent;
 
 		Move (joystickAxis.x, joystickAxis.y);
