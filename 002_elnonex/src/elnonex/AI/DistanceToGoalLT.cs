@@ -55,7 +55,7 @@ namespace ELNONEX.AI
 			// Otherwise distance is measured from the nearest point of the bounds, not its centre.
 			Vector3 closestPoint = goal.ClosestPoint( position );
 			closestPoint.y = 0;
-			float distance = Vector3.Distance( closestPoint, vehicle.GetPosition() );
+			float distance = Vector3.Distance( closestPoint, position );
 			
 			return distance < m_distance ? NodeResult.Success : NodeResult.Failure;
 		}
