@@ -36,13 +36,13 @@ namespace ELNONEX.AI.Utility
 				float min = float.IsNaN(highestScore) ? highestScore : highestScore - m_choiceDeviation;
 				float score = decision.ComputeScore(context, min);
 				// Scores below the best minus choice_deviation, or NaN, are dropped. Entries
-				// accepted earlier stay in the list even if a later best raises the bar.
+				// accepted earlier are pruned after the loop if a later best raises the bar.
 				if (score < min || float.IsNaN(score))
 				{
 					continue;
 				}
 
-				if (score > highestScore)
+				if (score > highestScore || float.IsNaN(highestScore))
 				{
 					highestScore = score;
 				}
@@ -56,6 +56,7 @@ namespace ELNONEX.AI.Utility
 				results.Add(res);
 			}
 
+			results.RemoveAll(r => r.score < highestScore - m_choiceDeviation);
 			if (results.Count == 0)
 			{
 				return null;
