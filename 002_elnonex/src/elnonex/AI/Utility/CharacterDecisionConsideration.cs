@@ -19,9 +19,11 @@ namespace ELNONEX.AI.Utility
 		{
 			m_id = consideration.id;
 			m_scoreMethod = consideration.scoreMethod;
-			// The curve instance is shared with the definition. Override writes to it through the
-			// property setters.
-			m_curve = consideration.curve;
+			// The curve is a copy of the definition's instance, so Override writes through the
+			// property setters stay local.
+			m_curve = consideration.curve != null
+				? new Curve(consideration.curve.type, consideration.curve.m, consideration.curve.a, consideration.curve.b, consideration.curve.c)
+				: null;
 			List<int> pIds = consideration.ParametersId;
 			for (int i = 0; i < pIds.Count; i++)
 			{
