@@ -162,7 +162,7 @@ namespace ELNONEX
                 // played with a 10 s setting gives 5 s, and total = 5 + 3 - 1.5 = 6.5 s.
                 float replayTime = timePassedInThisRound < Services.Get<DebugDataManager>().DebugData.ReplayTime ? timePassedInThisRound : Services.Get<DebugDataManager>().DebugData.ReplayTime;
                 float totalReplayTime = replayTime + ON_GOAL_NEXT_ROUND_TIME - 1.5f;
-                Services.Get<TimerManager>().Schedule(totalReplayTime, ReplayEnd);
+                m_replayTimer = Services.Get<TimerManager>().Schedule(totalReplayTime, ReplayEnd);
             }
         }
 
