@@ -443,6 +443,7 @@ namespace ELNONEX.Challenge
 			}
 
 			m_state = State.WaitingForPlayers;
+			m_selectedChallenge = challengeId;
 			ConnectToMatch(data);
 			// Connecting comes before the invitation is hidden.
 			IgnoreChallenge(challengeId);
@@ -653,7 +654,10 @@ namespace ELNONEX.Challenge
 
 		private void HandleRcvRejectMatch(long challengeId)
 		{
-			m_state = State.Idle;
+			if (m_selectedChallenge == challengeId)
+			{
+				m_state = State.Idle;
+			}
 			IgnoreChallenge(challengeId);
 		}
 
