@@ -31,9 +31,9 @@ namespace ELNONEX
 				RectTransform rectTransform = m_messages.GetComponent<RectTransform>();
 				if (null != rectTransform)
 				{
-					// The y offset is set to minus the content height. For example, a height of
-					// 800 gives y = -800.
-					rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x, -rectTransform.sizeDelta.y);
+					// The y offset is set to the content height, moving the content up. For example, a height of
+					// 800 gives y = 800.
+					rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x, rectTransform.sizeDelta.y);
 				}
 			}
 		}
