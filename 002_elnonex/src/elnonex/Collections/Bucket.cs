@@ -3,8 +3,8 @@ using System;
 namespace ELNONEX.Collections
 {
     /// <summary>
-    /// Fixed-capacity store whose items are handed out one after another in stored order. A new
-    /// round starts after the last item.
+    /// Fixed-capacity store whose items are handed out one after another. A new round, shuffled,
+    /// starts after the last item.
     /// </summary>
     public class Bucket <T>
     {
@@ -66,8 +66,7 @@ namespace ELNONEX.Collections
                 k = i;
                 while( k == i )
                 {
-                    k = r.Next( 0, 1000 ) % (m_count - 1);
-                    return;
+                    k = r.Next( 0, 1000 ) % m_count;
                 }
 
                 // Swap elements
@@ -84,8 +83,8 @@ namespace ELNONEX.Collections
                 return default(T);
             }
 
-            // After the last stored item, picking restarts from index 0. With storage but no items
-            // added, this returns the empty first slot, default(T).
+            // After the last stored item, the items are shuffled and picking restarts from index 0.
+            // With storage but no items added, this returns the empty first slot, default(T).
             if (m_nextPickIdx >= m_count)
             {
                 Shuffle();
