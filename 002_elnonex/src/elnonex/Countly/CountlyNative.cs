@@ -54,7 +54,7 @@ namespace ELNONEX.Countly
             // init messaging
             funcParams[1] = new AndroidJavaClass("com.tsp.supercharged.plugin.MainUnityPlayerActivity");
             funcParams[2] = new AndroidJavaObject("java.lang.String", "YOUR_SENDER_ID");
-            CallCountlyMethod(testing ? "initMessagingTest" : "initMessagingProd", "(Landroid.app.Activity;Ljava/lang/Class;Ljava/lang/String;)Lly/count/android/sdk/Countly;", funcParams);
+            CallCountlyMethod(testing ? "initMessagingTest" : "initMessagingProd", "(Landroid/app/Activity;Ljava/lang/Class;Ljava/lang/String;)Lly/count/android/sdk/Countly;", funcParams);
 
             CountlyNative.EnableLogging(enableLogging);
             CountlyNative.OnStart();
@@ -63,14 +63,14 @@ namespace ELNONEX.Countly
         public static void OnStart()
         {
             object[] activityObj = new object[] { CountlyNative.GetContext() };
-            CallCountlyMethod("onStart", "(Landroid.app.Activity;)V", activityObj, true);
+            CallCountlyMethod("onStart", "(Landroid/app/Activity;)V", activityObj, true);
 
             try
             {
                 jvalue[] jArgs = activityObj == null ? new jvalue[0] : AndroidJNIHelper.CreateJNIArgArray(activityObj);
                 AndroidJavaClass messagingClass = new AndroidJavaClass("ly.count.android.sdk.messaging.CountlyMessaging");
                 IntPtr activityMethodPtr = AndroidJNIHelper.GetMethodID(messagingClass.GetRawClass(),
-                        "OnResume", "(Landroid.content.Context;)V", true);
+                        "OnResume", "(Landroid/content/Context;)V", true);
 
                 AndroidJNI.CallStaticVoidMethod(messagingClass.GetRawClass(), activityMethodPtr, jArgs);
             }
@@ -90,7 +90,7 @@ namespace ELNONEX.Countly
                 jvalue[] jArgs = activityObj == null ? new jvalue[0] : AndroidJNIHelper.CreateJNIArgArray(activityObj);
                 AndroidJavaClass messagingClass = new AndroidJavaClass("ly.count.android.sdk.messaging.CountlyMessaging");
                 IntPtr activityMethodPtr = AndroidJNIHelper.GetMethodID(messagingClass.GetRawClass(),
-                        "OnPause", "(Landroid.content.Context;)V", true);
+                        "OnPause", "(Landroid/content/Context;)V", true);
 
                 AndroidJNI.CallStaticVoidMethod(messagingClass.GetRawClass(), activityMethodPtr, jArgs);
             }
@@ -164,7 +164,7 @@ namespace ELNONEX.Countly
             var segs = segmentation.GetSegments();
             if (segs == null || segs.Count == 0)
             {
-                SendEvent(segmentation.name, 0, 0);
+                SendEvent(segmentation.name, sum, duration);
                 SegmentationBuilder.ReturnSegment(segmentation.id);
                 return;
             }
