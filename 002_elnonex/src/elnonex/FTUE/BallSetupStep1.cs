@@ -17,7 +17,7 @@ namespace ELNONEX.FTUE
 			ELNONEX.Utils.Services.Get<MainGameDataManager>().BallProjector.Root.SetActive(true);
 
 			ELNONEX.Utils.Services.Get<MainGameDataManager>().CameraMode = CarCamera.CameraMode.FollowBall;
-			ELNONEX.Utils.Services.Get<MainGameDataManager>().CarCamera.SetCarCamera(CarCamera.CameraMode.FollowCar);
+			ELNONEX.Utils.Services.Get<MainGameDataManager>().CarCamera.SetCarCamera(CarCamera.CameraMode.FollowBall);
 			ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_CameraModeSwitched, ELNONEX.Utils.Services.Get<MainGameDataManager>().CameraMode);
 
 			// About half the time the ball goes to z = 10 and otherwise z = -10, with x between -6
