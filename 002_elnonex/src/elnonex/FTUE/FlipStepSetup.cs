@@ -79,7 +79,7 @@ namespace ELNONEX.FTUE
       }
 
       m_vehicle.SetPosition(m_carPosition);
-      m_vehicle.SetRotation(new Quaternion(0f, 180f, 0f, 1f));
+      m_vehicle.SetRotation(Quaternion.Euler(0f, 180f, 0f));
       m_vehicle.SetVelocity(Vector3.zero);
       m_vehicle.SetAngularVelocity(Vector3.zero);
       m_vehicle.UpdatePhysics();
