@@ -51,27 +51,29 @@ namespace ELNONEX.FTUE
                 Services.Get<EventManager>().SendEvent(EGameEvents.NewFtue_ShowBottomArrow, m_boostNode.transform);
             }
 
-            var emitterAsset = Services.Get<ResourceManager>().Load("FTUE/EmitterBaseFading", null) as GameObject;
+            if (null != m_boostNode)
+            {
+                var emitterAsset = Services.Get<ResourceManager>().Load("FTUE/EmitterBaseFading", null) as GameObject;
 
-            m_boostNodeAnimation = GameObject.Instantiate(emitterAsset) as GameObject;
-            // This uses the same parenting trick as GasActionStep and also dereferences
-            // m_boostNode without a null check.
-            m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.GetChild(0));
-            m_boostNodeAnimation.transform.localPosition = Vector3.zero;
-            m_boostNodeAnimation.transform.localEulerAngles = Vector3.zero;
-            m_boostNodeAnimation.transform.localScale = Vector3.one;
-            m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.parent);
+                m_boostNodeAnimation = GameObject.Instantiate(emitterAsset) as GameObject;
+                // This uses the same parenting trick as GasActionStep.
+                m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.GetChild(0));
+                m_boostNodeAnimation.transform.localPosition = Vector3.zero;
+                m_boostNodeAnimation.transform.localEulerAngles = Vector3.zero;
+                m_boostNodeAnimation.transform.localScale = Vector3.one;
+                m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.parent);
 
-            var particleHandle = m_boostNodeAnimation.GetComponent<EmitterBaseFading>();
-            particleHandle.SetCamera(Services.Get<MainGameDataManager>().CarCamera.MainCamera);
-            particleHandle.Play();
+                var particleHandle = m_boostNodeAnimation.GetComponent<EmitterBaseFading>();
+                particleHandle.SetCamera(Services.Get<MainGameDataManager>().CarCamera.MainCamera);
+                particleHandle.Play();
 
-            Services.Get<TimerManager>().Schedule(particleHandle.Duration, OnEmitterAnimationFinished);
+                Services.Get<TimerManager>().Schedule(particleHandle.Duration, OnEmitterAnimationFinished);
+            }
 
             var quessCube = Services.Get<ResourceManager>().Load("FTUE/Bill") as GameObject;
             GameObject quessCubeInstance = null;
 
-            if (null != quessCube)
+            if (null != quessCube && null != m_boostNode)
             {
                 quessCubeInstance = GameObject.Instantiate(quessCube) as GameObject;
                 quessCubeInstance.transform.position = m_boostNode.transform.position + Vector3.up * 0.5f;
@@ -99,7 +101,8 @@ namespace ELNONEX.FTUE
 				// through the button callback.
 				m_introductionUi = ManagerComponent<PopupManager>.Instance.LoadFromResThenShowWindow<DynamicIntroductionUI>("Assets/Bundles/UIPrefabs/Popup/DynamicIntroductionUI.prefab", (p_popup) =>
 	            {
-	                p_popup.SetTarget(m_boostNode.transform);
+	                if (null != m_boostNode)
+	                    p_popup.SetTarget(m_boostNode.transform);
 	                p_popup.SetDescription(LocalizationManager.Localize(446));
 	                p_popup.SetButtonCallback(OnClickGasButton);
 	                p_popup.PlayAnimation();
