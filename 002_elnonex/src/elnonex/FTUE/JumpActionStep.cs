@@ -42,6 +42,11 @@ namespace ELNONEX.FTUE
 
 		public override ELNONEX.Event.EventResult OnStepComplete(object eventData)
 		{
+			if (m_hitBall)
+			{
+				return base.OnStepComplete(eventData);
+			}
+
 			if (null != m_reminder)
 			{
 				UnityEngine.Object.Destroy(m_reminder);
