@@ -73,27 +73,30 @@ namespace ELNONEX.FTUE
 				Services.Get<ELNONEX.Event.EventManager>().SendEvent((int)EGameEvents.Effect_PlayBoostNode_EatAnimation, m_boostNode.transform);
 			}
 
-			UnityEngine.GameObject m_boostNodeAnimationPrafab = Services.Get<ResourceManager>().Load("FTUE/EmitterBaseFading") as UnityEngine.GameObject;
-			m_boostNodeAnimation = UnityEngine.Object.Instantiate(m_boostNodeAnimationPrafab);
-			// Parented to the node's first child to take its pose, then moved under the node's
-			// parent so hiding the node does not hide the effect.
-			m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.GetChild(0));
-			m_boostNodeAnimation.transform.localPosition = UnityEngine.Vector3.zero;
-			m_boostNodeAnimation.transform.localEulerAngles = UnityEngine.Vector3.zero;
-			m_boostNodeAnimation.transform.localScale = UnityEngine.Vector3.one;
-			m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.parent);
+			if (null != m_boostNode)
+			{
+				UnityEngine.GameObject m_boostNodeAnimationPrafab = Services.Get<ResourceManager>().Load("FTUE/EmitterBaseFading") as UnityEngine.GameObject;
+				m_boostNodeAnimation = UnityEngine.Object.Instantiate(m_boostNodeAnimationPrafab);
+				// Parented to the node's first child to take its pose, then moved under the node's
+				// parent so hiding the node does not hide the effect.
+				m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.GetChild(0));
+				m_boostNodeAnimation.transform.localPosition = UnityEngine.Vector3.zero;
+				m_boostNodeAnimation.transform.localEulerAngles = UnityEngine.Vector3.zero;
+				m_boostNodeAnimation.transform.localScale = UnityEngine.Vector3.one;
+				m_boostNodeAnimation.transform.SetParent(m_boostNode.transform.parent);
 
-			EmitterBaseFading animation = m_boostNodeAnimation.GetComponent<EmitterBaseFading>();
-			animation.SetCamera(Services.Get<MainGameDataManager>().CarCamera.MainCamera);
-			animation.Play();
+				EmitterBaseFading animation = m_boostNodeAnimation.GetComponent<EmitterBaseFading>();
+				animation.SetCamera(Services.Get<MainGameDataManager>().CarCamera.MainCamera);
+				animation.Play();
 
-			// Node8 is restored after the emitter's own Duration, so the effect and the hidden
-			// node stay in step.
-			Services.Get<ELNONEX.TimerManager>().Schedule(animation.Duration , OnEmitterAnimationFinished);
+				// Node8 is restored after the emitter's own Duration, so the effect and the hidden
+				// node stay in step.
+				Services.Get<ELNONEX.TimerManager>().Schedule(animation.Duration , OnEmitterAnimationFinished);
+			}
 
 			// make bill
 			UnityEngine.GameObject billGo = UnityEngine.Object.Instantiate(Services.Get<ResourceManager>().Load("FTUE/Bill")) as UnityEngine.GameObject;
-			if (null != billGo)
+			if (null != billGo && null != m_boostNode)
 			{
 				billGo.transform.position = m_boostNode.transform.position + UnityEngine.Vector3.up * 0.5f;
 				billGo.transform.localScale = 0.5f * UnityEngine.Vector3.one;
