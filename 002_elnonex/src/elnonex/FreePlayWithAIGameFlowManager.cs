@@ -61,12 +61,12 @@ namespace ELNONEX
 
         /// <summary>
         /// Finishes a match whose time ran out while the ball was in the air: the game ends when
-        /// the ball lands. If the scores are equal on landing, the pending end is dropped and play
-        /// carries on as overtime.
+        /// the ball lands. Outside the tutorial, if the scores are equal on landing, the pending end
+        /// is dropped and play carries on as overtime.
         /// </summary>
         private EventResult OnBallCollisonGround(object eventData)
         {
-            if (Services.Get<MainGameDataManager>().IsEqualScores())
+            if (!FtueStatus.ShouldStart() && Services.Get<MainGameDataManager>().IsEqualScores())
             {
                 m_isGameOver = false;
                 return null;
@@ -141,6 +141,7 @@ namespace ELNONEX
                 case GameStep.Preparing:
                     {
                         m_isGameOver = false;
+                        m_isLoopReplay = false;
                         // Running out of time during a goal or replay ends the match here, instead
                         // of starting another countdown.
                         if (m_roundTimeMeter.IsOverTime)
