@@ -29,6 +29,7 @@ namespace ELNONEX
         /// number of live cars.
         /// </summary>
         private GameVehicle[] m_gameVehicles = new GameVehicle[7];
+        private int[] m_slotOwnerIds = new int[7];
 
         /// <summary>
         /// Stats of players who left mid-match are kept here so they can still be reported after
@@ -220,6 +221,7 @@ namespace ELNONEX
             if (IsVehicleIndexAvailable(vehicleIdx))
             {
                 VEHICLE_ID_TO_IDX[playerId] = vehicleIdx;
+                m_slotOwnerIds[vehicleIdx] = playerId;
 
                 var veh = new GameVehicle();
                 veh.bulletVehicle = bulletVehicle;
@@ -237,6 +239,7 @@ namespace ELNONEX
             if (IsVehicleIndexAvailable(vehicleIdx))
             {
                 VEHICLE_ID_TO_IDX[bulletVehicle.VehicleData.playerId] = vehicleIdx;
+                m_slotOwnerIds[vehicleIdx] = bulletVehicle.VehicleData.playerId;
 
                 var veh = new GameVehicle();
                 veh.bulletVehicle = bulletVehicle;
@@ -249,11 +252,15 @@ namespace ELNONEX
 
         /// <summary>
         /// No range check is done, so connectId must lie in 0..19. An id whose car was already
-        /// removed can still map to another player's slot.
+        /// removed can still map to another player's slot, which is then left alone.
         /// </summary>
         public void RemoveVehicle(int connectId)
         {
             int gameVehIdx = VEHICLE_ID_TO_IDX[connectId];
+            if (m_slotOwnerIds[gameVehIdx] != connectId)
+            {
+                return;
+            }
             DestroyVehicle(gameVehIdx, true);
         }
 
