@@ -19,7 +19,7 @@ namespace ELNONEX.HTTPRequests
 
         public class SkuData
         {
-            List<SkuItemData> items;
+            public List<SkuItemData> items;
         }
 
         public class SkuItemData
