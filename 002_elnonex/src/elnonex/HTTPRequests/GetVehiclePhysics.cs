@@ -54,10 +54,12 @@ namespace ELNONEX.HTTPRequests
         public delegate void GetPhysicsCb(Dictionary<int, VehiclePhysicsSettings> result);
 
         /// <summary>
-        /// Holds one callback at a time. A second Send before the first reply comes back replaces
-        /// it, and the callback is then cleared after the first reply arrives.
+        /// Holds the callback of the reply being handled. Callbacks of pending requests are kept
+        /// by request id until their own reply arrives.
         /// </summary>
         static GetPhysicsCb m_getVehiclePhsicsCb;
+
+        static Dictionary<int, GetPhysicsCb> m_pendingCbs = new Dictionary<int, GetPhysicsCb>();
 
         public GetVehiclePhysics()
         {
@@ -77,8 +79,6 @@ namespace ELNONEX.HTTPRequests
                 return -1;
             }
 
-            m_getVehiclePhsicsCb = cb;
-
             StringBuilder sb = new StringBuilder();
             // The first id is written without a comma, e.g. {4, 9} gives
             // "names=Vehicle4,Vehicle9".
@@ -88,11 +88,19 @@ namespace ELNONEX.HTTPRequests
                 sb.AppendFormat(",Vehicle{0}", vehicleIds[i]);
             }
 
-            return Services.Get<HttpRequestManager>().SendGet(HttpRequestManager.ServerBackend.General, sb.ToString(), OnGetVehiclePhysicsDataComplete);
+            int requestId = Services.Get<HttpRequestManager>().SendGet(HttpRequestManager.ServerBackend.General, sb.ToString(), OnGetVehiclePhysicsDataComplete);
+            if (null != cb)
+                m_pendingCbs[requestId] = cb;
+            return requestId;
         }
 
         static void OnGetVehiclePhysicsDataComplete(int id, string strData, object userData)
         {
+            GetPhysicsCb pendingCb;
+            if (m_pendingCbs.TryGetValue(id, out pendingCb))
+                m_pendingCbs.Remove(id);
+            m_getVehiclePhsicsCb = pendingCb;
+
             Dictionary<string, object> dictionData;
             if (HttpRequestError.HandleError<Dictionary<string, object>>(id, strData, out dictionData, OnErrorHandled))
                 return;
