@@ -144,13 +144,14 @@ namespace ELNONEX.HTTPRequests
                 }
             }
 
-            // errorJson.data is read here without the null check used above.
-            RiDebug.LogErrorFormat("http request error {0} ({1}): {2} \n\n{3}",errorCode == null ? "null" : errorCode.code.ToString(),errorJson.data.name, errorMsg, data);
+            // errorJson.data may be missing, in which case the error name is null.
+            string errorName = errorJson.data != null ? errorJson.data.name : null;
+            RiDebug.LogErrorFormat("http request error {0} ({1}): {2} \n\n{3}",errorCode == null ? "null" : errorCode.code.ToString(),errorName, errorMsg, data);
             RiDebug.LogError(System.Environment.StackTrace);
             // A text id of 0 means no specific text, and the generic title or a message with the
             // numeric code is used.
-            int errorMsgLocalTitleTextId = RB.Consts.LocalizeText.ErrorDataNameToTitleTextId(errorJson.data.name);
-            int errorMsgLocTextId = RB.Consts.LocalizeText.ErrorDataNameToTextId(errorJson.data.name);
+            int errorMsgLocalTitleTextId = errorName != null ? RB.Consts.LocalizeText.ErrorDataNameToTitleTextId(errorName) : 0;
+            int errorMsgLocTextId = errorName != null ? RB.Consts.LocalizeText.ErrorDataNameToTextId(errorName) : 0;
             PopupManager.Instance.LoadDialoguePopup(p_popup =>
             {
                 p_popup.transform.SetAsLastSibling();
@@ -163,7 +164,7 @@ namespace ELNONEX.HTTPRequests
                     p_popup.SetErrorText(data);
                 }
             });
-            Services.Get<CountlyService>().SendErrorPopup(errorJson.data.name);
+            Services.Get<CountlyService>().SendErrorPopup(errorName);
 
             return true;
         }
