@@ -159,6 +159,7 @@ namespace ELNONEX.HTTPRequests
                 }
                 return 0;
             }
+            m_requestID = Math.Max(m_requestID, wr.RequestId);
             m_waitingRequests.Add(wr);
             return wr.RequestId;
         }
@@ -181,6 +182,7 @@ namespace ELNONEX.HTTPRequests
             // The serialized body is logged so a later server error report can include what was
             // sent.
             SetRequestLog(wr.RequestId, string.Format("Url = {0}, data = {1}", wr.Url, JsonWriter.Serialize(jsonData)));
+            m_requestID = Math.Max(m_requestID, wr.RequestId);
             m_waitingRequests.Add(wr);
             return wr.RequestId;
         }
@@ -201,6 +203,7 @@ namespace ELNONEX.HTTPRequests
                 return 0;
             }
             SetRequestLog(wr.RequestId, wr.Url);
+            m_requestID = Math.Max(m_requestID, wr.RequestId);
             m_waitingRequests.Add(wr);
             return wr.RequestId;
         }
@@ -223,6 +226,7 @@ namespace ELNONEX.HTTPRequests
                 return 0;
             }
             SetRequestLog(wr.RequestId, wr.Url);
+            m_requestID = Math.Max(m_requestID, wr.RequestId);
             m_waitingRequests.Add(wr);
             return wr.RequestId;
         }
@@ -283,8 +287,7 @@ namespace ELNONEX.HTTPRequests
 
         internal void CancelRequest(int idx)
         {
-            // Ids above m_requestID are rejected, but nothing shown here changes m_requestID from
-            // 0.
+            // Ids above m_requestID, the highest id queued so far, are rejected.
             if (idx < 0 || idx > m_requestID)
             {
                 return;
