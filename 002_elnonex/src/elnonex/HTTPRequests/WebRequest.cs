@@ -145,7 +145,9 @@ namespace ELNONEX.HTTPRequests
             if (m_request.uploadHandler != null)
             {
                 obj.m_request = new UnityWebRequest(Url, "POST");
-                obj.m_request.uploadHandler = m_request.uploadHandler;
+                var uploadHandle = new UploadHandlerRaw(m_request.uploadHandler.data);
+                uploadHandle.contentType = m_request.uploadHandler.contentType;
+                obj.m_request.uploadHandler = uploadHandle;
                 obj.m_request.downloadHandler = new DownloadHandlerBuffer();
             }
             else
@@ -215,6 +217,7 @@ namespace ELNONEX.HTTPRequests
                 {
                     m_texCallback(m_reqId, tex, m_userData);
                 }
+                m_request.Dispose();
                 return;
             }
             else
