@@ -138,6 +138,7 @@ namespace ELNONEX
             }
 
             ELNONEX.Utils.Services.Get<MainGameDataManager>().JoyStickVisualTypeValue = JoyStickVisualType.Normal;
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -200,7 +201,7 @@ namespace ELNONEX
                             SetCurStep(ELNONEX.RB.Enums.GameStep.GameOver);
                             // This call stores the new best. The result popups call HandleBestTime
                             // again later. By then the stored best equals this run's value, and
-                            // only a strictly smaller value counts as new, so those calls return
+                            // only a strictly better value counts as new, so those calls return
                             // the "your record is X" text.
                             HandleBestTime();
 
@@ -399,7 +400,7 @@ namespace ELNONEX
             else if (mode == GameMode.Practice_HitBallWithBrake)
             {
                 int localBestHitBallTime = localPlayerCtrl.GetProfile().data.client__bestHitBallTimeWithBrake;
-                if (time < localBestHitBallTime || localBestHitBallTime < 0)
+                if (time > localBestHitBallTime || localBestHitBallTime < 0)
                 {
                     localPlayerCtrl.SetBestHitBallTimeWithBrake(time);
                     return LocalizationManager.Localize("GUI_New_Record");
@@ -409,7 +410,7 @@ namespace ELNONEX
             else if (mode == GameMode.Practice_HitBall)
             {
                 int localBestHitBallTime = localPlayerCtrl.GetProfile().data.client__bestHitBallTime;
-                if (time < localBestHitBallTime || localBestHitBallTime < 0)
+                if (time > localBestHitBallTime || localBestHitBallTime < 0)
                 {
                     localPlayerCtrl.SetBestHitBallTime(time);
                     return LocalizationManager.Localize("GUI_New_Record");
