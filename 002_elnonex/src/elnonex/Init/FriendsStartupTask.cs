@@ -60,12 +60,15 @@ namespace ELNONEX.Init
 			return null;
 		}
 		/// <summary>
-		/// Only the failure case reaches FinishedRequest here, so a null payload shows the error
-		/// popup without touching the counter.
+		/// A null payload shows the error popup. Otherwise the count is taken by the online-status
+		/// reply, or here when no status request goes out.
 		/// </summary>
 		private EventResult OnGotFriends(object eventData)
 		{
-			FinishedRequest(eventData != null);
+			if (eventData == null)
+			{
+				FinishedRequest(false);
+			}
 			if (eventData != null)
 			{
 				var friendIds = Services.Get<FriendsService>().GetFriendIds();
@@ -100,6 +103,10 @@ namespace ELNONEX.Init
 					{
 						FinishedRequest(true);
 					}
+				}
+				else
+				{
+					FinishedRequest(true);
 				}
 			}
 			return null;
