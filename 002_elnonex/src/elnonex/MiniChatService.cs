@@ -97,8 +97,7 @@ namespace ELNONEX
         public void SetChannel(string channel)
         {
             m_currentChannel = channel;
-            // The custom flag is never cleared, so messages from the create-match channel keep
-            // being accepted afterwards.
+            // The custom flag stays set until SwitchChannel moves back to a live channel.
             m_isCustomChannel = true;
             ResetMessage();
             ShowLatestPlainMessageInChannel();
@@ -118,6 +117,7 @@ namespace ELNONEX
                 m_currentChannel = "Live_Public";
             }
 
+            m_isCustomChannel = false;
             ResetMessage();
             ShowLatestPlainMessageInChannel();
         }
@@ -221,7 +221,7 @@ namespace ELNONEX
                         {
                             RichMsgCreatedRoom msg = (RichMsgCreatedRoom)richMsg;
                             chat = string.Format(LocalizationManager.Localize(772), profile.appDisplayName, msg.matchKey);
-                            return;
+                            break;
                         }
                     }
                 }
@@ -369,6 +369,7 @@ namespace ELNONEX
                 ClearMessages();
                 HandleMsgReceived(new GameEventTypes.ChatMessage()
                 {
+                    channelId = m_currentChannel,
                     message = "Tap here to Chat with and Challenge other players!"
                 });
             }
