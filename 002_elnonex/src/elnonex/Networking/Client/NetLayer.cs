@@ -241,10 +241,10 @@ namespace ELNONEX.Networking.Client
 
             Services.Get<ri.StadiumDataService>().SelectStadium(msg.stadiumId, msg.stadiumResId);
 
-            // These calls read the local player before the null check further down, so a missing
-            // local player fails here and the error branch is never reached.
-            int unitId = Services.Get<PlayerManager>().GetLocalPlayer().GetSelectedCarUnitId();
-            int vehicleId = Services.Get<PlayerManager>().GetLocalPlayer().GetSelectedCarId();
+            // These calls read the local player before the null check further down; a missing
+            // local player leaves both ids at zero and the error branch below reports it.
+            int unitId = player != null ? player.GetSelectedCarUnitId() : 0;
+            int vehicleId = player != null ? player.GetSelectedCarId() : 0;
 
             if (player != null)
             {
