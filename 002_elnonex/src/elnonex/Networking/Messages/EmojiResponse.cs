@@ -25,8 +25,10 @@ namespace ELNONEX.Networking.Messages
             dw.Put((byte)NetworkMessages.EMOJI_RESPONSE);
             // Byte count rather than character count, so the reader sees zero for an empty name
             // and skips it.
-            dw.Put(Encoding.UTF8.GetByteCount(data.playerName));
-            dw.Put(data.playerName);
+            var playerNameByteCount = Encoding.UTF8.GetByteCount(data.playerName);
+            dw.Put(playerNameByteCount);
+            if (playerNameByteCount > 0)
+                dw.Put(data.playerName);
             dw.Put(data.teamType == TeamType.Red ? true : false);
             dw.Put(data.index);
         }
