@@ -44,8 +44,9 @@ namespace ELNONEX.Networking.Messages
             // True means Red; any non-Red team reads back as Blue.
             data.team = dr.GetBool() ? TeamType.Red : TeamType.Blue;
             var nameLength = dr.GetInt();
+            var name = dr.GetString(PlayerInfo.MAX_NAME_LENGTH);
             // A zero length gives string.Empty rather than null.
-            data.name = nameLength == 0 ? string.Empty : dr.GetString(PlayerInfo.MAX_NAME_LENGTH);
+            data.name = nameLength == 0 ? string.Empty : name;
             data.userId = dr.GetLong();
             return data;
         }
