@@ -74,7 +74,8 @@ namespace ELNONEX.Networking.Messages
                 playerData.playerId = dr.GetByte();
                 var nameLength = dr.GetInt();
                 // Field order must match Write: user id, player id, name, team, car.
-                playerData.playerName = nameLength == 0 ? string.Empty : dr.GetString(PlayerInfo.MAX_NAME_LENGTH);
+                var name = dr.GetString(PlayerInfo.MAX_NAME_LENGTH);
+                playerData.playerName = nameLength == 0 ? string.Empty : name;
                 playerData.teamType = dr.GetBool() ? TeamType.Red : TeamType.Blue;
                 playerData.selectedCarId = dr.GetInt();
 
