@@ -145,7 +145,7 @@ namespace ELNONEX.Networking.Realtime
             string s = m_sb.ToString();
             // Until the marker text has arrived there is nothing to parse, so the text is kept for
             // the next chunk.
-            if (!s.Contains("MESG"))
+            if (!s.ToUpperInvariant().Contains("MESG"))
             {
                 // header is incomplete for now
                 return;
