@@ -29,6 +29,7 @@ namespace ELNONEX.Networking.Sockets
         private int m_id;
 
         private char[] msgBuffer = new char[1024];
+        private bool m_readerFull;
         private long m_nextMsgId = 1;
 
         public Socket(int id)
@@ -39,6 +40,19 @@ namespace ELNONEX.Networking.Sockets
         public State GetState()
         {
             return m_state;
+        }
+
+        // Chars already decoded by the reader are not visible through the stream's DataAvailable.
+        private bool ReaderHasBufferedChars()
+        {
+            try
+            {
+                return m_reader.Peek() >= 0;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         public State Update()
@@ -59,12 +73,15 @@ namespace ELNONEX.Networking.Sockets
                 int bytesRead = 0;
                 // Reads at most 1024 chars per call; the rest waits for the next Update, so one
                 // message can arrive split over several events.
-                while (m_netStream.DataAvailable && bytesRead < msgBuffer.Length)
+                while ((m_netStream.DataAvailable || (m_readerFull && ReaderHasBufferedChars())) && bytesRead < msgBuffer.Length)
                 {
                     // These are chars from the StreamReader, not bytes; the counter name
                     // notwithstanding.
                     bytesRead += m_reader.Read(msgBuffer, bytesRead, msgBuffer.Length - bytesRead);
                 }
+                // Only a read that filled msgBuffer can leave chars in the reader; with none there,
+                // Peek waits on the network.
+                m_readerFull = bytesRead == msgBuffer.Length;
 
                 if (bytesRead > 0)
                 {
