@@ -203,10 +203,10 @@ namespace ELNONEX
             switch (m_currentRequest.type)
             {
                 case RequestType.CHANLLENGE:
+                    break;
                 case RequestType.INVITE_JOIN_ROOM:
                 case RequestType.MATCH_ROOM_CHALLENGE:
-                    // CHANLLENGE shares this cast with the room types, so a CHANLLENGE request
-                    // must also be a MatchRoomInvitationUI here or the cast throws.
+                    // CHANLLENGE requests are not room invitations, so they skip this cast.
                     GameEventTypes.MatchRoomInvitationUI info = (GameEventTypes.MatchRoomInvitationUI)m_currentRequest;
                     ChallengeSubscribe.Send(info.matchKey);
                     FindChallenge.Send(info.matchKey);
@@ -528,11 +528,12 @@ namespace ELNONEX
                     // own dismiss event.
                     if (null != m_requests && m_requests.Count > 0)
                     {
-                        for (int i = 0; i < m_requests.Count; ++i)
+                        List<GameEventTypes.NewsCenterRequestBase> pendingRequests = new List<GameEventTypes.NewsCenterRequestBase>(m_requests);
+                        for (int i = 0; i < pendingRequests.Count; ++i)
                         {
-                            // Each dismiss event removes from m_requests while this loop is still
-                            // running, so later entries can shift down and be skipped.
-                            Services.Get<EventManager>().SendEvent(EGameEvents.NewsCenter_RequestDismiss, m_requests[i]);
+                            // Each dismiss event removes from m_requests, so this loop walks a
+                            // copy of the queue.
+                            Services.Get<EventManager>().SendEvent(EGameEvents.NewsCenter_RequestDismiss, pendingRequests[i]);
                         }
                     }
 
@@ -686,7 +687,7 @@ namespace ELNONEX
         }
 
         /// <summary>
-        /// Dismissal goes through events, which change m_requests while this loop is indexing it.
+        /// Dismissal goes through events, which change m_requests, so the loop indexes a copy.
         /// </summary>
         public void DismissCertainRequestType(RequestType type)
         {
@@ -695,11 +696,12 @@ namespace ELNONEX
                 Services.Get<EventManager>().SendEvent(EGameEvents.NewsCenter_RequestDismiss, m_currentRequest);
             }
 
-            for (int i = 0; i < m_requests.Count; ++i)
+            List<GameEventTypes.NewsCenterRequestBase> queuedRequests = new List<GameEventTypes.NewsCenterRequestBase>(m_requests);
+            for (int i = 0; i < queuedRequests.Count; ++i)
             {
-                if (m_requests[i].type == type)
+                if (queuedRequests[i].type == type)
                 {
-                    Services.Get<EventManager>().SendEvent(EGameEvents.NewsCenter_RequestDismiss, m_requests[i]);
+                    Services.Get<EventManager>().SendEvent(EGameEvents.NewsCenter_RequestDismiss, queuedRequests[i]);
                 }
             }
         }
