@@ -68,7 +68,7 @@ namespace ELNONEX.Pool {
         }
 
         /// <summary>
-        /// Must run before GetObject or Recovery, which use m_pool.
+        /// Runs on the first GetObject or Recovery if it has not run before, as both use m_pool.
         /// </summary>
         protected virtual void Initialize() {
             m_pool = new Queue<GameObject>();
@@ -82,6 +82,10 @@ namespace ELNONEX.Pool {
 
         public GameObject GetObject() {
             GameObject ins = null;
+
+            if (null == m_pool) {
+                Initialize();
+            }
 
             if (m_pool.Count > 0) {
                 ins = m_pool.Dequeue();
@@ -101,6 +105,9 @@ namespace ELNONEX.Pool {
         /// twice.
         /// </summary>
         public void Recovery(GameObject recovery) {
+            if (null == m_pool) {
+                Initialize();
+            }
             SetInactive(recovery);
             m_pool.Enqueue(recovery);
         }
