@@ -637,12 +637,12 @@ namespace ELNONEX.Replay {
             if (m_goalData != null) {
                 if (currentTime >= m_goalTime) {
                     Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_GOAL, m_goalData, false);
-                    if (isRecordMode) {
+                    if (isRecordMode && m_endCardTimer == null) {
                         // In record mode, one second after the goal a timer shows an end card
                         // naming the last hitter. The blue team is searched after red, so a match
                         // on blue overwrites a match on red. This branch runs every frame while
-                        // currentTime is at or past m_goalTime, so Schedule can be called more
-                        // than once.
+                        // currentTime is at or past m_goalTime, but Schedule is called only while
+                        // no end-card timer is held.
                         m_endCardTimer = Services.Get<TimerManager>().Schedule(1.0f,
                             delegate(Timer timer) {
                                 //Record Mode Endcard Timer
