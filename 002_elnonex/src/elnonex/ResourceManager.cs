@@ -206,7 +206,7 @@ public class ResourceManager
             }
             for(int j=0; j<texRes.allAssets.Length; j++)
             {
-                if(spriteName == texRes.allAssets[j].name)
+                if(spriteName == texRes.allAssets[j].name && texRes.allAssets[j] is Sprite)
                 {
                     if (callback != null)
                         callback((Sprite)texRes.allAssets[j]);
