@@ -612,7 +612,7 @@
   		{
   			if (m_hasInitialized)
   			{
-                // Cleared in ShareComplete, or in the login callback when the player cancels.
+                // Cleared in ShareComplete, or in a login callback when the player cancels or declines.
                 RiEngine.Instance.isIgnoreOverTimeRestart = true;
   				if (FB.IsLoggedIn)
   				{
@@ -641,6 +641,7 @@
   								else
   								{
   									RiDebug.LogError("[FB Permissions] - no publish actions");
+  									RiEngine.Instance.isIgnoreOverTimeRestart = false;
   								}
   							});
   					}
