@@ -893,14 +893,14 @@ namespace ELNONEX.Service
         }
 
         /// <summary>
-        /// The "event_player" custom data is set only when this method has run before on this
-        /// instance. The flag is set after the check, so the first call sends just the matchmaking
-        /// event and every later call also sets "Yes". The flag is never cleared here, so it lasts
+        /// The "event_player" custom data is set only on the first call on this instance. The
+        /// flag is set after the check, so the first call also sets "Yes" and every later call
+        /// sends just the matchmaking event. The flag is never cleared here, so it lasts
         /// for the life of this object.
         /// </summary>
         public void SendTournamentMatchMatchmakingCompleted()
         {
-            if (m_sentEventPlayer)
+            if (!m_sentEventPlayer)
             {
                 CountlyNative.SetCustomData(EVENT_PLAYER, "Yes");
             }
