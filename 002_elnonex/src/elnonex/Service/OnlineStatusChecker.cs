@@ -128,6 +128,7 @@ namespace ELNONEX.Service
             if (!IsFollowedUserId(id))
             {
                 m_followedUserIds.Add(id);
+                m_removedUsers.Remove(id);
                 // New ids wait in m_addedUsers until OnUpdate sends them together.
                 m_addedUsers.Add(id);
                 return true;
