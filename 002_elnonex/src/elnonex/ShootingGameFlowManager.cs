@@ -29,6 +29,7 @@ public class ShootingGameFlowManager : IGameFlowManager
     private const int m_roundCount = 10;
     private const int m_roundDuration = 10;
     private int m_achievementRewardAmount;
+    private string m_bestTimeMsg;
 
     public ShootingGameFlowManager()
     {
@@ -143,7 +144,7 @@ public class ShootingGameFlowManager : IGameFlowManager
             case GameStep.GameOver:
             {
                 Services.Get<SocialManager>().OnPracticeModeCompleted(Services.Get<NetworkDataManager>().GameMode);
-                HandleBestTime();
+                m_bestTimeMsg = HandleBestTime();
 
                 if (IsTrainingFinished())
                     GameOverHandling();
@@ -183,9 +184,8 @@ public class ShootingGameFlowManager : IGameFlowManager
 
     private string HandleBestTime()
     {
-        // This is called from the GameOver step and again when the end dialog is built. On the
-        // second call the best score has already been updated, so it returns the "not beaten"
-        // text.
+        // This is called once from the GameOver step. The end dialog reuses the returned text,
+        // because a later call would see the already updated best score.
         int yourScore = Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE);
         LocalPlayerCtrl localPlayer = Services.Get<PlayerManager>().GetLocalPlayer();
         // A value of -1 means no score recorded yet.
@@ -421,7 +421,7 @@ public class ShootingGameFlowManager : IGameFlowManager
                         Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE),
                         Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
 
-                msg += "\n" + HandleBestTime();
+                msg += "\n" + m_bestTimeMsg;
 
                 p_popup.SetBodyText(msg);
 
@@ -458,7 +458,7 @@ public class ShootingGameFlowManager : IGameFlowManager
                         Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE),
                         Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
 
-                    format += "\n" + HandleBestTime();
+                    format += "\n" + m_bestTimeMsg;
                     msg += "\n" + format;
 
                     p_popup.SetBodyText(msg);
@@ -486,7 +486,7 @@ public class ShootingGameFlowManager : IGameFlowManager
                     Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_PLAYER_TEAM_TYPE),
                     Services.Get<MainGameDataManager>().GetTeamScore(MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE));
 
-                format += "\n" + HandleBestTime();
+                format += "\n" + m_bestTimeMsg;
                 msg += "\n" + format;
 
                 p_popup.SetBodyText(msg);
