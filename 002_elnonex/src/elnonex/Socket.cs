@@ -36,6 +36,7 @@ namespace ELNONEX
                 /// next Update.
                 /// </summary>
                 char[] msgBuffer = new char[1024];
+                bool m_readerFull;          // last poll filled msgBuffer
                 #endregion
 
                 #region functions
@@ -54,12 +55,15 @@ namespace ELNONEX
                     try
                     {
                         int read = 0;
-                        // Reads only while data is already waiting, so a poll never waits on the
-                        // network.
-                        while (m_netStream.DataAvailable && read < msgBuffer.Length)
+                        // Reads while data is waiting in the stream, or may be left in the reader
+                        // by a poll that filled msgBuffer; Peek on an empty reader waits on the network.
+                        bool readerFull = m_readerFull;
+                        m_readerFull = false;
+                        while (read < msgBuffer.Length && (m_netStream.DataAvailable || (readerFull && m_reader.Peek() >= 0)))
                         {
                             read += m_reader.Read(msgBuffer, read, msgBuffer.Length - read);
                         }
+                        m_readerFull = read == msgBuffer.Length;
 
                         if (read > 0)
                         {
@@ -74,7 +78,7 @@ namespace ELNONEX
                     }
 
                     // Checked on every poll, even one that read nothing.
-                    if (!m_client.Connected)
+                    if (!m_client.Connected || (m_client.Client.Poll(0, SelectMode.SelectRead) && m_client.Available == 0))
                     {
                         Debug.LogError("Got disconnected");
                         Disconnect();
