@@ -387,10 +387,10 @@ namespace ELNONEX.StateManagement
             List<BulletVehicle> vehicleList = new List<global::BulletVehicle>();
             InitTeamPos();
             int[] blueTeamPosIdx = new int[Mathf.CeilToInt(numVehicle/2f)];
-            // Fills numVehicle/2 slots, e.g. 5 vehicles gives an array of 3 with slots 0 and 1
-            // filled; the same index list is shared by both teams, so Red and Blue vehicles with
-            // the same count get the same position index.
-            for (int i = 0; i < (int)numVehicle/2; i++)
+            // Fills every slot, e.g. 5 vehicles gives an array of 3 with slots 0 to 2 filled; the
+            // same index list is shared by both teams, so Red and Blue vehicles with the same
+            // count get the same position index.
+            for (int i = 0; i < blueTeamPosIdx.Length; i++)
             {
                 blueTeamPosIdx[i] = GetTeamPosIdx((int)TeamType.Red);
             }
@@ -610,7 +610,7 @@ namespace ELNONEX.StateManagement
             switch (m_gameStep)
             {
                 case GameStep.CountDownToStart:
-                    TaskManager.ChangeState(TASK_BEGIN);
+                    ChangeTaskState(TASK_BEGIN);
 
                     // Restores normal speed in case an earlier step slowed time.
                     if (Time.timeScale != 1)
