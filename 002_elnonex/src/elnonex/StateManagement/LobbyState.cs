@@ -332,8 +332,9 @@ namespace ELNONEX.StateManagement
 				TaskManager.AddTask(new ChestAnimationTask(), GetActiveStates(ETask.CHEST_OPENING));
 				TaskManager.AddTask(new WagerMatchSelectUiTask(), GetActiveStates(ETask.WAGER_MATCH_SELECT_UI));
 
-				TaskManager.AddTask(new MatchLoadingTask(), TaskManager.AllStates());
 			}
+
+			TaskManager.AddTask(new MatchLoadingTask(), TaskManager.AllStates());
 		}
 
 		void InitEvents()
@@ -983,7 +984,7 @@ namespace ELNONEX.StateManagement
 			Services.Get<NetworkDataManager>().GameMode = GameMode.Normal;
 
 			// Private matches create a room unless the player already owns one. When they do, the
-			// UI waits for BeforeShowUI. On failure the loading overlay stays visible.
+			// UI waits for BeforeShowUI. On failure the loading overlay is hidden and an error is shown.
 			if (Services.Get<NetworkDataManager>().CurrentMatchMakingType == NetworkDataManager.MatchMakingType.PRIVATE)
 			{
 				if (!Services.Get<CreateMatchService>().IsMatchOwner())
@@ -1000,6 +1001,8 @@ namespace ELNONEX.StateManagement
 						else
 						{
 							RiDebug.LogError("Failure to create room, fix me");
+							Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ShowLoading, false);
+							ShowErrorPopup(LocalizationManager.Localize("MainMenu.NetworkConnectionError"), () => { });
 						}
 					});
 				}
