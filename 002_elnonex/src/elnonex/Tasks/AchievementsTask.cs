@@ -263,12 +263,13 @@ namespace ELNONEX.Tasks
             {
                 SetTab(m_view.TAB_FRIEND_BONUS);
                 // Profile replies are only handled while the bonus tab is active. Pressing the tab
-                // again while already on it stops listening instead of reloading.
+                // again while already on it stops listening, once no profile replies are pending,
+                // instead of reloading.
                 ListenForEvent(EGameEvents.Network_GotOthersProfile, OnGotOthersProfile);
                 //FriendBonus                
                 Services.Get<InviteRewardService>().ResetData();
             }
-            else
+            else if (m_waitingLoadProflie.Count == 0)
             {
                 StopListeningForEvent(EGameEvents.Network_GotOthersProfile);
             }
