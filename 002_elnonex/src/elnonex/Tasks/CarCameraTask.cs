@@ -157,7 +157,7 @@ namespace ELNONEX.Tasks
 
         EventResult OnGameReset (object eventData)
         {
-            if (m_camera != null){
+            if (m_camera != null && Services.Get<MainGameDataManager>().MyCar != null){
                 // Unlike Update, the replay and late-update handlers don't check m_camera for
                 // null.
                 m_camera.ChangePlayer(Services.Get<MainGameDataManager>().MyBulletCar);
