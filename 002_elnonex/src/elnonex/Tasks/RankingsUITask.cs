@@ -287,6 +287,8 @@ namespace ELNONEX.Tasks
 				{
 					ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_SPINNER_PERSIST, true);
 					m_rankerMode = mode;
+					StopListeningForEvent(EGameEvents.Leaderboard_SendTopPlayers);
+					StopListeningForEvent(EGameEvents.Network_GotEventsTopRank);
 					m_view.SetTabEnable((int)m_rankerMode);
 
 					LocalPlayerCtrl player = ELNONEX.Utils.Services.Get<PlayerManager>().GetLocalPlayer();
@@ -462,6 +464,10 @@ namespace ELNONEX.Tasks
 				this.m_rankersDataRoot.data.PostProcess();
 				this.ShowTab(this.m_rankersDataRoot.data);
 			}
+			else
+			{
+				ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_SPINNER_PERSIST, false);
+			}
 			return null;
 		}
 
@@ -507,6 +513,7 @@ namespace ELNONEX.Tasks
 			EventsRankData_Server eventData2 = (EventsRankData_Server)eventData;
 			if (eventData2 == null)
 			{
+				ELNONEX.Utils.Services.Get<EventManager>().SendEvent(EGameEvents.UI_SPINNER_PERSIST, false);
 				return null;
 			}
 			List<TournamentService.PlayerRankData> data = ELNONEX.Utils.Services.Get<TournamentService>().GetPlayerDataByRankType(TournamentService.RankType.Global);
