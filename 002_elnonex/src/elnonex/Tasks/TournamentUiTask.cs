@@ -114,7 +114,7 @@ namespace ELNONEX.Tasks
 
 					Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_EnableToggleGroup, true);
 					Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_ToggleLobbyButton, 757);
-					Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_ShowLoadingWindow, false);
+					Services.Get<EventManager>().SendEvent((int)EGameEvents.UI_ShowWaitingWindow, false);
 
 					// A pending level reward goes to the lobby task queue first, and the tier
 					// check then waits for Lobby_PreTaskFinish to call CheckTierUp.
