@@ -793,7 +793,7 @@ namespace ELNONEX.Tasks
 				else
 				{
 					var carDisplayPos_Normal = m_platformView.GetCarModelRootPos ();
-					m_currentCar.SetPosition (new Vector3 (carDisplayPos_Normal.x,carDisplayPos.y,carDisplayPos_Normal.z));
+					m_currentCar.SetPosition (new Vector3 (carDisplayPos_Normal.x,m_currentCar.transform.position.y,carDisplayPos_Normal.z));
 				}
 
 			}
@@ -1207,8 +1207,8 @@ namespace ELNONEX.Tasks
 		}
 
 		/// <summary>
-		/// The load result is stored under m_carId as it is when the load ends, not when it
-		/// started.
+		/// The load result is stored under the id of the car that was loaded. A car that is no
+		/// longer the selected one is kept hidden in the cache.
 		/// </summary>
 		void OnCarLoaded(BulletVehicle newCar)
 		{
@@ -1218,9 +1218,14 @@ namespace ELNONEX.Tasks
 				return;
 			}
 
-			m_cars[m_carId] = newCar;
+			m_cars[newCar.CarID] = newCar;
+			newCar.GetComponent<CarPresentationCtrl> ().EnableEffects (false);
+			if (newCar.CarID != m_carId)
+			{
+				newCar.gameObject.SetActive (false);
+				return;
+			}
 			m_cars[m_carId].GetRigidBody().AddInWorldCb = OnCarAddInWorldFinish;
-			m_cars [m_carId].GetComponent<CarPresentationCtrl> ().EnableEffects (false);
 			m_carNameCtrl.SetCarName (m_carId);
 		}
 
@@ -1235,6 +1240,8 @@ namespace ELNONEX.Tasks
 				m_currentCar = null;
 			}
 			m_currentCar = m_cars[m_carId];
+			m_currentShowWheelSku = null;
+			m_currentShowTopperSku = null;
 
 			ELNONEX.Utils.Services.Get<GarageService> ().CurrentPreviewCarId = m_carId;
 			ELNONEX.Utils.Services.Get<GarageService> ().CurrentPreviewCarUnitId = m_carUnitID;
