@@ -243,9 +243,8 @@ namespace ELNONEX.UI
 
         ELNONEX.Event.EventResult OnVehicleShowFinish(object eventData)
         {
-            // Stops a different event from the one listened for above, so the debut listener stays
-            // registered.
-            m_gameEventListener.StopListeningForEvent(EGameEvents.CharacareSelect_Update);
+            // Stops the debut listener registered above.
+            m_gameEventListener.StopListeningForEvent(EGameEvents.VehiclePlatform_DebutFinish);
             Services.Get<EventManager>().SendEvent(EGameEvents.LobbyStateTask, ELNONEX.StateManagement.LobbyState.ETask.LobbyUI);
             MainUiManager.Instance.ShowCalendarUI();
             return null;
