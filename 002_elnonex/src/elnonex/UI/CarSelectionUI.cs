@@ -27,6 +27,7 @@ namespace ELNONEX.UI
 		
 		GameObject m_carRoot;
 		GameObject m_carShadow;
+		GameObject m_carPresentationRoot;
 
 		List<CarObj> m_carObjs = new List<CarObj>();
 		LoopIndexer<CarObj> m_indexer;
@@ -45,6 +46,7 @@ namespace ELNONEX.UI
 			GameObject l_carPresentationRoot = GameObject.Instantiate( Services.Get<ResourceManager>().Load("Assets/Bundles/UIPrefabs/CarPresentationRoot.prefab", "ui_prefabs") ) as GameObject;
 			m_carRoot = GameObjectUtils.FindChild( l_carPresentationRoot,"CarRoot" );
 			m_carShadow = GameObjectUtils.FindChild( l_carPresentationRoot, "CarShadow" );
+			m_carPresentationRoot = l_carPresentationRoot;
 
 			m_eventListener = new GameEventListener();
 			m_eventListener.ListenForEvent(EGameEvents.Lobby_SwitchToGarageCameraDone, HandleSwitchToGarageCameraDone);
@@ -86,6 +88,12 @@ namespace ELNONEX.UI
 			{
 				m_eventListener.Destroy();
 				m_eventListener = null;
+			}
+
+			if (m_carPresentationRoot != null)
+			{
+				UnityEngine.Object.Destroy(m_carPresentationRoot);
+				m_carPresentationRoot = null;
 			}
 
 			base.Destroy();
