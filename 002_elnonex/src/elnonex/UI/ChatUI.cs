@@ -1096,7 +1096,7 @@ namespace ELNONEX.UI
         {
             string inputMessage = m_inputField.text;
             int emojiNameStartIndex = inputMessage.IndexOf("[");
-            int emojiNameLastIndex = inputMessage.IndexOf("]");
+            int emojiNameLastIndex = inputMessage.IndexOf("]", emojiNameStartIndex + 1);
 
             string emojiName = string.Empty;
 
@@ -1108,7 +1108,7 @@ namespace ELNONEX.UI
                 inputMessage = inputMessage.Replace(emojiSpecifier, emojiImagePath);
 
                 emojiNameStartIndex = inputMessage.IndexOf("[");
-                emojiNameLastIndex = inputMessage.IndexOf("]");
+                emojiNameLastIndex = inputMessage.IndexOf("]", emojiNameStartIndex + 1);
             }
 
             m_chatMessage.text = inputMessage;
