@@ -277,9 +277,8 @@ namespace ELNONEX.UI
 
 		private EventResult SetNotification(object eventData)
 		{
-			// The payload is expected to be a numeric string; int.Parse throws on anything else,
-			// and ids above the int range cannot match.
-			int playerId = int.Parse((string)eventData);
+			// The payload is expected to be a numeric string; long.Parse throws on anything else.
+			long playerId = long.Parse((string)eventData);
 
 			if (!srcData.user.userId.Equals(playerId))
 			{
