@@ -273,7 +273,7 @@ namespace ELNONEX.UI
         }
 
         /// <summary>
-        /// Title and body are joined into the mailto URL without escaping. An empty p_str leaves
+        /// Title and body are escaped and joined into the mailto URL. An empty p_str leaves
         /// the recipient blank for the user to fill in.
         /// </summary>
         void OnSendEmailOkClick ( string p_str )
@@ -282,7 +282,7 @@ namespace ELNONEX.UI
             string title = LocalizationManager.Localize ( 542 );
             string content = LocalizationManager.Localize ( 543 )+" \n https://invite.example/app";
             // The body already contains the invite link, appended after a newline.
-            Application.OpenURL ( "mailto:" + s_email + "?subject=" + title + "&body=" + content );
+            Application.OpenURL ( "mailto:" + s_email + "?subject=" + Uri.EscapeDataString ( title ) + "&body=" + Uri.EscapeDataString ( content ) );
         }
 
         /// <summary>
@@ -428,6 +428,8 @@ namespace ELNONEX.UI
                 for ( int i = 0 ; i < playerDataList.Length && i < maxSearchNumber; i++ )
                 {
                     HTTPRequests.GetOnlineStatus.UserAccessTimeData info = playerDataList[i];
+                    if ( info == null )
+                        continue;
 
                     // The local player is never listed in their own search results.
                     if ( info.userId == userData.UserId )
