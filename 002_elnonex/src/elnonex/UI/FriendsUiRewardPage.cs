@@ -100,8 +100,10 @@ namespace ELNONEX.UI
 						FriendCollectRewardUnit rewardUnit = GetRewardUnit( profile.userId );
 						if( rewardUnit != null)
 						{
-							// The unit stays in m_rewardObjectList and its id in m_rewardUserId,
-							// so a later reply for this user takes the "already has unit" path.
+							// The unit leaves m_rewardObjectList and its id leaves m_rewardUserId,
+							// so a later reply for this user creates a new unit.
+							m_rewardObjectList.Remove( rewardUnit );
+							m_rewardUserId.Remove( profile.userId );
 							Destroy( rewardUnit.gameObject);
 						}
 					}
