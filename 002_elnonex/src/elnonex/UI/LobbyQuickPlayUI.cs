@@ -225,7 +225,11 @@ namespace ELNONEX.UI
             childCount -= 1;
             for (int i = 0; i < childCount; ++i)
             {
-                GameObjectUtils.FindChildByPath(grid.transform.GetChild(i).gameObject, "OfflineMask").SetActive(!canEnter);
+                GameObject offlineMask = GameObjectUtils.FindChildByPath(grid.transform.GetChild(i).gameObject, "OfflineMask");
+                if (null != offlineMask)
+                {
+                    offlineMask.SetActive(!canEnter);
+                }
             }
 
             return canEnter;
