@@ -78,7 +78,7 @@ namespace ELNONEX.UI
                 if (base.Visible) {
                     m_playername.text = Services.Get<PlayerManager>().GetLocalPlayer(false).Name;
                 }
-                else if(!string.IsNullOrEmpty(m_playername.text) && !Services.Get<PlayerManager>().GetLocalPlayer(false).Name.Contains(m_playername.text))
+                else if(!string.IsNullOrEmpty(m_playername.text) && Services.Get<PlayerManager>().GetLocalPlayer(false).Name != m_playername.text)
                 {
                     Services.Get<PlayerManager>().GetLocalPlayer(false).EditName(m_playername.text);
                 }
@@ -105,6 +105,7 @@ namespace ELNONEX.UI
             // Sign-in state comes from the settings service, not from saved toggle data.
             RefreshGooglePlaySignInUI();
 
+            GameObjectUtils.FindChildByPath(Root, "Grid/AdditionalOptions/ImageBackground/RumbleText").GetComponent<Toggle>().isOn = ServIns.GameSettingsService.Data.Vibration;
             GameObjectUtils.FindChildByPath(Root, "Grid/AdditionalOptions/ImageBackground/SoundFXText").GetComponent<Toggle>().isOn = ServIns.GameSettingsService.Data.PlaySfx;
             GameObjectUtils.FindChildByPath(Root, "Grid/AdditionalOptions/ImageBackground/MusicText").GetComponent<Toggle>().isOn = ServIns.GameSettingsService.Data.PlayMusic;
         }
@@ -237,7 +238,12 @@ namespace ELNONEX.UI
         private void OnGooglePlaySignInChanged(bool tick)
         {
             // The toggle is reset to the current sign-in state right away; it changes only when a
-            // sign-in or sign-out success event arrives.
+            // sign-in or sign-out success event arrives. That reset calls back here with the
+            // current state, which sends nothing.
+            if(tick == ServIns.GameSettingsService.GooglePlaySignedIn)
+            {
+                return;
+            }
             RefreshGooglePlaySignInUI();
 
             if(tick)
