@@ -848,9 +848,8 @@ namespace ELNONEX.UI
 						}
 					}
 				}
-				// Walking down from the last slot removes the team's highest slots first. A blue
-				// removal can also land on an even slot once the orange count runs out, because
-				// the else branch does not check parity.
+				// Walking down from the last slot removes the team's highest slots first. Each
+				// removal lands only on a slot of its own team's parity.
 				for(int i = maxPlayers - 1; i >= 0; --i)
 				{
 					if(i % 2 == 0 && l_orangeRemoveNum > 0)
@@ -859,7 +858,7 @@ namespace ELNONEX.UI
 						m_searchOpponentPlayerUIs[i].SetVisible(false);
 						--l_orangeRemoveNum;
 					}
-					else if(l_blueRemoveNum > 0)
+					else if(i % 2 == 1 && l_blueRemoveNum > 0)
 					{
 						m_stopRolling[i] = true;
 						m_searchOpponentPlayerUIs[i].SetVisible(false);
