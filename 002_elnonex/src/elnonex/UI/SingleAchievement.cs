@@ -243,7 +243,8 @@ namespace ELNONEX.UI
 				SetStarImage(i, true);
 			}
 
-			ShowTcikImage(stars == AchievementService.MAX_STARS_NUMBER);
+			if (stars == AchievementService.MAX_STARS_NUMBER)
+				ShowTcikImage(true);
 		}
 
 		private void SetStarImage(int index, bool isOn)
