@@ -137,10 +137,10 @@ namespace ELNONEX.UI.Tasks
 			SetServerSite();
 			// The count of career matches played doubles as the index of the current country.
 			currentCountry = ELNONEX.Utils.Services.Get<PlayerManager>().GetLocalPlayer (false).CareerModePlayedTimes;
-			// Reaching the last country index marks the whole route unlocked; for example, with 10
-			// countries a played count of 9 or more sets it, and it is never reset back to false
+			// Playing every country marks the whole route unlocked; for example, with 10
+			// countries a played count of 10 or more sets it, and it is never reset back to false
 			// here.
-			if (currentCountry >= m_view.GetCountiesNumber () - 1) {
+			if (currentCountry >= m_view.GetCountiesNumber ()) {
 				allUnlocked = true;
 			}
 			m_view.SetLeftViews (serverID, currentCountry);
