@@ -139,8 +139,8 @@ namespace ELNONEX.UI.Tasks
                 }
             }
 
-            // Outside career mode a draw falls into the else branch, so Red is counted as winning
-            // it.
+            // Outside career mode a draw matches neither branch, so neither team is counted as
+            // winning it.
             if (blueScore > redScore)
             {
                 switch (myTeam)
@@ -153,7 +153,7 @@ namespace ELNONEX.UI.Tasks
                         return true;
                 }
             }
-            else
+            else if (redScore > blueScore)
             {
                 switch (myTeam)
                 {
