@@ -111,8 +111,8 @@ namespace ELNONEX.UI.Tasks
         public override void Update(float deltaTime)
         {
             // Turns the rank-1 effect off once the grid is scrolled more than 120 units up, so it
-            // does not linger. The else branch turns it back on immediately, so the effect can
-            // flip from frame to frame near that limit.
+            // does not linger. The else branch turns it back on once the grid is back within
+            // that limit.
             if (m_view.GetRank1VFXActive())
             {
                 if (m_view.GetGridRectTransform().anchoredPosition.y > 120)
@@ -122,7 +122,7 @@ namespace ELNONEX.UI.Tasks
             }
             else
             {
-                if (!m_view.GetRank1VFXActive())
+                if (m_view.GetGridRectTransform().anchoredPosition.y <= 120)
                 {
                     m_view.SetRank1VFXActive(true);
                 }
