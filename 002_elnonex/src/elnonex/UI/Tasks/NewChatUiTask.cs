@@ -55,6 +55,12 @@ namespace ELNONEX.UI.Tasks {
         }
         
         public void Destroy() {
+            if (null != m_eventListener) {
+                HideChatEvent();
+                m_eventListener.StopListeningForEvent(EGameEvents.ON_MICRO_STATUS_CHANGE);
+                m_eventListener.StopListeningForEvent(EGameEvents.ON_MESSAGE_RECEIVED);
+                m_eventListener.StopListeningForEvent(EGameEvents.NET_GetOthersProfile);
+            }
             if (null != _uiNewChatUiView) {
                 _uiNewChatUiView.Destroy();
             }
