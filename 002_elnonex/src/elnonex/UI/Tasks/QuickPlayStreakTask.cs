@@ -176,8 +176,8 @@ namespace ELNONEX.UI.Tasks
 			bool isWin = IsOwnPlayerWin(data.redScore, data.blueScore);
 
 			string result = isWin == true ? LocalizationManager.Localize("Victory!") : LocalizationManager.Localize("Defeat!");
-			// A draw overrides the title, but isWin was already computed, so the red team is
-			// treated as winning a draw below.
+			// A draw overrides the title; isWin is false for a draw, so neither team is
+			// treated as winning below.
 			if (data.redScore == data.blueScore)
 			{
 				result = LocalizationManager.Localize("Draw!");
@@ -245,7 +245,7 @@ namespace ELNONEX.UI.Tasks
 							return true;
 					}
 				}
-				else
+				else if (redScore > blueScore)
 				{
 					switch (teamType)
 					{
@@ -260,7 +260,7 @@ namespace ELNONEX.UI.Tasks
 				}
 			}
 
-			// Reached only when the team type matches neither Red nor Blue.
+			// Reached on a normal draw, or when the team type matches neither Red nor Blue.
 			return false;
 		}
 
