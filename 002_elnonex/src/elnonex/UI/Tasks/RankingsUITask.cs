@@ -495,11 +495,11 @@ namespace ELNONEX.UI.Tasks
 
                 List<LeaderboardSingleRankerData> rankers = HTTPRequests.TopPlayers.GetClientSortedRankList(p_data, p_data.leaderboard.RankType);
 
-                // A failed sort returns early and skips the overlay clear at the end of the
-                // method.
+                // A failed sort clears the overlay and returns early.
                 if (rankers == null)
                 {
                     RiDebug.LogError("Sorted Leaderboard Data Error");
+                    Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
                     return;
                 }
 
@@ -526,7 +526,7 @@ namespace ELNONEX.UI.Tasks
         #region Tournament
         private EventResult OnGotTopEventRank(object eventData)
 	    {
-			// Loading stays on when the payload is null; the early return never clears it.
+			// Loading is cleared again before the early return when the payload is null.
 			Services.Get<EventManager>().SendEvent( EGameEvents.UI_MAIN_LOADING_DONE, true );
 
             StopListeningForEvent(EGameEvents.Network_GotEventsTopRank);
@@ -535,6 +535,7 @@ namespace ELNONEX.UI.Tasks
         
 		    if (eventsRankDataServer == null)
             {
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
                 return null;
             }
 
@@ -860,7 +861,7 @@ namespace ELNONEX.UI.Tasks
             }
             else
             {
-                if (!m_view.GetRank1VFXActive())
+                if (!m_view.GetRank1VFXActive() && m_view.GetPlayerListGridObjectPosY() <= 600)
                 {
                     m_view.SetRank1VFXActive(true);
                 }
