@@ -16,6 +16,7 @@ namespace ELNONEX.UI.Tasks
         private ShareCodeView m_view;               // task view
         private const string QRCODE_PREFAB_PATH = "Assets/Bundles/Prefabs/QRScanner.prefab";
         GameObject m_QRCodeScannerGameObject;
+        bool m_isLoadingQRScanner;
 
         /// <summary>
         /// Initialize the task. Load assets and guis and register events listeners here.
@@ -153,17 +154,22 @@ namespace ELNONEX.UI.Tasks
         }
         private void ShowQRScanner()
         {
+            if (m_isLoadingQRScanner || null != m_QRCodeScannerGameObject) {
+                return;
+            }
+            m_isLoadingQRScanner = true;
             Services.Get<ResourceManager>().LoadBundleAssetAsync(QRCODE_PREFAB_PATH, "ui_sharecode", OnLoadQRScanner);
         }
         void OnLoadQRScanner(ELNONEX.Res.AssetbundleAssets res, string assetName, object userData)
         {
+            m_isLoadingQRScanner = false;
             var prefab = res.asset as GameObject;
             if(prefab == null)
             {
                 return;
             }
-            // The reference is stored only once the asynchronous load succeeds, so clicks during
-            // loading can still start another load.
+            // The reference is stored only once the asynchronous load succeeds; clicks during
+            // loading are ignored while the load is pending.
             GameObject obj = GameObject.Instantiate<GameObject>(prefab);
             m_QRCodeScannerGameObject = obj;
         }
