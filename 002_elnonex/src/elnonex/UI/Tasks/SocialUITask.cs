@@ -346,7 +346,10 @@ namespace ELNONEX.UI.Tasks
         {
             _uiView.OnFriendRequestListUpdate();
             // The friends chat badge shows only when there is at least one private chat.
-            _uiFriendsUiView.SetChatNotifIcon(Services.Get<ChatManager>().GetPrivateChatCount() > 0);
+            if (_uiFriendsUiView != null)
+            {
+                _uiFriendsUiView.SetChatNotifIcon(Services.Get<ChatManager>().GetPrivateChatCount() > 0);
+            }
             return null;
         }
 
