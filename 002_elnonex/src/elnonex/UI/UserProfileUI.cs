@@ -204,6 +204,11 @@ namespace ELNONEX.UI
       }
     }
 
+    private void OnDestroy()
+    {
+      Destroy();
+    }
+
     private void Destroy()
     {
       if (m_gameEventListener != null)
