@@ -27,7 +27,7 @@ namespace ELNONEX.UI.Views
 
 		/// <summary>
 		/// Y of the next message's top. It only decreases as messages are added, and is reset to 0
-		/// only by Reset.
+		/// when the messages are cleared.
 		/// </summary>
 		private float m_nextMessagePosY										= 0f;
 
@@ -98,6 +98,7 @@ namespace ELNONEX.UI.Views
 			}
 			
 			m_chatMessages.Clear();
+			m_nextMessagePosY 										= 0f;
 		}
 		
 		private void AddMessageGameObj(GameObject messageGameObj)
