@@ -25,6 +25,7 @@ namespace ELNONEX.UI.Views
 		private ELNONEX.Pool.ChatMessageGameObjPool m_chatMsgGameObjPool;
 		private bool m_firstMessage = true;
 		private long currentReportMessageID;
+		private long m_nextLocalMessageId = -1;
 		private bool m_showingPlayerList = false;
 		private float m_lastTimeCalcTimeAgo = 0.0f;
 
@@ -1160,6 +1161,7 @@ namespace ELNONEX.UI.Views
 				chatMessage.message = string.Format("{0} has created {1} Match!", data.creatorName, data.teamsizeText);
 				chatMessage.createdTime = ELNONEX.Utils.Services.Get<ELNONEX.Networking.Realtime.RTAService>().GetServerEpocTime();
 				chatMessage.challengeId = data.challengeID;
+				chatMessage.messegeID = m_nextLocalMessageId--;
 				AddMessage(chatMessage);
 			}
 
