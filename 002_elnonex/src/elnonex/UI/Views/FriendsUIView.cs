@@ -71,6 +71,7 @@ namespace ELNONEX.UI.Views
 
         private long chatFriendID;
         private string chatRoomID = string.Empty;
+        private bool isChatPageOpen = false;
         
         private bool isShow = false;
         public bool IsShow
@@ -378,7 +379,10 @@ namespace ELNONEX.UI.Views
                         //step:
                         0.03f,
                         () => {
-                            m_chatBG.SetActive(false);
+                            if (!isChatPageOpen)
+                            {
+                                m_chatBG.SetActive(false);
+                            }
                             m_invitePage.SetActive(false);
                         });
                 }
@@ -408,6 +412,7 @@ namespace ELNONEX.UI.Views
             // An unknown profile leaves the room title empty.
             m_chatRoomName.text = playerData != null ? playerData.appDisplayName : string.Empty;
 
+            isChatPageOpen = true;
             m_chatBG.SetActive(true);
             float ofssetstart = 1300;
             float ofssetend = 0;
@@ -439,6 +444,7 @@ namespace ELNONEX.UI.Views
 
         public void HideChatPage()
         {
+            isChatPageOpen = false;
             m_chatBG.SetActive(false);
             float ofssetend = 1300;
             Vector2 uiPos = m_chatPageRect.anchoredPosition;
