@@ -18,11 +18,16 @@ namespace ELNONEX.UI.Views
 		private GameObject m_okButton;
 
 		/// <summary>
-		/// The callback is never called here, unlike the other views.
+		/// Hides the view, then calls the callback as the other views do.
 		/// </summary>
 		public void Preload(IViewDelegates.OnPreloaded callback = null)
         {
             Close();
+
+			if (callback != null)
+            {
+                callback();
+            }
         }
 
         public void Close()
