@@ -305,9 +305,9 @@ namespace ELNONEX.UI.Views
 			{
 				starNum = m_diamondFillGameObject.Length;
 			}
-			if (starNum < 0)
+			if (starNum < 1)
 			{
-				starNum = 0;
+				return;
 			}
 
 			// After clamping, starNum must still be at least 1 here, since index starNum - 1 is
