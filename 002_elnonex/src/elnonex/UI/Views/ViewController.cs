@@ -110,6 +110,7 @@ namespace ELNONEX.UI.Views {
 			}
 			else
 			{
+				m_state = TransitionState.TransitioningOut;
 				m_viewStack.Peek().TransitionOut(OnTransitionDone);
 			}
 	
