@@ -247,7 +247,7 @@ namespace ELNONEX
             else
             {
                 m_vehicleData.SetPosition(new Vector3(0, 0, 20.0f));
-                m_vehicleData.SetRotation(new Quaternion(0, 180f, 0, 1f));
+                m_vehicleData.SetRotation(Quaternion.Euler(0, 180f, 0));
             }
             // Velocities are zeroed so the car does not carry momentum into its new spot.
             m_vehicleData.rigidBody.velocity = Vector3.zero;
@@ -264,7 +264,7 @@ namespace ELNONEX
             }
             else
             {
-                m_vehicleData.SetRotation(new Quaternion(0, 180f, 0, 1f));
+                m_vehicleData.SetRotation(Quaternion.Euler(0, 180f, 0));
             }
 
             m_vehicleData.rigidBody.velocity = Vector3.zero;
