@@ -137,10 +137,10 @@ namespace ELNONEX
             m_bundleCount += 1;//body
             m_bundleCount += 1;//wheel
             m_bundleCount += GetMaterialCount(m_setting.wheelMaterialPath, m_setting.wheelMaterialPath);
-            // Lights and flames are counted only when their root has children, which mirrors
-            // whether a child load will decrement the count.
-            m_bundleCount += GetChildObjectCount(carBodyObj, CarStructureName.LIGHT_ROOT);
-            m_bundleCount += GetChildObjectCount(carBodyObj, CarStructureName.PIPE_FLAME_ROOT);
+            // Lights and flames are counted only when their path is set and their root exists,
+            // which mirrors whether a child load will decrement the count.
+            m_bundleCount += (m_setting.lightResourcePath != string.Empty && carBodyObj.FindChildByPath(CarStructureName.LIGHT_ROOT) != null) ? 1 : 0;
+            m_bundleCount += (m_setting.pipeFlameResourcePath != string.Empty && carBodyObj.FindChildByPath(CarStructureName.PIPE_FLAME_ROOT) != null) ? 1 : 0;
            
             // Only the first MeshRenderer found in the body receives the body materials.
             AssignMaterial(new MeshRenderer[] {carBodyObj.GetComponentInChildren<MeshRenderer>()}, m_setting.carBodyMaterialPath, m_setting.carBodyMaterialPath);
@@ -294,8 +294,8 @@ namespace ELNONEX
             }
 			
             CarChildAssetBundleData data = specificData as CarChildAssetBundleData;
-            // The array is sized before the trail child is skipped, so it can end with null
-            // entries.
+            // The array is sized before the trail child is skipped, so it is trimmed to the
+            // filled entries afterwards.
             MeshRenderer[] meshRenders = new MeshRenderer[data.root.transform.childCount];
             int index = 0;
 
@@ -316,6 +316,7 @@ namespace ELNONEX
                 meshRenders.SetValue(childObj.GetComponent<MeshRenderer>(), index);
                 index++;
             }
+            Array.Resize(ref meshRenders, index);
             if (data.matPath != string.Empty)
             {
                 AssignMaterial(meshRenders, data.matPath, data.matAssetBundleName);
