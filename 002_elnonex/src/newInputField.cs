@@ -24,12 +24,12 @@ public class newInputField : InputField {
     IEnumerator MoveTextEnd_NextFrame()
     {
         yield return 0; // Skip the first frame in which this is called.
-        MoveTextEnd(false); // Do this during the next frame.    
-
         // Clearing and then restoring the text makes the setter apply it anew. Assigning the same
         // value directly would be a no-op.
         string temp = text;
         text = string.Empty;
         text = temp;
+
+        MoveTextEnd(false); // Do this during the next frame.    
     }
 }
