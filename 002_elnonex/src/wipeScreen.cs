@@ -41,8 +41,9 @@ public class wipeScreen : MonoBehaviour
 		m_isPlaying = false;
 		if ( m_animFinishCb != null )
 		{		
-			m_animFinishCb();
+			Action cb = m_animFinishCb;
 			m_animFinishCb = null;
+			cb();
 		}
 	}
 	
