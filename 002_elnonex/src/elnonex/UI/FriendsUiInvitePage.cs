@@ -298,7 +298,7 @@ namespace ELNONEX.UI
         {
             // APP_URL is appended directly after the localized text, with no separator.
             string txt = LocalizationManager.Localize ( 542 ) + APP_URL;
-            Application.OpenURL ( "sms:" + p_str + "?body=" + txt );
+            Application.OpenURL ( "sms:" + p_str + "?body=" + Uri.EscapeDataString ( txt ) );
         }
 
         /// <summary>
