@@ -101,7 +101,9 @@ namespace ELNONEX.Networking.Sockets
                 RiDebug.LogError("m_client is null");
                 return m_state;
             }
-            if (m_client.Connected == false)
+            // Connected only changes after a failed operation; a readable socket with nothing
+            // to read is one the peer has closed.
+            if (m_client.Connected == false || (m_client.Client.Poll(0, SelectMode.SelectRead) && m_client.Available == 0))
             {
                 RiDebug.LogError("Got disconnected");
                 Disconnect();
