@@ -293,6 +293,9 @@ namespace ELNONEX.UI.Tasks
             Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, true);
 
 		    m_rankerMode = rankerModeSelect;
+            StopListeningForEvent(EGameEvents.Leaderboard_SendTopPlayers);
+            StopListeningForEvent(EGameEvents.Leaderboard_SendFriendsLeaderboardsList);
+            StopListeningForEvent(EGameEvents.Network_GotEventsTopRank);
             LocalPlayerCtrl player = Services.Get<PlayerManager>().GetLocalPlayer(false);
             // Rank and value -1 show an empty own-rank row until the list comes in.
             m_view.SetMyRankerPlayer(player.UserId, player.GetProfile().appDisplayName, -1, -1, player.GetProfile().data.level);
@@ -479,6 +482,10 @@ namespace ELNONEX.UI.Tasks
 
                 m_rankersDataRoot.data.PostProcess();
                 ShowTab(m_rankersDataRoot.data);
+            }
+            else
+            {
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
             }
 
             return null;
