@@ -491,6 +491,7 @@ namespace ELNONEX.Tasks
             else 
             {
                 m_view.RemoveFriendBonusItem(profileData.userId);
+                m_rewardUserId.Remove(profileData.userId);
             }
 
             // Releases this profile from the waiting list; the popup unblocks when the last one
@@ -512,8 +513,8 @@ namespace ELNONEX.Tasks
 
         private void CreateFriendBonusUnit(long userId)
         {
-            // m_rewardUserId is never cleared, so a user seen once is updated in place on later
-            // loads rather than added again.
+            // A user whose item is shown is updated in place on later loads rather than added
+            // again.
             if (m_rewardUserId.Contains(userId))
             {
                 m_view.UpdateFriendBonusItem(Services.Get<PlayerManager>().GetProfile(userId));
