@@ -19,7 +19,7 @@ namespace ELNONEX.UI
 		{
 			if (null != m_uiElements)
 			{
-				Object.Destroy (m_uiElements);
+				Object.Destroy (m_uiElements.gameObject);
 			}
 		}
 
