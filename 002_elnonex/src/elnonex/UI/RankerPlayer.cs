@@ -30,7 +30,7 @@ namespace ELNONEX.UI
 		{
 			if (null != m_uiElements)
 			{
-				Object.Destroy(m_uiElements);
+				Object.Destroy(m_uiElements.gameObject);
 			}
 		}
 		
