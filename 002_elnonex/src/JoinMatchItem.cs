@@ -33,8 +33,7 @@ public class JoinMatchItem
     {
         if (null != m_uiElements)
         {
-            // This destroys the component only, while its GameObject stays in the scene.
-            GameObject.Destroy(m_uiElements);
+            GameObject.Destroy(m_uiElements.gameObject);
         }
     }
 
