@@ -76,6 +76,7 @@ namespace ELNONEX.UI
 
         private string m_curChannelId = string.Empty;
         private long currentReportMessageID;
+        private long m_nextLocalMessageId = -1;
 
         private bool m_showingPlayerList = false;
         private float m_lastTimeCalcTimeAgo;
@@ -1525,6 +1526,7 @@ namespace ELNONEX.UI
                 message.message = string.Format("{0} has created {1} Match!", qFData.creatorName, qFData.teamsizeText);
                 message.createdTime = Timer.EpocTime();
                 message.challengeId = qFData.challengeID;
+                message.messegeID = m_nextLocalMessageId--;
 
 
                 AddMessage(message);
