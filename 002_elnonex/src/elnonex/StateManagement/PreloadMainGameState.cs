@@ -36,13 +36,12 @@ namespace ELNONEX.StateManagement
         };
 
         /// <summary>
-        /// Blue cars face the other way from red. These quaternions are not normalised; the
-        /// (0,180,0,1) values are used exactly as given.
+        /// Blue cars face the other way from red.
         /// </summary>
         private static readonly VehicleStartInfo[] BLUE_TEAM_START_INFOS = new VehicleStartInfo[] {
-        new VehicleStartInfo(){ pos = new Vector3(0, InitY, 4),      rotation = new Quaternion(0, 180, 0, 1) },
-        new VehicleStartInfo(){ pos = new Vector3(2, InitY, 3.4f),     rotation = new Quaternion(0, 180, 0, 1) },
-        new VehicleStartInfo(){ pos = new Vector3(-2, InitY, 3.4f),    rotation = new Quaternion(0, 180, 0, 1) },
+        new VehicleStartInfo(){ pos = new Vector3(0, InitY, 4),      rotation = Quaternion.Euler(0, 180, 0) },
+        new VehicleStartInfo(){ pos = new Vector3(2, InitY, 3.4f),     rotation = Quaternion.Euler(0, 180, 0) },
+        new VehicleStartInfo(){ pos = new Vector3(-2, InitY, 3.4f),    rotation = Quaternion.Euler(0, 180, 0) },
         };
 
         public class BattleData
