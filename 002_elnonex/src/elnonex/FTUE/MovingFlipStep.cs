@@ -111,9 +111,7 @@ namespace ELNONEX.FTUE
                 m_vehicle = Services.Get<MainGameDataManager>().MyBulletCar;
             }
             m_vehicle.SetPosition(new Vector3(0, 0.05f, -15));
-            // This quaternion is not normalised; the 180 is used as a raw component and not as
-            // degrees.
-            m_vehicle.SetRotation(new Quaternion(0, 180.0f, 0, 1));
+            m_vehicle.SetRotation(Quaternion.Euler(0, 180.0f, 0));
             m_vehicle.SetVelocity(Vector3.zero);
             m_vehicle.SetAngularVelocity(Vector3.zero);
             m_vehicle.UpdatePhysics();
@@ -162,7 +160,7 @@ namespace ELNONEX.FTUE
             Services.Get<MainGameDataManager>().Ball.GetRigidBody().GetCollisionObject().ForceActivationState(ActivationState.ActiveTag);
             Services.Get<MainGameDataManager>().Ball.GetRigidBody().GetCollisionObject().Activate();
             m_vehicle.SetPosition(new Vector3(0, 0.05f, -15));
-            m_vehicle.SetRotation(new Quaternion(0, 180.0f, 0, 1));
+            m_vehicle.SetRotation(Quaternion.Euler(0, 180.0f, 0));
             m_vehicle.GetRigidBody().GetCollisionObject().ForceActivationState(ActivationState.ActiveTag);
             m_vehicle.GetRigidBody().GetCollisionObject().Activate();
             m_resetTimerOn = true;
