@@ -57,6 +57,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewGuestGoesToTheLobbyWhenNoStadiumIsTheTutorials()
+        {
+            string stadiums = GameRun.Server.Read(s => s.AppData["stadium_res_settings"]);
+            try
+            {
+                // The app data names no stadium "FTUE": a new guest's start has no tutorial match to play.
+                GameRun.Server.Read(s => s.AppData["stadium_res_settings"] = stadiums.Replace("\"FTUE\"", "\"Arena1\""));
+                GameRun.StartClient("no-tutorial-guest");
+                Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
+            }
+            finally
+            {
+                GameRun.Reset();
+                GameRun.Server.Read(s => s.AppData["stadium_res_settings"] = stadiums);
+            }
+        }
+
+        [Fact]
         public void GuestWhoFinishedTheTutorialReachesTheLobbyWithItsTasks()
         {
             try
