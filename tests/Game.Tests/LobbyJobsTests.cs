@@ -603,6 +603,30 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void BackTwiceOverThreeOpenPopupsLeavesTheFirstOpen()
+        {
+            try
+            {
+                // Three popups opened one over another; back closes the top one, then the one under it.
+                Assert.NotNull(GameRun.StartInLobby("popup-guest"));
+                PopupManager popups = PopupManager.Instance;
+                GameObject first = popups.LoadFromResThenShowPopup<SettingScreenElements>("Assets/Bundles/UIPrefabs/Popup/SettingScreen.prefab", null);
+                GameObject second = popups.LoadFromResThenShowPopup<QRCodeUI>("Assets/Bundles/UIPrefabs/Popup/QRCodeUI.prefab", null, "ui_qrcode");
+                GameObject third = popups.LoadFromResThenShowPopup<PlayerInfoUi>("Assets/Bundles/UIPrefabs/Popup/SettingsUi.prefab", null);
+                Assert.True(first != null && second != null && third != null);
+                popups.CloseCurrentPopup();
+                popups.CloseCurrentPopup();
+                GameRun.StepUntil(() => false, 2);
+                Assert.True(third == null && second == null);
+                Assert.True(first != null);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
         /// <summary>The gold and coins the HUD shows.</summary>
         static (string, string) HudBalance()
         {
