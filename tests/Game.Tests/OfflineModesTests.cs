@@ -32,16 +32,7 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => (flow = world.GetFlowManager()) != null && flow.GetCurrentStep() == GameStep.CountDownToStart, 600));
                 Assert.IsType<HitBallGameFlowManager>(flow);
 
-                // Each round: the countdown ends in kick-off, the car's contact with the ball ends the round.
-                var data = Services.Get<MainGameDataManager>();
-                for (int round = 0; round < 5; ++round)
-                {
-                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
-                    GameRun.StepUntil(() => false, 5);
-                    // The car is driven into the ball: its collision callback reports the contact.
-                    data.MyBulletCar.SetPosition(data.Ball.transform.position);
-                    Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 600));
-                }
+                HitTheBallEachRound(flow);
 
                 // After the fifth round the drill is over: its time (the seconds played) is the player's best, and the
                 // medals it earned show on the reward screen.
@@ -51,6 +42,28 @@ namespace Game.Tests
                 Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<global::RewardUI>().Length > 0, 300));
                 // The player taps through the reward: the drill is left for the lobby.
                 TapThroughReward(events);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
+        public void PlainDrillWithMoreHitsThanTheStoredBestMakesItsHitCountTheNewBest()
+        {
+            try
+            {
+                // The guest's best plain drill is 2 hits; the drill's card starts it from the training screen.
+                GameRun.Server.AddGuest("offline-modes-plain", 2);
+                GameRun.Server.Read(s => s.FindByDevice("offline-modes-plain").Data["client__bestHitBallTime"] = 2);
+                IGameFlowManager flow = StartTraining("offline-modes-plain", EGameEvents.Lobby_PracticeStart, ELNONEX.GameMode.Practice_HitBall);
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.CountDownToStart, 600));
+
+                // The car hits the ball in each of the five rounds: five hits, more than the stored best, are the new best.
+                HitTheBallEachRound(flow);
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 600));
+                Assert.Equal(5, Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestHitBallTime);
             }
             finally
             {
@@ -137,14 +150,28 @@ namespace Game.Tests
             Assert.True(GameRun.StepUntil(() => GameRun.ClientState is LobbyState, 900));
         }
 
+        /// <summary>Each of a hit-ball drill's five rounds: the countdown ends in kick-off, the car is driven into the ball and
+        /// its collision callback reports the contact that ends the round.</summary>
+        static void HitTheBallEachRound(IGameFlowManager flow)
+        {
+            var data = Services.Get<MainGameDataManager>();
+            for (int round = 0; round < 5; ++round)
+            {
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.Playing, 600));
+                GameRun.StepUntil(() => false, 5);
+                data.MyBulletCar.SetPosition(data.Ball.transform.position);
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() != GameStep.Playing, 600));
+            }
+        }
+
         /// <summary>Enters a practice from the lobby's training screen by its card's event and steps until its flow starts.</summary>
-        static IGameFlowManager StartTraining(string deviceId, EGameEvents card)
+        static IGameFlowManager StartTraining(string deviceId, EGameEvents card, object cardData = null)
         {
             Assert.NotNull(GameRun.StartInLobby(deviceId));
             var events = Services.Get<EventManager>();
             events.SendEvent(EGameEvents.UI_HUD_TrainingPressed, null);
             GameRun.StepUntil(() => false, 30);
-            events.SendEvent(card, null);
+            events.SendEvent(card, cardData);
             Assert.True(GameRun.StepUntil(() => GameRun.ClientState is BulletPhysWorldState, 1500));
             var world = (BulletPhysWorldState)GameRun.ClientState;
             IGameFlowManager flow = null;
