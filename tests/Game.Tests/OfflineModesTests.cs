@@ -108,6 +108,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShootingDrillWithoutAGoalEndsOnItsFailDialogNamingTheFirstScoreANewBest()
+        {
+            try
+            {
+                // Every round of a guest's first shooting drill runs out of time: no goal, and no previous best.
+                IGameFlowManager flow = StartTraining("offline-modes-shooting-miss", EGameEvents.UI_Training_Shooting);
+                Assert.True(GameRun.StepUntil(() => flow.GetCurrentStep() == GameStep.GameOver, 12000));
+                Assert.Equal(0, Services.Get<PlayerManager>().GetLocalPlayer().GetProfile().data.client__bestShootingScore);
+
+                // The fail dialog's score line ends with the new-best text, not the "not beaten" one of the best just saved.
+                DialoguePopup popup = null;
+                Assert.True(GameRun.StepUntil(() => (popup = Object.FindObjectsOfType<DialoguePopup>().LastOrDefault(p => p.gameObject.activeInHierarchy && p.GetTitleText() == LocalizationManager.Localize(44))) != null, 300));
+                Assert.EndsWith("\n" + LocalizationManager.Localize(495), popup.GetBodyText());
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
+        [Fact]
         public void GoalieDrillFromTheTrainingScreenShootsAtThePlayersGoalEachRoundAndCountsEachStoppedShotAsASave()
         {
             try
