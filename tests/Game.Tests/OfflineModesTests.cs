@@ -273,6 +273,35 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void CareerMatchHoldsItsOpponentsAtTheMatchsThrottleCap()
+        {
+            try
+            {
+                // The career's match caps its opponents' throttle at half (its data's opponent_max_throttle): after each
+                // physics step an opponent that drives does so at the AI's throttle held to the cap, not at a fraction of
+                // it that shrinks step by step toward standing still.
+                StartCareerMatch("offline-modes-career-throttle");
+                Services.Get<ELNONEX.RB.Data.CareerModeService>().SelectedMatchInfo.opponent_max_throttle = 0.5f;
+                BulletVehicle[] opponents = System.Array.FindAll(Services.Get<GameVehicleManager>().GetAllBulletVehicles(), car => car != null && car.TeamType == MainGameDataManager.DEFAULT_OPPONENT_TEAM_TYPE);
+                var throttles = new System.Collections.Generic.List<float>();
+                var afterStep = new GameEventListener();
+                afterStep.ListenForEvent(EGameEvents.MainGame_FixedUpdate, step =>
+                {
+                    throttles.AddRange(System.Array.ConvertAll(opponents, car => car.VehicleData.vehicleParams.throttle));
+                    return null;
+                });
+                GameRun.StepUntil(() => false, 120);
+                afterStep.Destroy();
+                Assert.NotEmpty(throttles);
+                Assert.All(throttles, t => Assert.True(t == 0f || Mathf.Abs(t) >= 0.1f && Mathf.Abs(t) <= 0.5f, "opponent throttle " + t));
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
+
         /// <summary>Enters the career's first match from the lobby's play screen and steps until its kick-off.</summary>
         internal static IGameFlowManager StartCareerMatch(string deviceId)
         {
