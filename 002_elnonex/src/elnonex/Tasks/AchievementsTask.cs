@@ -263,12 +263,13 @@ namespace ELNONEX.Tasks
             {
                 SetTab(m_view.TAB_FRIEND_BONUS);
                 // Profile replies are only handled while the bonus tab is active. Pressing the tab
-                // again while already on it stops listening instead of reloading.
+                // again while already on it stops listening, once no profile replies are pending,
+                // instead of reloading.
                 ListenForEvent(EGameEvents.Network_GotOthersProfile, OnGotOthersProfile);
                 //FriendBonus                
                 Services.Get<InviteRewardService>().ResetData();
             }
-            else
+            else if (m_waitingLoadProflie.Count == 0)
             {
                 StopListeningForEvent(EGameEvents.Network_GotOthersProfile);
             }
@@ -490,6 +491,7 @@ namespace ELNONEX.Tasks
             else 
             {
                 m_view.RemoveFriendBonusItem(profileData.userId);
+                m_rewardUserId.Remove(profileData.userId);
             }
 
             // Releases this profile from the waiting list; the popup unblocks when the last one
@@ -511,8 +513,8 @@ namespace ELNONEX.Tasks
 
         private void CreateFriendBonusUnit(long userId)
         {
-            // m_rewardUserId is never cleared, so a user seen once is updated in place on later
-            // loads rather than added again.
+            // A user whose item is shown is updated in place on later loads rather than added
+            // again.
             if (m_rewardUserId.Contains(userId))
             {
                 m_view.UpdateFriendBonusItem(Services.Get<PlayerManager>().GetProfile(userId));

@@ -19,7 +19,7 @@ namespace ELNONEX.UI
 		{
 			if (null != m_uiElements)
 			{
-				Object.Destroy (m_uiElements);
+				Object.Destroy (m_uiElements.gameObject);
 			}
 		}
 
@@ -243,7 +243,8 @@ namespace ELNONEX.UI
 				SetStarImage(i, true);
 			}
 
-			ShowTcikImage(stars == AchievementService.MAX_STARS_NUMBER);
+			if (stars == AchievementService.MAX_STARS_NUMBER)
+				ShowTcikImage(true);
 		}
 
 		private void SetStarImage(int index, bool isOn)

@@ -293,6 +293,9 @@ namespace ELNONEX.UI.Tasks
             Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, true);
 
 		    m_rankerMode = rankerModeSelect;
+            StopListeningForEvent(EGameEvents.Leaderboard_SendTopPlayers);
+            StopListeningForEvent(EGameEvents.Leaderboard_SendFriendsLeaderboardsList);
+            StopListeningForEvent(EGameEvents.Network_GotEventsTopRank);
             LocalPlayerCtrl player = Services.Get<PlayerManager>().GetLocalPlayer(false);
             // Rank and value -1 show an empty own-rank row until the list comes in.
             m_view.SetMyRankerPlayer(player.UserId, player.GetProfile().appDisplayName, -1, -1, player.GetProfile().data.level);
@@ -480,6 +483,10 @@ namespace ELNONEX.UI.Tasks
                 m_rankersDataRoot.data.PostProcess();
                 ShowTab(m_rankersDataRoot.data);
             }
+            else
+            {
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
+            }
 
             return null;
         }
@@ -495,11 +502,11 @@ namespace ELNONEX.UI.Tasks
 
                 List<LeaderboardSingleRankerData> rankers = HTTPRequests.TopPlayers.GetClientSortedRankList(p_data, p_data.leaderboard.RankType);
 
-                // A failed sort returns early and skips the overlay clear at the end of the
-                // method.
+                // A failed sort clears the overlay and returns early.
                 if (rankers == null)
                 {
                     RiDebug.LogError("Sorted Leaderboard Data Error");
+                    Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
                     return;
                 }
 
@@ -526,7 +533,7 @@ namespace ELNONEX.UI.Tasks
         #region Tournament
         private EventResult OnGotTopEventRank(object eventData)
 	    {
-			// Loading stays on when the payload is null; the early return never clears it.
+			// Loading is cleared again before the early return when the payload is null.
 			Services.Get<EventManager>().SendEvent( EGameEvents.UI_MAIN_LOADING_DONE, true );
 
             StopListeningForEvent(EGameEvents.Network_GotEventsTopRank);
@@ -535,6 +542,7 @@ namespace ELNONEX.UI.Tasks
         
 		    if (eventsRankDataServer == null)
             {
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_MAIN_LOADING_DONE, false);
                 return null;
             }
 
@@ -860,7 +868,7 @@ namespace ELNONEX.UI.Tasks
             }
             else
             {
-                if (!m_view.GetRank1VFXActive())
+                if (!m_view.GetRank1VFXActive() && m_view.GetPlayerListGridObjectPosY() <= 600)
                 {
                     m_view.SetRank1VFXActive(true);
                 }
