@@ -114,7 +114,7 @@ public class Censor
 
         // Copy the result out now, because CleanUpChinese clears and reuses m_sb for its asterisk
         // strings.
-        string result = ((object)m_sb).ToString();
+        string result = m_sb.ToString();
         return CleanUpChinese(ref result);
     }
 
@@ -134,7 +134,7 @@ public class Censor
                 {
                     m_sb.Append("*");
                 }
-                p = p.Replace(word, ((object)m_sb).ToString());
+                p = p.Replace(word, m_sb.ToString());
             }
         }
         return p;

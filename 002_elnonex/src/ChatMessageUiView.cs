@@ -276,12 +276,12 @@ public class ChatMessageUiView : MonoBehaviour
 		int num2 = ((!(width > 1200f)) ? 620 : 1080);
 		if (null != m_rectMessageBackground)
 		{
-			rectTransform = ((Component)m_inlieTextMessage).transform as RectTransform;
+			rectTransform = m_inlieTextMessage.transform as RectTransform;
 			// The 80 of padding is added to the text width for the background and taken off again
 			// for the text panel; e.g. text 300 gives background 380 and panel 300.
 			float num3 = LayoutUtility.GetPreferredWidth(rectTransform) + 80f;
-			m_rectMessageBackground.sizeDelta = new Vector2((!(num3 >= (float)num)) ? num3 : ((float)num), m_rectMessageBackground.sizeDelta.y);
-			m_rectTextPanel.sizeDelta = new Vector2((!(num3 >= (float)num2)) ? (num3 - 80f) : ((float)num2), m_rectTextPanel.sizeDelta.y);
+			m_rectMessageBackground.sizeDelta = new Vector2((!(num3 >= num)) ? num3 : num, m_rectMessageBackground.sizeDelta.y);
+			m_rectTextPanel.sizeDelta = new Vector2((!(num3 >= num2)) ? (num3 - 80f) : num2, m_rectTextPanel.sizeDelta.y);
 		}
 	}
 

@@ -53,15 +53,15 @@ public class ChestResultView : MonoBehaviour, IPopupClosed
 	{
 		// Cards start at zero scale, so they stay invisible until something scales them up.
 		ResultCardView resultCardView = UnityEngine.Object.Instantiate(m_resultCardTemplate);
-		((Component)resultCardView).gameObject.SetActive(value: true);
-		((Component)resultCardView).transform.SetParent(m_grid);
-		((Component)resultCardView).transform.localPosition = Vector3.zero;
-		((Component)resultCardView).transform.localScale = Vector3.zero;
+		resultCardView.gameObject.SetActive(value: true);
+		resultCardView.transform.SetParent(m_grid);
+		resultCardView.transform.localPosition = Vector3.zero;
+		resultCardView.transform.localScale = Vector3.zero;
 		return resultCardView;
 	}
 
 	public void TweenValueUpdate(float value)
 	{
-		((Graphic)m_backgroundImage).color = new Color(0f, 0f, 0f, value);
+		m_backgroundImage.color = new Color(0f, 0f, 0f, value);
 	}
 }

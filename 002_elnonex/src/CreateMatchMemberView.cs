@@ -37,14 +37,14 @@ public class CreateMatchMemberView : MonoBehaviour
 	public void Init(TeamType type, long userId, bool ready)
 	{
 		m_userId = userId;
-		((Component)m_profileImageView).gameObject.SetActive(value: false);
+		m_profileImageView.gameObject.SetActive(value: false);
 		if (m_userId > 0 || m_userId == -99 || m_userId == -98)
 		{
 			SetProfileImage(m_userId);
-			((Component)m_profileImageView).gameObject.SetActive(value: true);
+			m_profileImageView.gameObject.SetActive(value: true);
 			if (m_textPlayerName != null)
 			{
-				((Component)m_textPlayerName).gameObject.SetActive(value: true);
+				m_textPlayerName.gameObject.SetActive(value: true);
 				// Bots reach this branch only with non-positive ids and get the "AI" name and bot
 				// picture.
 				if (m_userId > 0)
@@ -73,34 +73,34 @@ public class CreateMatchMemberView : MonoBehaviour
 		}
 		else if (Services.Get<NetworkDataManager>().CurrentMatchMakingType == NetworkDataManager.MatchMakingType.PRIVATE)
 		{
-			((Component)m_profileImageView).gameObject.SetActive(value: false);
-			((Component)m_textPlayerName).gameObject.SetActive(value: false);
+			m_profileImageView.gameObject.SetActive(value: false);
+			m_textPlayerName.gameObject.SetActive(value: false);
 			ShowButtonChangeTeam(show: false);
 		}
 		else
 		{
 			ShowButtonChangeTeam(show: false);
-			((Component)m_textPlayerName).gameObject.SetActive(value: false);
+			m_textPlayerName.gameObject.SetActive(value: false);
 			// In other match types an empty Blue seat shows nothing, and an Unknown one shows a
 			// placeholder picture without a remove button.
 			if (type == TeamType.Blue)
 			{
-				((Component)m_profileImageView).gameObject.SetActive(value: false);
+				m_profileImageView.gameObject.SetActive(value: false);
 			}
 			else if (type == TeamType.Unknown)
 			{
-				((Component)m_profileImageView).gameObject.SetActive(value: true);
+				m_profileImageView.gameObject.SetActive(value: true);
 				Services.Get<ResourceManager>().LoadSprite("create_room_unknown", "CreateMatchAtlas", m_profileImage, "ui_creatematch");
 				ShowButtonRemove(show: false);
 			}
 		}
 		if (m_imageReady != null)
 		{
-			((Component)m_imageReady).gameObject.SetActive(ready);
+			m_imageReady.gameObject.SetActive(ready);
 		}
 		if (m_imageHost != null)
 		{
-			((Component)m_imageHost).gameObject.SetActive(Services.Get<CreateMatchService>().GetMatchOwnerId() == userId);
+			m_imageHost.gameObject.SetActive(Services.Get<CreateMatchService>().GetMatchOwnerId() == userId);
 		}
 	}
 
@@ -118,7 +118,7 @@ public class CreateMatchMemberView : MonoBehaviour
 	{
 		if (m_buttonRemove != null)
 		{
-			((Component)m_buttonRemove).gameObject.SetActive(show);
+			m_buttonRemove.gameObject.SetActive(show);
 		}
 	}
 
@@ -126,7 +126,7 @@ public class CreateMatchMemberView : MonoBehaviour
 	{
 		if (m_buttonChangeTeam != null)
 		{
-			((Component)m_buttonChangeTeam).gameObject.SetActive(show);
+			m_buttonChangeTeam.gameObject.SetActive(show);
 		}
 	}
 
@@ -142,7 +142,7 @@ public class CreateMatchMemberView : MonoBehaviour
 	{
 		if (m_buttonRemove != null)
 		{
-			RIButtonAction component = ((Component)m_buttonRemove).GetComponent<RIButtonAction>();
+			RIButtonAction component = m_buttonRemove.GetComponent<RIButtonAction>();
 			if (component != null)
 			{
 				// The remove button carries the user id so its action knows which member to
@@ -156,7 +156,7 @@ public class CreateMatchMemberView : MonoBehaviour
 	{
 		if (m_textPlayerName != null)
 		{
-			((Graphic)m_textPlayerName).color = color;
+			m_textPlayerName.color = color;
 		}
 	}
 }

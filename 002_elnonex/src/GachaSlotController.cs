@@ -241,7 +241,7 @@ public class GachaSlotController : MonoBehaviour
         // one, never below 0. For example, tier 3 gives index 2 on all three reels.
         if (ownVehicle)
         {
-            tier = (int)ELNONEX.Utils.Services.Get<MainGameDataManager>().m_GarageData.GetItemBySku(change.target).data.tier;
+            tier = ELNONEX.Utils.Services.Get<MainGameDataManager>().m_GarageData.GetItemBySku(change.target).data.tier;
             int oTier = tier - 1;
             if (oTier < 0)
             {

@@ -548,11 +548,11 @@ public class GachaSlotUI : MonoBehaviour
         ManagerComponent<MainUiManager>.Instance.ShowLoadingWindow(true);
         if (m_gachaInfoData.currency == "hard_currency")
         {
-            Services.Get<PlayerManager>().GetLocalPlayer().AddBill((int)-m_gachaInfoData.price, "gacha", "0");
+            Services.Get<PlayerManager>().GetLocalPlayer().AddBill(-m_gachaInfoData.price, "gacha", "0");
         }
         else if (m_gachaInfoData.currency == "soft_currency")
         {
-            Services.Get<PlayerManager>().GetLocalPlayer().AddCoin((int)-m_gachaInfoData.price, "gacha", "0", true);
+            Services.Get<PlayerManager>().GetLocalPlayer().AddCoin(-m_gachaInfoData.price, "gacha", "0", true);
         }
 
         if (eventListener == null)

@@ -68,7 +68,7 @@ public class GroupMatchUi : MonoBehaviour
         m_rulesUi.SetGroupMatchUiRef(this);
 
         // turn off matchmaking timeout
-        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_HideMatchMakingCountDown, (object)false);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_HideMatchMakingCountDown, false);
 
         m_memberSelectionUi.UpdateMatchCostText();
         m_RulesUi.UpdateMatchCostText( m_memberSelectionUi.GetMatchMemberNum() );
@@ -135,7 +135,7 @@ public class GroupMatchUi : MonoBehaviour
         Services.Get<NetworkDataManager>().IsReMatch = false;
 
         // turn on matchmaking timeout
-        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_HideMatchMakingCountDown, (object)true);
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.MainGame_HideMatchMakingCountDown, true);
 
         // Restore lobby listener
         ManagerComponent<PopupManager>.Instance.EnableCurrentBasePage();

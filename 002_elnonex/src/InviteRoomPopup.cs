@@ -41,7 +41,7 @@ public class InviteRoomPopup : MonoBehaviour
 		// The block time is in milliseconds and shown in whole minutes, e.g. 1800000 becomes 30.
 		int blockTime = (int)Services.Get<CreateMatchService>().GetBlockInviterTime();
 
-		int displayTime = blockTime / (int)60000;
+		int displayTime = blockTime / 60000;
 
 		BlockUserText.text = string.Format(LocalizationManager.Localize((int)ETextLocalizeIndex.TEXT_INDEX_INVITE_ROOM_DONT_INVITE_ME_FOR), displayTime);
 		SetBodyText(matchType);

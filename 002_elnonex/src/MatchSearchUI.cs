@@ -72,8 +72,8 @@ public class MatchSearchUI : MonoBehaviour
 	private void ShowPassTime()
 	{
 		// For example 125.4 seconds shows as 02:05.
-		float minute = m_passTime / (float)60;
-		float second = m_passTime % (float)60;
+		float minute = m_passTime / 60;
+		float second = m_passTime % 60;
 
 		PassTimeText.text = "" + ((int)minute).ToString("00") + ":" + ((int)second).ToString("00");
 	}

@@ -95,7 +95,7 @@ public class PrizePodiumPerformance : MonoBehaviour
     public void OnDropTrophyEvent()
     {
         Rigidbody tempRig = m_trophyGo.GetComponent<Rigidbody>();
-        if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+        if( null != tempRig )
         {
             tempRig.isKinematic = false;
         }
@@ -128,7 +128,7 @@ public class PrizePodiumPerformance : MonoBehaviour
     public void OnPlayTrophyAnimEvent()
     {
         Animation tempAnim = m_trophyGo.GetComponent<Animation>();
-        if( (UnityEngine.Object)null != (UnityEngine.Object)tempAnim )
+        if( null != tempAnim )
         {
             tempAnim.Play( "CoinSpray" );
         }
@@ -239,7 +239,7 @@ public class PrizePodiumPerformance : MonoBehaviour
                     }
 
                     Rigidbody tempRig = tempGo.GetComponent<Rigidbody>();
-                    if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+                    if( null != tempRig )
                     {
                         // Kinematic during placement so the car does not fall or collide while
                         // being moved and scaled; X and Z position plus X and Z rotation are
@@ -274,7 +274,7 @@ public class PrizePodiumPerformance : MonoBehaviour
             if( null != tempCarGos[i] )
             {
                 Rigidbody tempRig = tempCarGos[i].GetComponent<Rigidbody>();
-                if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+                if( null != tempRig )
                 {
                     tempRig.isKinematic = false;
                 }
@@ -298,10 +298,10 @@ public class PrizePodiumPerformance : MonoBehaviour
     /// </summary>
     public void CarJump()
     {
-        if( (UnityEngine.Object)null != (UnityEngine.Object)m_myCarGo )
+        if( null != m_myCarGo )
         {
             Rigidbody tempRig = m_myCarGo.GetComponent<Rigidbody>();
-            if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+            if( null != tempRig )
             {
                 tempRig.isKinematic = false;
                 tempRig.useGravity = true;
@@ -312,10 +312,10 @@ public class PrizePodiumPerformance : MonoBehaviour
 
     public void CarRotate()
     {
-        if( (UnityEngine.Object)null != (UnityEngine.Object)m_myCarGo )
+        if( null != m_myCarGo )
         {
             Rigidbody tempRig = m_myCarGo.GetComponent<Rigidbody>();
-            if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+            if( null != tempRig )
             {
                 tempRig.isKinematic = false;
                 tempRig.useGravity = true;
@@ -328,10 +328,10 @@ public class PrizePodiumPerformance : MonoBehaviour
 
     public void CarFlip()
     {
-        if( (UnityEngine.Object)null != (UnityEngine.Object)m_myCarGo )
+        if( null != m_myCarGo )
         {
             Rigidbody tempRig = m_myCarGo.GetComponent<Rigidbody>();
-            if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+            if( null != tempRig )
             {
                 tempRig.isKinematic = false;
                 tempRig.useGravity = true;
@@ -384,7 +384,7 @@ public class PrizePodiumPerformance : MonoBehaviour
                 tempCoinGo.SetActive( true );
 
                 Rigidbody tempRig = tempCoinGo.GetComponent<Rigidbody>();
-                if( (UnityEngine.Object)null != (UnityEngine.Object)tempRig )
+                if( null != tempRig )
                 {
                     tempRig.AddForce( new Vector3( Random.Range( -0.003f, 0.003f ), 0.025f, 0 ), ForceMode.Impulse );
                 }

@@ -222,7 +222,7 @@ public class SendbirdChat : MonoBehaviour
 
                     AddCachedChannel(cachedChannel);
 
-                    (Services.Get<EventManager>() as EventManager).SendEvent((int)EGameEvents.Chat_Initialized);
+                    Services.Get<EventManager>().SendEvent((int)EGameEvents.Chat_Initialized);
                 });
             });
         }
@@ -352,7 +352,7 @@ public class SendbirdChat : MonoBehaviour
 
     private static void PropagateMessage(string channelId, long messegeID, long userId, string sender, string msg, long time)
     {
-        (Services.Get<EventManager>() as EventManager).SendEvent((int)EGameEvents.Chat_ReceivedMessage, new GameEventTypes.ChatMessage()
+        Services.Get<EventManager>().SendEvent((int)EGameEvents.Chat_ReceivedMessage, new GameEventTypes.ChatMessage()
         { userId = userId, messegeID = messegeID, channelName = channelId, playerName = sender, message = msg, createdTime = time });
     }
     #endregion
@@ -661,7 +661,7 @@ public class SendbirdChat : MonoBehaviour
             // current. The cached metadata is kept.
             m_cachedChannels[groupChannel.Url].channel = groupChannel;
 
-            (Services.Get<EventManager>() as EventManager).SendEvent((int)EGameEvents.Chat_GroupMemberJoined, new GameEventTypes.GroupChannelMemberJoined()
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Chat_GroupMemberJoined, new GameEventTypes.GroupChannelMemberJoined()
             { groupChannel = groupChannel, user = user });
         }
         else
@@ -673,7 +673,7 @@ public class SendbirdChat : MonoBehaviour
 
             AddCachedChannel(cachedChannel);
 
-            (Services.Get<EventManager>() as EventManager).SendEvent((int)EGameEvents.Chat_GroupChannelAdd, new GameEventTypes.GroupChannelMemberJoined()
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Chat_GroupChannelAdd, new GameEventTypes.GroupChannelMemberJoined()
             { groupChannel = groupChannel, user = user });
         }
     }
@@ -684,7 +684,7 @@ public class SendbirdChat : MonoBehaviour
         {
             m_cachedChannels[groupChannel.Url].channel = groupChannel;
 
-            (Services.Get<EventManager>() as EventManager).SendEvent((int)EGameEvents.Chat_GroupMemberQuit, new GameEventTypes.GroupChannelMemberJoined()
+            Services.Get<EventManager>().SendEvent((int)EGameEvents.Chat_GroupMemberQuit, new GameEventTypes.GroupChannelMemberJoined()
             { groupChannel = groupChannel, user = user });
         }
     }
@@ -802,7 +802,7 @@ public class SendbirdChat : MonoBehaviour
 
                     for (int i = 0; i < categoryList.Count; i++)
                     {
-                        (Services.Get<EventManager>() as EventManager).SendEvent((int)categoryList[i], channelId);
+                        Services.Get<EventManager>().SendEvent((int)categoryList[i], channelId);
                     }
                 });
             }

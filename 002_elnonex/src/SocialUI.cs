@@ -52,7 +52,7 @@ public class SocialUI : MonoBehaviour
             pages[i].SetActive(false);
         }
         // Index 2 is assumed to be the profile prefab. Fewer than three prefabs would throw here.
-        profile = (pages[2] as GameObject).GetComponent<UserProfileUI>();
+        profile = pages[2].GetComponent<UserProfileUI>();
 
         SetupButtonClicked(); //Add Listerner to tabs
         if (FriendNotifIconImageTrans != null)

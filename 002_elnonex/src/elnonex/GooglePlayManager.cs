@@ -103,7 +103,7 @@ namespace ELNONEX
 				}
 				else
 				{
-					RiDebug.LogWarning((object)string.Format("Report leaderboard score failed ! boardId={0} score={1}", (object)boardId, (object)score));
+					RiDebug.LogWarning(string.Format("Report leaderboard score failed ! boardId={0} score={1}", boardId, score));
 				}
 			});
 		}

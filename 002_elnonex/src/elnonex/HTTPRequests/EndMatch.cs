@@ -181,7 +181,7 @@ namespace ELNONEX.HTTPRequests
 				var achievements = server.GetPlayersAchievementsData (playerStat.userId);
 				// Without achievement data the field stays null instead of an all-zero object.
 				if (achievements != null) {
-					playerStat.achievements = new AchievementType (achievements as System.Collections.Hashtable);
+					playerStat.achievements = new AchievementType (achievements);
 				}
 				parameters.playerStats [index] = playerStat;
 				index++;

@@ -20,7 +20,7 @@ namespace ELNONEX.HTTPRequests
             if (codeData != null && codeData.code == 4009)
             {
                 // The reply is parsed a second time as the version type to read the store link.
-                NewVersionAvailableDataRoot jsonData = (NewVersionAvailableDataRoot)Tools.Json.FromJson<NewVersionAvailableDataRoot>(result);
+                NewVersionAvailableDataRoot jsonData = Tools.Json.FromJson<NewVersionAvailableDataRoot>(result);
 
                 if (jsonData != null)
                 {

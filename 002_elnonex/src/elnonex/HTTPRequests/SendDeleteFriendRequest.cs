@@ -17,7 +17,7 @@ namespace ELNONEX.HTTPRequests
         public static void Send(long userID)
         {
             ELNONEX.Utils.Services.Get<HttpRequestManager>().SendDeleteRequest(
-                    "/connections/me/" + userID.ToString(), (HttpRequestManager.OnHttpRequestComplete)Callback, false);
+                    "/connections/me/" + userID.ToString(), Callback, false);
         }
 
         private static void Callback(string data)

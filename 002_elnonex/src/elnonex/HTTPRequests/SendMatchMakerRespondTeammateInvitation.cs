@@ -119,7 +119,7 @@ namespace ELNONEX.HTTPRequests
                 errorCode = Tools.Json.FromJson<ErrorCodeJson>(data);
                 if (errorCode != null)
                 {
-                    return (int)errorCode.code;
+                    return errorCode.code;
                 }
             }
             catch

@@ -93,7 +93,7 @@ namespace ELNONEX.Init
 
             MainUiManager.Instance.ClearPreloadUI();
             // At FTUE step S0, only the two FTUE screens are preloaded instead of the full list.
-            if (FtueStatus.GetProgress() == (int)FtueStatus.Step.S0)
+            if (FtueStatus.GetProgress() == FtueStatus.Step.S0)
             {
                 // The counter is set to the full count before any request goes out, so every
                 // callback decrements from that total.

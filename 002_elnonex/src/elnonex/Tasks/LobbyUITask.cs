@@ -51,7 +51,7 @@ namespace ELNONEX.Tasks
             // handlers that touch m_view before then must guard against null.
             Services.Get<ResourceManager>().LoadUIFromBundle<LobbyView>(UI_PREFAB_PATH, MainUiManager.Instance.UiCanvas, null, (result) =>
             {
-                m_view = (LobbyView)result;
+                m_view = result;
                 // Initialize runs only after Preload finishes, so the tournament and announcement
                 // state is applied to a fully loaded view.
                 m_view.Preload(Initialize);

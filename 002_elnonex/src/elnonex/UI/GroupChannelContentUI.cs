@@ -616,7 +616,7 @@ namespace ELNONEX.UI
 			newObj.transform.localScale = Vector3.one;
 			newObj.transform.localRotation = Quaternion.identity;
 
-			var headIcon = (HeadIconUI)newObj.GetComponent<HeadIconUI>();
+			var headIcon = newObj.GetComponent<HeadIconUI>();
 			headIcon.Initial(userId);
 
 			(newObj.transform as RectTransform).anchoredPosition = new Vector2(currentWidth, 0);

@@ -84,15 +84,15 @@ public class NetLayer : INetEventListener
 		ci.playerId = m_nextConnectionId;
 		ci.peer = peer;
 		ci.playerName = "???";
-		ci.selectedCarId = (int)0x1;
-		ci.selectedBoost = (int)0x1;
+		ci.selectedCarId = 0x1;
+		ci.selectedBoost = 0x1;
 		ci.apiUserId = 0;
 		ci.teamType = Utils.GetNextAvailableTeam (m_connectedClients);
 
 		//send a welcome message
 		m_connectedClients.Add(ci);
 
-		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientConnect, (object)ci, waitUnit: false);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientConnect, ci, waitUnit: false);
 		SendClientConnect (ci);
 
 		m_nextConnectionId++;
@@ -125,7 +125,7 @@ public class NetLayer : INetEventListener
 				PlayerDisconnected.Write (m_dataWriter, playerId);
 				SendToClients (m_connectedClients, m_dataWriter, SendOptions.ReliableOrdered);
 
-				Services.Get<EventManager> ().SendEvent((int)EGameEvents.Network_PlayerDisconnected, (object)options);
+				Services.Get<EventManager> ().SendEvent((int)EGameEvents.Network_PlayerDisconnected, options);
 
 				break;
 			}
@@ -147,7 +147,7 @@ public class NetLayer : INetEventListener
 			{
 				int cancelRequestCsId = GetPlayerIdByPeer(peer);
 				RiDebug.Log("[Server] got cancel private match from " + cancelRequestCsId);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientCancelMatch, (object)cancelRequestCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientCancelMatch, cancelRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.InputCommand:
@@ -173,19 +173,19 @@ public class NetLayer : INetEventListener
 					skipRequestCsId = ci.playerId;
 				} 
 				RiDebug.Log ("[Server] got skip replay from " + skipRequestCsId);
-				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientSkipReplay, (object)skipRequestCsId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientSkipReplay, skipRequestCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.MainGameCreated:
 			{
 				RiDebug.Log ("[Server] got main game created");
-				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientMainGameCreated, (object)GetClientForPeer (peer).playerId);
+				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientMainGameCreated, GetClientForPeer (peer).playerId);
 				break;
 			}
             case (byte)NetworkMessageType.LoadingTransitionFinish:
             {
                 RiDebug.Log("[Server] got LoadingTransitionFinish created");
-                Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientLoadingTransitionFinish, (object)GetClientForPeer(peer).playerId);
+                Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientLoadingTransitionFinish, GetClientForPeer(peer).playerId);
                 break;
             }
 		case (byte)NetworkMessageType.SendChatMessage:
@@ -206,21 +206,21 @@ public class NetLayer : INetEventListener
 				data.data = SetUpCustomMatch.Read (reader);
 				data.peer = peer;
 				RiDebug.Log ("[Server] got match data: " + Pathfinding.Serialization.JsonFx.JsonWriter.Serialize(data.data));
-				Services.Get <EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_OnGetMatchSetting, (object) data);
+				Services.Get <EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_OnGetMatchSetting, data);
 				break;
 			}
 		case (byte)NetworkMessageType.TryAgainPrivateMatchRequest:
 			{
 				int tryAgainPrivateMatchCsId = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got try again match from " + tryAgainPrivateMatchCsId);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerTryAgain, (object)tryAgainPrivateMatchCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.OnPeerTryAgain, tryAgainPrivateMatchCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.AddAiPrivateMatchRequest:
 			{
 				int addAiCsId = GetPlayerIdByPeer (peer);
 				RiDebug.Log ("[Server] got add ai match from " + addAiCsId);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientAddAiMatch, (object)addAiCsId);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientAddAiMatch, addAiCsId);
 				break;
 			}
 		case (byte)NetworkMessageType.ScoreboardInfoQuery:
@@ -234,7 +234,7 @@ public class NetLayer : INetEventListener
 			{
 				TeamType teamType = ELNONEX.Networking.Messages.DebugWin.Read (reader);
 				RiDebug.Log ("[Server] got debug win :" + teamType);
-				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_DebugWin, (object)teamType);
+				Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_DebugWin, teamType);
 				break;
 			}
             case (byte)NetworkMessageType.EmojiRequest:
@@ -696,7 +696,7 @@ public class NetLayer : INetEventListener
 			return;
 		}
 
-        if (!Services.Get<DedicatedServer>().AWSConnectPlayer((long)pid.userId, pid.gameliftsessionkey)) {
+        if (!Services.Get<DedicatedServer>().AWSConnectPlayer(pid.userId, pid.gameliftsessionkey)) {
             RiDebug.LogError("[AWS] AwsConnectPlayer Failed");
             m_server.DisconnectPeer (peer);
 			return;
@@ -712,15 +712,15 @@ public class NetLayer : INetEventListener
 		}
 
 		ci.inited = true;
-		ci.selectedCarId = (int)pid.selectedCarId;
-        ci.selectedUnitId = (int)pid.selectedUnitId;
-		ci.selectedBoost = (int)pid.selectedBoostTrail;
-        ci.selectedCarDamage = (int) pid.selectedCarDamage;
-        ci.selectedCarLevel = (int)pid.selectedCarLevel;
+		ci.selectedCarId = pid.selectedCarId;
+        ci.selectedUnitId = pid.selectedUnitId;
+		ci.selectedBoost = pid.selectedBoostTrail;
+        ci.selectedCarDamage = pid.selectedCarDamage;
+        ci.selectedCarLevel = pid.selectedCarLevel;
         ci.selectedTrailSku = pid.selectedTrailSku;
         ci.selectedTopperSku = pid.selectedTopperSku;
         ci.selectedWheelSku = pid.selectedWheelSku;
-        ci.teamType = (TeamType)pid.team;
+        ci.teamType = pid.team;
 		ci.apiUserId = pid.userId;
 		ci.skillCards = pid.skillCards;
 		ci.GameLiftPlayerSessionId = pid.gameliftsessionkey;
@@ -740,7 +740,7 @@ public class NetLayer : INetEventListener
 		PlayerJoined.Write (m_dataWriter, pj);
 		SendToAllClientsExcept (ci, m_dataWriter, SendOptions.ReliableUnordered);
 
-		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientInited, (object)ci);
+		Services.Get<EventManager> ().SendEvent((int)EGameEvents.NetworkServer_ClientInited, ci);
 	}
 
     public void SendChangeBallMovingPos(Vector3 startPos, Vector3 endPos)

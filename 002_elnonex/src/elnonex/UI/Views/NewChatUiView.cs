@@ -267,7 +267,7 @@ namespace ELNONEX.UI.Views
             {
                 richMsg = ChatManager.ReadRichMsg(datamessage);
 
-                switch ((RichMsgType)richMsg.type)
+                switch (richMsg.type)
                 {
                     case RichMsgType.MatchResult:
                         // A user id of 0 makes the row a system announcement: the profile image is

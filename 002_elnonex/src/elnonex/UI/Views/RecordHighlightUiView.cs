@@ -374,8 +374,8 @@ namespace ELNONEX.UI.Views
         {
             if (timeSec >= 0)
             {
-                int m = (int)((double)timeSec / 60.00);
-                int s = (int)timeSec - (m * 60);
+                int m = (int)(timeSec / 60.00);
+                int s = timeSec - (m * 60);
 
                 return string.Format("{0:d2}:{1:d2}", m, s);
             }
