@@ -192,13 +192,13 @@ public class ChatMessageUiView : MonoBehaviour
 			// Height is 127 plus the text's preferred height, at least 176, plus 100 when
 			// expanded; e.g. text 30 gives 157, raised to 176, or 276 expanded.
 			float num = 127f + m_inlieTextMessage.preferredHeight;
-			if (num < 176f)
+			if (num < MIN_TOTAL_H)
 			{
-				num = 176f;
+				num = MIN_TOTAL_H;
 			}
 			if (m_expanded)
 			{
-				num += 100f;
+				num += EXPAND_H;
 			}
 			component.sizeDelta = new Vector2(component.sizeDelta.x, num);
 			RectTransform component2 = GetComponent<RectTransform>();
