@@ -94,8 +94,7 @@ public class GameInviteWithTeamUI : MonoBehaviour
         SendbirdChat.CachedChannel cachedChannel = SendbirdChat.FindCachedChannel(m_url);
         if (cachedChannel.channel.IsGroupChannel())
         {
-            List<SendBird.User> r = (cachedChannel.channel as SendBird.GroupChannel).Members;
-            return r;
+            return (cachedChannel.channel as SendBird.GroupChannel).Members;
         }
         return null;
     }

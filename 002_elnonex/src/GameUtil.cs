@@ -39,8 +39,7 @@ public class GameUtil {
 	/// (1,0,0).
 	/// </summary>
 	public static UnityEngine.Vector3 Prediction(UnityEngine.Vector3 position, UnityEngine.Vector3 velocity, float time) {
-		Vector3 pred = position + velocity * time;
-		return pred;
+		return position + velocity * time;
 	}
 
 	static int versionMajor = 0;
