@@ -1510,13 +1510,13 @@ namespace ELNONEX.UI.Tasks
         {
             if(m_carModelTextureSubTabsMap.Count == 0)
             {
-                List<string> tempOK0Sweet = new List<string>();
-                tempOK0Sweet.Add("truck_A");
-                tempOK0Sweet.Add("muscle_A");
-                tempOK0Sweet.Add("sports_A");
-                tempOK0Sweet.Add("sports_B");
-                tempOK0Sweet.Add("van_A");
-                m_carModelTextureSubTabsMap.Add("AllCars", tempOK0Sweet);
+                List<string> tempAllCars = new List<string>();
+                tempAllCars.Add("truck_A");
+                tempAllCars.Add("muscle_A");
+                tempAllCars.Add("sports_A");
+                tempAllCars.Add("sports_B");
+                tempAllCars.Add("van_A");
+                m_carModelTextureSubTabsMap.Add("AllCars", tempAllCars);
             }
         }
 
