@@ -369,7 +369,7 @@ namespace ELNONEX.Tasks
                 mainGameData.CarCamera.SetCarCamera((CarCamera.CameraMode)nextCameraType);
             }
 
-            // Send Event | TV-5034
+            // Send Event
             Services.Get<EventManager>().SendEvent(EGameEvents.MainGame_ChangePlayCameraView,
                                                             Services.Get<MainGameDataManager>().CameraMode);
             return null;
@@ -406,7 +406,7 @@ namespace ELNONEX.Tasks
         {
             Replay = false;
 
-            // Matchend camera move to fixed pos | TV-1689
+            // Matchend camera move to fixed pos
             m_matchResultCam.MoveToFixedPos(new Vector3(0, 0.45f, -0.26f));
             return null;
         }

@@ -96,7 +96,6 @@ namespace ELNONEX.Tasks {
       if (gameMode == GameMode.Practice_FTUE) {
         // get FTUE StadiumData && FTUE 
         for (int i = 0; i < stadiumResDataRoot.stadiums.Length; i++) {
-        	// Fix Bug 2002010: Display "ftue_ameldamer" in Game log when playing FTUE
           if ( stadiumResDataRoot.stadiums[i].displayName == "FTUE" ) {
             resData = stadiumResDataRoot.stadiums[i];
             break;
