@@ -243,7 +243,7 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        eventListener.ListenForEvent(EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
         Gacha.Send(0.ToString());
         // Set after the request is sent; OnGotGatcha reads it to choose the tutorial analytics
         // call. It is never cleared here.
@@ -276,7 +276,7 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        eventListener.ListenForEvent(EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
         Gacha.Send(m_tier.ToString());
     }
 
@@ -289,7 +289,7 @@ public class CrateScreen : MonoBehaviour
 
         if (null == eventListener)
             eventListener = new GameEventListener();
-        eventListener.ListenForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
+        eventListener.ListenForEvent(EGameEvents.GACHA_COMPLETE, OnGotGatcha, 0);
         Gacha.Send(m_tier.ToString());
     }
 
@@ -471,7 +471,7 @@ public class CrateScreen : MonoBehaviour
         m_garageUi.ShowGachaScreen(data, m_tier, m_data);
         // The reply listener is removed after each reply, and each buy path adds it again before
         // sending.
-        eventListener.StopListeningForEvent((EGameEvents)EGameEvents.GACHA_COMPLETE);
+        eventListener.StopListeningForEvent(EGameEvents.GACHA_COMPLETE);
 
         return null;
     }

@@ -542,7 +542,7 @@ public class GarageService
 
 		// Only paid crates are checked against hard currency. A free crate still calls AddGold
 		// with the negated price.
-		if (!isFree && PopupManager.Instance.NeedToShowNotEnoughCurrencyDialog((int)data.price, "hard_currency"))
+		if (!isFree && PopupManager.Instance.NeedToShowNotEnoughCurrencyDialog(data.price, "hard_currency"))
 		{
 			return;
 		}
@@ -560,7 +560,7 @@ public class GarageService
 					{
 						// Gold is deducted here, before the request is sent and before any result
 						// comes back.
-						Services.Get<PlayerManager>().GetLocalPlayer(false).AddGold((int)-data.price, "gacha", "0",
+						Services.Get<PlayerManager>().GetLocalPlayer(false).AddGold(-data.price, "gacha", "0",
 							true);
 						// m_curTier must be set before the response arrives, because OnGotGatcha
 						// uses it to find the crate info and pick the analytics event.
@@ -573,7 +573,7 @@ public class GarageService
 		}
 		else
 		{
-			Services.Get<PlayerManager>().GetLocalPlayer(false).AddGold((int)-data.price, "gacha", "0",
+			Services.Get<PlayerManager>().GetLocalPlayer(false).AddGold(-data.price, "gacha", "0",
 				true);
 			m_curTier = tier;
 			Services.Get<EventManager>().SendEvent((int)EGameEvents.LoadingSetActive, true);

@@ -72,7 +72,7 @@ public class GroupMatchMemberSelectionUi : MonoBehaviour
     GetOnlineStatusData();
     m_eventListener = new ELNONEX.Event.GameEventListener();
     m_eventListener.ListenForEvent((int)EGameEvents.FriendsListUpdated, this.OnFriendUpdate);
-    m_eventListener.ListenForEvent((int)EGameEvents.UserStateChanged, (ELNONEX.Event.EventListener.EventCallback)this.OnUserStatusChanged);
+    m_eventListener.ListenForEvent((int)EGameEvents.UserStateChanged, this.OnUserStatusChanged);
   }
 
   private void OnEnable()

@@ -187,7 +187,7 @@ namespace ELNONEX.Networking.Server
             var customMatchData = networkDataManager.CustomMatch;
 
             networkDataManager.HUMANS_ONLY = m_selectStadiumData.data.humans_only;
-            networkDataManager.PLAYER_NUM = (int)customMatchData.teamSize * 2;
+            networkDataManager.PLAYER_NUM = customMatchData.teamSize * 2;
 
             // coin game is 1v1
             if( networkDataManager.GameMode == GameMode.CoinGame_1 ||
@@ -398,7 +398,7 @@ namespace ELNONEX.Networking.Server
 
             if (needAddAIIds.Count > 0)
             {
-                for (int i = 0; i < ((int)networkDataManager.CustomMatch.teamSize*2 - connectedCount); ++i)
+                for (int i = 0; i < (networkDataManager.CustomMatch.teamSize*2 - connectedCount); ++i)
                 {
                     if (needAddAIIds.Count <= 0)
                     {
@@ -483,7 +483,7 @@ namespace ELNONEX.Networking.Server
             List<int> carIds = new List<int>();
             for (int i = 0; i < initedPlayers.Count;++i)
             {
-                carIds.Add((int)initedPlayers[i].selectedCarId);
+                carIds.Add(initedPlayers[i].selectedCarId);
             }
 
             StartToMakeBattleInfo();
@@ -883,8 +883,8 @@ namespace ELNONEX.Networking.Server
         {
             var networkDataManager = Services.Get<NetworkDataManager>();
 
-            int teamARemainPlayerCount = (int)networkDataManager.CustomMatch.teamSize;
-            int teamBRemainPlayerCount = (int)networkDataManager.CustomMatch.teamSize;
+            int teamARemainPlayerCount = networkDataManager.CustomMatch.teamSize;
+            int teamBRemainPlayerCount = networkDataManager.CustomMatch.teamSize;
             var connectedClient = GetAllInitedPlayers();
             for (int i = 0; i < connectedClient.Count; ++i)
             {
