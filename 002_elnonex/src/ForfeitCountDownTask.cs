@@ -130,8 +130,8 @@ public class ForfeitCountDownTask : Task
         // Any held button keeps the timer full; idle time counts only with nothing held.
         if (GameStep.Playing == _gameStep && 0 == m_heldButtons.Count)
         {
-            // Remaining = INACTIVE_TIME minus the time since the last input; e.g. last input at
-            // 100, sync 112 gives 20 - 12 = 8, clamped at 0.
+            // Remaining = INACTIVE_TIME minus the time since the last input; the synced time counts
+            // down, e.g. last input at 100, sync 88 gives 20 - 12 = 8, clamped at 0.
             _inactiveTimer = INACTIVE_TIME - (_inactiveTime - _currentSyncTime);
             if (_inactiveTimer <= 0)
             {

@@ -347,7 +347,7 @@ public class GroupMatchRulesUi : MonoBehaviour
         // player data
         List<SingleGroupMatchFriend> members = m_groupMatchUi.m_MemberSelectionUi.m_GroupFriendUis;
         // One slot per player for both teams, e.g. teamSize 2 gives 4 slots. Chosen members come
-        // first, then AI and open human slots, so the counts must sum to this length.
+        // first, then AI and empty slots, so the counts must sum to this length.
         data.players = new ELNONEX.Networking.Messages.SetUpCustomMatch.PlayerData[data.teamSize * 2];
         // Starts at -1 because AddMember and the loop increment it before writing, leaving index
         // on the last filled slot.
@@ -396,7 +396,7 @@ public class GroupMatchRulesUi : MonoBehaviour
 
     /// <summary>
     /// index is the last filled slot; entries are written from index+1 to index+count. userID -1
-    /// marks AI and 0 an open human slot. Count of zero or less writes nothing.
+    /// marks AI and 0 a slot left empty. Count of zero or less writes nothing.
     /// </summary>
     private void AddMember( ELNONEX.Networking.Messages.SetUpCustomMatch.PlayerData[] data, bool isAI, int index, int count, ri.MainGame.TeamType type )
     {

@@ -579,7 +579,7 @@ namespace ELNONEX
                 }
 
                 Vector3 tmpCrossV = Vector3.Cross(tmpV, selfForwardDir);
-                // The stick already turns toward the target, so the code only softens steering to
+                // The stick turns away from the target, so the code only softens steering to
                 // ±0.4 when the target is inside the trigger cone.
                 if ((tmpCrossV.y > 0 && m_deltaMove.x > 0) || (tmpCrossV.y < 0 && m_deltaMove.x < 0))
                 {
