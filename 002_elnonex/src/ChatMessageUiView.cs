@@ -192,13 +192,13 @@ public class ChatMessageUiView : MonoBehaviour
 			// Height is 127 plus the text's preferred height, at least 176, plus 100 when
 			// expanded; e.g. text 30 gives 157, raised to 176, or 276 expanded.
 			float num = 127f + m_inlieTextMessage.preferredHeight;
-			if (num < 176f)
+			if (num < MIN_TOTAL_H)
 			{
-				num = 176f;
+				num = MIN_TOTAL_H;
 			}
 			if (m_expanded)
 			{
-				num += 100f;
+				num += EXPAND_H;
 			}
 			component.sizeDelta = new Vector2(component.sizeDelta.x, num);
 			RectTransform component2 = GetComponent<RectTransform>();
@@ -276,12 +276,12 @@ public class ChatMessageUiView : MonoBehaviour
 		int num2 = ((!(width > 1200f)) ? 620 : 1080);
 		if (null != m_rectMessageBackground)
 		{
-			rectTransform = ((Component)m_inlieTextMessage).transform as RectTransform;
+			rectTransform = m_inlieTextMessage.transform as RectTransform;
 			// The 80 of padding is added to the text width for the background and taken off again
 			// for the text panel; e.g. text 300 gives background 380 and panel 300.
 			float num3 = LayoutUtility.GetPreferredWidth(rectTransform) + 80f;
-			m_rectMessageBackground.sizeDelta = new Vector2((!(num3 >= (float)num)) ? num3 : ((float)num), m_rectMessageBackground.sizeDelta.y);
-			m_rectTextPanel.sizeDelta = new Vector2((!(num3 >= (float)num2)) ? (num3 - 80f) : ((float)num2), m_rectTextPanel.sizeDelta.y);
+			m_rectMessageBackground.sizeDelta = new Vector2((!(num3 >= num)) ? num3 : num, m_rectMessageBackground.sizeDelta.y);
+			m_rectTextPanel.sizeDelta = new Vector2((!(num3 >= num2)) ? (num3 - 80f) : num2, m_rectTextPanel.sizeDelta.y);
 		}
 	}
 
