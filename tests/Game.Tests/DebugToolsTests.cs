@@ -184,5 +184,28 @@ namespace Game.Tests
             MainUiManager.Instance.ShowScDebugUI();
             return MainUiManager.Instance.ScDebugUI;
         }
+
+        [Fact]
+        public void SceneDebugScreenStopsFollowingUpdatesOnceDestroyed()
+        {
+            try
+            {
+                GameRun.StartInLobby("debug-tools-scene-ui");
+                var events = Services.Get<ELNONEX.Event.EventManager>();
+                var screen = new ELNONEX.UI.BulletVehicleSceneDebugUI();
+                var shown = new GameEventTypes.BulletSetDebugInfo { key = "FPS", value = "60" };
+                events.SendEvent(EGameEvents.Bullet_DebugUI_ShowFPS, shown);
+                Assert.Equal("60", screen.m_fpsTxt.text);
+
+                // Once destroyed, the screen no longer takes the debug and update events.
+                screen.Destroy();
+                events.SendEvent(EGameEvents.Bullet_DebugUI_ShowFPS, new GameEventTypes.BulletSetDebugInfo { key = "FPS", value = "30" });
+                Assert.Equal("60", screen.m_fpsTxt.text);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
     }
 }

@@ -63,6 +63,16 @@ namespace ELNONEX.UI
             m_debugTxt.gameObject.SetActive(false);
         }
 
+        public override void Destroy()
+        {
+            if (m_eventListener != null)
+            {
+                m_eventListener.Destroy();
+                m_eventListener = null;
+            }
+            base.Destroy();
+        }
+
         EventResult HandleSetDebugInfo(object eventData)
         {
             GameEventTypes.BulletSetDebugInfo msg = (GameEventTypes.BulletSetDebugInfo)eventData;
