@@ -694,5 +694,25 @@ namespace Game.Tests
             toggle.isOn = true;
             onClick(toggle);
         }
+
+        [Fact]
+        public void PodiumViewPreloadedOnAColdCacheShowsItsPodiumFromThePreloadCallback()
+        {
+            try
+            {
+                GameRun.StartInLobby("lobby-podium-preload");
+                // With the podium out of the cache, its bundle loads over the next frames.
+                Services.Get<ResourceManager>().Clear();
+                var view = new GameObject("VehicleShowPlatform").AddComponent<VehicleShowPlatformView>();
+                bool shown = false;
+                view.Preload(() => { view.TransitionIn(); shown = true; });
+                Assert.True(GameRun.StepUntil(() => shown, 120));
+                Assert.True(view.gameObject.activeSelf);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
     }
 }

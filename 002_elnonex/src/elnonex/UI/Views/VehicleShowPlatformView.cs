@@ -73,7 +73,7 @@ namespace ELNONEX.UI.Views
 				"lobbypodium",
 				(assets, assetName, userData) => {
 					// Runs when the bundle load completes, which can be after Preload has already
-					// returned and invoked its callback.
+					// returned; the callback waits for it.
 					m_lobbyPodiumGameObject = UnityEngine.Object.Instantiate(assets.asset) as GameObject;
 					// Shaders are reassigned on the fresh instance before it is kept or shown.
 					ApplyShader.ReassignShader (m_lobbyPodiumGameObject);
@@ -83,13 +83,10 @@ namespace ELNONEX.UI.Views
 					m_lobbyPodium.transform.localScale =  Vector3.one;
 					// The podium stays hidden until TransitionIn turns it on.
 					m_lobbyPodiumGameObject.SetActive (false);
+					if (callback != null) { callback(); }
 				},
 				null
 			);
-
-			// Invoked immediately, not from the load callback, so the podium may still be null
-			// when the caller treats this view as preloaded.
-			if (callback != null) { callback(); }
 		}
 
 		/// <summary>
