@@ -277,7 +277,7 @@ namespace ELNONEX.Replay {
             }
 
             // Sends the replay window bounds under the keys "current" and "end".
-            Services.Get<EventManager>().SendEvent((int) EGameEvents.ON_EXITGAME, hashtable, false);
+            Services.Get<EventManager>().SendEvent((int) EGameEvents.Replay_StartTime, hashtable, false);
         }
 
         /// <summary>
