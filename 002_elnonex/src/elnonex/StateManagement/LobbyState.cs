@@ -850,11 +850,11 @@ namespace ELNONEX.StateManagement
 				EventResult tournamentBack = Services.Get<EventManager>().SendEvent(EGameEvents.UI_Tournament_BackToPlatform);
 				if ((bool)dedicatedCarBack.Response)
 				{
-					Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_BackToPlatform, false);
+					Services.Get<EventManager>().SendEvent(EGameEvents.UI_Garage_DedicatedCar_BackToPlatform);
 				}
 				else if ((bool)tournamentBack.Response)
 				{
-					Services.Get<EventManager>().SendEvent(EGameEvents.UI_Garage_DedicatedCar_BackToPlatform);
+					Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_BackToPlatform, false);
 				}
 				else
 				{
