@@ -145,5 +145,26 @@ namespace Game.Tests
                 GameRun.Reset();
             }
         }
+
+        [Fact]
+        public void GuestWhoseAppDataLacksThePvpServerSettingIsToldTheAppDataFailedToLoad()
+        {
+            string setting = GameRun.Server.Read(s => s.AppData["pvp_server_setting"]);
+            try
+            {
+                GameRun.Server.Read(s => s.AppData.Remove("pvp_server_setting"));
+                GameRun.Server.AddGuest("no-pvp-setting", 2);
+                GameRun.StartClient("no-pvp-setting");
+                // Every other section is there: the start shows its app data error and goes no further.
+                string failed = LocalizationManager.Localize("POPUP_ERROR_NETWORK_APPDATA");
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && p.GetBodyText() == failed), 900));
+                Assert.IsType<InitLoadingState>(GameRun.ClientState);
+            }
+            finally
+            {
+                GameRun.Server.Read(s => s.AppData["pvp_server_setting"] = setting);
+                GameRun.Reset();
+            }
+        }
     }
 }

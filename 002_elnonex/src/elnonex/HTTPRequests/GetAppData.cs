@@ -597,6 +597,12 @@ namespace ELNONEX.HTTPRequests
                 Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
                 return;
             }
+            if (response.parsedData.pvp_server_setting == null)
+            {
+                RiDebug.LogError("pvp_server_setting data missing");
+                Services.Get<Event.EventManager>().SendEvent(EGameEvents.GetAppDataComplete, false);
+                return;
+            }
             // This runs only after every earlier section has been accepted, just before success is
             // reported.
             Services.Get<NetworkDataManager>().RetryConnectCount = response.parsedData.pvp_server_setting.RetryCount;
