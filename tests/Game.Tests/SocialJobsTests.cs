@@ -609,5 +609,31 @@ namespace Game.Tests
         {
             return (ELNONEX.StateManagement.LobbyState.ETask)Services.Get<EventManager>().SendEvent(EGameEvents.Lobby_GetCurrentState).Response;
         }
+
+        [Fact]
+        public void InviteIntoARoomTheServerNoLongerHoldsShowsTheServersErrorAndNotThatTheInviteWasSent()
+        {
+            try
+            {
+                long friend = GameRun.Server.AddGuest("invite-gone-friend", 2);
+                GameRun.Server.AddGuest("invite-gone-owner", 2);
+                GameRun.Server.Read(s => s.FindByDevice("invite-gone-owner").Profile["appDisplayName"] = "Owner");
+                Assert.NotNull(GameRun.StartInLobby("invite-gone-owner"));
+                Services.Get<EventManager>().SendEvent(EGameEvents.UI_Lobby_CreateMatchClicked);
+                Assert.True(GameRun.StepUntil(() => CurrentTask() == ELNONEX.StateManagement.LobbyState.ETask.CREATE_MATCH, 300));
+                // The room closes on the server before the owner's invite reaches it.
+                GameRun.Server.Read(s => s.Challenges.Remove(Services.Get<CreateMatchService>().GetMatchKey()));
+                var shown = Object.FindObjectsOfType<DialoguePopup>().Where(p => p.gameObject.activeInHierarchy).ToList();
+                Services.Get<CreateMatchService>().InvitePlayerInMyRoom(friend);
+                Assert.True(GameRun.StepUntil(() => Object.FindObjectsOfType<DialoguePopup>().Any(p => p.gameObject.activeInHierarchy && !shown.Contains(p)), 300));
+                GameRun.StepUntil(() => false, 30);
+                string sent = LocalizationManager.Localize((int)ELNONEX.HTTPRequests.TextId.MSG_INVITE_SENT);
+                Assert.DoesNotContain(Object.FindObjectsOfType<StatusNotifMessage>(), m => m.gameObject.activeInHierarchy && m.m_textMessage.text == sent);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
     }
 }

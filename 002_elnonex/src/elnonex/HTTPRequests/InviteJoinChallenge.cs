@@ -21,16 +21,21 @@ namespace ELNONEX.HTTPRequests
         }
 
         /// <summary>
-        /// Shows the sent message for any response; server errors are not checked here.
+        /// Shows the sent message once the server accepts the invite; a server error goes to
+        /// OnHandledError instead.
         /// </summary>
         static private void Callback(int id, string data, object userData)
         {
+            if (HttpRequestError.HandleError(id, data, OnHandledError))
+            {
+                return;
+            }
             PopupManager.Instance.ShowStatusMessagePopup(LocalizationManager.Localize((int)TextId.MSG_INVITE_SENT));
             RiDebug.Log("@@@@@@ InviteJoinChallenge.Callback data=" + data);
         }
 
         /// <summary>
-        /// Never passed to SendPost, so it does not run on failure.
+        /// Runs when the server answers the invite with an error.
         /// </summary>
         static private void OnHandledError(object userData)
         {
