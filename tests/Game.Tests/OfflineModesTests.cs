@@ -478,5 +478,29 @@ namespace Game.Tests
                 .GetField("m_ftueSteps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(flow);
             return steps.Count > 0 ? steps.Peek().GetType().Name : null;
         }
+
+        [Fact]
+        public void AccoladeOfATypeTheSettingsLackIsNotShownInAMatchAsAnotherTypesAccolade()
+        {
+            string settings = GameRun.Server.Read(s => s.AppData["achievement_settings"]);
+            try
+            {
+                // The settings hold the goal's accolade only; a save arrives in the career match.
+                GameRun.Server.Read(s => s.AppData["achievement_settings"] = """{"datas": [{"type": "GOAL", "l10n_id": 1, "image": "goal", "achievementPoint": 100, "xp": 10}]}""");
+                StartCareerMatch("offline-modes-accolade");
+                var task = GameRun.ClientState.TaskManager.GetTask<StatusMessageTask>();
+                var inShow = typeof(StatusMessageTask).GetField("m_isInShow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                var events = Services.Get<EventManager>();
+                events.SendEvent(EGameEvents.MainGame_StatusMessage, ELNONEX.RB.Data.AchievementSettings.AchievementType.SAVE);
+                Assert.False((bool)inShow.GetValue(task));
+                events.SendEvent(EGameEvents.MainGame_StatusMessage, ELNONEX.RB.Data.AchievementSettings.AchievementType.GOAL);
+                Assert.True((bool)inShow.GetValue(task));
+            }
+            finally
+            {
+                GameRun.Server.Read(s => s.AppData["achievement_settings"] = settings);
+                GameRun.Reset();
+            }
+        }
     }
 }

@@ -62,11 +62,11 @@ namespace ELNONEX.RB.Data
 				result = _dataObj.datas [i];
 
 				if (result.type == type) {
-					break;
+					return result;
 				}
 			}
 
-			return result;
+			return null;
 		}
 
 		public DataObject GetAchievementData()
