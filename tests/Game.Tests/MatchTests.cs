@@ -374,5 +374,15 @@ namespace Game.Tests
                 Host.Reset();
             }
         }
+
+        [Fact]
+        public void AiConsiderationScoresThroughTheCurveItsDataGives()
+        {
+            // A linear curve m=2, b=0, c=0.1 (a is the logistic's) gives 0.7 for 0.3.
+            var data = new ELNONEX.AI.Utility.Data.Consideration { id = 1, className = "HasBoost", curve_type = ELNONEX.AI.Utility.CurveType.Linear, curve_a = 5f, curve_b = 0f, curve_c = 0.1f, curve_m = 2f };
+            var bank = new ELNONEX.AI.Utility.DataBank(new ELNONEX.AI.Utility.Data.Root { considerations = new List<ELNONEX.AI.Utility.Data.Consideration> { data } });
+            Assert.NotNull(bank.considerations[1].scoreMethod);
+            Assert.Equal(0.7f, bank.considerations[1].curve.Compute(0.3f), 3);
+        }
     }
 }

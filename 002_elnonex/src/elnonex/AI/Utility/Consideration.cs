@@ -57,7 +57,7 @@ namespace ELNONEX.AI.Utility
 				m_scoreMethod = considerationType.GetMethod("Score", BindingFlags.Static | BindingFlags.Public);
 			}
 
-			m_curve = new Curve(data.curve_type, data.curve_a, data.curve_b, data.curve_c, data.curve_m);
+			m_curve = new Curve(data.curve_type, data.curve_m, data.curve_a, data.curve_b, data.curve_c);
 
 			if (data.parameters != null)
 			{
