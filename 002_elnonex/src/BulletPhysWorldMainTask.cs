@@ -198,9 +198,8 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
                 {
                     Services.Get<MainGameDataManager>().Ball.StartPos = ballStartPos;
                     Services.Get<MainGameDataManager>().Ball.StartForce = Vector3.up * randomStartForce;
+                    Services.Get<MainGameDataManager>().Ball.SetPosition(ballStartPos);
                 }
-                
-                Services.Get<MainGameDataManager>().Ball.SetPosition(ballStartPos);
 
             }
             else if (networkDataManager.GameMode != GameMode.Practice_Shooting && networkDataManager.GameMode != GameMode.Practice_Goalie && networkDataManager.GameMode != GameMode.Practice_HitBall)
@@ -233,8 +232,8 @@ public class BulletPhysWorldMainTask : ELNONEX.StateManagement.Task {
                     if (Services.Get<MainGameDataManager>().Ball != null)
                     {
                         Services.Get<MainGameDataManager>().Ball.StartPos = ballStartPos;
+                        Services.Get<MainGameDataManager>().Ball.SetPosition(ballStartPos);
                     }
-                    Services.Get<MainGameDataManager>().Ball.SetPosition(ballStartPos);
                 }
 
             }
