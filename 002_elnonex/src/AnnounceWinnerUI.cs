@@ -50,8 +50,8 @@ public class AnnounceWinnerUI : ScreenBase
 
 
     /// <summary>
-    /// Defaults to Blue. It is only overwritten by the disconnect, win, lose and tutorial branches
-    /// of SetupTextsAndShowEffect, so a tie that skips them leaves this value.
+    /// Defaults to Blue. SetupTextsAndShowEffect sets it for each result, NONE for a tie outside
+    /// the tutorial.
     /// </summary>
     private ri.MainGame.TeamType m_winTeam = ri.MainGame.TeamType.Blue;
 
@@ -305,8 +305,10 @@ public class AnnounceWinnerUI : ScreenBase
             }
             else
             {
-                // A tie outside the tutorial skips the effects, the analytics and both timers, and
-                // goes straight to the reward UI with the default Blue team group.
+                // A tie outside the tutorial names no winner and shows no team group; it skips the
+                // effects, the analytics and both timers, and goes straight to the reward UI.
+                m_textSubTitle.text = string.Empty;
+                m_winTeam = ri.MainGame.TeamType.NONE;
                 OnAnnounceFinished(null);
                 return;
             }

@@ -108,5 +108,30 @@ namespace Game.Tests
         {
             return (long)typeof(BulletPhysWorldState).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world);
         }
+
+        [Fact]
+        public void MatchEndingInATieAnnouncesNoWinningTeam()
+        {
+            try
+            {
+                // The match's game-over arrives with the score level at 0 - 0: the winner screen shows, naming neither team
+                // as the winner and showing neither team's group.
+                OfflineModesTests.StartCareerMatch("result-jobs-tie");
+                var world = (BulletPhysWorldState)GameRun.ClientState;
+                var stats = new ELNONEX.Networking.Messages.GamePlayerStats.Data();
+                stats.blueStats = new ELNONEX.Networking.Messages.GamePlayerStats.PlayerData[0];
+                stats.redStats = new ELNONEX.Networking.Messages.GamePlayerStats.PlayerData[0];
+                Services.Get<EventManager>().SendEvent(EGameEvents.Network_ClientGameOver, stats);
+                Assert.True(GameRun.StepUntil(() => world.TaskManager.CurrentState == TaskState(world, "TASK_PRE_GAME_OVER"), 300));
+                GameRun.StepUntil(() => false, 30);
+                Text subTitle = System.Array.Find(Object.FindObjectsOfType<Text>(), t => t.name == "TextSubTitle");
+                Assert.Equal(string.Empty, subTitle.text);
+                Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => (t.name == "GroupBlue" || t.name == "GroupRed") && t.gameObject.activeInHierarchy);
+            }
+            finally
+            {
+                GameRun.Reset();
+            }
+        }
     }
 }
