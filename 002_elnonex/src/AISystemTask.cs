@@ -143,8 +143,8 @@ public class AISystemTask : ELNONEX.StateManagement.Task
         int loopCount = 0;
         int aiIdStartNo = 0;
 
-        // Both branches pick the team size from the player's team colour, not from teamType, so
-        // the opposing team gets the same member count as the player's team.
+        // The player's team takes its own size less the player; the other team takes the size of
+        // the colour the player is not on.
         if(teamType == ELNONEX.Utils.Services.Get<MainGameDataManager>().m_RealPlayerTeamType )
         {
             if(ELNONEX.Utils.Services.Get<MainGameDataManager>().m_RealPlayerTeamType == ri.MainGame.TeamType.Red)
@@ -161,11 +161,11 @@ public class AISystemTask : ELNONEX.StateManagement.Task
         {
             if(ELNONEX.Utils.Services.Get<MainGameDataManager>().m_RealPlayerTeamType == ri.MainGame.TeamType.Red)
             {
-                loopCount = ELNONEX.Utils.Services.Get<MainGameDataManager>().NumTeamRedMember;
+                loopCount = ELNONEX.Utils.Services.Get<MainGameDataManager>().NumTeamBlueMember;
             }
             else if(ELNONEX.Utils.Services.Get<MainGameDataManager>().m_RealPlayerTeamType == ri.MainGame.TeamType.Blue)
             {
-                loopCount = ELNONEX.Utils.Services.Get<MainGameDataManager>().NumTeamBlueMember;
+                loopCount = ELNONEX.Utils.Services.Get<MainGameDataManager>().NumTeamRedMember;
             }
             aiIdStartNo = 1;
         }
