@@ -145,8 +145,6 @@ public class CoinGameClientFlowManager : BaseClientFlowManager
 		
 		Services.Get<AccoladeManager>().OnCheckMvp();
 
-		Services.Get<EventManager>().SendEvent(EGameEvents.GameOver, null);
-
 		BulletVehicle[] bluePlayers = Services.Get<GameVehicleManager>().GetCarsByTeam(TeamType.Blue);
 		BulletVehicle[] redPlayers = Services.Get<GameVehicleManager>().GetCarsByTeam(TeamType.Red);
 		
