@@ -319,5 +319,21 @@ namespace Game.Tests
                 GameRun.Reset();
             }
         }
+
+        [Fact]
+        public void ScoreboardButtonInAQuickMatchOpensTheDetailedScoreboard()
+        {
+            PlayQuickMatch("online-scoreboard", "pvp_server_setting", "{\"DebugMode\": true, \"RetryCount\": 3}", (server, me) =>
+            {
+                // The scoreboard shows its button in a match with other players; the player taps it and the detailed
+                // scoreboard opens.
+                ELNONEX.UI.Views.ScoreboardView scoreboard = null;
+                Assert.True(server.StepUntil(() => (scoreboard = Object.FindObjectOfType<ELNONEX.UI.Views.ScoreboardView>()) != null, 300));
+                GameObject button = scoreboard.transform.Find("m_scoreboardButton").gameObject;
+                Assert.True(button.activeInHierarchy);
+                button.GetComponent<UIEventListener>().OnPointerClick(null);
+                Assert.True(server.StepUntil(() => Object.FindObjectsOfType<ri.MainGame.MatchScoreboardUI>().Any(s => s.gameObject.activeInHierarchy), 100));
+            });
+        }
     }
 }

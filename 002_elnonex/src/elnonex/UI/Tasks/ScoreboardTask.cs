@@ -99,6 +99,7 @@ namespace ELNONEX.UI.Tasks
             {
                 m_view.SetScoreboardButtonActive(false);
             }
+            m_view.SetScoreboardButtonCallback(OnScoreboardClicked);
         }
 
         void OnScoreboardClicked()
