@@ -122,6 +122,9 @@ namespace Game.Tests
                 GiveSocialScreenItsTabs();
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_HUD_FriendsButtonClicked);
                 Assert.True(GameRun.StepUntil(() => Services.Get<ELNONEX.Service.OnlineStatusChecker>().GetUserStatus(friend) == ELNONEX.Service.OnlineStatusChecker.UserStatus.Online, 300));
+                // The friend's last activity is the time the status came (the server's time, in milliseconds).
+                long now = Services.Get<ELNONEX.Networking.Realtime.RTAService>().GetServerEpocTime();
+                Assert.InRange(Services.Get<ELNONEX.Service.OnlineStatusChecker>().GetAccessTime(friend), now - 60000, now);
 
                 // The friend's chat button, as the prefab binds it: the private room opens.
                 Services.Get<EventManager>().SendEvent(EGameEvents.UI_Friend_JoinChatRoom, friend);

@@ -211,6 +211,8 @@ namespace ELNONEX.Service
             info.canBeChallenged = ev.canBeChallenged;
             info.status = ev.status;
             info.matchmakingRegion = ev.matchmakingRegion;
+            // The event carries no time: a status report counts as activity now, as the profile screen takes it.
+            info.accessTime = Services.Get<ELNONEX.Networking.Realtime.RTAService>().GetServerEpocTime();
 
             return null;
         }
