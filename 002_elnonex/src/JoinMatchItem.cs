@@ -113,8 +113,8 @@ public class JoinMatchItem
     }
 
     /// <summary>
-    /// Marks the last waittingNumbers slots as waiting, e.g. for 2 slots 2 and 1; any count other
-    /// than 1 to 3 marks all three slots.
+    /// Marks the last waittingNumbers slots as waiting, e.g. for 2 slots 2 and 1, and none for 0; a
+    /// count outside 0 to 3 marks all three slots.
     /// </summary>
     public void SetWaittingPlayers(string teamType, int waittingNumbers)
     {
@@ -135,6 +135,9 @@ public class JoinMatchItem
         //empty slots
         switch (waittingNumbers)
         {
+            case 0:
+                startIndex = MaxTeamIndex + 1;
+                break;
             case 3:
                 startIndex = 0;
                 break;
