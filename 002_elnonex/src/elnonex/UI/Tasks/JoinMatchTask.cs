@@ -157,8 +157,7 @@ namespace ELNONEX.UI.Tasks
                                 dataResult.data[i].team2Bots);
 
                 CheckAskForUserProfile(dataResult.data[i].creator, ref m_userList);
-                // Invitees are passed as they arrive; the overload iterates them without a null
-                // check, so a room with a null invitees array throws here.
+                // Invitees are passed as they arrive; a null invitees array asks for no profile.
                 CheckAskForUserProfile(dataResult.data[i].invitees, ref m_userList);
             }
 
@@ -328,6 +327,10 @@ namespace ELNONEX.UI.Tasks
 
         private void CheckAskForUserProfile(CreateChallenge.ResponsePlayerData[] invitees, ref List<long> result)
         {
+            if (null == invitees)
+            {
+                return;
+            }
             for (int i = 0; i < invitees.Length; ++i)
             {
                 if (!Services.Get<PlayerManager>().HasLoadedUserProfile(invitees[i].userId))
