@@ -335,5 +335,47 @@ namespace Game.Tests
                 Assert.True(server.StepUntil(() => Object.FindObjectsOfType<ri.MainGame.MatchScoreboardUI>().Any(s => s.gameObject.activeInHierarchy), 100));
             });
         }
+
+        [Fact]
+        public void ChatArrivingAfterItsPlayerLeftTheWaitingRoomIsDroppedAndTheServerGoesOn()
+        {
+            GameServer.StandInServer gameServer = GameRun.Server;
+            ServerWorld server = null;
+            try
+            {
+                GameRun.StartInLobby("online-left-chat");
+                server = ServerWorld.StartFor(gameServer);
+                // The server's log.
+                var logged = new System.Collections.Generic.List<string>();
+                System.Reflection.EventInfo onLog = server.GameType("ELNONEX.ServerStartup").BaseType.Assembly.GetType("UnityEngine.Application").GetEvent("logMessageReceived");
+                var args = onLog.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType)).ToArray();
+                onLog.AddEventHandler(null, System.Linq.Expressions.Expression.Lambda(onLog.EventHandlerType, System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Constant(logged), "Add", null, args[0]), args).Compile());
+
+                // The player waits on the server for the match's second player.
+                Services.Get<CreateMatchService>().StartQuickMatch();
+                object dedicated = server.Service("ELNONEX.Networking.Server.DedicatedServer");
+                System.Func<System.Collections.IList> players = () => (System.Collections.IList)dedicated.GetType().GetMethod("GetConnectedPlayers").Invoke(dedicated, null);
+                Assert.True(server.StepUntil(() => players().Count == 1 && (bool)players()[0].GetType().GetField("inited").GetValue(players()[0]), 3000));
+
+                // He leaves; a chat line of his, sent unordered, lands after his leaving in the same poll: the server
+                // lets him go, drops the line and goes on (with no one left it waits for the next match).
+                var client = Services.Get<ELNONEX.Networking.Client.DedicatedClient>();
+                client.SendCancelQuickMatch();
+                ((ELNONEX.Networking.Client.NetLayer)client.GetType().GetField("m_netLayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client)).SendChatMessage("bye");
+                System.Threading.Thread.Sleep(200);
+                Assert.True(server.StepUntil(() => server.Service("ELNONEX.Networking.Server.DedicatedServer") != dedicated, 60));
+                int left = logged.FindIndex(l => l.StartsWith("[Server] KickPlayer"));
+                Assert.True(left >= 0 && logged.IndexOf("[Server] got chat message") > left);
+                Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+            }
+            finally
+            {
+                if (server != null)
+                {
+                    server.Dispose();
+                }
+                GameRun.Reset();
+            }
+        }
     }
 }

@@ -179,21 +179,32 @@ public class NetLayer : INetEventListener
 		case (byte)NetworkMessageType.MainGameCreated:
 			{
 				RiDebug.Log ("[Server] got main game created");
-				Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientMainGameCreated, GetClientForPeer (peer).playerId);
+				ClientInfo ci = GetClientForPeer (peer);
+				if (ci != null) {
+					Services.Get<EventManager> ().SendEvent ((int)EGameEvents.NetworkServer_ClientMainGameCreated, ci.playerId);
+				}
 				break;
 			}
             case (byte)NetworkMessageType.LoadingTransitionFinish:
             {
                 RiDebug.Log("[Server] got LoadingTransitionFinish created");
-                Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientLoadingTransitionFinish, GetClientForPeer(peer).playerId);
+                ClientInfo ci = GetClientForPeer(peer);
+                if (ci != null)
+                {
+                    Services.Get<EventManager>().SendEvent((int)EGameEvents.NetworkServer_ClientLoadingTransitionFinish, ci.playerId);
+                }
                 break;
             }
 		case (byte)NetworkMessageType.SendChatMessage:
 			{
 				RiDebug.Log ("[Server] got chat message");
 				string message = SendChatMsg.Read (reader);
+				ClientInfo ci = GetClientForPeer (peer);
+				if (ci == null) {
+					break;
+				}
 				RecieveChatMsg.Data recieveChat = new RecieveChatMsg.Data ();
-				recieveChat.playerId = GetClientForPeer(peer).playerId;
+				recieveChat.playerId = ci.playerId;
 				recieveChat.message = message;    
 				m_dataWriter.Reset ();
 				RecieveChatMsg.Write (m_dataWriter, recieveChat);
